@@ -1,0 +1,17 @@
+/*
+ * Model import options as bit flags: flip either UV axis, draw faces two-sided, or build collision
+ * from geometry.
+ */
+using System;
+
+namespace BELRIRA.Core.FileSystem.Processors.ModelSupport
+{
+	[Flags]
+	internal enum GcgOptions
+	{
+		FlipUVX = 0x01,
+		FlipUVY = 0x02,
+		TwoSided = 0x04,
+		CreateCollisionFromGeometry = 0x08
+	}
+}

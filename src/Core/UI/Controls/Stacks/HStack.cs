@@ -1,0 +1,21 @@
+namespace BELRIRA.Core.UI.Controls.Stacks
+{
+    using Core.UI;
+    using Microsoft.Xna.Framework;
+
+    class HStack : AStack
+    {
+        public HStack(int width, int height, int? padding = null, params AControl[] children)
+            : base(width, height, children)
+        {
+            if (padding != null) SetPadding(padding.Value);
+        }
+
+        protected override void SetStackedDimension(AControl c, int value) { c.Width = value; }
+        protected override int GetStackedDimension(AControl c) { return c.Width; }
+        protected override int GetSecondaryDimension(AControl c) { return c.Height; }
+
+        protected override void SetPosition(AControl c, int x0, int x1) { c.Position = new Point(x0, x1); }
+        protected override void SetSpacerSize(AControl c, int x0, int x1) { c.Width = x0; c.Height = x1; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace BELRIRA
+{
+	internal delegate void ContentsChangedHandler(Serial containingSerial, Serial itemSerial, bool wasAdded, int newSlot);
+}

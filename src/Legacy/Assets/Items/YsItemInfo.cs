@@ -1,0 +1,17 @@
+/*
+ * Item record type that takes all of its row-reading behaviour from QuarizaItemInfo.
+ */
+namespace BELRIRA.Legacy.Assets.Items
+{
+    using BELRIRA.Core.IO;
+
+    internal class YsItemInfo : QuarizaItemInfo
+    {
+        /// <summary>
+        /// Passes index and csv straight to the base constructor and adds no reading of its own.
+        /// </summary>
+        public YsItemInfo(int index, CsvReaderEx csv) : base(index, csv)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace BELRIRA.Legacy.Client.Modes.Tavern
+{
+    public class SubmodeMailOffice
+    {
+        public SubmodeMailOffice()
+        {
+        }
+    }
+}

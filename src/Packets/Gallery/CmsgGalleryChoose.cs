@@ -1,0 +1,13 @@
+using Serial = BELRIRA.Core.Serial;
+using BELRIRA.Core.Network.Packets;
+
+namespace BELRIRA.Packets.Gallery
+{
+    public class CmsgGalleryChoose : SendPacket
+    {
+        internal CmsgGalleryChoose(Serial serial) : base(70)
+        {
+            _Stream.Write((int)serial);
+        }
+    }
+}

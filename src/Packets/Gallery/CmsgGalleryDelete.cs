@@ -1,0 +1,13 @@
+using Serial = BELRIRA.Core.Serial;
+using BELRIRA.Core.Network.Packets;
+
+namespace BELRIRA.Packets.Gallery
+{
+    public class CmsgGalleryDelete : SendPacket
+    {
+        internal CmsgGalleryDelete(Serial serial) : base(66)
+        {
+            _Stream.Write((int)serial);
+        }
+    }
+}

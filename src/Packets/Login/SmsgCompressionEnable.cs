@@ -1,0 +1,10 @@
+using BELRIRA.Core.Network.Packets;
+using BELRIRA.Core.Network.IO;
+
+namespace BELRIRA.Packets.Login
+{
+    public class SmsgCompressionEnable : RecvPacket
+    {
+        internal SmsgCompressionEnable(PacketReader reader) { }
+    }
+}
