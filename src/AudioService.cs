@@ -6,7 +6,6 @@ using BELRIRA.Core.Utilities;
 using Microsoft.Xna.Framework;
 using BELRIRA.Legacy.Runtime;
 using BELRIRA.Legacy.Assets;
-using BELRIRA.CommunityClient;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Systems;
 

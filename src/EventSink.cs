@@ -10,7 +10,6 @@ using BELRIRA.Legacy.Assets;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client;
 using BELRIRA.Legacy.Client.Modes.Dungeon.Data;
-using BELRIRA.Legacy.Client.UI.Dialogs;
 using BELRIRA.Legacy.Entities;
 using BELRIRA.Packets.Account;
 using BELRIRA.Packets.Admin;

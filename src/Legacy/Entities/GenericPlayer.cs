@@ -1,19 +1,11 @@
 namespace BELRIRA.Legacy.Entities
 {
 	using Assets.Constants;
-	using Assets.Events;
 	using Client;
 	using Core;
 	using Core.Meta;
-	using Core.Mod;
-	using Core.Mod.Legacy;
 	using Core.Network;
 	using Core.Services;
-	using Core.Xml;
-	using Game.Services;
-	using Physics;
-	using Physics.Astrology;
-	using Legacy.Assets.Chat;
 	using Legacy.Assets.Items;
 	using Legacy.Assets.Skills;
 	using System;

@@ -1,7 +1,6 @@
 /*
  * Lets a type expose its MobileBuffCollection of buffs.
  */
-using BELRIRA.Legacy.Systems.Battle.Records;
 
 namespace BELRIRA.Legacy.Entities
 {

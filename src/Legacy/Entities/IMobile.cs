@@ -3,7 +3,6 @@
  * that may stand for a counted, possibly plural group, an epithet, health and mana, and alive and
  * dead state. Count-taking helpers produce the name and plurality for a given count.
  */
-using BELRIRA.Legacy.Systems.Battle.Records;
 
 namespace BELRIRA.Legacy.Entities
 {

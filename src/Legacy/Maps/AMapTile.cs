@@ -1,7 +1,6 @@
 using System;
 using BELRIRA.Core;
 using BELRIRA.Core.IO;
-using BELRIRA.Blobs.Maps;
 using BELRIRA.Assets.Maps;
 
 namespace BELRIRA.Legacy.Maps

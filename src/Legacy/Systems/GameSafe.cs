@@ -1,5 +1,4 @@
 using System;
-using BELRIRA.Legacy.Assets.Text;
 
 namespace BELRIRA.Legacy.Systems
 {

@@ -1,8 +1,6 @@
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Legacy.Assets.Constants;
-using BELRIRA.Client.Modes.Dungeon.Actions;
 using BELRIRA.Core.Network.Packets;
-using BELRIRA.Legacy.Leaders;
 
 namespace BELRIRA.Packets.Dungeon
 {

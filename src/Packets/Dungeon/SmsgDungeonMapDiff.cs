@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BELRIRA.Blobs.Maps;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Legacy.Maps.Yserbius;
 using BELRIRA.Core;

@@ -1,10 +1,7 @@
 using BELRIRA.Core;
 using BELRIRA.Core.Network.IO;
-using BELRIRA.Legacy.Client.Audio;
 using BELRIRA.Legacy.Client.Modes.Dungeon.Data;
-using BELRIRA.Legacy.Client.UI.Dialogs.Messages;
 using BELRIRA.Core.Network.Packets;
-using BELRIRA.Legacy.Leaders;
 
 namespace BELRIRA.Packets.Dungeon
 {

@@ -1,11 +1,8 @@
 using BELRIRA.Core.Network.IO;
-using BELRIRA.Client.Modes.Dungeon;
 using BELRIRA.Legacy.Client.Modes.Dungeon.Data;
-using BELRIRA.Client.UI.Components;
 using BELRIRA.Core;
 using BELRIRA.Core.Network.Packets;
 using BELRIRA.Legacy.Assets.Constants;
-using BELRIRA.Legacy.Party;
 
 namespace BELRIRA.Packets.Dungeon
 {

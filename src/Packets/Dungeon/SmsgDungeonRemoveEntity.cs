@@ -1,5 +1,4 @@
 using BELRIRA.Core.Network.IO;
-using BELRIRA.Client.Modes.Dungeon.Actions;
 using BELRIRA.Core.Network.Packets;
 
 namespace BELRIRA.Packets.Dungeon

@@ -1,13 +1,9 @@
 using System.Collections.Generic;
-using BELRIRA.Client.UI.Interactions.WorldUsable;
 using BELRIRA.Core;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client.Modes.Dungeon.Data;
-using BELRIRA.Legacy.Client.UI.Dialogs;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Legacy.Entities;
-using BELRIRA.Legacy.Net.Packets;
-using BELRIRA.Legacy.UI.Dialogs;
 using BELRIRA.Core.Network.Packets;
 
 namespace BELRIRA.Packets.Entities

@@ -1,5 +1,3 @@
-using BELRIRA.Legacy.Client.UI.Dialogs;
-using BELRIRA.Legacy.Client.UI.Dialogs.Merchant;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Core.Network.Packets;
 using BELRIRA.Legacy.Assets.Constants;

@@ -1,8 +1,4 @@
-using BELRIRA.Legacy.Client.UI.Dialogs;
-using BELRIRA.Legacy.Client.UI.Dialogs.Merchant;
 using BELRIRA.Core.Network.IO;
-using BELRIRA.Legacy.UI.Dialogs;
-using BELRIRA.Legacy.UI.Dialogs.Merchant;
 using BELRIRA.Core.Network.Packets;
 
 namespace BELRIRA.Packets.Entities

@@ -1,9 +1,4 @@
-using BELRIRA.Legacy.Client.UI.Dialogs;
-using BELRIRA.Legacy.Client.UI.Dialogs.Game;
-using BELRIRA.Legacy.Client.UI.Dialogs.Messages;
 using BELRIRA.Core.Network.IO;
-using BELRIRA.Legacy.Items;
-using BELRIRA.Legacy.UI.Dialogs.Game;
 using BELRIRA.Core.Network.Packets;
 using BELRIRA.Legacy.Assets.Constants;
 

@@ -8,20 +8,12 @@ using BELRIRA.Core.Network;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
 using BELRIRA.Legacy.Assets.Constants;
-using BELRIRA.Legacy.Systems.GameDialogue;
 using BELRIRA.Legacy.Client.UI.Views;
 using BELRIRA.Legacy.Client.Modes.Tavern;
 using BELRIRA.Legacy.Systems;
 using BELRIRA.Packets;
-using BELRIRA.Packets.Chat;
-using BELRIRA.Packets.Guilds;
 using BELRIRA.Packets.Login;
-using BELRIRA.Packets.Movement;
-using BELRIRA.Packets.Social;
 using BELRIRA.Packets.Tavern;
-using BELRIRA.Packets.UI;
-using BELRIRA.Legacy.Assets.Models.NPC;
-using BELRIRA.Core.Assets;
 
 namespace BELRIRA.Legacy.Client.Modes
 {

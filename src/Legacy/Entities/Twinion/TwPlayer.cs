@@ -1,11 +1,8 @@
 using BELRIRA.Core;
-using BELRIRA.Core.GFX;
 using BELRIRA.Core.IO;
 using BELRIRA.Legacy.Assets;
 using BELRIRA.Legacy.Assets.Constants;
-using BELRIRA.Legacy.Entities.Items;
 using BELRIRA.Legacy.Entities.Yserbius;
-using BELRIRA.Legacy.Services;
 using BELRIRA.Legacy.Systems.Battle;
 
 namespace BELRIRA.Legacy.Entities.Twinion

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using BELRIRA.Core.Utilities.Collections;
 using BELRIRA.Core.UI;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client;

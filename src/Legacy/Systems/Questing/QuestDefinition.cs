@@ -1,4 +1,3 @@
-using BELRIRA.Legacy.Assets.Text;
 
 namespace BELRIRA.Legacy.Systems.Questing
 {

@@ -1,6 +1,5 @@
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Legacy.Assets.Constants;
-using BELRIRA.Legacy.Client.Modes.Dungeon.Actions.Battle;
 using BELRIRA.Core.Network.Packets;
 
 namespace BELRIRA.Packets.Dungeon.Battle

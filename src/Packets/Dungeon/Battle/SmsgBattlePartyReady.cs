@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Legacy.Client.Modes.Dungeon;
-using BELRIRA.Legacy.Client.Modes.Dungeon.Actions;
 using BELRIRA.Legacy.Client.Modes.Dungeon.Data;
 using BELRIRA.Core.Network.Packets;
 

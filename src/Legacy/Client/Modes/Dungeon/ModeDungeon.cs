@@ -7,7 +7,6 @@ using BELRIRA.Assets.Maps;
 using BELRIRA.Core;
 using BELRIRA.Core.Input;
 using BELRIRA.Core.IO.Compression;
-using BELRIRA.Core.Ioc;
 using BELRIRA.Core.Modes;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.Utilities;

@@ -8,7 +8,6 @@ using System.Threading;
 using BELRIRA.Assets;
 using BELRIRA.Core;
 using BELRIRA.Core.Constants;
-using BELRIRA.Core.Debugging;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Core.UI;
@@ -23,7 +22,6 @@ using BELRIRA.Legacy.Client.UI.Social;
 using BELRIRA.Legacy.Client.UI.Views;
 using BELRIRA.Legacy.Entities;
 using BELRIRA.Legacy.Entities.Yserbius;
-using BELRIRA.Legacy.Shared.Source;
 using BELRIRA.Legacy.Systems;
 using BELRIRA.Packets.Dungeon.Battle;
 

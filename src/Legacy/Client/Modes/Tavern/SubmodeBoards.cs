@@ -1,11 +1,9 @@
 using BELRIRA.Core;
-using BELRIRA.Core.Ioc;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
 using BELRIRA.Core.Utilities;
 using BELRIRA.Legacy.Assets.Constants;
-using BELRIRA.Legacy.Utilities;
 using BELRIRA.Legacy.Client.UI;
 using BELRIRA.Legacy.Client.UI.Views;
 using BELRIRA.Packets;

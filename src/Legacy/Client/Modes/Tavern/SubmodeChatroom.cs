@@ -1,8 +1,6 @@
-using BELRIRA.Core.Ioc;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.Utilities;
 using BELRIRA.Legacy.Assets.Constants;
-using BELRIRA.Legacy.Client.Systems.Client;
 using BELRIRA.Legacy.Client.UI;
 using BELRIRA.Legacy.Client.UI.Views;
 using BELRIRA.Legacy.Entities;

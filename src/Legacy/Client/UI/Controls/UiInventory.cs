@@ -10,7 +10,6 @@ using BELRIRA.Core.UI.Controls;
 using BELRIRA.Core.Utilities;
 using BELRIRA.Legacy.Assets;
 using BELRIRA.Legacy.Assets.Icons;
-using BELRIRA.Legacy.Client.Modes.Game;
 using BELRIRA.Legacy.Client.UI.Cursors;
 using BELRIRA.Legacy.Client.UI.Windows;
 using BELRIRA.Legacy.Entities;

@@ -8,8 +8,6 @@ using BELRIRA.Core.UI.Interfaces;
 using BELRIRA.Core.Utilities;
 using BELRIRA.Legacy.Assets.Icons;
 using BELRIRA.Legacy.Entities.Yserbius;
-using BELRIRA.Legacy.Extensions;
-using BELRIRA.Legacy.Modding;
 
 using Microsoft.Xna.Framework;
 

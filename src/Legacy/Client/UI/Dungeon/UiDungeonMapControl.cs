@@ -6,12 +6,9 @@ using BELRIRA.Core;
 using BELRIRA.Core.Audio;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
-using BELRIRA.Games.Generic.Network;
 using BELRIRA.Legacy.Client.Modes.Dungeon;
 using BELRIRA.Legacy.Client.Modes.Dungeon.Data;
 using BELRIRA.Legacy.Entities.Yserbius;
-using BELRIRA.Legacy.Generated;
-using BELRIRA.Legacy.Network.Packets;
 using BELRIRA.Legacy.Systems;
 
 namespace BELRIRA.Legacy.Client.UI.Dungeon;

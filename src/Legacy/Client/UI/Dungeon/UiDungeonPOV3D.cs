@@ -12,15 +12,11 @@ using BELRIRA.Core.Data.Entities;
 using BELRIRA.Core.Display;
 using BELRIRA.Core.Display.Camera;
 using BELRIRA.Core.Input;
-using BELRIRA.Core.Net.Messages;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
-using BELRIRA.Core.UI.Drag;
 using BELRIRA.Core.Utilities;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Assets.Constants.GUIDs;
-using BELRIRA.Legacy.Assets.Constants.PropertyNames;
-using BELRIRA.Legacy.Client.Net.Callbacks;
 
 namespace BELRIRA.Legacy.Client.UI.Dungeon
 {

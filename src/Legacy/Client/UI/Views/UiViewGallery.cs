@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using System;
 
 using BELRIRA.Assets;
-using BELRIRA.Assets.Constants;
 using BELRIRA.Core;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;

@@ -4,15 +4,12 @@ using System.Linq;
 using BELRIRA.Assets;
 using BELRIRA.Core.Auxiliary;
 using BELRIRA.Core.Data;
-using BELRIRA.Core.Ep;
-using BELRIRA.Core.ServiceBus;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client.Modes.Tavern;
 using BELRIRA.Legacy.Client.UI.Social.TavernGuild;
 using BELRIRA.Legacy.Client.UI.Controls;
-using BELRIRA.Legacy.NetworkUtils;
 using BELRIRA.Legacy.Systems.Guilds;
 using BELRIRA.Legacy.Systems.Sanity;
 

@@ -10,7 +10,6 @@ using System.Net.Mail;
 using Microsoft.Xna.Framework;
 using BELRIRA.Assets;
 using BELRIRA.Core;
-using BELRIRA.Core.Animation;
 using BELRIRA.Core.Display;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;

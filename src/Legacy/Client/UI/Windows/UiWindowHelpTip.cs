@@ -6,7 +6,6 @@
  */
 using BELRIRA.Assets;
 using BELRIRA.Core;
-using BELRIRA.Core.Animation;
 using BELRIRA.Core.Display;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;

@@ -1,6 +1,5 @@
 using System;
 using BELRIRA.Core.IO;
-using BELRIRA.Legacy.Assets.Text;
 
 namespace BELRIRA.Legacy.Systems.Social.Records
 {
