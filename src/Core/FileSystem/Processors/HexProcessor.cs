@@ -41,7 +41,7 @@ namespace BELRIRA.Core.FileSystem.Processors
         if (scanner.Match("#define"))
         {
           scanner.ConsumeWhitespace();
-          if (!scanner.MatchIdentifier(out string id, matchSafely: true, matchHyphen: true))
+          if (!scanner.MatchIdentifier(out string id, true, true))
             throw new Exception("#define statement must include identifier and replacement in " + filename);
           
           scanner.ConsumeWhitespace();
@@ -143,7 +143,7 @@ namespace BELRIRA.Core.FileSystem.Processors
       values = null;
       int si = scanner.Index;
 
-      if (scanner.MatchIdentifier(out string id, matchSafely: true, matchHyphen: true))
+      if (scanner.MatchIdentifier(out string id, true, true))
       {
         if (!defines.TryGetValue(id, out values))
         {

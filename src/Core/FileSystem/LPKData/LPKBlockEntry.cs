@@ -1,0 +1,44 @@
+/*
+ * One stored block of a pack: where its bytes start in the pack file, how many bytes are stored,
+ * the size of the file they give back, and how they are stored (LPKBlockFlag). LPKWriter's header
+ * comment gives the layout; the entry reads and writes itself in that order.
+ */
+using BELRIRA.Core.IO;
+
+namespace BELRIRA.Core.FileSystem.LPKData
+{
+	internal class LPKBlockEntry
+	{
+		internal readonly uint Offset;
+		internal readonly uint StoredSize;
+		internal readonly uint Size;
+		internal readonly LPKBlockFlag Flags;
+
+		internal LPKBlockEntry(uint offset, uint storedSize, uint size, LPKBlockFlag flags)
+		{
+			Offset = offset;
+			StoredSize = storedSize;
+			Size = size;
+			Flags = flags;
+		}
+
+		internal LPKBlockEntry(IReader reader)
+			: this(reader.ReadUInt(), reader.ReadUInt(), reader.ReadUInt(), (LPKBlockFlag)reader.ReadUInt())
+		{
+		}
+
+		/// <summary>
+		/// Deflated when the stored size differs from the size (LPKWriter stores a block as it is
+		/// when deflating does not shrink it).
+		/// </summary>
+		internal bool IsCompressed => StoredSize != Size;
+
+		internal void Write(IWriter writer)
+		{
+			writer.Write(Offset);
+			writer.Write(StoredSize);
+			writer.Write(Size);
+			writer.Write((uint)Flags);
+		}
+	}
+}
