@@ -31,7 +31,7 @@ namespace BELRIRA
         // Server Communication
 
         private const string ExeName = "CommunityClient";
-        private const string Website = "https://patches.example";
+        internal const string Website = "https://patches.example";
 
         // External Paths
 

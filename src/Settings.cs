@@ -57,6 +57,7 @@ namespace BELRIRA
         internal static bool SavePassword = false;
         internal static string SavedPassword = null;
         internal static bool ShowSpeedRunClock = false;
+        internal static string PatchSite = null; // replaces Platform.Website when set (a stand-in patch server)
 
         // Keys
         internal static Keys KeyForward = Keys.W;
@@ -168,6 +169,7 @@ namespace BELRIRA
                         // The attribute gets the stored password only while SavePassword is true;
                         // otherwise null is passed as its value.
                         writer.WriteAttributeString("savedPassword", SavePassword ? SavedPassword : null);
+                        writer.WriteAttributeString("patchSite", PatchSite);
                         writer.WriteEndElement();
                         // Close flushes the XML writer into the StreamWriter before the using
                         // block disposes the stream.
@@ -227,6 +229,8 @@ namespace BELRIRA
                 {
                     SavedPassword = GetAttributeText(playerNode.GetAttribute("savedPassword"), null);
                 }
+                PatchSite = GetAttributeText(playerNode.GetAttribute("patchSite"), null);
+                if (PatchSite != null) { Platform.PathPatchServer = Platform.PathPatchServer.Replace(Platform.Website, PatchSite); }
             }
             catch (Exception x)
             {

@@ -26,7 +26,7 @@ namespace BELRIRA.Legacy.Systems.News
             Task.Factory.StartNew(() =>
             {
                 string file;
-                DownloadUtility.TryDownloadString(PathToNewsFile, false, out file);
+                DownloadUtility.TryDownloadString(Settings.PatchSite == null ? PathToNewsFile : Settings.PatchSite + "/news-for-client.php", false, out file);
                 if (string.IsNullOrEmpty(file))
                     return;
 
