@@ -130,7 +130,7 @@ namespace BELRIRA.Core.Display
 				}
 				
 				// dscale, hack
-				if (Platform.PlatformType == PlatformTypes.OSXLauncher)
+				if (Platform.PlatformType == Platform.MACOS)
 				{
 					screenWidth  *= (int)Platform.HiDPIScale;
 					screenHeight *= (int)Platform.HiDPIScale;

@@ -314,7 +314,7 @@ namespace BELRIRA.Core.HtmlParsing
                 return false;
             }
 
-            chunk.ChunkType = optionQuestionClose ? HtmlChunkType.EndTag : HtmlChunkType.OpenTag;
+            chunk.ChunkType = optionQuestionClose ? HtmlChunkType.CloseTag : HtmlChunkType.OpenTag;
             chunk.IsEndTag  = optionQuestionClose;
             chunk.IsVoidTag = optionVoidTag;
             chunk.TagName   = tagName;

@@ -129,7 +129,7 @@ namespace BELRIRA.Core.Initialization
 			}
 
 			string fullFile = Path.GetFullPath(pathFile);
-			StringComparison comparison = Platform.PlatformType == PlatformType.Windows ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+			StringComparison comparison = Platform.PlatformType == Platform.WINDOWS ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
 			return fullFile.StartsWith(fullFolder, comparison);
 		}
 
@@ -209,7 +209,7 @@ namespace BELRIRA.Core.Initialization
 
 		internal static void WaitForFileUnlocked(string pathFile, ShowMessageDelegate showMessage)
 		{
-			if (Platform.PlatformType != PlatformType.Windows)
+			if (Platform.PlatformType != Platform.WINDOWS)
 			{
 				return;
 			}

@@ -176,11 +176,11 @@ namespace BELRIRA.Legacy.Client
                     GenericPlayer p = GetPlayer(serial, gameid, true);
                     p.Deserialize(reader, asCharOptions, ref version);
                     EventSink.InvokeOnMobileUpdated(p);
-                    if (p.GameMode == EGameMode.None && _AllSerials.Contains(p.Serial))
+                    if (p.GameMode == EGameMode.NotInWorld && _AllSerials.Contains(p.Serial))
                     {
                         _AllSerials.Remove(p.Serial);
                     }
-                    else if (p.GameMode != EGameMode.None)
+                    else if (p.GameMode != EGameMode.NotInWorld)
                     {
                         if (!_AllSerials.Contains(p.Serial))
                             _AllSerials.Add(p.Serial);

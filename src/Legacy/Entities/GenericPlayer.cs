@@ -20,7 +20,7 @@ namespace BELRIRA.Legacy.Entities
 		#region Client side
 		internal void ClientOnly_SetItem(int slot, GenericItem item)
 		{
-			if (slot < 0 || slot >= (int)BELRIRA.Legacy.Assets.Constants.EItemSlot.Total)
+			if (slot < 0 || slot >= (int)BELRIRA.Legacy.Assets.Constants.EItemSlot.Count)
 				return;
 			this.__Items[slot] = item;
 		}
@@ -250,7 +250,7 @@ namespace BELRIRA.Legacy.Entities
 		protected const int SerializationNoDelta = 6;
 
 		protected GenericItem[] __Items
-			= new GenericItem[(int)EItemSlot.Total];
+			= new GenericItem[(int)EItemSlot.Count];
 		#endregion
 		protected GenericPlayer(BELRIRA.Serial serial)
 		{
@@ -275,21 +275,21 @@ namespace BELRIRA.Legacy.Entities
 			=> this.GetItemPickedUp() as T;
 		public GenericItem GetItem(int slot)
 		{
-			if (slot < 0 || slot >= (int)BELRIRA.Legacy.Assets.Constants.EItemSlot.Total)
+			if (slot < 0 || slot >= (int)BELRIRA.Legacy.Assets.Constants.EItemSlot.Count)
 				return null;
 			return this.__Items[slot];
 		}
 		public T GetItem<T>(int slot)
 			where T : GenericItem
 		{
-			if (slot < 0 || slot >= (int)BELRIRA.Legacy.Assets.Constants.EItemSlot.Total)
+			if (slot < 0 || slot >= (int)BELRIRA.Legacy.Assets.Constants.EItemSlot.Count)
 				return null;
 			return (T)this.__Items[slot];
 		}
 
 		public IEnumerable<GenericItem> GetItemsEquipped()
 		{
-			for (var i = EItemSlot.EquipmentStart; i <= EItemSlot.EquipmentEnd; ++i)
+			for (var i = EItemSlot.EquipmentStart; i <= EItemSlot.EquipmentFinal; ++i)
 			{
 				var item = this.__Items[(int)i];
 				if (item?.IsEquipmentForThisSlot(i) is true)
@@ -306,7 +306,7 @@ namespace BELRIRA.Legacy.Entities
 
 		public IEnumerable<GenericItem> GetItemsInInventory()
 		{
-			for (var i = EItemSlot.InventoryStart; i <= EItemSlot.InventoryEnd; ++i)
+			for (var i = EItemSlot.InventoryStart; i <= EItemSlot.InventoryFinal; ++i)
 			{
 				var item = this.__Items[(int)i];
 				if (item is null is false)

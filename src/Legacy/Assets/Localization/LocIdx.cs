@@ -1,6 +1,6 @@
 /*
  * Maps each piece of user-facing text to a fixed integer id, grouped by screen or feature under
- * comment headings. General ids run unbroken from 1 to 215. LocalizationError sits alone at 999,
+ * comment headings. General ids run unbroken from 1 to 228. LocalizationError sits alone at 999,
  * whole-set entries occupy 9000 to 9016, battle ids take 10000 to 10006, and further guild and
  * chat ids take 10010 to 10042. Every value is distinct. Because the number is the key a caller
  * passes, renumbering an entry changes which text every user of that name gets. Add new entries at
@@ -385,12 +385,26 @@ namespace BELRIRA.Legacy.Assets.Localization
         internal const int SelectDevKit = 212;
         internal const int SelectDevKitDesc = 213;
 
-        /// <summary>
-        /// SavePassword (214) and DisconnectLockdown (215) end the 1..215 run, so the next general
-        /// id would be 216.
-        /// </summary>
         internal const int SavePassword = 214;
         internal const int DisconnectLockdown = 215;
+
+        /// <summary>
+        /// Item tooltips (game-mode short names 216..220 for the protection flags, 221..224) and
+        /// the achievement window (225..228) end the 1..228 run, so the next general id is 229.
+        /// </summary>
+        internal const int GameModeStandardShort = 216;
+        internal const int GameModeElitistShort = 217;
+        internal const int GameModeHardcoreShort = 218;
+        internal const int GameModeBrutalShort = 219;
+        internal const int GameModeSurvivalShort = 220;
+        internal const int ToolTipFlagsAllows = 221;
+        internal const int ToolTipFlagsMode = 222;
+        internal const int ToolTipWeapon2H = 223;
+        internal const int ToolTipConsumable = 224;
+        internal const int Completed = 225;
+        internal const int FlagUnlocked = 226;
+        internal const int UnlockedPlayedTimeDHMS = 227;
+        internal const int UnknownProgress = 228;
 
         /// <summary>
         /// 999 stands alone outside every block.

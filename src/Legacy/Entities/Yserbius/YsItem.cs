@@ -81,13 +81,13 @@ namespace BELRIRA.Legacy.Entities.Yserbius
                {
                   // Only HELMS can go in the helmet slot.
                   case EItemSlot.EquipmentStart:
-                     return ItemType == (int)EItemType.Helmet;
+                     return ItemType == (int)EItemType.Helm;
                   // Only TORSO can go in the chest slot.
                   case EItemSlot.Chest:
-                     return ItemType == (int)EItemType.Torso;
+                     return ItemType == (int)EItemType.Armor;
                   // Any WEAPON can go in the mainhand slot. SHIELDS can NOT go in that slot.
                   case EItemSlot.MainHand:
-                     return ItemType == (int)EItemType.HandsHvy || ItemType == (int)EItemType.BowLt || ItemType == (int)EItemType.BowHvy;
+                     return ItemType == (int)EItemType.CloseMelee || ItemType == (int)EItemType.FarMelee || ItemType == (int)EItemType.Ranged;
                   // Only SHIELDS can go in the offhand slot. WEAPONS can NOT go in that slot.
                   case EItemSlot.OffHand:
                      return ItemType == (int)EItemType.Shield;
@@ -119,7 +119,7 @@ namespace BELRIRA.Legacy.Entities.Yserbius
 
       public override bool IsEquipment
       {
-         get { return ItemType >= (int) EItemType.HandsHvy && ItemType <= (int) EItemType.Stone; }
+         get { return ItemType >= (int) EItemType.CloseMelee && ItemType <= (int) EItemType.Trinket; }
       }
 
       public override bool IsEquipmentForThisSlot(EItemSlot slot)
@@ -127,20 +127,20 @@ namespace BELRIRA.Legacy.Entities.Yserbius
          switch (slot)
          {
             case EItemSlot.EquipmentStart:
-               return ItemType == (int) EItemType.Helmet;
+               return ItemType == (int) EItemType.Helm;
 
             case EItemSlot.Chest:
-               return ItemType == (int) EItemType.Torso;
+               return ItemType == (int) EItemType.Armor;
 
             case EItemSlot.MainHand:
-               return ItemType == (int) EItemType.HandsHvy || ItemType == (int) EItemType.BowLt || ItemType == (int) EItemType.BowHvy;
+               return ItemType == (int) EItemType.CloseMelee || ItemType == (int) EItemType.FarMelee || ItemType == (int) EItemType.Ranged;
 
             case EItemSlot.OffHand:
                return ItemType == (int) EItemType.Shield;
 
             case EItemSlot.Trinket0:
             case EItemSlot.Trinket1:
-               return ItemType == (int) EItemType.Stone;
+               return ItemType == (int) EItemType.Trinket;
          }
 
          return false;
@@ -245,12 +245,12 @@ namespace BELRIRA.Legacy.Entities.Yserbius
             return false;
 
          QuarizaAssetProvider assets;
-         switch ((EYsAssetPackID)gameID)
+         switch (gameID)
          {
-            case EYsAssetPackID.CoreID:
+            case GameIDs.Yserbius:
                assets = CoreBusServices.Get<YserbiusAssetProvider>(true);
                break;
-            case EYsAssetPackID.TwinionID:
+            case GameIDs.Twinion:
                assets = CoreBusServices.Get<TwinionAssetProvider>(true);
                break;
             // Unknown game

@@ -18,7 +18,7 @@ namespace BELRIRA.Legacy.Entities.Yserbius
 
       public override int GameID
       {
-         get { return (int) EYsAssetPackID.CoreID; }
+         get { return GameIDs.Yserbius; }
       }
 
       #endregion
@@ -86,7 +86,7 @@ namespace BELRIRA.Legacy.Entities.Yserbius
       {
          int itemType = (this.GetItem<YsItem>((int)EItemSlot.MainHand))?.ItemType ?? 0;
 
-         if (itemType == (int) EItemType.BowLt || itemType == (int) EItemType.BowHvy)
+         if (itemType == (int) EItemType.FarMelee || itemType == (int) EItemType.Ranged)
             return true;
 
          if (Buffs.CanAttackBackRow())

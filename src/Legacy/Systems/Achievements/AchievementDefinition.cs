@@ -34,7 +34,7 @@ namespace BELRIRA.Legacy.Systems.Achievements
             IconLocked = iconLocked;
             Trigger = trigger;
 
-            if (VarType == EAchievementVarType.Bitfield)
+            if (VarType == EAchievementVarType.AsBitfield)
             {
                 TriggerValue = 0;
                 TriggerFlags = values;

@@ -3,6 +3,7 @@ using System.Linq;
 
 using BELRIRA.Core.UI;
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Assets.Localization;
 using BELRIRA.Legacy.Client;
 using BELRIRA.Legacy.Client.UI.Social;
 
@@ -75,7 +76,7 @@ namespace BELRIRA.Legacy.Systems.Chat
                         chatEntry?.SetMessage(EMessageType.Whisper, null, wisperReplyTo);
                     else
                     {
-                        chatList.AddMessageChat(new ChatMessage(EMessageType.System_NotPersistedBetweenModes, string.Empty, AutoLocalizeNumbers.Localize(EStringTableText.Chat_CantReply), 0));
+                        chatList.AddMessageChat(new ChatMessage(EMessageType.System_NotPersistedBetweenModes, string.Empty, AutoLocalizeNumbers.Localize(LocIdx.CantReplyWithNoWhisper), 0));
                         switchingHistoryTab = false;
                     }
                     break;
@@ -102,7 +103,7 @@ namespace BELRIRA.Legacy.Systems.Chat
                 string wisperReplyTo = CoreBusServices.Get<ClientState>(true).ChatCache.LastWhisperReceivedFrom;
                 if (string.IsNullOrEmpty(wisperReplyTo))
                 {
-                    history.AddMessageChat(new ChatMessage(EMessageType.System_NotPersistedBetweenModes, string.Empty, AutoLocalizeNumbers.Localize(EStringTableText.Chat_CantReply), 0));
+                    history.AddMessageChat(new ChatMessage(EMessageType.System_NotPersistedBetweenModes, string.Empty, AutoLocalizeNumbers.Localize(LocIdx.CantReplyWithNoWhisper), 0));
                     return;
                 }
                 type = EMessageType.Whisper;

@@ -7,6 +7,7 @@ using BELRIRA.Core.Network.IO;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Assets.Localization;
 using BELRIRA.Legacy.Client;
 using BELRIRA.Legacy.Client.Modes;
 using BELRIRA.Packets.Tavern;
@@ -120,9 +121,9 @@ namespace BELRIRA.Legacy.Systems.Guilds
                     }
 
                     if (LegacyConfig.GuildsMustBeApproved)
-                        Msgbox.Show(AutoLocalizeNumbers.Localize(EStringTablePacketMsg.Guild_CreatedPendingApproval), new MsgboxBtnDef(AutoLocalizeNumbers.Localize(EStringTableConfirm.Ok), BtnPendingOk_Click));
+                        Msgbox.Show(AutoLocalizeNumbers.Localize(LocIdx.GuildMsg_CreationSuccessful_Pending), new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocIdx.OK), BtnPendingOk_Click));
                     else
-                        Msgbox.Show(AutoLocalizeNumbers.Localize(EStringTablePacketMsg.Guild_Created), new MsgboxBtnDef(AutoLocalizeNumbers.Localize(EStringTableConfirm.Ok), BtnCreatedOk_Click))
+                        Msgbox.Show(AutoLocalizeNumbers.Localize(LocIdx.GuildMsg_CreationSuccessful), new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocIdx.OK), BtnCreatedOk_Click))
                         ;
                     break;
                 case EGuildMsgType.Smsg_GuildData:
@@ -178,9 +179,9 @@ namespace BELRIRA.Legacy.Systems.Guilds
         internal void ReceiveInvitation(SmsgGuildInvitation p)
         {
             _InivitationGuildID = p.GuildID;
-            Msgbox.Show(AutoLocalizeNumbers.Localize(EStringTablePacketMsg.Guild_Invitation, p.InvitingPlayerName, p.GuildName),
-                new MsgboxBtnDef(AutoLocalizeNumbers.Localize(EStringTableConfirm.Yes), GuildInvitation_BtnYes_OnClick),
-                new MsgboxBtnDef(AutoLocalizeNumbers.Localize(EStringTableConfirm.No), GuildInvitation_BtnNo_OnClick));
+            Msgbox.Show(AutoLocalizeNumbers.Localize(LocIdx.GuildInvitation, p.InvitingPlayerName, p.GuildName),
+                new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocIdx.Yes), GuildInvitation_BtnYes_OnClick),
+                new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocIdx.No), GuildInvitation_BtnNo_OnClick));
         }
 
         private void GuildInvitation_BtnYes_OnClick(AMsgbox caller)

@@ -1,4 +1,5 @@
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Assets.Localization;
 
 namespace BELRIRA.Legacy.Systems.Sanity
 {
@@ -11,31 +12,31 @@ namespace BELRIRA.Legacy.Systems.Sanity
             //Basic checks for name
             if (!ChatSanity.VerifyStringAscii(identityName, 3, 12, false, false, false))
             {//ChatSanity includes valid size range checks
-                errorMessage = AutoLocalizeNumbers.Localize(EStringTablePacketMsg.CharCreate_BadName);
+                errorMessage = AutoLocalizeNumbers.Localize(LocIdx.CharNameLength);
                 return false;//Fail if null, or too short, too long, or not valid ascii
             }
 
             //Title names
             if (!ChatSanity.VerifyStringAscii(identityEpithet, 0, 12, true, true, true))
             {//ChatSanity includes valid size range checks
-                errorMessage = AutoLocalizeNumbers.Localize(EStringTablePacketMsg.CharCreate_BadEpithet);
+                errorMessage = AutoLocalizeNumbers.Localize(LocIdx.CharEpithetLength);
                 return false;//Fail if null, or too short, too long, or not valid ascii
             }
 
             //My Points of validation are a lesser version of the properties on the identity itself so they can be compared here
-            if ((byte)identityRace < (byte)(byte)ECharacterRace.Abyssal || (byte)identityRace > (byte)ECharacterRace.Human)
+            if ((byte)identityRace < (byte)(byte)ECharacterRace.Human || (byte)identityRace > (byte)ECharacterRace.Max)
             {
-                errorMessage = AutoLocalizeNumbers.Localize(EStringTablePacketMsg.CharCreate_BadRace);
+                errorMessage = AutoLocalizeNumbers.Localize(LocIdx.CharRaceInvalid);
                 return false;
             }
-            if ((byte)identityClass < (byte)ECharacterClass.Cleric || (byte)identityClass > (byte)ECharacterClass.Warrior)
+            if ((byte)identityClass < (byte)ECharacterClass.Barbarian || (byte)identityClass > (byte)ECharacterClass.Max)
             {
-                errorMessage = AutoLocalizeNumbers.Localize(EStringTablePacketMsg.CharCreate_BadClass);
+                errorMessage = AutoLocalizeNumbers.Localize(LocIdx.CharClassInvalid);
                 return false;
             }
-            if ((byte)identityAlignment < (byte)ECharacterAlignment.Evil || (byte)identityAlignment > (byte)ECharacterAlignment.Good)
+            if ((byte)identityAlignment < (byte)ECharacterAlignment.Harmony || (byte)identityAlignment > (byte)ECharacterAlignment.Max)
             {
-                errorMessage = AutoLocalizeNumbers.Localize(EStringTablePacketMsg.CharCreate_BadAlign);
+                errorMessage = AutoLocalizeNumbers.Localize(LocIdx.CharAlignInvalid);
                 return false;
             }
 

@@ -1,5 +1,6 @@
 using BELRIRA.Core.Network;
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Assets.Localization;
 
 namespace BELRIRA.Legacy.Systems.Sanity
 {
@@ -21,19 +22,19 @@ namespace BELRIRA.Legacy.Systems.Sanity
             errorMessage = null;
             if (!ChatSanity.VerifyStringAscii(name, MinNameLength, MaxNameLength, true))
             {
-                errorMessage = new LocalizedMessage(EStringTableText.Guild_CreateNameCrit, MaxNameLength.ToString());
+                errorMessage = new LocalizedMessage(LocIdx.GuildNameLength, MaxNameLength.ToString());
                 return false;
             }
             //Notice no spaces allowed?  That is because the abbreviation can be plugged right into a web address and it will go to the guild site,
             //provided they put up the website to make it possible
             if (!ChatSanity.VerifyStringAscii(initials, MinAbbrevLength, MaxAbbrevLength, false, false, false))
             {
-                errorMessage = new LocalizedMessage(EStringTableText.Guild_AbbrevCrit, MaxAbbrevLength.ToString());
+                errorMessage = new LocalizedMessage(LocIdx.GuildAbbrLength, MaxAbbrevLength.ToString());
                 return false;
             }
             if (!ChatSanity.VerifyStringAscii(description, 0x0, MaxDescriptionLength, true))
             {
-                errorMessage = new LocalizedMessage(EStringTableText.Guild_DescriptionCrit, MaxDescriptionLength.ToString());
+                errorMessage = new LocalizedMessage(LocIdx.GuildDescLength, MaxDescriptionLength.ToString());
                 return false;
             }
             //
@@ -47,12 +48,12 @@ namespace BELRIRA.Legacy.Systems.Sanity
             //
             if (!ChatSanity.VerifyStringAscii(description, 0x0, MaxDescriptionLength, true))
             {
-                errorMessage = new LocalizedMessage(EStringTableText.Guild_DescriptionCrit, MaxDescriptionLength.ToString());
+                errorMessage = new LocalizedMessage(LocIdx.GuildDescLength, MaxDescriptionLength.ToString());
                 return false;
             }
             if (!ChatSanity.VerifyStringAscii(motd, 0x0, MaxMOTDLength, true))
             {
-                errorMessage = new LocalizedMessage(EStringTableText.Guild_MOTDCrit, MaxMOTDLength.ToString());
+                errorMessage = new LocalizedMessage(LocIdx.GuildMesgLength, MaxMOTDLength.ToString());
                 return false;
             }
             return true;
@@ -63,12 +64,12 @@ namespace BELRIRA.Legacy.Systems.Sanity
             errorMessage = null;
             if ((rankIsLeader) && (permissions != EGuildPermission.All))
             {
-                errorMessage = new LocalizedMessage(EStringTableText.Guild_LeaderRankAllPerms);
+                errorMessage = new LocalizedMessage(LocIdx.GuildLeadPrmsns);
                 return false;
             }
             if(!ChatSanity.VerifyStringAscii(title, MinTitleLength, MaxTitleLength, false, false, false))
             {//ChatSanity includes valid size range checks
-                errorMessage = new LocalizedMessage(EStringTableText.Guild_RankNameCrit, MinTitleLength.ToString(), MaxTitleLength.ToString());
+                errorMessage = new LocalizedMessage(LocIdx.GuildTitlLength, MinTitleLength.ToString(), MaxTitleLength.ToString());
                 return false;
             }
             //

@@ -165,7 +165,7 @@ namespace BELRIRA.Core.UI.Controls.Stacks
                 else
                 {
                     int secondaryPosition = 0;
-                    if (c.StackAlignment == EStackAlignment.Center)
+                    if (c.StackAlignment == EStackAlignment.Default)
                         secondaryPosition = (GetSecondaryDimension(this) - GetSecondaryDimension(c)) / 2;
                     else if (c.StackAlignment == EStackAlignment.RightBottom)
                         secondaryPosition = (GetSecondaryDimension(this) - GetSecondaryDimension(c));

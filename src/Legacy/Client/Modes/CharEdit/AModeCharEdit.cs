@@ -92,7 +92,7 @@ namespace BELRIRA.Legacy.Client.Modes.CharEdit
 
 		private void EventSink_ItemBuyAck(EItemBuySellAckCode ackCode, int gold, Serial boughtItemSerial)
 		{
-			if (ackCode == EItemBuySellAckCode.Success)
+			if (ackCode == EItemBuySellAckCode.OK)
 			{
 				CoreBusServices.Get<AudioService>().PlaySoundEffect(ELegacySound.UI_Coins_Bag_1);
 
@@ -138,7 +138,7 @@ namespace BELRIRA.Legacy.Client.Modes.CharEdit
 
 		private void EventSink_ItemSellAck(EItemBuySellAckCode ackCode, int gold, Serial itemSoldSerial)
 		{
-			if (ackCode == EItemBuySellAckCode.Success)
+			if (ackCode == EItemBuySellAckCode.OK)
 			{
 				CoreBusServices.Get<AudioService>().PlaySoundEffect(ELegacySound.UI_Coins_Bag_2);
 

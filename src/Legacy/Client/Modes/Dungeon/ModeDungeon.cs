@@ -314,8 +314,8 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
 							this.View.AddMessageTyped(EMessageType.Flavor, "You were able to flee!");
 						}
 						break;
-					case EBattleEndType.ScriptVictory:
-					case EBattleEndType.ScriptDefeat:
+					case EBattleEndType.ChallengeWinTeam0:
+					case EBattleEndType.ChallengeWinTeam1:
 						{
 							if (challengeWin)
 							{

@@ -177,7 +177,7 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
                 return;
             }
 
-            EBattleActionType actionType = isSpell ? EBattleActionType.SpellCast : EBattleActionType.SkillUse;
+            EBattleActionType actionType = isSpell ? EBattleActionType.UseSpell : EBattleActionType.UseSkill;
             switch (type)
             {
                 case ETypeOfTarget.Self:
@@ -828,7 +828,7 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
 
                 case ETargetType.UseSkillAlly:
                     EBattleActionType actionType2 = game.TargetSkillIsSpell
-                            ? EBattleActionType.SpellCast : EBattleActionType.SkillUse;
+                            ? EBattleActionType.UseSpell : EBattleActionType.UseSkill;
                     SendAction(actionType2, game.TargetSkillID, player.Serial);
                     break;
 
@@ -857,7 +857,7 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
 
                 case ETargetType.UseSkillEnemy:
                     EBattleActionType actionType = game.TargetSkillIsSpell
-                            ? EBattleActionType.SpellCast : EBattleActionType.SkillUse;
+                            ? EBattleActionType.UseSpell : EBattleActionType.UseSkill;
                     SendAction(actionType, game.TargetSkillID, enemy.Serial);
                     break;
 

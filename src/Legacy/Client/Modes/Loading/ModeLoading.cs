@@ -304,7 +304,7 @@ namespace BELRIRA.Legacy.Client.Modes.Loading
 
 				// EXECUTE PATCHING!
 				// Windows: This all happens in a separate patching application.
-				if (Platform.PlatformType == EPlatformType.Windows)
+				if (Platform.PlatformType == Platform.WINDOWS)
 				{
 					ViewShowMessage("Windows patch method.", 500);
 
@@ -330,7 +330,7 @@ namespace BELRIRA.Legacy.Client.Modes.Loading
 				}
 
 				// MacOS: For now we're going to attempt to directly update the files instead of using a patching application
-				if (Platform.PlatformType == EPlatformType.MacOS)
+				if (Platform.PlatformType == Platform.MACOS)
 				{
 					ViewShowMessage("MacOS patch method.", 500);
 

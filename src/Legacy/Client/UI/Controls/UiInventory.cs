@@ -738,7 +738,7 @@ namespace BELRIRA.Legacy.Client.UI.Controls
 			{
 				var state = CoreBusServices.Get<ClientState>(true);
 				var item = state.GetItem(ItemSerial, 0);
-				var rsp = item?.CanUse(state.GetPlayer() as YsPlayer) ?? Constants.EItemUseResponse.FailInvalidTarget;
+				var rsp = item?.CanUse(state.GetPlayer() as YsPlayer, true) ?? Constants.EItemUseResponse.FailUnknownError;
 				
 				// simple response
 				if (rsp == Constants.EItemUseResponse.FailPlayerDead)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using BELRIRA.Assets;
+using BELRIRA.Assets.Maps;
 using BELRIRA.Core.Data;
 using BELRIRA.Core.Data.ContextMenus;
 using BELRIRA.Core.UI;

@@ -103,7 +103,7 @@ internal class UiViewPatch : UiAScreen
 			UiCtors.CreateButton_Standard(this, 20, y, 60, 16, "Play", Colors.WizardPurple, null, BtnPlay_Click);
 			UiCtors.CreateLabel(this, "Click here to play MedievaLands!", 90, ChildLast.Y + 5, 200, 10, shadow: true, scale: true);
 		}
-		if (Platform.PlatformType == PlatformTypes.Windows)
+		if (Platform.PlatformType == Platform.WINDOWS)
 		{
 			y = ChildLast.Bottom + 10;
 			UiCtors.CreateButton_Standard(this, 20, y, 60, 16, "Repair", Colors.WizardPurple, null, BtnRepair_Click);

@@ -7,6 +7,7 @@ using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
 using BELRIRA.Legacy.Assets;
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Assets.Localization;
 using BELRIRA.Legacy.Systems;
 using BELRIRA.Legacy.Systems.Achievements;
 
@@ -85,8 +86,8 @@ namespace BELRIRA.Legacy.Client.UI.Windows
 
             var btnSize = _IsHiRes ? 15 : 12;
 
-            UiCtors.CreateButton_Standard(this, Width - 82 - 4, Height - (btnSize + 4), 82, btnSize, AutoLocalizeNumbers.Localize(EStringIndex.Macros_Close), BELRIRA.Assets.Colors.UiNeutralShadowOffset, null, BtnClose_OnClick);
-            _BtnShowMore = UiCtors.CreateButton_Standard(this, 4, Height - (btnSize + 4), 82, btnSize, AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Account_Achievements_Show), BELRIRA.Assets.Colors.UiNeutralShadowOffset, null, BtnShowAll_OnClick);
+            UiCtors.CreateButton_Standard(this, Width - 82 - 4, Height - (btnSize + 4), 82, btnSize, AutoLocalizeNumbers.Localize(LocIdx.Close), BELRIRA.Assets.Colors.UiNeutralShadowOffset, null, BtnClose_OnClick);
+            _BtnShowMore = UiCtors.CreateButton_Standard(this, 4, Height - (btnSize + 4), 82, btnSize, AutoLocalizeNumbers.Localize(LocIdx.ShowAll), BELRIRA.Assets.Colors.UiNeutralShadowOffset, null, BtnShowAll_OnClick);
 
             _AchievementCount = UiCtors.CreateLabel(this, string.Empty, 4, Height - (btnSize + 2), Width - 8, 10, true);
 
@@ -107,34 +108,34 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                 _WindowTitle.Caption = Html.Build(
                     Html.Center,
                     Html.SpanLargeEeeOutline,
-                    AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Account_Achievements_Title)
+                    AutoLocalizeNumbers.Localize(LocIdx.AccountAchievements)
                 );
 
                 var value = CoreBusServices.Get<ClientState>(true).AccountPlayedTime;
                 _LabelPlayedTime.Caption = Html.Build(
                     Html.Center,
                     Html.SpanDefaultEeeOutline,
-                    AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Account_Achievements_Played_Time, value.Days, value.Hours, value.Minutes, value.Seconds)
+                    AutoLocalizeNumbers.Localize(LocIdx.AccountPlayedTimeDHMS, value.Days, value.Hours, value.Minutes, value.Seconds)
                 );
 
-                _BtnShowMore.Caption = AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Account_Achievements_Hide);
+                _BtnShowMore.Caption = AutoLocalizeNumbers.Localize(LocIdx.CharacterOnly);
             }
             else
             {
                 _WindowTitle.Caption = Html.Build(
                     Html.Center,
                     Html.SpanLargeEeeOutline,
-                    AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Character_Achievements_Title)
+                    AutoLocalizeNumbers.Localize(LocIdx.CharacterAchievements)
                 );
 
                 var value = CoreBusServices.Get<ClientState>(true).PlayerPlayedTime;
                 _LabelPlayedTime.Caption = Html.Build(
                     Html.Center,
                     Html.SpanDefaultEeeOutline,
-                    AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Character_Achievements_Played_Time, value.Days, value.Hours, value.Minutes, value.Seconds)
+                    AutoLocalizeNumbers.Localize(LocIdx.CharacterPlayedTimeDHMS, value.Days, value.Hours, value.Minutes, value.Seconds)
                 );
 
-                _BtnShowMore.Caption = AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Account_Achievements_Show);
+                _BtnShowMore.Caption = AutoLocalizeNumbers.Localize(LocIdx.ShowAll);
             }
 
             var gameId    = GameSafe.GameID;
@@ -181,7 +182,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                     {
                         completedCount++;
 
-                        var date = status.HasUnlockedDate ? AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Achievement_Unlock_Date, status.UnlockedDate.ToString(Html.DateTimeMMMdyyyy)) : AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Achievement_Complete);
+                        var date = status.HasUnlockedDate ? AutoLocalizeNumbers.Localize(LocIdx.UnlockedDate, status.UnlockedDate.ToString(Html.DateTimeMMMdyyyy)) : AutoLocalizeNumbers.Localize(LocIdx.Complete);
                         frame.CreateLabel(
                             Html.Build(Html.Right, spanText, date),
                             2, 26, frame.Width - 4, 10,
@@ -193,7 +194,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                             frame.Height += 8;
 
                             var timeSpan = TimeSpan.FromSeconds(status.UnlockPlayedTimeSeconds);
-                            var unlockPlayedTime = AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Achievement_Unlock_Played_Time, timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+                            var unlockPlayedTime = AutoLocalizeNumbers.Localize(LocIdx.UnlockedPlayedTimeDHMS, timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
                             frame.CreateLabel(
                                 Html.Build(Html.Right, spanText, unlockPlayedTime),
                                 2, 34, frame.Width - 4, 10,
@@ -207,13 +208,13 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                         if (isUnlocked)
                         {
                             string progressString = null;
-                            if (def.Critera == EAchievementCriteria.PerCharacter)
+                            if (def.Critera == EAchievementCriteria.PerPlayer)
                             {
                                 progressString = GetProgressString(gameId, def, achievementAccountStatus, achievementCharacterStatus);
                             }
                             else
                             {
-                                progressString = AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Achievement_Flag_Unlocked);
+                                progressString = AutoLocalizeNumbers.Localize(LocIdx.FlagUnlocked);
                             }
 
                             frame.CreateLabel(
@@ -240,36 +241,36 @@ namespace BELRIRA.Legacy.Client.UI.Windows
             _AchievementCount.Caption = Html.Build(
                 Html.Center,
                 Html.SpanDefaultEeeOutline,
-                completedCount, "/", totalCount, " ", AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Achievement_Completed)
+                completedCount, "/", totalCount, " ", AutoLocalizeNumbers.Localize(LocIdx.Completed)
             );
         }
 
         private string GetProgressString(int gameID, AchievementDefinition def, AchievementStatus account, AchievementStatus character)
         {
-            var playerLabel = (gameID == def.GameID && def.Critera == EAchievementCriteria.PerCharacter ? AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Player_You) : AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Player_Account));
+            var playerLabel = (gameID == def.GameID && def.Critera == EAchievementCriteria.PerPlayer ? AutoLocalizeNumbers.Localize(LocIdx.Character) : AutoLocalizeNumbers.Localize(LocIdx.AccountWide));
 
             switch (def.VarType)
             {
-                case EAchievementVarType.IntFlags:
+                case EAchievementVarType.AsBitfield:
                     if (def.Critera == EAchievementCriteria.PerAccount)
                     {
                         var count = account != null ? account.EventValue.NumberOfSetBits() : 0;
                         return $"{playerLabel}: {count}/{def.TriggerFlags.Length}";
                     }
-                    else if (def.Critera == EAchievementCriteria.PerCharacter)
+                    else if (def.Critera == EAchievementCriteria.PerPlayer)
                     {
                         var count = character != null ? character.EventValue.NumberOfSetBits() : 0;
                         return $"{playerLabel}: {count}/{def.TriggerFlags.Length}";
                     }
                     return $"0/{def.TriggerFlags.Length}";
-                case EAchievementVarType.Int:
-                case EAchievementVarType.IntMax:
+                case EAchievementVarType.AsIntAccumulating:
+                case EAchievementVarType.AsIntMaximumValue:
                     if (def.Critera == EAchievementCriteria.PerAccount)
                     {
                         var count = account != null ? account.EventValue : 0;
                         return $"{playerLabel}: {count}/{def.TriggerValue}";
                     }
-                    else if (def.Critera == EAchievementCriteria.PerCharacter)
+                    else if (def.Critera == EAchievementCriteria.PerPlayer)
                     {
                         var count = character != null ? character.EventValue : 0;
                         return $"{playerLabel}: {count}/{def.TriggerValue}";
@@ -277,7 +278,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                     return $"0/{def.TriggerValue}";
             }
 
-            return AutoLocalizeNumbers.Localize(EStringIndex.UIWindow_Achievement_Unknown_Progress);
+            return AutoLocalizeNumbers.Localize(LocIdx.UnknownProgress);
         }
 
         private void BtnClose_OnClick(AControl c) 

@@ -5,6 +5,7 @@ using BELRIRA.Core.Extensions;
 using BELRIRA.Core.UI;
 using BELRIRA.Legacy.Assets;
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Assets.Localization;
 using BELRIRA.Legacy.Assets.Items;
 using BELRIRA.Legacy.Assets.Skills;
 using BELRIRA.Legacy.Entities;
@@ -67,29 +68,29 @@ namespace BELRIRA.Legacy.Client.UI.Windows
 
                 this._AddEquipmentTypeText(item, _ToolTipTextBuilder);
 
-                _AddConditionalText(item.PhysicalDmgMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Physical_DMG_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.PhysicalDmgMinMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Physical_DMG_Min_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.PhysicalDmgMaxMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Physical_DMG_Max_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.PhysicalDmgVsBeastMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Physical_DMG_vs_Beasts_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.PhysicalDmgVsUndeadMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Physical_DMG_vs_Undead_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.MagicalDmgMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Magical_DMG_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.HealingPowerMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Healing_Power_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.PhysicalArmor, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Physical_Armor), _ToolTipTextBuilder, false);
-                _AddConditionalText(item.PhysicalDmgResistMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Physical_DMG_Resist_Mod), _ToolTipTextBuilder, false);
-                _AddConditionalText(item.MagicalArmor, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Magical_Armor), _ToolTipTextBuilder, false);
-                _AddConditionalText(item.MagicalDmgResistMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Magical_DMG_Resist_Mod), _ToolTipTextBuilder, false);
-                _AddConditionalText(item.StrengthMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Strength_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.DefenseMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Defense_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.AgilityMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Agility_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.InitiativeMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Initiative_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.DexterityMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Dexterity_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.HealthMaxMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Health_Max_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.HealthRegenMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Health_Regen_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.ManaMaxMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Mana_Max_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.ManaRegenMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Mana_Regen_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.ManaPerKillMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Mana_Per_Kill_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.ThreatMod, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Threat_Mod), _ToolTipTextBuilder);
-                _AddConditionalText(item.MagicFind, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_MagicFind), _ToolTipTextBuilder);
+                _AddConditionalText(item.PhysicalDmgMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipPhysicalDmg), _ToolTipTextBuilder);
+                _AddConditionalText(item.PhysicalDmgMinMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipPhysDmgMin), _ToolTipTextBuilder);
+                _AddConditionalText(item.PhysicalDmgMaxMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipPhysDmgMax), _ToolTipTextBuilder);
+                _AddConditionalText(item.PhysicalDmgVsBeastMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipPhysDmgBeasts), _ToolTipTextBuilder);
+                _AddConditionalText(item.PhysicalDmgVsUndeadMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipPhysDmgUndead), _ToolTipTextBuilder);
+                _AddConditionalText(item.MagicalDmgMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipSpellPower), _ToolTipTextBuilder);
+                _AddConditionalText(item.HealingPowerMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipHealingPower), _ToolTipTextBuilder);
+                _AddConditionalText(item.PhysicalArmor, AutoLocalizeNumbers.Localize(LocIdx.ToolTipPhysicalArmor), _ToolTipTextBuilder, false);
+                _AddConditionalText(item.PhysicalDmgResistMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipPhysicalResist), _ToolTipTextBuilder, false);
+                _AddConditionalText(item.MagicalArmor, AutoLocalizeNumbers.Localize(LocIdx.ToolTipMagicalArmor), _ToolTipTextBuilder, false);
+                _AddConditionalText(item.MagicalDmgResistMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipMagicalResist), _ToolTipTextBuilder, false);
+                _AddConditionalText(item.StrengthMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipStrength), _ToolTipTextBuilder);
+                _AddConditionalText(item.DefenseMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipDefense), _ToolTipTextBuilder);
+                _AddConditionalText(item.AgilityMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipAgility), _ToolTipTextBuilder);
+                _AddConditionalText(item.InitiativeMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipInitiative), _ToolTipTextBuilder);
+                _AddConditionalText(item.DexterityMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipDexterity), _ToolTipTextBuilder);
+                _AddConditionalText(item.HealthMaxMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipHealthMax), _ToolTipTextBuilder);
+                _AddConditionalText(item.HealthRegenMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipHealthRegen), _ToolTipTextBuilder);
+                _AddConditionalText(item.ManaMaxMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipManaMax), _ToolTipTextBuilder);
+                _AddConditionalText(item.ManaRegenMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipManaRegen), _ToolTipTextBuilder);
+                _AddConditionalText(item.ManaPerKillMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipManaPerKill), _ToolTipTextBuilder);
+                _AddConditionalText(item.ThreatMod, AutoLocalizeNumbers.Localize(LocIdx.ToolTipThreat), _ToolTipTextBuilder);
+                _AddConditionalText(item.MagicFind, AutoLocalizeNumbers.Localize(LocIdx.ToolTipMagicFind), _ToolTipTextBuilder);
 
                 if (item.ProtectionFlags != 0)
                 {
@@ -101,7 +102,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                     _ToolTipTextBuilder.Append(Html.Build(
                         Html.Break,
                         charges,
-                        (charges == 1 ? AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Charge) : AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Charges))
+                        (charges == 1 ? AutoLocalizeNumbers.Localize(LocIdx.ToolTipCharge) : AutoLocalizeNumbers.Localize(LocIdx.ToolTipCharges))
                     ));
                 }
 
@@ -110,7 +111,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                     _ToolTipTextBuilder.Append(Html.Build(
                         Html.Break,
                         AutoLocalizeNumbers.Localize(
-                            EStringIndex.TOOLTIP_Max_Per_Stack, item.StackMax
+                            LocIdx.ToolTipMaxStack, item.StackMax
                         )
                     ));
                 }
@@ -129,16 +130,16 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                 var result = item.CanUse(player as YsPlayer, false);
                 if (result == EItemUseResponse.FailWrongClass)
                 {
-                    _AddRedText(AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_CLASS_RESTRICT), _ToolTipTextBuilder);
+                    _AddRedText(AutoLocalizeNumbers.Localize(LocIdx.ToolTipCantUseWrongGuild), _ToolTipTextBuilder);
                 }
                 else if (result == EItemUseResponse.FailCharLvl)
                 {
-                    _AddRedText(AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_LVL_RESTRICT, item.CharLevelRequirement), _ToolTipTextBuilder);
+                    _AddRedText(AutoLocalizeNumbers.Localize(LocIdx.ToolTipLevelReq, item.CharLevelRequirement), _ToolTipTextBuilder);
                 }
 
                 if (!item.CanTrade)
                 {
-                    _AddRedText(AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_NotTradeable), _ToolTipTextBuilder);
+                    _AddRedText(AutoLocalizeNumbers.Localize(LocIdx.ToolTipCantTrade), _ToolTipTextBuilder);
                 }
 
                 return _ToolTipTextBuilder.ToString();
@@ -151,31 +152,31 @@ namespace BELRIRA.Legacy.Client.UI.Windows
             switch (item.Quality)
             {
                 case EItemQuality.Magic:
-                    qualityText = AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_QUALITY_Magic);
+                    qualityText = AutoLocalizeNumbers.Localize(LocIdx.ToolTipMagic);
                     break;
                 case EItemQuality.Unique:
-                    qualityText = AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_QUALITY_Unique);
+                    qualityText = AutoLocalizeNumbers.Localize(LocIdx.ToolTipUnique);
                     break;
             }
 
-            switch (item.ItemType)
+            switch ((EItemType)item.ItemType)
             {
-                case EItemType.Weapon1H:
-                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Item_Weapon)), sb);
+                case EItemType.CloseMelee:
+                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(LocIdx.ToolTipWeapon)), sb);
                     break;
-                case EItemType.Weapon2H:
-                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Item_Weapon_2H)), sb);
+                case EItemType.Ranged:
+                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(LocIdx.ToolTipWeapon2H)), sb);
                     break;
-                case EItemType.BodyArmor:
-                case EItemType.HeadArmor:
-                case EItemType.ArmArmor:
-                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Item_Armor)), sb);
+                case EItemType.Armor:
+                case EItemType.Helm:
+                case EItemType.Shield:
+                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(LocIdx.ToolTipArmor)), sb);
                     break;
                 case EItemType.Trinket:
-                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Item_Trinket)), sb);
+                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(LocIdx.ToolTipTrinket)), sb);
                     break;
                 case EItemType.Consumable:
-                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Item_Consumable)), sb);
+                    _AddGreyText(Html.Build(qualityText, AutoLocalizeNumbers.Localize(LocIdx.ToolTipConsumable)), sb);
                     break;
             }
         }
@@ -199,16 +200,16 @@ namespace BELRIRA.Legacy.Client.UI.Windows
         {
             protectionFlags >>= 5;
 
-            sb.Append(Html.Build(Html.Break, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Flags_Allows)));
+            sb.Append(Html.Build(Html.Break, AutoLocalizeNumbers.Localize(LocIdx.ToolTipFlagsAllows)));
 
             var count = 0;
-            _AddProtectionFlagText(protectionFlags & 1,  AutoLocalizeNumbers.Localize(EStringIndex.GameMode_Standard_Short), ref count, sb);
-            _AddProtectionFlagText(protectionFlags & 2,  AutoLocalizeNumbers.Localize(EStringIndex.GameMode_Elitist_Short), ref count, sb);
-            _AddProtectionFlagText(protectionFlags & 4,  AutoLocalizeNumbers.Localize(EStringIndex.GameMode_Hardcore_Short), ref count, sb);
-            _AddProtectionFlagText(protectionFlags & 8,  AutoLocalizeNumbers.Localize(EStringIndex.GameMode_Brutal_Short), ref count, sb);
-            _AddProtectionFlagText(protectionFlags & 16, AutoLocalizeNumbers.Localize(EStringIndex.GameMode_Survival_Short), ref count, sb);
+            _AddProtectionFlagText(protectionFlags & 1,  AutoLocalizeNumbers.Localize(LocIdx.GameModeStandardShort), ref count, sb);
+            _AddProtectionFlagText(protectionFlags & 2,  AutoLocalizeNumbers.Localize(LocIdx.GameModeElitistShort), ref count, sb);
+            _AddProtectionFlagText(protectionFlags & 4,  AutoLocalizeNumbers.Localize(LocIdx.GameModeHardcoreShort), ref count, sb);
+            _AddProtectionFlagText(protectionFlags & 8,  AutoLocalizeNumbers.Localize(LocIdx.GameModeBrutalShort), ref count, sb);
+            _AddProtectionFlagText(protectionFlags & 16, AutoLocalizeNumbers.Localize(LocIdx.GameModeSurvivalShort), ref count, sb);
 
-            sb.Append(AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Flags_Mode));
+            sb.Append(AutoLocalizeNumbers.Localize(LocIdx.ToolTipFlagsMode));
         }
 
         private void _AddProtectionFlagText(int flag, string flagName, ref int count, StringBuilder sb)
@@ -249,7 +250,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                 return;
             }
 
-            sb.Append(Html.Build(Html.Break, AutoLocalizeNumbers.Localize(EStringIndex.TOOLTIP_Required_Skill, skillLvl, sd.Name)));
+            sb.Append(Html.Build(Html.Break, AutoLocalizeNumbers.Localize(LocIdx.ToolTipUseLvlSkill, skillLvl, sd.Name)));
         }
 
 
