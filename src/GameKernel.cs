@@ -50,7 +50,7 @@ namespace BELRIRA
 		}
 
 		protected override void OnExiting(
-			Object sender, EventArgs args)
+			Object sender, ExitingEventArgs args)
 		{
 			CoreBusServices
 				.Get<ClientPacketHandlers>(true)

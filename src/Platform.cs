@@ -269,6 +269,7 @@ namespace BELRIRA
                 switch (PlatformType)
                 {
                     case WINDOWS:
+                    case LINUX:
                         // On Windows this is the app domain's friendly name, normally the
                         // executable's file name.
                         return AppDomain.CurrentDomain.FriendlyName;
@@ -287,6 +288,7 @@ namespace BELRIRA
                 switch (PlatformType)
                 {
                     case WINDOWS:
+                    case LINUX:
                         return PATCH_FILE_WINDOWS;
                     case MACOS:
                         return PATCH_FILE_MAC;
@@ -371,6 +373,7 @@ namespace BELRIRA
                 switch (PlatformType)
                 {
                     case WINDOWS:
+                    case LINUX:
                         return PathLocalClientApp;
                     case MACOS:
                         // On macOS the executable sits inside the bundle's Contents/MacOS folder;
@@ -389,6 +392,7 @@ namespace BELRIRA
                 switch (PlatformType)
                 {
                     case WINDOWS:
+                    case LINUX:
                         return Path.Combine(PathLocalClientApp, BUILD_ID_FILE);
                     case MACOS:
                         // On macOS the build ID file lives in the bundle's Contents/Resources
@@ -407,6 +411,7 @@ namespace BELRIRA
                 switch (PlatformType)
                 {
                     case WINDOWS:
+                    case LINUX:
                         return Path.Combine(PathLocalClientApp, BUILD_ID_FILE);
                     case MACOS:
                         return Path.Combine(PathLocalClientApp, "Contents", "Resources", BUILD_ID_FILE);
@@ -447,6 +452,7 @@ namespace BELRIRA
                 switch (PlatformType)
                 {
                     case WINDOWS:
+                    case LINUX:
                         return AppDomain.CurrentDomain.BaseDirectory;
                     case MACOS:
                         // On macOS this walks up parent directories from the base directory three
@@ -466,6 +472,7 @@ namespace BELRIRA
                 switch (PlatformType)
                 {
                     case WINDOWS:
+                    case LINUX:
                         return AppDomain.CurrentDomain.BaseDirectory;
                     case MACOS:
                         // On macOS this is a single GetParent step from the base directory, and

@@ -121,6 +121,10 @@ namespace BELRIRA.Core.Display
 		{
 			get
 			{
+				// Settings.Load runs before the graphics device exists and Save after it is gone:
+				// no display bounds the scale then, and the ScaleFactor getter clamps again later.
+				if (_Graphics?.GraphicsDevice == null) return float.MaxValue;
+
 				int screenWidth = _Graphics.GraphicsDevice.DisplayMode.Width;
 				int screenHeight = _Graphics.GraphicsDevice.DisplayMode.Height;
 				

@@ -1,0 +1,50 @@
+/*
+ * The entry point. Keeps the arguments for Platform, points the SDL2 bindings' "SDL2" library at
+ * the SDL that MonoGame ships (one SDL in the process, the one whose video MonoGame starts) before
+ * the first SDL call, works out the platform's paths, loads the settings, runs the game until it
+ * exits and saves the settings.
+ */
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using SDL2;
+
+namespace BELRIRA
+{
+	internal static class Program
+	{
+		[STAThread]
+		private static void Main(string[] args)
+		{
+			Platform.Args = args;
+			NativeLibrary.SetDllImportResolver(typeof(SDL).Assembly, ResolveSdl);
+			Platform.Initialize();
+			Settings.Load();
+
+			using (var kernel = new GameKernel())
+			{
+				kernel.Run();
+			}
+
+			Settings.Save();
+		}
+
+		/// <summary>
+		/// MonoGame's SDL lies in the output's runtimes/RID/native folder, listed in the app's deps
+		/// file, so loading it by name the way DllImport would finds that copy.
+		/// </summary>
+		private static IntPtr ResolveSdl(string libraryName, Assembly assembly, DllImportSearchPath? searchPath)
+		{
+			if (libraryName != "SDL2")
+				return IntPtr.Zero;
+
+			string name = OperatingSystem.IsWindows() ? "SDL2.dll"
+				: OperatingSystem.IsMacOS() ? "libSDL2-2.0.0.dylib"
+				: "libSDL2-2.0.so.0";
+			if (NativeLibrary.TryLoad(name, assembly, searchPath, out IntPtr handle))
+				return handle;
+			return NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "runtimes", RuntimeInformation.RuntimeIdentifier, "native", name));
+		}
+	}
+}
