@@ -30,6 +30,7 @@ namespace BELRIRA.Core.Utilities
 					{
 						response.EnsureSuccessStatusCode();
 						long? length = response.Content.Headers.ContentLength;
+						Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(pathFile)));
 						using (Stream source = response.Content.ReadAsStream())
 						using (FileStream target = File.Create(pathFile))
 						{
