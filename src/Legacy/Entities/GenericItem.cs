@@ -4,7 +4,6 @@ namespace BELRIRA.Legacy.Entities
 	using Core;
 	using Core.Meta;
 	using Core.Network;
-	using Core.Services;
 	using BELRIRA.Packets.Entities;
 	using Legacy.Assets.Constants;
 	using Legacy.Assets.Items;
@@ -27,7 +26,7 @@ namespace BELRIRA.Legacy.Entities
 		public void ClientOnly_Container_RequestContents()
 		{
 			this.ClientOnly_Container_HasRequestedItems = true;
-			BELRIRA.Core.Services.CoreBusServices.Get<BELRIRA.Legacy.Client.ClientPacketHandlers>(true).Send(new BELRIRA.Packets.Entities.CmsgItemContentsRequest(this.Serial));
+			BELRIRA.CoreBusServices.Get<BELRIRA.Legacy.Client.ClientPacketHandlers>(true).Send(new BELRIRA.Packets.Entities.CmsgItemContentsRequest(this.Serial));
 		}
 
 		public void ClientOnly_Container_SetContents(

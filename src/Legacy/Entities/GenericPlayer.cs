@@ -5,7 +5,6 @@ namespace BELRIRA.Legacy.Entities
 	using Core;
 	using Core.Meta;
 	using Core.Network;
-	using Core.Services;
 	using Legacy.Assets.Items;
 	using Legacy.Assets.Skills;
 	using System;
@@ -36,7 +35,7 @@ namespace BELRIRA.Legacy.Entities
 		{
 			if (serial.IsValid == false)
 				return null;
-			return BELRIRA.Core.Services.CoreBusServices.Get<BELRIRA.Legacy.Client.ClientState>(true).GetItem(serial, gameID);
+			return BELRIRA.CoreBusServices.Get<BELRIRA.Legacy.Client.ClientState>(true).GetItem(serial, gameID);
 		}
 		#endregion
 

@@ -20,13 +20,13 @@ namespace BELRIRA.Legacy.Client.Modes.DevKit {
 
 		protected override void OnInitialize() {
 			this.View.SetupMenu( true );
-			BELRIRA.Core.Services.CoreBusServices.Get<BELRIRA.Assets.AudioService>().StopMusic();
+			BELRIRA.CoreBusServices.Get<BELRIRA.AudioService>().StopMusic();
 
-			BELRIRA.Core.Services.CoreBusServices.Get<ClientPacketHandlers>().Register<BELRIRA.Packets.DevKit.SmsgDevKit>( 0x1F1, ReceiveDevKitPacket );
+			BELRIRA.CoreBusServices.Get<ClientPacketHandlers>().Register<BELRIRA.Packets.DevKit.SmsgDevKit>( 0x1F1, ReceiveDevKitPacket );
 		}
 
 		protected override void OnDispose() {
-			BELRIRA.Core.Services.CoreBusServices.Get<ClientPacketHandlers>().Unregister( 0x1F1 );
+			BELRIRA.CoreBusServices.Get<ClientPacketHandlers>().Unregister( 0x1F1 );
 		}
 
 		protected override void OnUpdate( double totalSeconds, double frameSeconds ) {
@@ -44,7 +44,7 @@ namespace BELRIRA.Legacy.Client.Modes.DevKit {
 		}
 
 		internal void Exit() {
-			BELRIRA.Core.Services.CoreBusServices.Get<BELRIRA.Core.CoreKernel>().LoadMode( new ModeSelectGame() );
+			BELRIRA.CoreBusServices.Get<BELRIRA.Core.CoreKernel>().LoadMode( new ModeSelectGame() );
 		}
 	}
 }

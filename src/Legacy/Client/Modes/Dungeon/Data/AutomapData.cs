@@ -1,5 +1,4 @@
 using System.Linq;
-using BELRIRA.Core.Services;
 
 namespace BELRIRA.Legacy.Client.Modes.Dungeon.Data {
 	public class AutomapData {
