@@ -3,7 +3,7 @@
  * rules, as the callers use them:
  * - Register<T> files the service under typeof(T) and returns it, so one instance can be filed
  *   under several types. A live service already filed under T stays unless overwriteExisting is
- *   true; registering under T drops T's ghost.
+ *   true.
  * - Unregister<T> takes the live service off typeof(T). With leaveGhost (the default) it stays
  *   reachable as T's ghost, so late readers of a disposed service (views closing after a logout)
  *   still find it; false drops it and any ghost of T. Unregistering a missing service does nothing.
@@ -72,7 +72,6 @@ namespace BELRIRA
                 if (overwriteExisting || !_Services.ContainsKey(typeof(T)))
                 {
                     _Services[typeof(T)] = service;
-                    _Ghosts.Remove(typeof(T));
                 }
             }
             return service;

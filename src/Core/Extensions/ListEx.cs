@@ -1,5 +1,7 @@
 /*
- * Moves an item of a list so that it ends up at the given index (a stack's child order).
+ * Moves an item of a list to a place given as an index into the list as it stands, the item still
+ * in it: the item lands just before the element that was at that index (at the end for Count), as
+ * a stack puts a child before one sibling or after another.
  */
 using System.Collections.Generic;
 
@@ -9,8 +11,9 @@ namespace BELRIRA.Core.Extensions
 	{
 		internal static void Move<T>(this List<T> list, T item, int index)
 		{
-			list.Remove(item);
-			list.Insert(index, item);
+			int from = list.IndexOf(item);
+			list.RemoveAt(from);
+			list.Insert(from < index ? index - 1 : index, item);
 		}
 	}
 }

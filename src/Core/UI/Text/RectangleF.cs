@@ -3,7 +3,7 @@
  */
 namespace BELRIRA.Core.UI.Text
 {
-	internal struct RectangleF
+	public struct RectangleF
 	{
 		internal float X;
 		internal float Y;
