@@ -165,7 +165,7 @@ namespace BELRIRA.Assets.Fonts
             _Characters = new BelriraFontCharacter[256];
         }
 
-        void AddCharacterFromGlyphMap(char charIndex, uint[] data, int x, int y, int width, int height, int spanLength, int bmpIndex)
+        protected void AddCharacterFromGlyphMap(char charIndex, uint[] data, int x, int y, int width, int height, int spanLength, int bmpIndex)
         {
             var f = _Characters[charIndex] = new BelriraFontCharacter(charIndex, width, height, _DefaultYOffset, Textures);
 

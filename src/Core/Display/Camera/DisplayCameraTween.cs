@@ -1,6 +1,7 @@
 /*
  * Camera easing flags; EaseInOut is EaseIn | EaseOut, so a flag test for either bit succeeds on
- * it.
+ * it. EaseReverse marks a move that returns to where it started; DisplayCamera.Move drops it when a
+ * new move interrupts one in progress.
  */
 using System;
 
@@ -12,6 +13,7 @@ namespace BELRIRA.Core.Display.Camera
 		None = 0,
 		EaseIn = 0b01,
 		EaseOut = 0b10,
-		EaseInOut = 0b11
+		EaseInOut = 0b11,
+		EaseReverse = 0b100
 	}
 }

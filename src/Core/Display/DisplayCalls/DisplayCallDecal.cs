@@ -133,6 +133,7 @@ namespace BELRIRA.Core.Display.DisplayCalls
 
             effect.Parameters["WorldMatrix"].SetValue(world);
             effect.Parameters["DecalHue"].SetValue(_Hue.ToVector4());
+            effect.Parameters["Texture"].SetValue(_Texture.Texture); // Apply binds the effect's texture to slot 0
             effect.CurrentTechnique.Passes[0].Apply();
 
             if (submesh == null)

@@ -106,6 +106,7 @@ namespace BELRIRA.Core.Display.DisplayCalls
                                               VxData[] vertices, short[] indices)
         {
             effect.Effect.Parameters["WorldMatrix"].SetValue(world);
+            effect.Effect.Parameters["Texture"].SetValue(graphics.Textures[0]); // Apply binds the effect's texture to slot 0
             effect.Effect.CurrentTechnique.Passes[0].Apply();
             graphics.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, vertices,
                                                0, vertices.Length,
@@ -117,6 +118,7 @@ namespace BELRIRA.Core.Display.DisplayCalls
                                        short[] indices, BelriraGeometrySubmesh submesh)
         {
             effect.Effect.Parameters["WorldMatrix"].SetValue(world);
+            effect.Effect.Parameters["Texture"].SetValue(graphics.Textures[0]); // Apply binds the effect's texture to slot 0
             effect.Effect.CurrentTechnique.Passes[0].Apply();
             graphics.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, vertices,
                                                0, vertices.Length,

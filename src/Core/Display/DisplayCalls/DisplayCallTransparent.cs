@@ -28,6 +28,7 @@ namespace BELRIRA.Core.Display.DisplayCalls
                 {
                     if (graphics.Textures[0] != call.Texture)
                         graphics.Textures[0] = call.Texture;
+                    effect.Effect.Effect.Parameters["Texture"].SetValue(call.Texture); // Apply binds the effect's texture to slot 0
                     effect.Effect.Effect.CurrentTechnique.Passes[0].Apply();
                 }
 
