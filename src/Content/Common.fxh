@@ -1,7 +1,7 @@
 /*
  * Shared by the client's effects (Assets/Effects.cs loads them): the shader models, the transform
- * every setup writes (ApplyPVW), DrawTransparentPixels, texture slot 0 and the VxData vertex layout
- * (Core/Display/VxData.cs: position, uv, data, normal, hue).
+ * every setup writes (ApplyPVW), DrawTransparentPixels, Viewport, texture slot 0 and the VxData
+ * vertex layout (Core/Display/VxData.cs: position, uv, data, normal, hue).
  */
 #if OPENGL
 	#define SV_POSITION POSITION
@@ -16,6 +16,7 @@ float4x4 WorldMatrix;
 float4x4 ViewMatrix;
 float4x4 ProjectionMatrix;
 bool DrawTransparentPixels;
+float2 Viewport;
 
 Texture2D Texture;
 sampler2D TextureSampler : register(s0) = sampler_state { Texture = <Texture>; };
@@ -48,6 +49,18 @@ float4 SnapToPixel(float4 clip, float2 viewport)
 	float2 pixel = round((clip.xy / clip.w * 0.5 + 0.5) * viewport);
 	clip.xy = (pixel / viewport * 2 - 1) * clip.w;
 	return clip;
+}
+
+// Sprites and text: the vertex in place, snapped to the pixel grid of Viewport.
+VertexOut SnappedVS(VertexIn v)
+{
+	VertexOut o;
+	float4 world = mul(float4(v.Position, 1), WorldMatrix);
+	o.Position = SnapToPixel(ToClip(world), Viewport);
+	o.UV = v.UV;
+	o.World = world.xyz;
+	o.Hue = v.Hue;
+	return o;
 }
 
 // Opaque batches write depth, so they drop the texels that are fully transparent; transparent

@@ -6,7 +6,6 @@
  */
 #include "Geometry.fxh"
 
-float2 Viewport;
 float2 ViewportScale;
 float2 ViewportOffset;
 
