@@ -609,7 +609,7 @@ namespace BELRIRA.Core.Display
 			this._Graphics.SetRenderTarget(renderTarget);
 		}
 
-		public RenderTarget2D GetNewRenderTarget(int width, int height, bool withDepthBuffer)
+		public RenderTarget2D GetNewRenderTarget(int width, int height, bool withDepthBuffer = true)
 		{
 			return withDepthBuffer ? new RenderTarget2D(this._Graphics, width, height, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8) : new RenderTarget2D(this._Graphics, width, height);
 		}

@@ -165,7 +165,7 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
 			this.Camera.CreateVWP(out Matrix view, out Matrix world, out Matrix projection);
 			BoundingFrustum bf = new BoundingFrustum(world * (view * projection));
 
-			batch.Begin(swapLight: true, hue: Colors.BlueLight);
+			batch.Begin(resetZ: true, clear: Colors.BlueLight);
 			{
 				for (int z = 0; z < 10; z++)
 				{

@@ -119,7 +119,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 			_Backdrop.IsVisible = false;
 
 			var projection = Projections.AtResolution(new Point(320, 200));
-			batch.End(projection);
+			batch.End(projection, Matrix.Identity, Matrix.Identity);
 
 			batch.SetRenderTarget(null);
 		}
