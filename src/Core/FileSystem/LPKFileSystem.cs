@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BELRIRA.Core.FileSystem.Building;
 using BELRIRA.Core.FileSystem.LPKData;
 using BELRIRA.Core.IO;
 using BELRIRA.Core.IO.Compression;
@@ -19,6 +18,9 @@ namespace BELRIRA.Core.FileSystem
 {
 	internal class LPKFileSystem
 	{
+		internal const string Identifier = "LPK1";
+		internal const uint HeaderTableDeflated = 1;
+
 		private sealed class Pack
 		{
 			internal BinaryFileReader Reader;
@@ -46,7 +48,7 @@ namespace BELRIRA.Core.FileSystem
 		{
 			var pack = new Pack { Reader = new BinaryFileReader(File.OpenRead(packFile)) };
 			var reader = pack.Reader;
-			if (!reader.ReadFourBytes(LPKWriter.Identifier))
+			if (!reader.ReadFourBytes(Identifier))
 			{
 				reader.Dispose();
 				throw new Exception($"LPKFileSystem: '{packFile}' is not a pack.");
@@ -54,7 +56,7 @@ namespace BELRIRA.Core.FileSystem
 
 			uint headerFlags = reader.ReadUInt();
 			reader.Position = reader.ReadUInt();
-			var table = (headerFlags & LPKWriter.HeaderTableDeflated) != 0
+			var table = (headerFlags & HeaderTableDeflated) != 0
 				? Deflate.ReadCompressedDataPrefixed(reader)
 				: reader.ReadBytes((int)(reader.Length - reader.Position));
 
@@ -128,7 +130,7 @@ namespace BELRIRA.Core.FileSystem
 
 			if ((block.Flags & LPKBlockFlag.Obfuscate0) != 0)
 			{
-				LPKWriter.Obfuscate(stored);
+				LPKBlockEntry.Obfuscate(stored);
 			}
 
 			if (!block.IsCompressed)

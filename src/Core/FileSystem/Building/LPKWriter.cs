@@ -43,8 +43,6 @@ namespace BELRIRA.Core.FileSystem.Building
 {
     internal static class LPKWriter
     {
-        internal const string Identifier = "LPK1";
-        internal const uint HeaderTableDeflated = 1;
         private const int SmallestDeflated = 64;
 
         private static readonly AllProcessors Processors = new AllProcessors();
@@ -62,7 +60,7 @@ namespace BELRIRA.Core.FileSystem.Building
             {
                 using (var writer = new BinaryFileWriter(File.Create(pathTemporary)))
                 {
-                    writer.WriteFourBytes(Identifier);
+                    writer.WriteFourBytes(LPKFileSystem.Identifier);
                     long headerFlagsPosition = writer.Position;
                     writer.Write(0u);
                     writer.Write(0u);
@@ -128,7 +126,7 @@ namespace BELRIRA.Core.FileSystem.Building
                     uint headerFlags = 0;
                     if (desc.DoCompressHeaders && table.Length >= SmallestDeflated)
                     {
-                        headerFlags |= HeaderTableDeflated;
+                        headerFlags |= LPKFileSystem.HeaderTableDeflated;
                         Deflate.WriteCompressedDataPrefixed(writer, table, false);
                     }
                     else
@@ -179,17 +177,6 @@ namespace BELRIRA.Core.FileSystem.Building
             finally
             {
                 pack.UnloadAll();
-            }
-        }
-
-        /// <summary>
-        /// XORs data with the Obfuscate0 key in place; doing it twice gives the data back.
-        /// </summary>
-        internal static void Obfuscate(byte[] data)
-        {
-            for (int i = 0; i < data.Length; i++)
-            {
-                data[i] ^= (byte)(0xA7 + i * 31);
             }
         }
 
@@ -279,7 +266,7 @@ namespace BELRIRA.Core.FileSystem.Building
             if ((options & EProcessingOptions.ObfuscatedData) != 0 && (options & EProcessingOptions.ObfuscationNotAllowed) == 0)
             {
                 stored = (byte[])stored.Clone();
-                Obfuscate(stored);
+                LPKBlockEntry.Obfuscate(stored);
                 flags |= LPKBlockFlag.Obfuscate0;
             }
             return stored;

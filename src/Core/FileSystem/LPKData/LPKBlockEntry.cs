@@ -33,6 +33,18 @@ namespace BELRIRA.Core.FileSystem.LPKData
 		/// </summary>
 		internal bool IsCompressed => StoredSize != Size;
 
+		/// <summary>
+		/// XORs data in place with the Obfuscate0 key, a byte that depends only on the position;
+		/// doing it twice gives the data back.
+		/// </summary>
+		internal static void Obfuscate(byte[] data)
+		{
+			for (int i = 0; i < data.Length; i++)
+			{
+				data[i] ^= (byte)(0xA7 + i * 31);
+			}
+		}
+
 		internal void Write(IWriter writer)
 		{
 			writer.Write(Offset);
