@@ -30,7 +30,7 @@ namespace BELRIRA
         internal const float TimerUpdateFrequencySeconds = 0.1f;
 
         // Server
-        internal const string ServerIP = "203.0.113.10";
+        internal static string ServerIP = "203.0.113.10"; // the serverIP attribute of settings.xml overrides it
         internal const string ServerIPLocal = "127.0.0.1";
         internal const int ServerPort = 46244;
         internal const int ServerPortDev = 46254;
@@ -168,6 +168,7 @@ namespace BELRIRA
                         // The attribute gets the stored password only while SavePassword is true;
                         // otherwise null is passed as its value.
                         writer.WriteAttributeString("savedPassword", SavePassword ? SavedPassword : null);
+                        writer.WriteAttributeString("serverIP", ServerIP);
                         writer.WriteEndElement();
                         // Close flushes the XML writer into the StreamWriter before the using
                         // block disposes the stream.
@@ -227,6 +228,7 @@ namespace BELRIRA
                 {
                     SavedPassword = GetAttributeText(playerNode.GetAttribute("savedPassword"), null);
                 }
+                ServerIP = GetAttributeText(playerNode.GetAttribute("serverIP"), ServerIP);
             }
             catch (Exception x)
             {

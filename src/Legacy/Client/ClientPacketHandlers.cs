@@ -210,7 +210,7 @@ namespace BELRIRA.Legacy.Client
 
         private void ReceiveSmsgMessageLocalized(SmsgMessageLocalized p)
         {
-            string message = String.Format((string)Localized.Get(p.Message, useOverride: true), p.Args);
+            string message = String.Format((string)Localized.Get(p.Message), p.Args);
             EventSink.InvokeMessage(p.MsgType, null, message, -1);
             Tracer.Debug($"[Localized] {message}");
         }

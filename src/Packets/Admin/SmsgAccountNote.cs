@@ -1,5 +1,5 @@
 using System;
-using Serial = BELRIRA.Core.Serial;
+using Serial = BELRIRA.Serial;
 using BELRIRA.Core.Network.Packets;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Legacy.Assets.Constants;

@@ -1,4 +1,4 @@
-using Serial = BELRIRA.Core.Serial;
+using Serial = BELRIRA.Serial;
 using BELRIRA.Core.Network.Packets;
 
 namespace BELRIRA.Packets.Dungeon

@@ -284,7 +284,7 @@ namespace BELRIRA.Legacy.Client.Modes
         {
             // Setup server IP and port.
             string ip = (_ConnectRemote
-                ? "203.0.113.10"
+                ? Settings.ServerIP
                 : "127.0.0.1");
             int port = (_ConnectRemote && Platform.IsDevelopmentServerBuild
                 ? 46254 : 46244);

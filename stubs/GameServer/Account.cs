@@ -1,0 +1,34 @@
+/*
+ * An account the stand-in server keeps in memory from its creation (the login's create-account flag)
+ * until the server ends: the credentials it was created with, what it enables, and the session logged
+ * in to it, if any.
+ */
+using BELRIRA.Legacy;
+using BELRIRA.Legacy.Assets.Constants;
+
+namespace BELRIRA.Stubs
+{
+	internal sealed class Account
+	{
+		/// <summary>
+		/// Both games and the social features; nothing blocked.
+		/// </summary>
+		internal const int DefaultFeatures = LegacyFeatures.FeatureYserbius | LegacyFeatures.FeatureTwinion
+			| LegacyFeatures.FeatureBulletinBoardView | LegacyFeatures.FeatureGuilds | LegacyFeatures.FeatureGlobalChatPost;
+
+		internal readonly string Name;
+		internal readonly string Password;
+		internal readonly LegacyFeatures Features = new LegacyFeatures(DefaultFeatures);
+		internal EAccessLevel AccessLevel = EAccessLevel.Player;
+		internal string Email;
+		internal bool OptInNewsletter;
+		internal bool OptInTesting;
+		internal Session Session;
+
+		internal Account(string name, string password)
+		{
+			Name = name;
+			Password = password;
+		}
+	}
+}

@@ -1,0 +1,194 @@
+/*
+ * The stand-in server's answers to the login handshake and the session messages: the version check
+ * against the one build id it accepts, the key exchange, login and account creation from the accounts
+ * it keeps, the email the client may send, the choice of game among those the account enables, the
+ * heartbeat's round trip (answered with the ping), and the client's goodbye. Each reads the packet
+ * in the layout of the client's Cmsg class of the same name and answers in that of the Smsg class.
+ */
+using System;
+using BELRIRA.Core.Network.IO;
+using BELRIRA.Core.Network.Packets;
+using BELRIRA.Legacy;
+using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Packets;
+using static BELRIRA.Core.Network.DisconnectReason;
+
+namespace BELRIRA.Stubs
+{
+	internal static class LoginHandlers
+	{
+		internal static void Register(GameServer server)
+		{
+			server.Register(OpCodes.CMSG_VERSION, Version);
+			server.Register(OpCodes.CMSG_ENCRYPTION, Encryption);
+			server.Register(OpCodes.CMSG_LOGIN, Login);
+			server.Register(OpCodes.CMSG_EMAIL, Email);
+			server.Register(OpCodes.CMSG_SELECT_GAME, SelectGame);
+			server.Register(OpCodes.CMSG_HEARTBEAT_RESPONSE, HeartbeatResponse);
+			server.Register(OpCodes.CMSG_DISCONNECT, Disconnect);
+		}
+
+		private static void Version(Session session, PacketReader reader)
+		{
+			long buildID = reader.ReadLong();
+			bool accepted = buildID == session.Server.AcceptedBuildID;
+			Console.WriteLine($"{session}: version {buildID} {(accepted ? "accepted" : "refused")}.");
+			if (accepted && session.State < SessionState.VersionAccepted)
+			{
+				session.State = SessionState.VersionAccepted;
+			}
+
+			SendPacket ack = new SendPacket(OpCodes.SMSG_VERSION_ACK);
+			ack._Stream.Write(accepted);
+			session.Send(ack);
+		}
+
+		private static void Encryption(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.VersionAccepted))
+			{
+				return;
+			}
+
+			session.Encryption = new ServerEncryption();
+			byte[] sealedKey = session.Encryption.SealKeyFor(reader.ReadBytes(reader.Read7BitInt()));
+			SendPacket ack = new SendPacket(OpCodes.SMSG_ENCRYPTION);
+			ack._Stream.Write7BitInt(sealedKey.Length);
+			ack._Stream.Write(sealedKey);
+			session.Send(ack);
+			session.State = SessionState.Encrypted;
+		}
+
+		private static void Login(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.Encrypted))
+			{
+				return;
+			}
+
+			bool createAccount = (reader.ReadInt() & 1) != 0;
+			// Screen width and height, display scale, time zone hours and minutes: not kept.
+			reader.ReadUShort(); reader.ReadUShort(); reader.ReadFloat(); reader.ReadSByte(); reader.ReadSByte();
+			string name = session.Encryption.Open(reader);
+			string password = session.Encryption.Open(reader);
+			session.Encryption.Open(reader); // the date of birth: the client checks the age
+
+			GameServer server = session.Server;
+			server.Accounts.TryGetValue(name, out Account account);
+			ELoginAttemptResponseCodes response;
+			if (createAccount)
+			{
+				response = account != null ? ELoginAttemptResponseCodes.InUse : ELoginAttemptResponseCodes.Success;
+				if (account == null)
+				{
+					server.Accounts[name] = account = new Account(name, password);
+				}
+			}
+			else
+			{
+				response = account != null && account.Password == password ? ELoginAttemptResponseCodes.Success : ELoginAttemptResponseCodes.Invalid;
+			}
+			Console.WriteLine($"{session}: {(createAccount ? "create" : "login")} {name}: {response}.");
+
+			SendPacket ack = new SendPacket(OpCodes.SMSG_LOGIN_ACK);
+			ack._Stream.Write((short)response);
+			if (response != ELoginAttemptResponseCodes.Success)
+			{
+				ack._Stream.Write7BitInt(0);
+				ack._Stream.Write7BitInt(0);
+				ack._Stream.Write7BitInt(0);
+				session.Send(ack);
+				return;
+			}
+
+			if (account.Session != null && account.Session != session)
+			{
+				account.Session.Kick(MultipleLogin);
+			}
+			account.Session = session;
+			session.Account = account;
+			session.State = SessionState.LoggedIn;
+
+			ack._Stream.Write7BitInt(account.Features.EnabledValue);
+			ack._Stream.Write7BitInt(account.Features.BlockedValue);
+			ack._Stream.Write7BitInt((int)account.AccessLevel);
+			session.Send(ack);
+
+			SendPacket features = new SendPacket(OpCodes.SMSG_FEATURES_ENABLED);
+			features._Stream.Write7BitInt(account.Features.EnabledValue);
+			features._Stream.Write7BitInt(account.Features.BlockedValue);
+			session.Send(features);
+
+			SendPacket selectGame = new SendPacket(OpCodes.SMSG_SELECT_GAME_ALLOWED);
+			selectGame._Stream.Write(account.Email == null);
+			selectGame._Stream.Write(!account.OptInNewsletter);
+			session.Send(selectGame);
+		}
+
+		private static void Email(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.LoggedIn))
+			{
+				return;
+			}
+
+			session.Account.Email = session.Encryption.Open(reader);
+			session.Account.OptInNewsletter = reader.ReadBool();
+			session.Account.OptInTesting = reader.ReadBool();
+		}
+
+		private static void SelectGame(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.LoggedIn))
+			{
+				return;
+			}
+
+			int gameID = reader.ReadUShort();
+			LegacyFeatures features = session.Account.Features;
+			bool allowed = gameID switch
+			{
+				LegacyFeatures.FeatureYserbius => features.HasYserbius,
+				LegacyFeatures.FeatureTwinion => features.HasTwinion,
+				LegacyFeatures.FeatureCawdor => features.HasCawdor,
+				_ => false
+			};
+			Console.WriteLine($"{session}: game {gameID} {(allowed ? "selected" : "not enabled")}.");
+
+			if (!allowed)
+			{
+				// Offer the choice again.
+				SendPacket again = new SendPacket(OpCodes.SMSG_SELECT_GAME_ALLOWED);
+				again._Stream.Write(false);
+				again._Stream.Write(false);
+				session.Send(again);
+				return;
+			}
+
+			session.GameID = gameID;
+			session.State = SessionState.GameSelected;
+			SendPacket ack = new SendPacket(OpCodes.SMSG_SELECT_GAME_ACK);
+			ack._Stream.Write((ushort)gameID);
+			session.Send(ack);
+		}
+
+		private static void HeartbeatResponse(Session session, PacketReader reader)
+		{
+			long originTicks = reader.ReadLong();
+			SendPacket ping = new SendPacket(OpCodes.SMSG_PING);
+			ping._Stream.Write((int)((DateTime.UtcNow.Ticks - originTicks) / TimeSpan.TicksPerMillisecond));
+			session.Send(ping);
+		}
+
+		private static void Disconnect(Session session, PacketReader reader)
+		{
+			bool isInstant = reader.ReadShort() != 0;
+			Console.WriteLine($"{session}: disconnects.");
+			if (!isInstant)
+			{
+				session.Send(new SendPacket(OpCodes.SMSG_DISCONNECT_ACK));
+			}
+			session.Close();
+		}
+	}
+}

@@ -1,0 +1,67 @@
+/*
+ * A stand-in for the game server, not the real one: a small console program that speaks the client's
+ * protocol (the framing in the client's NetworkClient, the codes in OpCodes.cs, the layouts of the
+ * packet classes under src/Packets) well enough for the client's own code to run against it. It keeps
+ * everything in memory and answers each request from what it was sent and what it holds; it has no
+ * game rules beyond that.
+ *
+ *   dotnet run --project stubs/GameServer -- [port] [build id, or the path of a build-id.txt]
+ *
+ * It listens on 127.0.0.1 only, port 46244 unless given. It accepts the one client build id it is
+ * given (by default the one in the client's build output, src/bin/Debug/net10.0/build-id.txt) and
+ * refuses every other. Lines typed while it runs: "kick NAME" kicks that account's connection.
+ * Ctrl+C kicks everyone as the server shutting down and ends it.
+ */
+using System;
+using System.IO;
+using System.Threading;
+
+namespace BELRIRA.Stubs
+{
+	internal static class Program
+	{
+		private const string DefaultBuildIDFile = "src/bin/Debug/net10.0/build-id.txt";
+
+		private static int Main(string[] args)
+		{
+			int port = args.Length > 0 ? int.Parse(args[0]) : 46244;
+			string buildID = args.Length > 1 ? args[1] : DefaultBuildIDFile;
+			if (!long.TryParse(buildID, out long acceptedBuildID))
+			{
+				if (!File.Exists(buildID) || !long.TryParse(File.ReadAllText(buildID), out acceptedBuildID))
+				{
+					Console.WriteLine($"No build id in {buildID}: every client version will be refused.");
+					acceptedBuildID = -1;
+				}
+			}
+
+			using GameServer server = new GameServer(port, acceptedBuildID);
+			server.Start();
+			Console.WriteLine($"Stand-in game server on 127.0.0.1:{server.Port}, accepting build {acceptedBuildID}.");
+
+			ManualResetEventSlim stop = new ManualResetEventSlim();
+			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+			new Thread(() => ReadCommands(server)) { IsBackground = true }.Start();
+			stop.Wait();
+			return 0;
+		}
+
+		private static void ReadCommands(GameServer server)
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (words.Length == 2 && words[0] == "kick")
+				{
+					Console.WriteLine(server.Kick(words[1]) ? $"Kicked {words[1]}." : $"{words[1]} is not connected.");
+				}
+			}
+		}
+	}
+}
+
+// The client's IReader and IWriter import this namespace; nothing of it is needed here.
+namespace BELRIRA.Core.Data
+{
+}
