@@ -10,10 +10,11 @@
  * It listens on 127.0.0.1 only, port 46244 unless given. It accepts the one client build id it is
  * given (by default the one in the client's build output, src/bin/Debug/net10.0/build-id.txt) and
  * refuses every other. Lines typed while it runs: "kick NAME" kicks that account's connection.
- * Ctrl+C kicks everyone as the server shutting down and ends it.
+ * Ctrl+C (or SIGTERM) kicks everyone as the server shutting down and ends it.
  */
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace BELRIRA.Stubs
@@ -40,7 +41,8 @@ namespace BELRIRA.Stubs
 			Console.WriteLine($"Stand-in game server on 127.0.0.1:{server.Port}, accepting build {acceptedBuildID}.");
 
 			ManualResetEventSlim stop = new ManualResetEventSlim();
-			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+			using PosixSignalRegistration interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, context => { context.Cancel = true; stop.Set(); });
+			using PosixSignalRegistration terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, context => { context.Cancel = true; stop.Set(); });
 			new Thread(() => ReadCommands(server)) { IsBackground = true }.Start();
 			stop.Wait();
 			return 0;
