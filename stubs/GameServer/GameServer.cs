@@ -22,7 +22,10 @@ namespace BELRIRA.Stubs
 	internal sealed class GameServer : IDisposable
 	{
 		internal readonly object Sync = new object();
-		internal readonly long AcceptedBuildID;
+		/// <summary>
+		/// The one client build id that the version check accepts, asked at each check.
+		/// </summary>
+		internal readonly Func<long> AcceptedBuildID;
 		internal readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
 
 		private readonly Dictionary<int, PacketHandler> _Handlers = new Dictionary<int, PacketHandler>();
@@ -31,7 +34,7 @@ namespace BELRIRA.Stubs
 		private readonly Timer _Heartbeat;
 		private readonly TimeSpan _HeartbeatInterval;
 
-		internal GameServer(int port, long acceptedBuildID, double heartbeatSeconds = 30)
+		internal GameServer(int port, Func<long> acceptedBuildID, double heartbeatSeconds = 30)
 		{
 			AcceptedBuildID = acceptedBuildID;
 			_Listener = new TcpListener(IPAddress.Loopback, port);

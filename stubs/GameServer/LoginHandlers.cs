@@ -31,7 +31,7 @@ namespace BELRIRA.Stubs
 		private static void Version(Session session, PacketReader reader)
 		{
 			long buildID = reader.ReadLong();
-			bool accepted = buildID == session.Server.AcceptedBuildID;
+			bool accepted = buildID == session.Server.AcceptedBuildID();
 			Console.WriteLine($"{session}: version {buildID} {(accepted ? "accepted" : "refused")}.");
 			if (accepted && session.State < SessionState.VersionAccepted)
 			{

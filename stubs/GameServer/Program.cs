@@ -8,8 +8,8 @@
  *   dotnet run --project stubs/GameServer -- [port] [build id, or the path of a build-id.txt]
  *
  * It listens on 127.0.0.1 only, port 46244 unless given. It accepts the one client build id it is
- * given (by default the one in the client's build output, src/bin/Debug/net10.0/build-id.txt) and
- * refuses every other. Lines typed while it runs: "kick NAME" kicks that account's connection.
+ * given (by default the one in the client's build output, src/bin/Debug/net10.0/build-id.txt, read at
+ * each check so that a rebuilt client is accepted) and refuses every other. Lines typed while it runs: "kick NAME" kicks that account's connection.
  * Ctrl+C (or SIGTERM) kicks everyone as the server shutting down and ends it.
  */
 using System;
@@ -27,18 +27,9 @@ namespace BELRIRA.Stubs
 		{
 			int port = args.Length > 0 ? int.Parse(args[0]) : 46244;
 			string buildID = args.Length > 1 ? args[1] : DefaultBuildIDFile;
-			if (!long.TryParse(buildID, out long acceptedBuildID))
-			{
-				if (!File.Exists(buildID) || !long.TryParse(File.ReadAllText(buildID), out acceptedBuildID))
-				{
-					Console.WriteLine($"No build id in {buildID}: every client version will be refused.");
-					acceptedBuildID = -1;
-				}
-			}
-
-			using GameServer server = new GameServer(port, acceptedBuildID);
+			using GameServer server = new GameServer(port, () => ReadBuildID(buildID));
 			server.Start();
-			Console.WriteLine($"Stand-in game server on 127.0.0.1:{server.Port}, accepting build {acceptedBuildID}.");
+			Console.WriteLine($"Stand-in game server on 127.0.0.1:{server.Port}, accepting build {ReadBuildID(buildID)} ({buildID}).");
 
 			ManualResetEventSlim stop = new ManualResetEventSlim();
 			using PosixSignalRegistration interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, context => { context.Cancel = true; stop.Set(); });
@@ -46,6 +37,19 @@ namespace BELRIRA.Stubs
 			new Thread(() => ReadCommands(server)) { IsBackground = true }.Start();
 			stop.Wait();
 			return 0;
+		}
+
+		/// <summary>
+		/// The build id given, or the one in the file given (read anew each time, so a rebuilt client
+		/// is accepted); -1, which no client sends, when there is none.
+		/// </summary>
+		private static long ReadBuildID(string numberOrFile)
+		{
+			if (long.TryParse(numberOrFile, out long buildID) || (File.Exists(numberOrFile) && long.TryParse(File.ReadAllText(numberOrFile), out buildID)))
+			{
+				return buildID;
+			}
+			return -1;
 		}
 
 		private static void ReadCommands(GameServer server)

@@ -1,0 +1,69 @@
+extern alias server;
+
+using System;
+using System.Buffers.Binary;
+using System.Net.Sockets;
+using BELRIRA.Core.Network.IO;
+using BELRIRA.Core.Network.Packets;
+using BELRIRA.Core.Utilities;
+using BELRIRA.Packets;
+using BELRIRA.Packets.Login;
+using Xunit;
+using GameServer = server::BELRIRA.Stubs.GameServer;
+
+namespace CommunityClient.Tests
+{
+	public class NetworkTests
+	{
+		private static PacketReader Body(SendPacket packet) => new PacketReader(packet.Compile()[SendPacket.HeaderSize..]);
+
+		private static void Send(NetworkStream stream, SendPacket packet) => stream.Write(packet.Compile());
+
+		/// <summary>
+		/// Reads the next frame, which must carry the given code.
+		/// </summary>
+		private static PacketReader Receive(NetworkStream stream, int code)
+		{
+			byte[] header = new byte[SendPacket.HeaderSize];
+			stream.ReadExactly(header);
+			Assert.Equal(code, BinaryPrimitives.ReadUInt16LittleEndian(header.AsSpan(4)));
+			byte[] body = new byte[BinaryPrimitives.ReadInt32LittleEndian(header)];
+			stream.ReadExactly(body);
+			return new PacketReader(body);
+		}
+
+		[Fact]
+		public void Compile_PutsTheBodysLengthAndTheCodeBeforeTheBody()
+		{
+			Assert.Equal(new byte[] { 2, 0, 0, 0, OpCodes.CMSG_SELECT_GAME, 0, 2, 0 }, new CmsgSelectGame(2).Compile());
+		}
+
+		[Fact]
+		public void Packets_ReadBackWhatTheirCounterpartsWrote()
+		{
+			SmsgAgreementReq agreement = new SmsgAgreementReq(Body(new CmsgAgreementAck("agreement.txt", 0xDEADBEEF, 7)));
+			Assert.Equal(("agreement.txt", 0xDEADBEEFu, 7u), (agreement.Filename, agreement.CRC32, agreement.CRC32B));
+
+			DateTime origin = new DateTime(2024, 5, 6, 7, 8, 9);
+			Assert.Equal(origin, new SmsgHeartbeat(Body(new CmsgHeartbeatResponse(origin))).OriginTime);
+		}
+
+		[Fact]
+		public void StandIn_RefusesAnotherBuildThenSealsItsKeyToTheClientsKeyPair()
+		{
+			using GameServer standIn = new GameServer(0, () => 42);
+			standIn.Start();
+			using TcpClient client = new TcpClient("127.0.0.1", standIn.Port);
+			NetworkStream stream = client.GetStream();
+
+			Send(stream, new CmsgVersion(41));
+			Assert.False(new SmsgVersionAck(Receive(stream, OpCodes.SMSG_VERSION_ACK)).VersionIsAcceptable);
+			Send(stream, new CmsgVersion(42));
+			Assert.True(new SmsgVersionAck(Receive(stream, OpCodes.SMSG_VERSION_ACK)).VersionIsAcceptable);
+
+			EncryptionInstance encryption = new EncryptionInstance();
+			Send(stream, new CmsgEncryptionRequest(encryption));
+			Assert.True(encryption.ReadSymetricKey(new SmsgEncryptionAck(Receive(stream, OpCodes.SMSG_ENCRYPTION)).Reader));
+		}
+	}
+}
