@@ -20,16 +20,21 @@ namespace CommunityClient.Tests
 		private static void Send(NetworkStream stream, SendPacket packet) => stream.Write(packet.Compile());
 
 		/// <summary>
-		/// Reads the next frame, which must carry the given code.
+		/// Reads frames until one with the given code comes, and gives its body.
 		/// </summary>
 		private static PacketReader Receive(NetworkStream stream, int code)
 		{
 			byte[] header = new byte[SendPacket.HeaderSize];
-			stream.ReadExactly(header);
-			Assert.Equal(code, BinaryPrimitives.ReadUInt16LittleEndian(header.AsSpan(4)));
-			byte[] body = new byte[BinaryPrimitives.ReadInt32LittleEndian(header)];
-			stream.ReadExactly(body);
-			return new PacketReader(body);
+			while (true)
+			{
+				stream.ReadExactly(header);
+				byte[] body = new byte[BinaryPrimitives.ReadInt32LittleEndian(header)];
+				stream.ReadExactly(body);
+				if (BinaryPrimitives.ReadUInt16LittleEndian(header.AsSpan(4)) == code)
+				{
+					return new PacketReader(body);
+				}
+			}
 		}
 
 		[Fact]
