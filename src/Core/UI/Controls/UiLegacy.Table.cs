@@ -311,7 +311,7 @@ namespace BELRIRA.Core.UI.Controls
                     }
 
                     // Draw the row's contents
-                    _Rows[i].DrawRow(batch, _ColumnWidths, position.X + x, position.Y + headerHeight + y + 1, row_clipY, height, color: Color.Black);
+                    _Rows[i].DrawRow(batch, _ColumnWidths, position.X + x, position.Y + headerHeight + y + 1, row_clipY, height, hue: Color.Black);
                 }
 
                 y += height;
