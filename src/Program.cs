@@ -15,7 +15,7 @@ namespace BELRIRA
 	internal static class Program
 	{
 		[STAThread]
-		private static void Main(string[] args)
+		internal static void Main(string[] args)
 		{
 			Platform.Args = args;
 			NativeLibrary.SetDllImportResolver(typeof(SDL).Assembly, ResolveSdl);
