@@ -73,7 +73,7 @@ namespace BELRIRA.Core
 			double totalSeconds = gameTime.TotalGameTime.TotalSeconds;
 			double frameSeconds = gameTime.ElapsedGameTime.TotalSeconds;
 
-			CoreBusServices.SetFrameTime(totalSeconds, frameSeconds);
+			CoreBusServices.Tick(totalSeconds, frameSeconds);
 			_Input.Update(totalSeconds, IsActive, Keyboard.GetState(), Mouse.GetState());
 			_UserInterface.Update(totalSeconds, frameSeconds);
 			_Modes.Update(totalSeconds, frameSeconds);
