@@ -1,8 +1,9 @@
 /*
- * The entry point. Keeps the arguments for Platform, points the SDL2 bindings' "SDL2" library at
- * the SDL that MonoGame ships (one SDL in the process, the one whose video MonoGame starts) before
- * the first SDL call, works out the platform's paths, loads the settings, runs the game until it
- * exits and saves the settings.
+ * The entry point. Keeps the arguments for Platform, runs in the program's own folder (the client
+ * reads ./Content whatever folder it was started from), points the SDL2 bindings' "SDL2" library
+ * at the SDL that MonoGame ships (one SDL in the process, the one whose video MonoGame starts)
+ * before the first SDL call, works out the platform's paths, loads the settings, runs the game
+ * until it exits and saves the settings.
  */
 using System;
 using System.IO;
@@ -18,6 +19,7 @@ namespace BELRIRA
 		internal static void Main(string[] args)
 		{
 			Platform.Args = args;
+			Environment.CurrentDirectory = AppContext.BaseDirectory;
 			NativeLibrary.SetDllImportResolver(typeof(SDL).Assembly, ResolveSdl);
 			Platform.Initialize();
 			Settings.Load();
