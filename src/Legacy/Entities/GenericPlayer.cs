@@ -11,7 +11,7 @@ namespace BELRIRA.Legacy.Entities
 	using System.Collections.Generic;
     using System.Linq;
 
-	internal abstract class GenericPlayer : IMobile
+	internal abstract class GenericPlayer : IMobile, IHasItems
 	{
 		public const int MinNameLength = 2;
 		public const int MaxNameEpithetLength = 12;

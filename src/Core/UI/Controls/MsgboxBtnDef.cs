@@ -7,7 +7,7 @@ namespace BELRIRA.Core.UI.Controls
     {
         public readonly string Name;
         public readonly MsgboxAction Action;
-        public MsgboxBtnDef(string name, MsgboxAction action)
+        public MsgboxBtnDef(string name, MsgboxAction action = null)
         {
             Name = name;
             Action = action;

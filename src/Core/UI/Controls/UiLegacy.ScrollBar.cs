@@ -172,11 +172,11 @@ namespace BELRIRA.Core.UI.Controls
         {
             Color c = IsMovingGrabber ? new Color(160, 160, 160, 255) : Color.White;
             batch.DrawUI(_TextureGrabTop, new Vector3(position.X + grabArea.X, position.Y + grabArea.Y, 0),
-                new Vector2(grabArea.Width, 2), color: c);
+                new Vector2(grabArea.Width, 2), hue: c);
             batch.DrawUI(_TextureGrabMid, new Vector3(position.X + grabArea.X, position.Y + grabArea.Y + 2, 0),
-                new Vector2(grabArea.Width, grabArea.Height - 4), color: c);
+                new Vector2(grabArea.Width, grabArea.Height - 4), hue: c);
             batch.DrawUI(_TextureGrabBtm, new Vector3(position.X + grabArea.X, position.Y + grabArea.Y + grabArea.Height - 2, 0),
-                  new Vector2(grabArea.Width, 2), color: c);
+                  new Vector2(grabArea.Width, 2), hue: c);
         }
 
         private bool GetGrabberVars(out Rectangle scrollArea, out Rectangle grabArea, out float contentPixelsPerGrabberPixel)

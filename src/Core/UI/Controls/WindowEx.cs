@@ -15,6 +15,21 @@ namespace BELRIRA.Core.UI.Controls
 
 		readonly System.Action<AControl> _OnMinimizeRestore;
 
+		/// <summary>
+		/// A title bar 14 pixels tall shows the caption; children go below it, from _NextChildAt.
+		/// The minimize button is made only when someone listens to it.
+		/// </summary>
+		internal WindowEx(string caption, int w, int h, System.Action<AControl> onMinimizeRestore = null, Color? hueEdge = null, Color? hueFill = null, Color? captionHue = null)
+			: base(w, h, hueEdge, hueFill)
+		{
+			Caption = caption;
+			_OnMinimizeRestore = onMinimizeRestore;
+			_NextChildAt = 14;
+			base.ChildAdd(3, 2, new Label(w - 20, 10, Html.Build(Html.Span(captionHue ?? HueDefaultFontColor), caption)));
+			if (onMinimizeRestore != null)
+				base.ChildAdd(w - 14, 2, new Button(11, 10, "_", BtnMinimize_OnClick));
+		}
+
 		internal override bool WillExpandToFitContents => false;
 		internal override bool HandlesMouseInput => true;
 

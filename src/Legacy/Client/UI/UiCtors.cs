@@ -65,13 +65,13 @@ namespace BELRIRA.Legacy.Client.UI
 		}
 
 
-		internal static UiButton CreateButton_Standard(IParent parent, int x, int y, int w, int h, string caption, Color buttonHue, Color? fontHue = null, AControl.ControlEventHandler onClick = null)
+		internal static UiButton CreateButton_Standard(this IParent parent, int btnX, int btnY, int btnWidth, int btnHeight, string caption, Color colColor, Color? fontHue = null, AControl.ControlEventHandler onClick = null)
 		{
 			var index = Colors.GetHexFromColor(fontHue ?? Color.White, 1.0f);
 
-			parent.ChildAdd(x, y, new UiButton(w, h, Html.Build(Html.Span(index, false, 0), caption), onClick)
+			parent.ChildAdd(btnX, btnY, new UiButton(btnWidth, btnHeight, Html.Build(Html.Span(index, false, 0), caption), onClick)
 			{
-				HueEdge = buttonHue, HueFill = buttonHue,
+				HueEdge = colColor, HueFill = colColor,
 				BevelAmount = 128 + 1,
 			});
 
@@ -99,7 +99,7 @@ namespace BELRIRA.Legacy.Client.UI
 		}
 
 
-		internal static UiButton CreateButton_StandardTab(IParent parent, int x, int y, int w, int h, string caption, Color buttonHue)
+		internal static UiButton CreateButton_StandardTab(this IParent parent, int x, int y, int w, int h, string caption, Color buttonHue)
 		{
 			var uiButton = CreateButton_Standard(parent, x, y, w, h, caption, buttonHue);
 			uiButton.DrawAsTab = true;
@@ -107,7 +107,7 @@ namespace BELRIRA.Legacy.Client.UI
 			return uiButton;
 		}
 
-		internal static UiButton CreateButton_Close(IParent parent, AControl.ControlEventHandler onClick)
+		internal static UiButton CreateButton_Close(this IParent parent, AControl.ControlEventHandler onClick)
 		{
 			UiButton button = CreateButton_Standard(parent, parent.Width - 14 - 3, 3, 14, 11, Html.Build(Html.SpanDefaultFff, "X"), Colors.ThiefRed);
 			button.SubscribeToMouseClickLMB(onClick);
@@ -129,7 +129,7 @@ namespace BELRIRA.Legacy.Client.UI
 			return frame;
 		}
 
-		internal static Frame CreateFrameBevel(IParent parent, int x, int y, int w, int h, Color edgeHue, Color fillHue, int bevelAmount)
+		internal static Frame CreateFrameBevel(this IParent parent, int x, int y, int w, int h, Color edgeHue, Color fillHue, int bevelAmount = -1)
 		{
 			Frame frame = CreateFrame(parent, x, y, w, h, edgeHue, fillHue);
 			frame.BevelAmount = bevelAmount;
@@ -208,7 +208,7 @@ namespace BELRIRA.Legacy.Client.UI
 		}
 
 
-		internal static Label CreateLabel(IParent parent, string caption, int x, int y, int w, int h, bool drawTextShadow = true, bool collapse = true)
+		internal static Label CreateLabel(this IParent parent, string caption, int x, int y, int w, int h = 0, bool drawTextShadow = true, bool collapse = true)
 		{
 			var label = new Label(w, h, caption, collapse).SetDrawTextShadow(drawTextShadow);
 			if (parent != null)
@@ -242,7 +242,7 @@ namespace BELRIRA.Legacy.Client.UI
 		}
 
 
-		internal static void CreateLabelShaded(IParent parent, string text, int x, int y, int width = 120, Color? backdrop = null, bool collapse=true)
+		internal static void CreateLabelShaded(this IParent parent, string text, int x, int y, int width = 120, Color? backdrop = null, bool collapse=true)
 		{
 			parent.ChildAdd(x-2, y+2, new Label(width, 16, Html.Build(Html.SpanLargeRear(backdrop), text), collapse));
 			parent.ChildAdd(x-1, y+1, new Label(width, 16, Html.Build(Html.SpanLargeMid(backdrop), text), collapse));
@@ -258,7 +258,7 @@ namespace BELRIRA.Legacy.Client.UI
 
 		#region TextEntry
 
-		internal static TextEntry CreateTextEntry(IParent parent, int x, int y, int w, int h, string text, int maxCharCount, bool isPassword = false, bool isNumericOnly = false, bool isMultiLine=false)
+		internal static TextEntry CreateTextEntry(this IParent parent, int x, int y, int w, int h, string text, int maxCharCount, bool isPassword = false, bool isNumericOnly = false, bool isMultiLine=false)
 		{
 			TextEntry entry = new TextEntryMoveableCarat(w, h, Color.White, 0, maxCharCount, text, isMultiLine)
 			{
@@ -282,7 +282,7 @@ namespace BELRIRA.Legacy.Client.UI
 
 		#region Checkbox
 
-		internal static UiCheckbox CreateCheckbox(IParent parent, string caption, int x, int y, int w, int h, bool defaultValue, bool checkboxIsPrefix=false)
+		internal static UiCheckbox CreateCheckbox(this IParent parent, string caption, int x, int y, int w, int h, bool defaultValue, bool checkboxIsPrefix=false)
 		{
 			UiCheckbox box;
 

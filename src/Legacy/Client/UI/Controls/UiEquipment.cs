@@ -171,7 +171,7 @@ internal class UiEquipment : Frame {
 
     internal override void Initialize() {
         if(this._Sounds) {
-            _ = CoreBusServices.Get<AudioService>()
+            CoreBusServices.Get<AudioService>()
                 .PlaySoundEffect(ELegacySound.UI_Box_Open);
         }
         EventSink.OnMobileUpdated += this.EventSink_OnMobileUpdated;
@@ -180,7 +180,7 @@ internal class UiEquipment : Frame {
 
     internal override void Dispose() {
         if(this._Sounds) {
-            _ = CoreBusServices.Get<AudioService>()
+            CoreBusServices.Get<AudioService>()
                 .PlaySoundEffect(ELegacySound.UI_Box_Close);
         }
         EventSink.OnMobileUpdated -= this.EventSink_OnMobileUpdated;

@@ -150,8 +150,8 @@ namespace BELRIRA.Legacy.Client.UI.Controls
 			const int TILE_W = 32;
 			var tile = new FrameClickable(TILE_W, isHiRes ? 32 : 28)
 			{
-				HueEdge = Assets.Colors.GreyMedium,
-				HueFill = Assets.Colors.GreyMedium,
+				HueEdge = BELRIRA.Assets.Colors.GreyMedium,
+				HueFill = BELRIRA.Assets.Colors.GreyMedium,
 				BevelAmount = 127,
 				ID = (int)Serial.MinusOne,
 			};
@@ -309,8 +309,8 @@ namespace BELRIRA.Legacy.Client.UI.Controls
 						y,
 						new FrameClickable(w, h)
 						{
-							HueEdge = Assets.Colors.GreyMedium,
-							HueFill = Assets.Colors.GreyMedium,
+							HueEdge = BELRIRA.Assets.Colors.GreyMedium,
+							HueFill = BELRIRA.Assets.Colors.GreyMedium,
 							BevelAmount = 127,
 							ID = i,
 						})
@@ -693,7 +693,7 @@ namespace BELRIRA.Legacy.Client.UI.Controls
 					this._StackOrChargesLabel = new Label(
 							32 - 4,
 							10, 
-							Assets.Html.Build(Assets.Html.Right, Assets.Html.SpanSmall(color), displayValue)) 
+							BELRIRA.Assets.Html.Build(BELRIRA.Assets.Html.Right, BELRIRA.Assets.Html.SpanSmall(color), displayValue)) 
 						{ 
 							DrawTextShadow = false 
 						};

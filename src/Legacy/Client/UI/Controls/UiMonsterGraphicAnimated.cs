@@ -105,7 +105,7 @@ internal class UiMonsterGraphicAnimated : AControl {
             BelriraTexture.PixelOpaque,
             Vector3.Zero,
             new Vector2(this._RenderWidth, this._RenderHeight),
-            color: Color.Black);
+            hue: Color.Black);
         int x = this._YFactor > 1
             ? (int)(this._RenderWidth / this._YFactor)
             : this._RenderWidth;
@@ -141,7 +141,7 @@ internal class UiMonsterGraphicAnimated : AControl {
                     new Vector4(0, 0, 1, 1),
                     Color.White,
                     Vector4.Zero,
-                    textureEnvelopesControl: false);
+                    asAlphaBlend: false);
             }
         }
         base.Draw(batch, position, totalSeconds);

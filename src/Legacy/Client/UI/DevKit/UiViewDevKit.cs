@@ -37,7 +37,7 @@ internal class UiViewDevKit : AModeView<Modes.DevKit.ModeDevKit>
         _Menu = ChildAdd(new TopMenu());
 
         // Add the primary page
-        ChildAdd(2, _Menu.Height + 2, _Subview = new Label(240, 100, Assets.Html.Build(Assets.Html.SpanDefaultFff, "Note: saved changes will not persist between server reboots. This functionality awaits a future version!")));
+        ChildAdd(2, _Menu.Height + 2, _Subview = new Label(240, 100, BELRIRA.Assets.Html.Build(BELRIRA.Assets.Html.SpanDefaultFff, "Note: saved changes will not persist between server reboots. This functionality awaits a future version!")));
     }
 
     // Methods
@@ -66,7 +66,7 @@ internal class UiViewDevKit : AModeView<Modes.DevKit.ModeDevKit>
             // Add the additional options
             _Menu.ClearMenuElements();
             _Menu.AddMenuElements(
-                new TopMenuElement("Mode", true, true, null, null)
+                new TopMenuElement("Mode", true, true, null)
                     .AddChild(new TopMenuElement("Maps", true, true,  () => { MenuModeMaps_OnClick(); }))
                     .AddChild(new TopMenuElement("Exit", true, true,  () => { MenuExit_OnClick(); }))
             );

@@ -212,7 +212,7 @@ internal class UiDungeonSkillMenu : Frame {
     internal bool IsSpells => this._IsSpells;
 
     internal override void Initialize() {
-        _ = CoreBusServices.Get<AudioService>()
+        CoreBusServices.Get<AudioService>()
             .PlaySoundEffect(ELegacySound.UI_Sheet_Open);
         base.Initialize();
     }
@@ -229,7 +229,7 @@ internal class UiDungeonSkillMenu : Frame {
         if(this.IsDisposed) {
             return;
         }
-        _ = CoreBusServices.Get<AudioService>()
+        CoreBusServices.Get<AudioService>()
             .PlaySoundEffect(ELegacySound.UI_Sheet_Close);
         this._OnClose?.Invoke(this);
         base.Dispose();

@@ -266,7 +266,7 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
 		
 		private void DrawRectFilled(IUIDisplayBatch batch, Rectangle rect, Color color)
 		{
-			batch.DrawUI(BelriraTexture.PixelOpaque, new Vector3(rect.X, rect.Y, 0), new Vector2(rect.Width, rect.Height), color: color);
+			batch.DrawUI(BelriraTexture.PixelOpaque, new Vector3(rect.X, rect.Y, 0), new Vector2(rect.Width, rect.Height), hue: color);
 		}
 
 		private void RefreshTextures()

@@ -189,17 +189,17 @@ namespace BELRIRA.Legacy.Client.UI.Views
                 .ChildAddStack(new HStack(backdrop.Width - 10, 20, 4)
                     .ChildAddStack(new Label(70, 20,
                         Html.Build(Html.SpanLargeGold, AutoLocalizeNumbers.Localize(4)), false).SetDrawTextShadow())
-                    .ChildAddStack(_TextLoginPassword = UiCtors.CreateTextEntry(null, 0, 0, 120, 16, (Settings.SavePassword == true && String.IsNullOrEmpty(Settings.SavedPassword) == false) ? Settings.SavedPassword : String.Empty, LegacyConfig.MaxCharCountPassword, hideText: true)))
+                    .ChildAddStack(_TextLoginPassword = UiCtors.CreateTextEntry(null, 0, 0, 120, 16, (Settings.SavePassword == true && String.IsNullOrEmpty(Settings.SavedPassword) == false) ? Settings.SavedPassword : String.Empty, LegacyConfig.MaxCharCountPassword, isPassword: true)))
 
                 .ChildAddStack(new HStack(backdrop.Width - 10, 14, 2)
                     .ChildAddStack(new Label(backdrop.Width, 10,
                         Html.Build(Html.SpanDefaultDdd, AutoLocalizeNumbers.Localize(19)), true).SetDrawTextShadow())
-                    .ChildAddStack(_ChkHideUsernameAndPassword = new UiCheckbox(24, 14, Settings.StreamerMode).SubscribeToMouseClickLMB(ChkHideUsernameAndPassword_OnClick)))
+                    .ChildAddStack(_ChkHideUsernameAndPassword = (UiCheckbox)new UiCheckbox(24, 14, Settings.StreamerMode).SubscribeToMouseClickLMB(ChkHideUsernameAndPassword_OnClick)))
 
                 .ChildAddStack(new HStack(backdrop.Width - 10, 14, 2)
                     .ChildAddStack(new Label(backdrop.Width, 10,
                         Html.Build(Html.SpanDefaultDdd, AutoLocalizeNumbers.Localize(214)), true).SetDrawTextShadow())
-                    .ChildAddStack(_ChkSavePassword = new UiCheckbox(24, 14, Settings.SavePassword).SubscribeToMouseClickLMB(ChkSavePassword_OnClick)))
+                    .ChildAddStack(_ChkSavePassword = (UiCheckbox)new UiCheckbox(24, 14, Settings.SavePassword).SubscribeToMouseClickLMB(ChkSavePassword_OnClick)))
 
                 .ChildAddStack(new StackSpacer(0, 0))
                     .ChildAddStack(new HStack(backdrop.Width - 10, 20, 4)
@@ -347,12 +347,12 @@ namespace BELRIRA.Legacy.Client.UI.Views
                 .ChildAddStack(new HStack(backdrop.Width - 10, 20, 4)
                     .ChildAddStack(new Label(70, 20,
                         Html.Build(Html.SpanLargeGold, AutoLocalizeNumbers.Localize(4)), false).SetDrawTextShadow())
-                    .ChildAddStack(_TxtNewAccountPassword0 = UiCtors.CreateTextEntry(null, 0, 0, 120, 16, password, LegacyConfig.MaxCharCountPassword, hideText: true)))
+                    .ChildAddStack(_TxtNewAccountPassword0 = UiCtors.CreateTextEntry(null, 0, 0, 120, 16, password, LegacyConfig.MaxCharCountPassword, isPassword: true)))
                     
                 .ChildAddStack(new HStack(backdrop.Width - 10, 20, 4)
                     .ChildAddStack(new Label(70, 20,
                         Html.Build(Html.SpanLargeGold, "Re-Enter"), false).SetDrawTextShadow())
-                    .ChildAddStack(_TxtNewAccountPassword1 = UiCtors.CreateTextEntry(null, 0, 0, 120, 16, password, LegacyConfig.MaxCharCountPassword, hideText: true)))
+                    .ChildAddStack(_TxtNewAccountPassword1 = UiCtors.CreateTextEntry(null, 0, 0, 120, 16, password, LegacyConfig.MaxCharCountPassword, isPassword: true)))
 
                 .ChildAddStack(new StackSpacer(0, 0))
                     .ChildAddStack(new HStack(backdrop.Width - 10, 20, 4)

@@ -75,7 +75,7 @@ internal class UiViewPatch : UiAScreen
 		{
 			ShowVersionString(this);
 		}
-		UiCtors.CreateLabel(this, Html.Build(Html.Center, Html.Span(Color.White, large: true), (!Platform.IsDevelopmentServerBuild) ? "MedievaLands Launcher" : "MedievaLands Launcher [Dev Server]"), 0, 12, Width, 20, shadow: false, scale: false);
+		UiCtors.CreateLabel(this, Html.Build(Html.Center, Html.SpanLarge(Color.White), (!Platform.IsDevelopmentServerBuild) ? "MedievaLands Launcher" : "MedievaLands Launcher [Dev Server]"), 0, 12, Width, 20, drawTextShadow: false, collapse: false);
 		_Status = ChildAdd(20, 30, new RenderedTextList(280, 130, 18)
 		{
 			DrawTextShadow = true
@@ -95,23 +95,23 @@ internal class UiViewPatch : UiAScreen
 		{
 			AddStatusText("A new patch is available!");
 			UiCtors.CreateButton_Standard(this, 20, y, 60, 16, "Update", Colors.WizardPurple, null, BtnUpdate_Click);
-			UiCtors.CreateLabel(this, "Download the latest patch and play MedievaLands!", 90, ChildLast.Y + 4, 200, 10, shadow: true, scale: true);
+			UiCtors.CreateLabel(this, "Download the latest patch and play MedievaLands!", 90, ChildLast.Y + 4, 200, 10, drawTextShadow: true, collapse: true);
 		}
 		else
 		{
 			AddStatusText("Your version is up to date!");
 			UiCtors.CreateButton_Standard(this, 20, y, 60, 16, "Play", Colors.WizardPurple, null, BtnPlay_Click);
-			UiCtors.CreateLabel(this, "Click here to play MedievaLands!", 90, ChildLast.Y + 5, 200, 10, shadow: true, scale: true);
+			UiCtors.CreateLabel(this, "Click here to play MedievaLands!", 90, ChildLast.Y + 5, 200, 10, drawTextShadow: true, collapse: true);
 		}
 		if (Platform.PlatformType == Platform.WINDOWS)
 		{
 			y = ChildLast.Bottom + 10;
 			UiCtors.CreateButton_Standard(this, 20, y, 60, 16, "Repair", Colors.WizardPurple, null, BtnRepair_Click);
-			UiCtors.CreateLabel(this, "If the game doesn't work, you can Repair the game files. This will delete the game files and download a new copy.", 90, ChildLast.Y + 5, 200, 10, shadow: true, scale: true);
+			UiCtors.CreateLabel(this, "If the game doesn't work, you can Repair the game files. This will delete the game files and download a new copy.", 90, ChildLast.Y + 5, 200, 10, drawTextShadow: true, collapse: true);
 		}
 		y = ChildLast.Bottom + 10;
 		UiCtors.CreateButton_Standard(this, 20, y, 60, 16, "Uninstall", Colors.WizardPurple, null, BtnUninstall_Click);
-		UiCtors.CreateLabel(this, "Click here to remove ALL files in " + Platform.PathLocal, 90, ChildLast.Y + 5, 200, 10, shadow: true, scale: true);
+		UiCtors.CreateLabel(this, "Click here to remove ALL files in " + Platform.PathLocal, 90, ChildLast.Y + 5, 200, 10, drawTextShadow: true, collapse: true);
 	}
 
 	private void BtnPlay_Click(AControl c)

@@ -168,13 +168,13 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                     frame.CreateLabel(
                         Html.Build(Html.SpanLarge111, def.Name),
                         2, 2, frame.Width - 4, 10,
-                        overrideRender: true
+                        collapse: true
                     );
 
                     frame.CreateLabel(
                         Html.Build(Html.SpanOldDefault111, def.Description),
                         2, 11, frame.Width - 4, 10,
-                        overrideRender: true
+                        collapse: true
                     );
 
                     var spanText = isUnlocked ? Html.SpanSmall4a4 : Html.SpanSmall444;
@@ -186,7 +186,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                         frame.CreateLabel(
                             Html.Build(Html.Right, spanText, date),
                             2, 26, frame.Width - 4, 10,
-                            overrideRender: false
+                            collapse: false
                         );
 
                         if (status.HasUnlockedPlayedTime)
@@ -198,7 +198,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                             frame.CreateLabel(
                                 Html.Build(Html.Right, spanText, unlockPlayedTime),
                                 2, 34, frame.Width - 4, 10,
-                                overrideRender: false
+                                collapse: false
                             );
                         }
                     }
@@ -220,7 +220,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                             frame.CreateLabel(
                                 Html.Build(Html.Left, Html.SpanSmall444, progressString),
                                 2, 26, frame.Width - 4, 10,
-                                overrideRender: true
+                                collapse: true
                             );
                         }
                         else

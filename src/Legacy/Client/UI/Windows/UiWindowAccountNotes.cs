@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
+using BELRIRA.Assets;
 using BELRIRA.Core;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.UI;
@@ -32,7 +33,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
         private List<OneAccountNote> _Notes;
         private int _FirstNoteIndex;
 
-        internal UiWindowAccountNotes(Action onClose)
+        internal UiWindowAccountNotes(Action onClose = null)
             : base(280, 175)
         {
             Layer = UILayer.OverDefault;
@@ -46,7 +47,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
 
             _BtnsOnMainPage.Add(this.CreateButton_Close(CloseButton_OnClick));
 
-            _Caption = ChildAdd(new Label(Width, 12, Html.Build(Html.Center, Html.SpanLargeDdd, "Account Notes")) { DrawTextShadow = true }, 0, 5);
+            _Caption = ChildAdd(0, 5, new Label(Width, 12, Html.Build(Html.Center, Html.SpanLargeDdd, "Account Notes")) { DrawTextShadow = true });
 
             _BtnsOnMainPage.Add(this.CreateButton_Standard(3, Height - 15, 38, 12, Html.Build(Html.SpanDefault000, "Note"), Colors.GreyMedium, onClick: BtnAddNote_OnClick));
             _BtnsOnMainPage.Add(this.CreateButton_Standard(43, Height - 15, 38, 12, Html.Build(Html.SpanDefault000, "Warn"), Colors.GreyMedium, onClick: BtnAddWarning_OnClick));
@@ -201,7 +202,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                     }
 
                     OneAccountNote n = _Notes[indexInNotes];
-                    ChildAdd(new UiWindowAccountNote(Width - 6, 47, n.NoteType, n.Value, n.Comment, n.Created, n.Modified, n.AddedBy), 3, y);
+                    ChildAdd(3, y, new UiWindowAccountNote(Width - 6, 47, n.NoteType, n.Value, n.Comment, n.Created, n.Modified, n.AddedBy));
                     y += 48;
                 }
                 _BtnPrevPage.IsVisible = _BtnPrevPage.IsEnabled = (_FirstNoteIndex != 0);

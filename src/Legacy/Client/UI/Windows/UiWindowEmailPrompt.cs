@@ -206,7 +206,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
         {
             var packets = CoreBusServices.Get<ClientPacketHandlers>();
             packets?.Send(new CmsgEmail(packets?.Encryption, email, newsletter, testing));
-            CoreBusServices.Get<ClientPacketHandlers>().SetEmailPrompts(shouldPromptMain: false);
+            CoreBusServices.Get<ClientPacketHandlers>().SetEmailPrompts(promptForEmail: false);
         }
 
         private void EmailPrompt_OnClear()
@@ -215,7 +215,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
             // Clearing sends an empty address with both opt-ins off, and the main email prompt is
             // enabled again.
             packets?.Send(new CmsgEmail(packets.Encryption, string.Empty, false, false));
-            CoreBusServices.Get<ClientPacketHandlers>().SetEmailPrompts(shouldPromptMain: true);
+            CoreBusServices.Get<ClientPacketHandlers>().SetEmailPrompts(promptForEmail: true);
         }
 
         internal delegate void CloseEmailPromptHandler(bool didSignUpForNewsletter);

@@ -56,15 +56,15 @@ namespace BELRIRA.Legacy.Client.UI.Windows
             // Entry 0 is always the title; the page list below shows entries 1 onward.
             ChildAdd<Label>(4, 4, new Label(Width - 4, 8, _Text[0], true));
 
-            ChildAdd<UiButton>(2, Height - 12, new UiButton(34, 9, "Prev", null) { HueFill = Colors.GreyMedium, HueEdge = Colors.GreyMedium, IsVisible = () => _Page > 1, IsEnabled = () => _Page > 1 })
+            ChildAdd<UiButton>(2, Height - 12, new UiButton(34, 9, "Prev", null) { HueFill = Colors.GreyMedium, HueEdge = Colors.GreyMedium, IsVisible = (System.Func<bool>)(() => _Page > 1), IsEnabled = (System.Func<bool>)(() => _Page > 1) })
                 .SubscribeToMouseClickLMB(BtnPrev_MouseClick);
 
             // Next and Dismiss share one position, and their visibility conditions never hold
             // together. With 3 entries, page 1 shows Next and page 2 shows Dismiss.
-            ChildAdd<UiButton>(Width - 36, Height - 12, new UiButton(34, 9, "Next", null) { HueFill = Colors.GreyMedium, HueEdge = Colors.GreyMedium, IsVisible = () => _Page < _Text.Length - 1, IsEnabled = () => _Page < _Text.Length - 1 })
+            ChildAdd<UiButton>(Width - 36, Height - 12, new UiButton(34, 9, "Next", null) { HueFill = Colors.GreyMedium, HueEdge = Colors.GreyMedium, IsVisible = (System.Func<bool>)(() => _Page < _Text.Length - 1), IsEnabled = (System.Func<bool>)(() => _Page < _Text.Length - 1) })
                 .SubscribeToMouseClickLMB(BtnNext_MouseClick);
 
-            ChildAdd<UiButton>(Width - 36, Height - 12, new UiButton(34, 9, "Dismiss", null) { HueFill = Colors.ThiefRed, HueEdge = Colors.ThiefRed, IsVisible = () => _Page == _Text.Length - 1, IsEnabled = () => _Page == _Text.Length - 1 })
+            ChildAdd<UiButton>(Width - 36, Height - 12, new UiButton(34, 9, "Dismiss", null) { HueFill = Colors.ThiefRed, HueEdge = Colors.ThiefRed, IsVisible = (System.Func<bool>)(() => _Page == _Text.Length - 1), IsEnabled = (System.Func<bool>)(() => _Page == _Text.Length - 1) })
                 .SubscribeToMouseClickLMB(BtnClose_MouseClick);
 
             _TextList = ChildAdd<UiListText>(2, 12, new UiListText(Width - 4, 57));

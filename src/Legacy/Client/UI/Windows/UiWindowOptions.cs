@@ -8,6 +8,7 @@ using BELRIRA.Assets;
 using BELRIRA.Core;
 using BELRIRA.Core.Diagnostics;
 using BELRIRA.Core.Display;
+using BELRIRA.Core.Extensions;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
@@ -133,13 +134,13 @@ namespace BELRIRA.Legacy.Client.UI.Windows
 
             Frame frame = parent.CreateFrameBevel(x, y, w, h, HueFill, HueFill, -1);
 
-            Label lbl = frame.ChildAdd(new Label(frame.Width - 8, 10, string.Empty) { DrawTextShadow = true }, 4, 4);
-            frame.ChildAdd(new HSlider(frame.Width - 9, 10, minValue, maxValue, value), frame.ChildLast.X, frame.ChildLast.Y + 10).ValueChangedEvent += onSliderChange;
+            Label lbl = frame.ChildAdd(4, 4, new Label(frame.Width - 8, 10, string.Empty) { DrawTextShadow = true });
+            frame.ChildAdd(frame.ChildLast.X, frame.ChildLast.Y + 10, new HSlider(frame.Width - 9, 10, minValue, maxValue, value)).ValueChangedEvent += onSliderChange;
 
             if (originalMusicCheckboxOnToggle != null)
             {
-                frame.ChildAdd(new Label(frame.Width - 8, 10, 171.AsLocString(), true) { DrawTextShadow = true }, 4, frame.ChildLast.Y + 14);
-                _ChkUseNewSoundtrack = frame.ChildAdd(new UiCheckbox(28, 13, Settings.UseNewSoundtrack, 172.AsLocString(), 173.AsLocString()), frame.ChildLast.X + frame.ChildLast.Width + 2, frame.ChildLast.Y - 2);
+                frame.ChildAdd(4, frame.ChildLast.Y + 14, new Label(frame.Width - 8, 10, 171.AsLocString(), true) { DrawTextShadow = true });
+                _ChkUseNewSoundtrack = frame.ChildAdd(frame.ChildLast.X + frame.ChildLast.Width + 2, frame.ChildLast.Y - 2, new UiCheckbox(28, 13, Settings.UseNewSoundtrack, 172.AsLocString(), 173.AsLocString()));
             }
 
             return lbl;
@@ -210,9 +211,9 @@ namespace BELRIRA.Legacy.Client.UI.Windows
         {
             ChildrenClear();
 
-            ChildAdd(new Label(Width, 12, Html.Build(Html.Center, Html.SpanLargeDdd, 165.AsLocString())) { DrawTextShadow = true}, 0, 5);
+            ChildAdd(0, 5, new Label(Width, 12, Html.Build(Html.Center, Html.SpanLargeDdd, 165.AsLocString())) { DrawTextShadow = true});
             this.CreateButton_Standard(4, 3, 32, 13, 170.AsLocString(), Colors.UiNeutralShadowOffset, onClick: BtnBack_OnClick);
-            UiListText list = ChildAdd(new UiListText(Width - 8, Height - 21, showFrame: false, hueBorder: null, underline: true), 4, 17);
+            UiListText list = ChildAdd(4, 17, new UiListText(Width - 8, Height - 21, allowLock: false, edgeHue: null, shrinkForTabs: true));
 
             string[] lines = Localized.Get(Settings.DungeonChatModal ? 9013 : 9014, true).AsArray();
             foreach (string line in lines)
@@ -230,9 +231,9 @@ namespace BELRIRA.Legacy.Client.UI.Windows
         {
             ChildrenClear();
 
-            ChildAdd(new Label(Width, 12, Html.Build(Html.Center, Html.SpanLargeDdd, 162.AsLocString())) { DrawTextShadow = true }, 0, 5);
+            ChildAdd(0, 5, new Label(Width, 12, Html.Build(Html.Center, Html.SpanLargeDdd, 162.AsLocString())) { DrawTextShadow = true });
             this.CreateButton_Standard(4, 3, 32, 13, 170.AsLocString(), Colors.UiNeutralShadowOffset, onClick: BtnBack_OnClick);
-            UiListText list = ChildAdd(new UiListText(Width - 8, Height - 21, showFrame: false, hueBorder: null, underline: true), 4, 17);
+            UiListText list = ChildAdd(4, 17, new UiListText(Width - 8, Height - 21, allowLock: false, edgeHue: null, shrinkForTabs: true));
 
             BuildPage_Manual_AddSection(list, 9010.AsLocString().AsArray(), false);
             BuildPage_Manual_AddSection(list, 9011.AsLocString().AsArray(), true);
@@ -258,13 +259,13 @@ namespace BELRIRA.Legacy.Client.UI.Windows
         {
             ChildrenClear();
 
-            ChildAdd(new Label(Width, 12, Html.Build(Html.Center, Html.SpanLargeDdd, 166.AsLocString())) { DrawTextShadow = true }, 0, 5);
+            ChildAdd(0, 5, new Label(Width, 12, Html.Build(Html.Center, Html.SpanLargeDdd, 166.AsLocString())) { DrawTextShadow = true });
             this.CreateButton_Standard(4, 3, 32, 13, 170.AsLocString(), Colors.UiNeutralShadowOffset, onClick: BtnMoveMode_OnClick);
 
-            ChildAdd(new Label(Width - 20, 10, string.Join(Html.Break, Localized.Get(9015, false).AsArray()), true) { DrawTextShadow = true }, 7, 21);
+            ChildAdd(7, 21, new Label(Width - 20, 10, string.Join(Html.Break, Localized.Get(9015, false).AsArray()), true) { DrawTextShadow = true });
 
-            ChildAdd(new Label(160, 10, Html.Build(Html.SpanDefaultEee, 167.AsLocString()), true) { DrawTextShadow = true }, 7, ChildLast.Bottom + 7);
-            _CheckMoveMode = ChildAdd(new UiCheckbox(96, 13, Settings.DungeonChatModal, 168.AsLocString(), 169.AsLocString()), ChildLast.Right + 2, ChildLast.Y - 2);
+            ChildAdd(7, ChildLast.Bottom + 7, new Label(160, 10, Html.Build(Html.SpanDefaultEee, 167.AsLocString()), true) { DrawTextShadow = true });
+            _CheckMoveMode = ChildAdd(ChildLast.Right + 2, ChildLast.Y - 2, new UiCheckbox(96, 13, Settings.DungeonChatModal, 168.AsLocString(), 169.AsLocString()));
         }
 
         private void BtnMoveMode_OnClick(AControl c)
