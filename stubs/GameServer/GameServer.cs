@@ -42,6 +42,9 @@ namespace BELRIRA.Stubs
 			_Heartbeat = new Timer(_ => SendHeartbeats());
 
 			LoginHandlers.Register(this);
+			new BoardHandlers(this);
+			new RecordHandlers(this);
+			new DevKitHandlers(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
