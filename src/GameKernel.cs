@@ -40,6 +40,7 @@ namespace BELRIRA
 
 			CoreBusServices.Register(this);
 			CoreBusServices.Register(new ClientPacketHandlers()).Initialize();
+			CoreBusServices.Register(new AudioService());
 
 			EventSink.Disconnect += EventSink_OnDisconnect;
 
@@ -67,6 +68,7 @@ namespace BELRIRA
 			CoreBusServices.Get<ClientState>(false)?.Slice();
 			CoreBusServices.Get<UiPointerController>(false)?.UpdateCursor();
 			CoreBusServices.Get<ClientPacketHandlers>(true).Slice();
+			CoreBusServices.Get<AudioService>(false)?.Update(Settings.MusicVolume);
 			base.Update(gameTime);
 		}
 

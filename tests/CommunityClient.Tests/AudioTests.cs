@@ -1,17 +1,106 @@
 /*
- * The FM synthesizer's rendering of a tune (pitch, length, waveform) and the volume rules that
- * music rests on (the glide of the heard level, the clamp of Volume).
+ * Sound effects and music from the file system (the resource folder's silent placeholders in a
+ * pack), the FM synthesizer's rendering of a tune (pitch, length, waveform) and the volume rules
+ * that music rests on (the glide of the heard level, the clamp of Volume). Sound goes to OpenAL's
+ * null device (test.runsettings).
  */
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using BELRIRA;
 using BELRIRA.Core.Audio;
 using BELRIRA.Core.Audio.FMSynthesis;
+using BELRIRA.Core.FileSystem;
+using BELRIRA.Legacy.Runtime;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace CommunityClient.Tests
 {
 	public class AudioTests
 	{
+		private const string Wave = @"Audio\Sound\UI\button yes.wav";
+		private const string Music = @"Audio\Legacy\128-Theme.mp3";
+
+		/// <summary>
+		/// Registers a file system of one uncompressed pack (the format in LPKWriter's header) that
+		/// holds the given files of the resource folder, and the bytes "RIFF junk" as junk.wav.
+		/// </summary>
+		private static void RegisterPack(params string[] names)
+		{
+			string root = AppContext.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(root, "KitCommunityRes")))
+			{
+				root = Path.GetDirectoryName(root);
+			}
+			var files = names.Select(n => (Name: n, Data: File.ReadAllBytes(Path.Combine(root, "KitCommunityRes", n)))).Append((Name: "junk.wav", Data: "RIFF junk"u8.ToArray())).ToArray();
+
+			string path = Path.Combine(Directory.CreateTempSubdirectory("audio-tests").FullName, "common.lpk");
+			using (BinaryWriter writer = new BinaryWriter(File.Create(path)))
+			{
+				writer.Write("LPK1"u8);
+				writer.Write(0u);
+				writer.Write((uint)(12 + files.Sum(f => f.Data.Length)));
+				files.ToList().ForEach(f => writer.Write(f.Data));
+				writer.Write7BitEncodedInt(files.Length);
+				uint offset = 12;
+				foreach (var file in files)
+				{
+					writer.Write(offset);
+					writer.Write((uint)file.Data.Length);
+					writer.Write((uint)file.Data.Length);
+					writer.Write(0u);
+					offset += (uint)file.Data.Length;
+				}
+				writer.Write7BitEncodedInt(files.Length);
+				for (int i = 0; i < files.Length; i++)
+				{
+					writer.Write(files[i].Name);
+					writer.Write(0u);
+					writer.Write7BitEncodedInt(i);
+				}
+			}
+			CoreBusServices.Register(LPKFileSystem.Load(new[] { path }), true);
+		}
+
+		[Fact]
+		public void AWaveInTheFileSystemPlays_AMissingOrBrokenOneParsesToNothing()
+		{
+			RegisterPack("audio/sound/ui/button yes.wav");
+
+			ASound sound = WaveSound.Parse(Wave);
+			Assert.True(sound.Play(true, AudioEffects.PitchVariation, 0.5f));
+			Assert.True(sound.IsPlaying);
+			sound.Stop();
+			Assert.False(sound.IsPlaying);
+
+			Assert.Null(WaveSound.Parse(@"Audio\Sound\UI\nothing.wav"));
+			Assert.Null(WaveSound.Parse("junk.wav"));
+		}
+
+		[Fact]
+		public void MusicEndsUnlessItRepeats_AMissingFileDoesNotPlay()
+		{
+			RegisterPack("audio/legacy/128-theme.mp3");
+			MusicInstance once = new MusicInstance(Music, false), repeating = new MusicInstance(Music, true);
+
+			Assert.True(once.Play(false, AudioEffects.None, 1f));
+			Assert.True(repeating.Play(false, AudioEffects.None, 1f));
+			for (int i = 0; i < 250 && once.IsPlaying; i++)
+			{
+				Thread.Sleep(20);
+				FrameworkDispatcher.Update();
+				once.Update();
+				repeating.Update();
+			}
+			Assert.False(once.IsPlaying);
+			Assert.True(repeating.IsPlaying);
+			repeating.Dispose();
+
+			Assert.False(new MusicInstance(@"Audio\Legacy\nothing.mp3", true).Play(false, AudioEffects.None, 1f));
+		}
+
 		private static short[] Render(FmSound sound, int count)
 		{
 			short[] samples = new short[count];
