@@ -30,8 +30,8 @@ namespace BELRIRA.Legacy.Runtime
 		private double _LastStarted = double.NegativeInfinity;
 
 		private DynamicSoundEffectInstance _Stream;
-		private readonly short[] _Samples = new short[StreamSamples];
-		private readonly byte[] _Bytes = new byte[StreamSamples * sizeof(short)];
+		private short[] _Samples;
+		private byte[] _Bytes;
 		private bool _Drained;
 
 		internal float Volume
@@ -86,6 +86,8 @@ namespace BELRIRA.Legacy.Runtime
 			if (_Stream == null)
 			{
 				_Stream = new DynamicSoundEffectInstance(sampleRate, channels);
+				_Samples = new short[StreamSamples];
+				_Bytes = new byte[StreamSamples * sizeof(short)];
 			}
 			else
 			{
