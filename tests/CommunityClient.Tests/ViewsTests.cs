@@ -3,7 +3,10 @@
  * second, looping or gone once played) and the dungeon view's reading of the map around the party
  * (walls relative to the facing, map diffs in view changing what is seen).
  */
+using BELRIRA;
 using BELRIRA.Assets.Maps;
+using BELRIRA.Core.Input;
+using BELRIRA.Core.UI;
 using BELRIRA.Legacy.Assets.Maps;
 using BELRIRA.Legacy.Assets.OriginalGame;
 using BELRIRA.Legacy.Client.UI.Controls;
@@ -15,6 +18,11 @@ namespace CommunityClient.Tests
 {
 	public class ViewsTests
 	{
+		public ViewsTests()
+		{
+			CoreBusServices.Register(new UserInterface(new InputManager()), true);
+		}
+
 		[Fact]
 		public void TextureSequenceStepsEveryGameFramesPerFrameFromStartAndLoops()
 		{

@@ -4,8 +4,8 @@
  * Start the entry shown first. Each frame stays gameFramesPerFrame game frames, 60 to a second as
  * the legacy game counted them. A repeating sequence loops over the whole of Anim; one that does
  * not plays on to the last entry and then disposes of itself, so a particle left on the user
- * interface goes once played. The control takes the size of the first frame it shows; a frame whose
- * image is missing draws nothing.
+ * interface goes once played. The images are loaded when first drawn, and the control takes the
+ * size of the first frame it shows; a frame whose image is missing draws nothing.
  */
 using System;
 using Microsoft.Xna.Framework;
@@ -39,19 +39,6 @@ namespace BELRIRA.Legacy.Client.UI.Controls
 			FrameIndex = _Data.Anim.Length == 0 ? 0 : _Data.Start % _Data.Anim.Length;
 		}
 
-		internal override void Initialize()
-		{
-			_Textures = new IBelriraTexture[_Data.Anim.Length];
-			for (int i = 0; i < _Textures.Length; i++)
-				_Textures[i] = BelriraTexture.FromFile(GameSafe.TexturePath($"{_Data.PathPrefix}-{_Data.Anim[i]:D2}.png"));
-
-			IBelriraTexture first = _Textures.Length > 0 ? _Textures[FrameIndex] : null;
-			if (first != null)
-				Size = new Point(first.LocalWidth, first.LocalHeight);
-
-			base.Initialize();
-		}
-
 		internal override void Update(double totalSeconds, double frameSeconds)
 		{
 			base.Update(totalSeconds, frameSeconds);
@@ -75,11 +62,28 @@ namespace BELRIRA.Legacy.Client.UI.Controls
 		{
 			if (!IsInitialized) return;
 
+			if (_Textures == null)
+				LoadTextures();
+
 			IBelriraTexture texture = _Textures.Length > 0 ? _Textures[FrameIndex] : null;
 			if (texture != null)
 				batch.DrawUI(texture, new Vector3(position.X, position.Y, 0), new Vector2(texture.LocalWidth, texture.LocalHeight));
 
 			base.Draw(batch, position, totalSeconds);
+		}
+
+		/// <summary>
+		/// The frames' images, on the first draw; the control takes the size of the first shown.
+		/// </summary>
+		private void LoadTextures()
+		{
+			_Textures = new IBelriraTexture[_Data.Anim.Length];
+			for (int i = 0; i < _Textures.Length; i++)
+				_Textures[i] = BelriraTexture.FromFile(GameSafe.TexturePath($"{_Data.PathPrefix}-{_Data.Anim[i]:D2}.png"));
+
+			IBelriraTexture first = _Textures.Length > 0 ? _Textures[FrameIndex] : null;
+			if (first != null)
+				Size = new Point(first.LocalWidth, first.LocalHeight);
 		}
 	}
 }
