@@ -19,9 +19,9 @@ namespace BELRIRA.Legacy.Systems
             GameID = p.GameID;
         }
 
-        private static void EventSink_WorldEnter(Entities.Serial serial, int gameID, int accountTimeSeconds, DateTime loginTimeUtc, float characterTimeSeconds)
+        private static void EventSink_WorldEnter(Serial serial, int gameID, int accountTimeSeconds, DateTime loginTimeUtc, float characterTimeSeconds)
         {
-             GameID = GameID;
+             GameID = gameID;
         }
 
         internal static int GameID { get; private set; }

@@ -159,13 +159,13 @@ namespace BELRIRA.Legacy.Client.UI.Views
             {
                 if (keyboard.HandleKeyboardEvent(KeyboardEvent.Press, Keys.Enter))
                 {
-                    GetChatEntry()
+                    GetChatEntry(true)
                         .RestoreState(new ChatEntryState(_ControlChatHistory.SelectedTab.Definition.DefaultMessageType,
                             ""));
                 }
                 if (keyboard.HandleKeyboardEvent(KeyboardEvent.Press, Keys.OemQuestion))
                 {
-                    GetChatEntry().RestoreState(new ChatEntryState(_ControlChatHistory.SelectedTab.Definition.DefaultMessageType,
+                    GetChatEntry(true).RestoreState(new ChatEntryState(_ControlChatHistory.SelectedTab.Definition.DefaultMessageType,
                         "/"));
                 }
             }
@@ -391,7 +391,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
                 Combat_SetActionPrompt("Use Weapon On...");
                 AddMessageTyped(EMessageType.Flavor, "Select enemy or [Esc] to cancel...");
                 return null;
-            }, doShowButtonsAfter: false, doCloseChatLog: true, doCloseConsole: false);
+            });
         }
 
         private void Combat_BtnSpell_OnClick(AControl c)
@@ -400,7 +400,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
             {
                 Combat_SetActionPrompt("Choose Your Spell!");
                 return UserInterface.ChildAdd(32, 10, new UiDungeonSkillMenu(Combat_SkillMenu_OnClose, true, true, IsHiRes));
-            }, doShowButtonsAfter: false);
+            });
         }
 
         private void Combat_BtnSkill_OnClick(AControl c)
@@ -409,7 +409,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
             {
                 Combat_SetActionPrompt("Choose Your Skill!");
                 return UserInterface.ChildAdd(32, 10, new UiDungeonSkillMenu(Combat_SkillMenu_OnClose, false, true, IsHiRes));
-            }, doShowButtonsAfter: false);
+            });
         }
 
         private void Combat_BtnInventory_OnClick(AControl c)
@@ -428,7 +428,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
                         20,
                         IsHiRes,
                         "Common/Textures/DungeonUI/win-172-154.png"));
-            }, doShowButtonsAfter: false);
+            });
         }
 
         private void Combat_BtnFlee_OnClick(AControl c)
