@@ -65,7 +65,7 @@ namespace BELRIRA.Legacy.Assets
 		{
 			if (_AnimationSequences == null)
 			{
-				CsvReaderEx csv = CsvReaderEx.Open(FilePathAnimSeq, GetFileSystem().GetFileBytes(FilePathAnimSeq), lineToStartReading: 0, lineToHeaderData: 1, seperator: ',');
+				CsvReaderEx csv = CsvReaderEx.Open(FilePathAnimSeq, GetFileSystem().GetFileBytes(FilePathAnimSeq), fieldsRow: 0, firstDataRow: 1, separator: ',');
 
 				QuarizaAnimationData[] seq = new QuarizaAnimationData[csv.LineCount];
 				for (int i = 0; i < csv.LineCount; i++)
@@ -97,7 +97,7 @@ namespace BELRIRA.Legacy.Assets
 		{
 			if (_ItemInfo == null)
 			{
-				CsvReaderEx csv = CsvReaderEx.Open(FilePathItemData, GetFileSystem().GetFileBytes(FilePathItemData), lineToStartReading: 0, lineToHeaderData: 1, seperator: ',');
+				CsvReaderEx csv = CsvReaderEx.Open(FilePathItemData, GetFileSystem().GetFileBytes(FilePathItemData), fieldsRow: 0, firstDataRow: 1, separator: ',');
 
 				QuarizaItemInfo[] seq = new QuarizaItemInfo[csv.LineCount];
 				for (int i = 0; i < csv.LineCount; i++)
@@ -150,7 +150,7 @@ namespace BELRIRA.Legacy.Assets
 
 			if (this._MonsterLevels == null)
 			{
-				CsvReaderEx csv = CsvReaderEx.Open(FilePathMonsterLevelData, GetFileSystem().GetFileBytes(FilePathMonsterLevelData), lineToStartReading: 0, lineToHeaderData: 1);
+				CsvReaderEx csv = CsvReaderEx.Open(FilePathMonsterLevelData, GetFileSystem().GetFileBytes(FilePathMonsterLevelData), fieldsRow: 0, firstDataRow: 1);
 
 				QuarizaMonsterLevel[] seq = new QuarizaMonsterLevel[csv.LineCount];
 				for (int i = 0; i < csv.LineCount; i++)
@@ -172,7 +172,7 @@ namespace BELRIRA.Legacy.Assets
 		{
 			if (_ProgInitial == null)
 			{
-				CsvReaderEx csv = CsvReaderEx.Open(FilePathProgressionInitialData, GetFileSystem().GetFileBytes(FilePathProgressionInitialData), lineToStartReading: 0, lineToHeaderData: 1);
+				CsvReaderEx csv = CsvReaderEx.Open(FilePathProgressionInitialData, GetFileSystem().GetFileBytes(FilePathProgressionInitialData), fieldsRow: 0, firstDataRow: 1);
 
 				QuarizaProgInitial[] seq = new QuarizaProgInitial[csv.LineCount];
 				for (int i = 0; i < csv.LineCount; i++)
@@ -193,7 +193,7 @@ namespace BELRIRA.Legacy.Assets
 		{
 			if (_ProgLevel == null)
 			{
-				CsvReaderEx csv = CsvReaderEx.Open(FilePathProgressionByLevelData, GetFileSystem().GetFileBytes(FilePathProgressionByLevelData), lineToStartReading: 0, lineToHeaderData: 1);
+				CsvReaderEx csv = CsvReaderEx.Open(FilePathProgressionByLevelData, GetFileSystem().GetFileBytes(FilePathProgressionByLevelData), fieldsRow: 0, firstDataRow: 1);
 
 				QuarizaProgLevel[] list = new QuarizaProgLevel[csv.LineCount];
 				for (int i = 0; i < csv.LineCount; i++)
@@ -268,7 +268,7 @@ namespace BELRIRA.Legacy.Assets
 		{
 			if (_TreasureTables == null)
 			{
-				CsvReaderEx csv = CsvReaderEx.Open(FilePathTreasureTable, GetFileSystem().GetFileBytes(FilePathTreasureTable), 0, lineToHeaderData: 0);
+				CsvReaderEx csv = CsvReaderEx.Open(FilePathTreasureTable, GetFileSystem().GetFileBytes(FilePathTreasureTable), 0, firstDataRow: 0);
 
 				QuarizaTreasureTable[] seq = new QuarizaTreasureTable[csv.LineCount];
 				for (int i = 0; i < csv.LineCount; i++)
@@ -291,7 +291,7 @@ namespace BELRIRA.Legacy.Assets
 		{
 			if (_RogueAppearances == null)
 			{
-				CsvReaderEx csv = CsvReaderEx.Open(FilePathRogueAppearances, GetFileSystem().GetFileBytes(FilePathRogueAppearances), lineToStartReading: 0, lineToHeaderData: 1);
+				CsvReaderEx csv = CsvReaderEx.Open(FilePathRogueAppearances, GetFileSystem().GetFileBytes(FilePathRogueAppearances), fieldsRow: 0, firstDataRow: 1);
 
 				QuarizaRogueAppearance[] seq = new QuarizaRogueAppearance[csv.LineCount];
 				for (int i = 0; i < csv.LineCount; i++)

@@ -21,7 +21,7 @@ namespace BELRIRA.Legacy.Assets.OriginalGame
 
 		internal static QuarizaMonsterName[] Load(LPKFileSystem filesystem, string path)
 		{
-			Core.IO.CsvReaderEx csv = Core.IO.CsvReaderEx.Open(path, filesystem.GetFileBytes(path), lineFormatHasHeaderRow: 0, dataStartRow: 1);
+			Core.IO.CsvReaderEx csv = Core.IO.CsvReaderEx.Open(path, filesystem.GetFileBytes(path), fieldsRow: 0, firstDataRow: 1);
 			QuarizaMonsterName[] rval = new QuarizaMonsterName[csv.LineCount];
 			for (int i = 0; i < csv.LineCount; ++i)
 			{

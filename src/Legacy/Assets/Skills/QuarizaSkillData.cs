@@ -14,7 +14,7 @@ namespace BELRIRA.Legacy.Assets.Skills
 
 		internal static QuarizaSkillData[] Load(LPKFileSystem fileSystem, string path)
 		{
-			CsvReaderEx csv = CsvReaderEx.Open(path, fileSystem.GetFileBytes(path), lineFormatHasHeaderRow: 0, dataStartRow: 1);
+			CsvReaderEx csv = CsvReaderEx.Open(path, fileSystem.GetFileBytes(path), fieldsRow: 0, firstDataRow: 1);
 			QuarizaSkillData[] rval = new QuarizaSkillData[SkillCount];
 			for (int i = 0; i < SkillCount; ++i)
 				rval[i] = new QuarizaSkillData(csv, i);

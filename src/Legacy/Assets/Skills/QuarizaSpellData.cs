@@ -14,7 +14,7 @@ namespace BELRIRA.Legacy.Assets.Skills
 
 		internal static QuarizaSpellData[] Load(LPKFileSystem fileSystem, string path)
 		{
-			CsvReaderEx csv = CsvReaderEx.Open(path, fileSystem.GetFileBytes(path), lineFormatHasHeaderRow: 0, dataStartRow: 1);
+			CsvReaderEx csv = CsvReaderEx.Open(path, fileSystem.GetFileBytes(path), fieldsRow: 0, firstDataRow: 1);
 			QuarizaSpellData[] rval = new QuarizaSpellData[SpellCount];
 			for (int i = 0; i < SpellCount; ++i)
 				rval[i] = new QuarizaSpellData(csv, i);

@@ -56,7 +56,7 @@ namespace BELRIRA.Legacy.Client.Modes.Tavern
 			}
 		}
 
-		internal void RequestCensus(Boolean showInactiveGuilds)
+		internal void RequestCensus(Boolean showInactiveGuilds = false)
 		{
 			_View.GuildCensusScreen_ShowPending();
 			CoreBusServices.Get<ClientPacketHandlers>().Send(CmsgTavernGuildMessage.CensusRequest(showInactiveGuilds));

@@ -262,7 +262,7 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
                 }
             }
 
-            ChildAdd( 5, 4, new UiDungeonMapControl( _Dungeon ) );
+            ChildAdd( 5, 4, new UiDungeonMapControl( _Dungeon, _IsHiRes ) );
 			_LblMapName = ChildAdd( 0, 5, new Label( Width, 12, Html.Build( Html.Center, GameSafe.MapName( _Dungeon.CurrentMapIndex ) ) ) { Layer = UILayer.OverDefault } );
 
 
