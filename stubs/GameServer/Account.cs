@@ -1,8 +1,10 @@
 /*
  * An account the stand-in server keeps in memory from its creation (the login's create-account flag)
- * until the server ends: the credentials it was created with, what it enables, and the session logged
- * in to it, if any.
+ * until the server ends: the credentials it was created with, what it enables, the session logged
+ * in to it, if any, and its characters in every game's gallery.
  */
+using System;
+using System.Collections.Generic;
 using BELRIRA.Legacy;
 using BELRIRA.Legacy.Assets.Constants;
 
@@ -24,6 +26,8 @@ namespace BELRIRA.Stubs
 		internal bool OptInNewsletter;
 		internal bool OptInTesting;
 		internal Session Session;
+		internal readonly DateTime Created = DateTime.UtcNow;
+		internal readonly List<Character> Characters = new List<Character>();
 
 		internal Account(string name, string password)
 		{

@@ -27,6 +27,10 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal readonly Func<long> AcceptedBuildID;
 		internal readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
+		/// <summary>
+		/// The last mobile serial given to a character.
+		/// </summary>
+		internal int LastSerial;
 
 		private readonly Dictionary<int, PacketHandler> _Handlers = new Dictionary<int, PacketHandler>();
 		private readonly List<Session> _Sessions = new List<Session>();
@@ -42,6 +46,7 @@ namespace BELRIRA.Stubs
 			_Heartbeat = new Timer(_ => SendHeartbeats());
 
 			LoginHandlers.Register(this);
+			GalleryHandlers.Register(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;

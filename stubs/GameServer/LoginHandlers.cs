@@ -1,9 +1,10 @@
 /*
  * The stand-in server's answers to the login handshake and the session messages: the version check
  * against the one build id it accepts, the key exchange, login and account creation from the accounts
- * it keeps, the email the client may send, the choice of game among those the account enables, the
- * heartbeat's round trip (answered with the ping), and the client's goodbye. Each reads the packet
- * in the layout of the client's Cmsg class of the same name and answers in that of the Smsg class.
+ * it keeps, the email the client may send, the choice of game among those the account enables (made
+ * for it at login when it has one), the heartbeat's round trip (answered with the ping), and the
+ * client's goodbye. Each reads the packet in the layout of the client's Cmsg class of the same name
+ * and answers in that of the Smsg class.
  */
 using System;
 using BELRIRA.Core.Network.IO;
@@ -119,6 +120,12 @@ namespace BELRIRA.Stubs
 			features._Stream.Write7BitInt(account.Features.BlockedValue);
 			session.Send(features);
 
+			// The choice of game when the account has several; the one it has, chosen for it, when not.
+			if (account.Features.EnabledGamesCount == 1)
+			{
+				Select(session, account.Features.GetFirstGameEnabledGameID);
+				return;
+			}
 			SendPacket selectGame = new SendPacket(OpCodes.SMSG_SELECT_GAME_ALLOWED);
 			selectGame._Stream.Write(account.Email == null);
 			selectGame._Stream.Write(!account.OptInNewsletter);
@@ -165,6 +172,11 @@ namespace BELRIRA.Stubs
 				return;
 			}
 
+			Select(session, gameID);
+		}
+
+		private static void Select(Session session, int gameID)
+		{
 			session.GameID = gameID;
 			session.State = SessionState.GameSelected;
 			SendPacket ack = new SendPacket(OpCodes.SMSG_SELECT_GAME_ACK);

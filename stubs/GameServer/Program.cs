@@ -9,7 +9,8 @@
  *
  * It listens on 127.0.0.1 only, port 46244 unless given. It accepts the one client build id it is
  * given (by default the one in the client's build output, src/bin/Debug/net10.0/build-id.txt, read at
- * each check so that a rebuilt client is accepted) and refuses every other. Lines typed while it runs: "kick NAME" kicks that account's connection.
+ * each check so that a rebuilt client is accepted) and refuses every other. Lines typed while it runs: "kick NAME" kicks that account's connection;
+ * "access NAME LEVEL" gives the account that access level (EAccessLevel, 100 a developer) from its next login.
  * Ctrl+C (or SIGTERM) kicks everyone as the server shutting down and ends it.
  */
 using System;
@@ -61,6 +62,18 @@ namespace BELRIRA.Stubs
 				if (words.Length == 2 && words[0] == "kick")
 				{
 					Console.WriteLine(server.Kick(words[1]) ? $"Kicked {words[1]}." : $"{words[1]} is not connected.");
+				}
+				else if (words.Length == 3 && words[0] == "access" && int.TryParse(words[2], out int level))
+				{
+					lock (server.Sync)
+					{
+						bool known = server.Accounts.TryGetValue(words[1], out Account account);
+						if (known)
+						{
+							account.AccessLevel = (BELRIRA.Legacy.Assets.Constants.EAccessLevel)level;
+						}
+						Console.WriteLine(known ? $"{words[1]}: access level {level}." : $"No account {words[1]}.");
+					}
 				}
 			}
 		}

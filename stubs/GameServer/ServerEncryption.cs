@@ -1,7 +1,7 @@
 /*
  * The server's half of the client's EncryptionInstance: a fresh AES-256 key per session, sealed to
  * the public key the client sent with RSA-OAEP (SHA-256), then the client's encrypted strings opened
- * with it. The string layout is EncryptionInstance's: the UTF-8 length as a 7-bit int, a 12-byte
+ * with it and the server's sealed for it. The string layout is EncryptionInstance's: the UTF-8 length as a 7-bit int, a 12-byte
  * nonce, the 16-byte tag, the ciphertext.
  */
 using System.Security.Cryptography;
@@ -29,6 +29,18 @@ namespace BELRIRA.Stubs
 			using AesGcm aes = new AesGcm(_Key, tag.Length);
 			aes.Decrypt(nonce, sealedText, tag, text);
 			return Encoding.UTF8.GetString(text);
+		}
+
+		internal void Seal(IWriter writer, string value)
+		{
+			byte[] text = Encoding.UTF8.GetBytes(value ?? string.Empty);
+			byte[] nonce = RandomNumberGenerator.GetBytes(12), tag = new byte[16], sealedText = new byte[text.Length];
+			using AesGcm aes = new AesGcm(_Key, tag.Length);
+			aes.Encrypt(nonce, text, sealedText, tag);
+			writer.Write7BitInt(text.Length);
+			writer.Write(nonce);
+			writer.Write(tag);
+			writer.Write(sealedText);
 		}
 	}
 }

@@ -2,8 +2,8 @@
  * One client connection to the stand-in server: reads its frames (the client's framing: the body's
  * length as an int32, the code as a uint16, the body, all little-endian) on a thread of its own and
  * hands each to the server's handler table, sends frames back built with the client's SendPacket, and
- * holds what the handshake has settled: the state reached, the session's key, the account logged in
- * and the game chosen.
+ * holds what the handshake has settled: the state reached, the session's key, the account logged in,
+ * the game chosen and the character playing.
  */
 using System;
 using System.Buffers.Binary;
@@ -28,6 +28,7 @@ namespace BELRIRA.Stubs
 		internal ServerEncryption Encryption;
 		internal Account Account;
 		internal int GameID;
+		internal Character Character;
 
 		private readonly int _ID = Interlocked.Increment(ref _Count);
 		private readonly TcpClient _Client;

@@ -19,7 +19,7 @@ namespace BELRIRA.Legacy.Systems
             GameID = p.GameID;
         }
 
-        private static void EventSink_WorldEnter(Entities.Serial serial, int gameID, int accountTimeSeconds, DateTime loginTimeUtc, float characterTimeSeconds)
+        private static void EventSink_WorldEnter(Serial serial, int gameID, int accountTimeSeconds, DateTime loginTimeUtc, float characterTimeSeconds)
         {
              GameID = GameID;
         }

@@ -1,0 +1,226 @@
+/*
+ * The stand-in server's answers in the character gallery of the game the session chose: the gallery
+ * list (the account's characters of that game by slot), the creation of a character from what the
+ * client sent (refused when the slot is taken or out of range, or the name is another character's),
+ * its deletion (refused when the account holds no such character; done, the list anew), the choice
+ * of one to play (the world enter), and the account's data for the account page. The stand-in counts
+ * an account's and a character's time played from their creation. Each reads the packet in the
+ * layout of the client's Cmsg class of the same name and answers in that of the Smsg class.
+ */
+using System;
+using System.Linq;
+using BELRIRA.Core.Network.IO;
+using BELRIRA.Core.Network.Packets;
+using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Packets;
+
+namespace BELRIRA.Stubs
+{
+	internal static class GalleryHandlers
+	{
+		/// <summary>
+		/// The slots of an account's gallery in each game.
+		/// </summary>
+		internal const int SlotCount = 6;
+
+		internal static void Register(GameServer server)
+		{
+			server.Register(OpCodes.CMSG_GALLERY_LIST, List);
+			server.Register(OpCodes.CMSG_GALLERY_CREATE_CHARACTER, Create);
+			server.Register(OpCodes.CMSG_GALLERY_DELETE_CHARCTER, Delete);
+			server.Register(OpCodes.CMSG_GALLERY_CHOOSE_CHAR, Choose);
+			server.Register(OpCodes.CMSG_ACCOUNT_DATA_REQUEST, AccountData);
+			server.Register(OpCodes.CMSG_SPEEDRUNDATA_REQUEST, SpeedRunData);
+		}
+
+		private static Character InSlot(Session session, int slot) =>
+			session.Account.Characters.FirstOrDefault(c => c.GameID == session.GameID && c.Slot == slot);
+
+		private static Character Owned(Session session, int serial) =>
+			session.Account.Characters.FirstOrDefault(c => c.GameID == session.GameID && c.Serial == serial);
+
+		private static void List(Session session, PacketReader reader)
+		{
+			if (session.Require(SessionState.GameSelected))
+			{
+				SendList(session);
+			}
+		}
+
+		/// <summary>
+		/// The game, the slots with no name kept for any, then each slot's character (its serial, game
+		/// and portrait) or -1 for an empty one.
+		/// </summary>
+		private static void SendList(Session session)
+		{
+			SendPacket list = new SendPacket(OpCodes.SMSG_GALLERY_LIST_ACK);
+			list._Stream.Write7BitInt(session.GameID);
+			list._Stream.Write7BitInt(SlotCount);
+			for (int i = 0; i < SlotCount; i++)
+			{
+				list._Stream.WriteAsciiPrefix(string.Empty);
+			}
+			list._Stream.Write7BitInt(SlotCount);
+			for (int i = 0; i < SlotCount; i++)
+			{
+				Character character = InSlot(session, i);
+				list._Stream.Write(character?.Serial ?? -1);
+				if (character != null)
+				{
+					list._Stream.Write((ushort)character.GameID);
+					list._Stream.Write((ushort)Character.Portrait);
+					character.WritePortrait(list._Stream);
+				}
+			}
+			session.Send(list);
+		}
+
+		private static void Create(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.GameSelected))
+			{
+				return;
+			}
+
+			int slot = reader.ReadUShort();
+			string name = reader.ReadAsciiPrefix();
+			string epithet = reader.ReadAsciiPrefix();
+			byte race = reader.ReadByte(), charClass = reader.ReadByte(), alignment = reader.ReadByte();
+			byte[] attributePoints = reader.ReadBytes(4);
+			ushort[] appearance = new ushort[7];
+			for (int i = 0; i < appearance.Length; i++)
+			{
+				appearance[i] = (ushort)reader.Read7BitInt();
+			}
+
+			GameServer server = session.Server;
+			CreateCharResponse response;
+			if (slot >= SlotCount)
+			{
+				response = CreateCharResponse.BadData;
+			}
+			else if (InSlot(session, slot) != null)
+			{
+				response = CreateCharResponse.SlotOccuped;
+			}
+			else if (server.Accounts.Values.SelectMany(a => a.Characters).Any(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
+			{
+				response = CreateCharResponse.NameUniqueRequirement;
+			}
+			else
+			{
+				Character character = new Character(++server.LastSerial, session.GameID, slot)
+				{
+					Name = name, Epithet = epithet, Race = race, Class = charClass, Alignment = alignment
+				};
+				attributePoints.CopyTo(character.AttributePoints, 0);
+				appearance.CopyTo(character.Appearance, 0);
+				ReadPoints(reader, character.Spells);
+				ReadPoints(reader, character.Skills);
+				session.Account.Characters.Add(character);
+				response = CreateCharResponse.Success;
+			}
+			Console.WriteLine($"{session}: create {name} in slot {slot}: {response}.");
+
+			SendPacket ack = new SendPacket(OpCodes.SMSG_GALLERY_CREATE_CHARACTER_ACK);
+			ack._Stream.Write((ushort)response);
+			session.Send(ack);
+		}
+
+		/// <summary>
+		/// The points put in each spell or skill: a count, then the index and points of each.
+		/// </summary>
+		private static void ReadPoints(PacketReader reader, System.Collections.Generic.Dictionary<byte, byte> points)
+		{
+			for (int count = reader.ReadUShort(); count > 0; count--)
+			{
+				points[reader.ReadByte()] = reader.ReadByte();
+			}
+		}
+
+		private static void Delete(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.GameSelected))
+			{
+				return;
+			}
+
+			Character character = Owned(session, reader.ReadInt());
+			Console.WriteLine($"{session}: delete {character?.Name ?? "nobody"}.");
+			if (character == null)
+			{
+				SendPacket ack = new SendPacket(OpCodes.SMSG_GALLERY_DELETE_CHARACTER_ACK);
+				ack._Stream.Write((ushort)DeleteCharFailReason.DoesNotExist);
+				session.Send(ack);
+				return;
+			}
+
+			session.Account.Characters.Remove(character);
+			SendList(session);
+		}
+
+		private static void Choose(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.GameSelected))
+			{
+				return;
+			}
+
+			Character character = Owned(session, reader.ReadInt());
+			Console.WriteLine($"{session}: plays {character?.Name ?? "nobody"}.");
+			if (character == null)
+			{
+				// Nothing to play: the gallery as it stands.
+				SendList(session);
+				return;
+			}
+
+			session.Character = character;
+			DateTime now = DateTime.UtcNow;
+			SendPacket ack = new SendPacket(OpCodes.SMSG_GALLERY_CHOOSE_CHAR_ACK);
+			ack._Stream.Write(character.Serial);
+			ack._Stream.Write((ushort)character.GameID);
+			ack._Stream.Write((int)(now - session.Account.Created).TotalSeconds);
+			ack._Stream.Write(now.ToBinary());
+			ack._Stream.Write((float)(now - character.Created).TotalSeconds);
+			session.Send(ack);
+		}
+
+		private static void AccountData(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.LoggedIn))
+			{
+				return;
+			}
+
+			Account account = session.Account;
+			TimeSpan played = DateTime.UtcNow - account.Created;
+			SendPacket data = new SendPacket(OpCodes.SMSG_ACCOUNT_DATA_RESPONSE);
+			session.Encryption.Seal(data._Stream, account.Name);
+			session.Encryption.Seal(data._Stream, account.Email);
+			data._Stream.Write(account.OptInNewsletter);
+			data._Stream.Write(account.OptInTesting);
+			data._Stream.Write7BitInt(played.Days);
+			data._Stream.Write7BitInt(played.Hours);
+			data._Stream.Write7BitInt(played.Minutes);
+			data._Stream.WriteAsciiPrefix(string.Empty);
+			session.Send(data);
+		}
+
+		/// <summary>
+		/// The stand-in keeps no speed runs: the character is eligible for none.
+		/// </summary>
+		private static void SpeedRunData(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.GameSelected))
+			{
+				return;
+			}
+
+			SendPacket data = new SendPacket(OpCodes.SMSG_SPEEDRUNDATA_RESPONSE);
+			data._Stream.Write(false);
+			data._Stream.Write(false);
+			session.Send(data);
+		}
+	}
+}
