@@ -1,8 +1,10 @@
 /*
  * A character the stand-in server keeps in an account's gallery: what its creation sent (slot, name,
  * epithet, race, class, alignment, the attribute points put in, the appearance, the spell and skill
- * points), a serial of its own, and the level it starts at. It writes itself in the layout the
- * client's YsPlayer reads for its portrait.
+ * points), a serial of its own, and what it starts with at level 1 from its game's progression
+ * tables (Progression): the attributes of its race and class, the points of the level less those put
+ * in. The keep changes it (Apply). It writes itself in the layouts the client's YsPlayer reads: the
+ * portrait for the gallery, the player's own sections for the world.
  */
 using System;
 using System.Collections.Generic;
@@ -14,25 +16,79 @@ namespace BELRIRA.Stubs
 	internal sealed class Character
 	{
 		internal const ECharacterSerialization Portrait = ECharacterSerialization.Portrait;
+		internal const ECharacterSerialization ToPlayer = ECharacterSerialization.Portrait | ECharacterSerialization.StatePublic
+			| ECharacterSerialization.StatePrivate | ECharacterSerialization.Skills | ECharacterSerialization.GameStatePublic;
 
 		internal readonly int Serial;
 		internal readonly int GameID;
 		internal readonly int Slot;
+		internal readonly DateTime Created = DateTime.UtcNow;
 		internal string Name;
 		internal string Epithet;
 		internal byte Race, Class, Alignment;
 		internal byte Level = 1;
-		internal readonly DateTime Created = DateTime.UtcNow;
-		internal readonly byte[] AttributePoints = new byte[4];
 		internal readonly ushort[] Appearance = new ushort[7];
-		internal readonly Dictionary<byte, byte> Spells = new Dictionary<byte, byte>();
-		internal readonly Dictionary<byte, byte> Skills = new Dictionary<byte, byte>();
+		/// <summary>
+		/// Strength, defense, agility, initiative, and their maxima.
+		/// </summary>
+		internal readonly int[] Attributes = new int[4], AttributesMax = new int[4];
+		internal int Dexterity, Health, Mana, Gold, Experience, ExpAtNextLevel;
+		internal int AttributePoints, SpellPoints, SkillPoints;
+		internal readonly byte[] Skills = new byte[24], Spells = new byte[24];
+		internal int BankSlots = 10;
 
-		internal Character(int serial, int gameID, int slot)
+		internal Character(int serial, int gameID, int slot, byte race, byte charClass)
 		{
 			Serial = serial;
 			GameID = gameID;
 			Slot = slot;
+			Race = race;
+			Class = charClass;
+			Dictionary<string, int> initial = Progression.Initial(gameID, race, charClass), level = Progression.Level(gameID, charClass, Level);
+			string[] names = { "Str", "Def", "Agi", "Ini" };
+			for (int i = 0; i < names.Length; i++)
+			{
+				Attributes[i] = initial.GetValueOrDefault(names[i]);
+				AttributesMax[i] = initial.GetValueOrDefault(names[i] + "Mod");
+			}
+			Dexterity = initial.GetValueOrDefault("Dex");
+			Health = initial.GetValueOrDefault("HP");
+			Mana = initial.GetValueOrDefault("MP");
+			ExpAtNextLevel = level.GetValueOrDefault("Exp");
+			AttributePoints = level.GetValueOrDefault("AbiPts");
+			SpellPoints = level.GetValueOrDefault("SpPts");
+			SkillPoints = level.GetValueOrDefault("SkPts");
+		}
+
+		/// <summary>
+		/// Puts in the attribute, spell and skill points the client sent (creation or keep), as far as
+		/// the points left go.
+		/// </summary>
+		internal void Apply(byte[] attributePoints, Dictionary<byte, byte> spells, Dictionary<byte, byte> skills)
+		{
+			for (int i = 0; i < Attributes.Length; i++)
+			{
+				int points = Math.Min(attributePoints[i], AttributePoints);
+				Attributes[i] += points;
+				AttributePoints -= points;
+			}
+			SpellPoints -= Put(spells, Spells, SpellPoints);
+			SkillPoints -= Put(skills, Skills, SkillPoints);
+		}
+
+		private static int Put(Dictionary<byte, byte> points, byte[] levels, int left)
+		{
+			int spent = 0;
+			foreach (KeyValuePair<byte, byte> d in points)
+			{
+				int put = Math.Min(d.Value, left - spent);
+				if (d.Key < levels.Length && put > 0)
+				{
+					levels[d.Key] += (byte)put;
+					spent += put;
+				}
+			}
+			return spent;
 		}
 
 		/// <summary>
@@ -52,6 +108,52 @@ namespace BELRIRA.Stubs
 			{
 				writer.Write7BitInt(part);
 			}
+		}
+
+		/// <summary>
+		/// The ToPlayer sections in GenericPlayer's then YsPlayer's order: the portrait's first part,
+		/// health and mana, where it is, then the rest of the portrait, the private state and the
+		/// skill and spell levels.
+		/// </summary>
+		internal void WritePlayer(IWriter writer)
+		{
+			writer.WriteAsciiPrefix(Name);
+			writer.WriteAsciiPrefix(Epithet);
+			writer.WriteAsciiPrefix(string.Empty);
+			writer.Write7BitInt(Health);
+			writer.Write7BitInt(Health);
+			writer.Write7BitInt(Mana);
+			writer.Write7BitInt(Mana);
+			writer.Write((byte)EGameMode.InStreet);
+			writer.Write(false);
+			writer.Write((byte)0);
+			writer.Write((byte)0);
+			writer.Write7BitInt(0);
+			writer.Write(Level);
+			writer.Write(Class);
+			writer.Write(Race);
+			writer.Write(Alignment);
+			foreach (ushort part in Appearance)
+			{
+				writer.Write7BitInt(part);
+			}
+			foreach (int value in Attributes)
+			{
+				writer.Write7BitInt(value);
+			}
+			writer.Write7BitInt(Dexterity);
+			foreach (int value in AttributesMax)
+			{
+				writer.Write7BitInt(value);
+			}
+			writer.Write7BitInt(Gold);
+			writer.Write7BitInt(Experience);
+			writer.Write7BitInt(ExpAtNextLevel);
+			writer.Write7BitInt(AttributePoints);
+			writer.Write7BitInt(SpellPoints);
+			writer.Write7BitInt(SkillPoints);
+			writer.Write(Skills);
+			writer.Write(Spells);
 		}
 	}
 }

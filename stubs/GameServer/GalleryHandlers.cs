@@ -3,11 +3,13 @@
  * list (the account's characters of that game by slot), the creation of a character from what the
  * client sent (refused when the slot is taken or out of range, or the name is another character's),
  * its deletion (refused when the account holds no such character; done, the list anew), the choice
- * of one to play (the world enter), and the account's data for the account page. The stand-in counts
+ * of one to play (the world enter, with the character sent to its player), and the account's data
+ * for the account page. The stand-in counts
  * an account's and a character's time played from their creation. Each reads the packet in the
  * layout of the client's Cmsg class of the same name and answers in that of the Smsg class.
  */
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Core.Network.Packets;
@@ -51,7 +53,7 @@ namespace BELRIRA.Stubs
 		/// The game, the slots with no name kept for any, then each slot's character (its serial, game
 		/// and portrait) or -1 for an empty one.
 		/// </summary>
-		private static void SendList(Session session)
+		internal static void SendList(Session session)
 		{
 			SendPacket list = new SendPacket(OpCodes.SMSG_GALLERY_LIST_ACK);
 			list._Stream.Write7BitInt(session.GameID);
@@ -109,14 +111,12 @@ namespace BELRIRA.Stubs
 			}
 			else
 			{
-				Character character = new Character(++server.LastSerial, session.GameID, slot)
+				Character character = new Character(++server.LastSerial, session.GameID, slot, race, charClass)
 				{
-					Name = name, Epithet = epithet, Race = race, Class = charClass, Alignment = alignment
+					Name = name, Epithet = epithet, Alignment = alignment
 				};
-				attributePoints.CopyTo(character.AttributePoints, 0);
 				appearance.CopyTo(character.Appearance, 0);
-				ReadPoints(reader, character.Spells);
-				ReadPoints(reader, character.Skills);
+				character.Apply(attributePoints, ReadPoints(reader), ReadPoints(reader));
 				session.Account.Characters.Add(character);
 				response = CreateCharResponse.Success;
 			}
@@ -130,12 +130,14 @@ namespace BELRIRA.Stubs
 		/// <summary>
 		/// The points put in each spell or skill: a count, then the index and points of each.
 		/// </summary>
-		private static void ReadPoints(PacketReader reader, System.Collections.Generic.Dictionary<byte, byte> points)
+		internal static Dictionary<byte, byte> ReadPoints(PacketReader reader)
 		{
+			var points = new Dictionary<byte, byte>();
 			for (int count = reader.ReadUShort(); count > 0; count--)
 			{
 				points[reader.ReadByte()] = reader.ReadByte();
 			}
+			return points;
 		}
 
 		private static void Delete(Session session, PacketReader reader)
@@ -184,6 +186,24 @@ namespace BELRIRA.Stubs
 			ack._Stream.Write(now.ToBinary());
 			ack._Stream.Write((float)(now - character.Created).TotalSeconds);
 			session.Send(ack);
+			SendPlayer(session);
+		}
+
+		/// <summary>
+		/// The playing character to its own client, in the entity update's layout: a 1, the serial,
+		/// the game and the sections, then a 0 ending the list.
+		/// </summary>
+		internal static void SendPlayer(Session session)
+		{
+			Character character = session.Character;
+			SendPacket update = new SendPacket(OpCodes.SMSG_ACTOR_UPDATE);
+			update._Stream.Write((byte)1);
+			update._Stream.Write(character.Serial);
+			update._Stream.Write7BitInt(character.GameID);
+			update._Stream.Write7BitInt((int)Character.ToPlayer);
+			character.WritePlayer(update._Stream);
+			update._Stream.Write((byte)0);
+			session.Send(update);
 		}
 
 		private static void AccountData(Session session, PacketReader reader)

@@ -1,7 +1,7 @@
 /*
  * The stand-in server's core: the listener on 127.0.0.1, the open sessions, the accounts it keeps in
- * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login
- * now; gallery, chat, guilds, boards, the map and fights add theirs the same way). Handlers run one at
+ * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login,
+ * gallery, street and keep now; chat, guilds, boards, the map and fights add theirs the same way). Handlers run one at
  * a time under Sync, whatever session they came from, so they can read and change the shared state
  * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session.
  */
@@ -47,6 +47,7 @@ namespace BELRIRA.Stubs
 
 			LoginHandlers.Register(this);
 			GalleryHandlers.Register(this);
+			KeepHandlers.Register(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
