@@ -1,7 +1,7 @@
 /*
  * The stand-in server's core: the listener on 127.0.0.1, the open sessions, the accounts it keeps in
- * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login
- * now; gallery, chat, guilds, boards, the map and fights add theirs the same way). Handlers run one at
+ * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login,
+ * gallery, street and keep now; chat, guilds, boards, the map and fights add theirs the same way). Handlers run one at
  * a time under Sync, whatever session they came from, so they can read and change the shared state
  * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session.
  */
@@ -27,6 +27,10 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal readonly Func<long> AcceptedBuildID;
 		internal readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
+		/// <summary>
+		/// The last mobile serial given to a character.
+		/// </summary>
+		internal int LastSerial;
 
 		private readonly Dictionary<int, PacketHandler> _Handlers = new Dictionary<int, PacketHandler>();
 		private readonly List<Session> _Sessions = new List<Session>();
@@ -42,6 +46,8 @@ namespace BELRIRA.Stubs
 			_Heartbeat = new Timer(_ => SendHeartbeats());
 
 			LoginHandlers.Register(this);
+			GalleryHandlers.Register(this);
+			KeepHandlers.Register(this);
 			new BoardHandlers(this);
 			new RecordHandlers(this);
 			new DevKitHandlers(this);

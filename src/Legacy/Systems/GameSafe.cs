@@ -21,7 +21,7 @@ namespace BELRIRA.Legacy.Systems
 
         private static void EventSink_WorldEnter(Serial serial, int gameID, int accountTimeSeconds, DateTime loginTimeUtc, float characterTimeSeconds)
         {
-             GameID = GameID;
+             GameID = gameID;
         }
 
         internal static int GameID { get; private set; }
