@@ -5,8 +5,8 @@
  * UiViewTavernBoards reads (SMSG_BULLETIN_MSG): the board list, a page of a board's threads
  * (newest reply first), a page of a thread's posts. A page asked for past the end is the last one.
  * Staff (Counselor and up) may delete threads and edit or delete any post; a player may edit and
- * delete his own. A request that fails is answered with Smsg_Cancel and the reason. Posts carry
- * their author's name only (no character data), so the client shows them as a nickname.
+ * delete his own. Posts are written by the character playing and carry its portrait. A request
+ * that fails is answered with Smsg_Cancel and the reason.
  */
 using System;
 using System.Collections.Generic;
@@ -26,7 +26,8 @@ namespace BELRIRA.Stubs
 		{
 			internal int ID;
 			internal DateTime TimeUtc;
-			internal string Author, Text, EditorName, EditReason;
+			internal Character Author;
+			internal string Text, EditorName, EditReason;
 			internal DateTime EditedUtc;
 		}
 
@@ -78,8 +79,14 @@ namespace BELRIRA.Stubs
 				return;
 			}
 
-			string author = session.Account.Name;
+			Character author = session.Character;
 			bool isStaff = session.Account.AccessLevel >= EAccessLevel.Counselor;
+			if (author == null && type != ESocialBulletinMsgType.Cmsg_BoardIndex_Request && type != ESocialBulletinMsgType.Cmsg_ThreadContents_Request)
+			{
+				Cancel(session, true, "Only a character may write on the boards.");
+				return;
+			}
+
 			switch (type)
 			{
 				case ESocialBulletinMsgType.Cmsg_BoardIndex_Request:
@@ -154,7 +161,7 @@ namespace BELRIRA.Stubs
 						Post post = target.Posts[index];
 						post.Text = reader.ReadAsciiPrefix().Trim();
 						post.EditReason = reader.ReadAsciiPrefix();
-						post.EditorName = author;
+						post.EditorName = author.Name;
 						post.EditedUtc = DateTime.UtcNow;
 					}
 					SendThread(session, board, target, Math.Min(index, target.Posts.Count - 1) / PostsPerPage);
@@ -218,7 +225,7 @@ namespace BELRIRA.Stubs
 				packet._Stream.WriteAsciiPrefix(thread.Title);
 				packet._Stream.Write7BitInt(thread.Posts.Count);
 				packet._Stream.Write(thread.Posts[^1].TimeUtc.ToBinary());
-				packet._Stream.WriteAsciiPrefix(thread.Posts[^1].Author);
+				packet._Stream.WriteAsciiPrefix(thread.Posts[^1].Author.Name);
 			}
 			session.Send(packet);
 		}
@@ -244,8 +251,11 @@ namespace BELRIRA.Stubs
 				packet._Stream.Write7BitInt(post.ID);
 				packet._Stream.Write(post.TimeUtc.ToBinary());
 				packet._Stream.WriteAsciiPrefix(post.Text);
-				packet._Stream.Write(false);
-				packet._Stream.WriteAsciiPrefix(post.Author);
+				packet._Stream.Write(true);
+				packet._Stream.Write(post.Author.Serial);
+				packet._Stream.Write((ushort)post.Author.GameID);
+				packet._Stream.Write((ushort)Character.Portrait);
+				post.Author.WritePortrait(packet._Stream);
 				packet._Stream.Write(post.EditorName != null);
 				if (post.EditorName != null)
 				{
