@@ -20,12 +20,12 @@ namespace CommunityClient.Tests
 	{
 		private static PacketReader Body(SendPacket packet) => new PacketReader(packet.Compile()[SendPacket.HeaderSize..]);
 
-		private static void Send(NetworkStream stream, SendPacket packet) => stream.Write(packet.Compile());
+		internal static void Send(NetworkStream stream, SendPacket packet) => stream.Write(packet.Compile());
 
 		/// <summary>
 		/// Reads frames until one with the given code comes, and gives its body.
 		/// </summary>
-		private static PacketReader Receive(NetworkStream stream, int code)
+		internal static PacketReader Receive(NetworkStream stream, int code)
 		{
 			byte[] header = new byte[SendPacket.HeaderSize];
 			while (true)
@@ -59,7 +59,7 @@ namespace CommunityClient.Tests
 		/// <summary>
 		/// Connects, passes the version check and the key exchange, and logs in as the login screen does.
 		/// </summary>
-		private static (NetworkStream, SmsgLoginAck) LogIn(GameServer standIn, string name, string password, bool createAccount)
+		internal static (NetworkStream, SmsgLoginAck) LogIn(GameServer standIn, string name, string password, bool createAccount)
 		{
 			NetworkStream stream = new TcpClient("127.0.0.1", standIn.Port).GetStream();
 			Send(stream, new CmsgVersion(42));
