@@ -2,7 +2,8 @@
  * The entry point. Keeps the arguments for Platform, runs in the program's own folder (the client
  * reads ./Content whatever folder it was started from), points the SDL2 bindings' "SDL2" library
  * at the SDL that MonoGame ships (one SDL in the process, the one whose video MonoGame starts)
- * before the first SDL call, works out the platform's paths, loads the settings, runs the game
+ * before the first SDL call, runs the static Initialize hooks (Platform's paths, GameSafe's game
+ * id, the face renderers, the automap's requests), loads the settings, runs the game
  * until it exits and saves the settings.
  */
 using System;
@@ -10,6 +11,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using SDL2;
+using BELRIRA.Core.Utilities;
 
 namespace BELRIRA
 {
@@ -21,7 +23,8 @@ namespace BELRIRA
 			Platform.Args = args;
 			Environment.CurrentDirectory = AppContext.BaseDirectory;
 			NativeLibrary.SetDllImportResolver(typeof(SDL).Assembly, ResolveSdl);
-			Platform.Initialize();
+			Reflections.Compile();
+			Reflections.Invoke("Initialize");
 			Settings.Load();
 
 			using (var kernel = new GameKernel())

@@ -4,9 +4,10 @@
  * the input (IInput) and the UserInterface, sizes the back buffer from the internal resolution and
  * Settings.ScaleFactor, and makes the DisplayBatch. A mode given to LoadMode waits in the
  * ModeManager until the next frame, which disposes the current mode and initializes it. Each
- * frame Update sets the bus's time, polls the input, updates the UI (which hands the input to the
- * controls) and then the mode; Draw lets the BeforeDraw listeners render, then draws the UI through
- * the DisplayBatch in the internal resolution. At exit the current mode is disposed.
+ * frame Update sets the bus's time, polls the input, updates the mode and then the UI (which
+ * initializes the view a new mode added, before the next frame's network messages reach it, and
+ * hands the input to the controls); Draw lets the BeforeDraw listeners render, then draws the UI
+ * through the DisplayBatch in the internal resolution. At exit the current mode is disposed.
  */
 using System;
 using Microsoft.Xna.Framework;
@@ -75,8 +76,8 @@ namespace BELRIRA.Core
 
 			CoreBusServices.Tick(totalSeconds, frameSeconds);
 			_Input.Update(totalSeconds, IsActive, Keyboard.GetState(), Mouse.GetState());
-			_UserInterface.Update(totalSeconds, frameSeconds);
 			_Modes.Update(totalSeconds, frameSeconds);
+			_UserInterface.Update(totalSeconds, frameSeconds);
 
 			base.Update(gameTime);
 		}

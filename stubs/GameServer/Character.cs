@@ -36,6 +36,7 @@ namespace BELRIRA.Stubs
 		internal int AttributePoints, SpellPoints, SkillPoints;
 		internal readonly byte[] Skills = new byte[24], Spells = new byte[24];
 		internal int BankSlots = 10;
+		internal bool IsAfk;
 
 		internal Character(int serial, int gameID, int slot, byte race, byte charClass)
 		{
@@ -125,7 +126,7 @@ namespace BELRIRA.Stubs
 			writer.Write7BitInt(Mana);
 			writer.Write7BitInt(Mana);
 			writer.Write((byte)EGameMode.InStreet);
-			writer.Write(false);
+			writer.Write(IsAfk);
 			writer.Write((byte)0);
 			writer.Write((byte)0);
 			writer.Write7BitInt(0);

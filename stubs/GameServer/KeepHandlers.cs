@@ -2,7 +2,7 @@
  * The stand-in server's answers where the street leads, for the character playing: the keep (its
  * attribute maxima on entering; the epithet, appearance and points the editor sends, put in and the
  * character sent anew; the bank's expansion, at a cost in gold that grows with the bank), the street
- * again, and the exit sign back to the gallery. The stand-in keeps no wares, so the keep's vendor
+ * again, the exit sign back to the gallery, and the client's away flag. The stand-in keeps no wares, so the keep's vendor
  * request has nothing to answer. A place it has no answer for yet breaks the protocol as an unknown
  * packet does.
  */
@@ -28,6 +28,7 @@ namespace BELRIRA.Stubs
 			server.Register(OpCodes.CMSG_KEEP_UPDATE, KeepUpdate);
 			server.Register(OpCodes.CMSG_VENDOR_CONTAINER_REQ, VendorContainer);
 			server.Register(OpCodes.CMSG_BANK_EXPAND_REQUEST, BankExpand);
+			server.Register(OpCodes.CMSG_AFK_UPDATE, AfkUpdate);
 		}
 
 		private static bool Playing(Session session)
@@ -70,6 +71,17 @@ namespace BELRIRA.Stubs
 				default:
 					session.Kick(DisconnectReason.ProtocolError);
 					break;
+			}
+		}
+
+		/// <summary>
+		/// The client's away flag, kept on the character (the player's public game state).
+		/// </summary>
+		private static void AfkUpdate(Session session, PacketReader reader)
+		{
+			if (Playing(session))
+			{
+				session.Character.IsAfk = reader.ReadBool();
 			}
 		}
 

@@ -202,7 +202,8 @@ internal class UiViewCharEdit : UiAScreen
 	{
 		AddLine(8, y + 4, 80, name);
 		UiCtors.CreateHorizSelector(_MainFrame, id, 90, y, 140, 16, Identity_OnPrevious, Identity_OnNext, _Mode.IsCharacterCreation, Html.Build(Html.Center, Html.SpanDefault111, value));
-		_MainFrame.ChildAdd(90, y + 18, new Label(_MainFrame.Width - 100, 16, Html.Build(Html.SpanSmallDdd, AutoLocalizeNumbers.Localize(locDescriptions)[index]), false));
+		Localized descriptions = AutoLocalizeNumbers.Localize(locDescriptions);
+		_MainFrame.ChildAdd(90, y + 18, new Label(_MainFrame.Width - 100, 16, Html.Build(Html.SpanSmallDdd, index < descriptions.ArrayLength ? descriptions[index] : string.Empty), false));
 	}
 
 	private void Identity_OnPrevious(AControl c) => ChangeIdentity(c.ID, -1);
