@@ -1,0 +1,153 @@
+/*
+ * The start and the input rules. MonoGame allows one Game per process, so one fixture starts the
+ * client through its own entry point on a thread (SDL's offscreen video, from test.runsettings),
+ * with an empty local folder whose settings point the patch site at a port of this machine where
+ * nothing answers; at the end it presses Quit and checks that the client ended and saved its
+ * settings. The input tests feed keyboard states to InputManagers of their own.
+ */
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Microsoft.Xna.Framework.Input;
+using BELRIRA.Core;
+using BELRIRA.Core.Input;
+using BELRIRA.Core.UI;
+using BELRIRA.Core.UI.Text;
+using BELRIRA.Legacy.Client.Modes.Loading;
+using BELRIRA.Legacy.Client.UI.Controls;
+using BELRIRA.Legacy.Client.UI.Views;
+using Xunit;
+
+namespace BELRIRA.Tests
+{
+	public sealed class KernelFixture : IDisposable
+	{
+		private readonly string _Settings;
+		private readonly Thread _Client;
+		private Exception _Failure;
+
+		public KernelFixture()
+		{
+			string local = Directory.CreateTempSubdirectory("kernel-tests").FullName;
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", local);
+			Directory.CreateDirectory(Path.Combine(local, "CommunityKit", "Settings"));
+			_Settings = Path.Combine(local, "CommunityKit", "Settings", "settings.xml");
+			File.WriteAllText(_Settings, "<settings patchSite=\"http://127.0.0.1:1\" serverIP=\"127.0.0.1\" />");
+
+			_Client = new Thread(() => { try { Program.Main(new string[0]); } catch (Exception x) { _Failure = x; } });
+			_Client.Start();
+			WaitFor(() => CoreBusServices.Get<UserInterface>()?.GetControlOrChildMatchingThisType<UiViewPatch>()?.IsInitialized == true);
+		}
+
+		internal static void WaitFor(Func<bool> condition)
+		{
+			for (int i = 0; i < 600 && !condition(); i++) Thread.Sleep(50);
+			Assert.True(condition());
+		}
+
+		public void Dispose()
+		{
+			UiButton quit = CoreBusServices.Get<UserInterface>().GetControlOrChildMatchingThisType<UiButton>();
+			quit.InvokeMouseClick(quit.AreaScreen.Center, MouseButton.Left);
+			Assert.True(_Client.Join(TimeSpan.FromSeconds(30)));
+			Assert.Null(_Failure);
+			Assert.Contains("newScaleFactor", File.ReadAllText(_Settings));
+		}
+	}
+
+	[CollectionDefinition("Kernel")]
+	public sealed class KernelCollection : ICollectionFixture<KernelFixture> { }
+
+	[Collection("Kernel")]
+	public sealed class KernelTests
+	{
+		private sealed class Typing : AControl
+		{
+			internal string Typed = "";
+			protected override void KeyboardEventPress(InputEventKeyboard e) => Typed += e.KeyChar;
+		}
+
+		private static InputManager Poll(InputManager input, double seconds, params Keys[] keys)
+		{
+			input.Update(seconds, true, new KeyboardState(keys), default);
+			return input;
+		}
+
+		[Fact]
+		public void TheLoadingModeShowsThePatchServerErrorAndAQuitButton()
+		{
+			var ui = CoreBusServices.Get<UserInterface>();
+			Assert.IsType<ModeLoading>(CoreBusServices.Get<CoreKernel>().CurrentMode);
+
+			KernelFixture.WaitFor(() => ui.GetControlOrChildMatchingThisType<UiButton>()?.IsInitialized == true);
+			string[] status = ui.GetControlOrChildMatchingThisType<RenderedTextList>().GetAllEntries().ToArray();
+			Assert.Contains(status, s => s.Contains("unable to connect to the patch server"));
+		}
+
+		[Fact]
+		public void AKeyGivesOneDownAndOnePressEachTakenOnceWithExactlyItsModifiers()
+		{
+			var input = Poll(new InputManager(), 1, Keys.LeftControl, Keys.Left);
+			Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.Left));
+			Assert.True(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.Left, control: true));
+			Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.Left, control: true));
+			Assert.True(input.HandleKeyboardEvent(KeyboardEvent.Press, Keys.Left, control: true));
+
+			Poll(input, 1.1, Keys.LeftControl, Keys.Left);
+			Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.Left, control: true));
+			Poll(input, 1.2, Keys.LeftControl);
+			Assert.True(input.HandleKeyboardEvent(KeyboardEvent.Up, Keys.Left, control: true));
+		}
+
+		[Fact]
+		public void AHeldRepeatKeyPressesAgainAfterThePause()
+		{
+			var input = Poll(new InputManager(), 1, Keys.Back);
+			Poll(input, 1 + Settings.PauseBeforeKeyPressRepeatSeconds / 2, Keys.Back);
+			Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Press, Keys.Back));
+			Poll(input, 1 + Settings.PauseBeforeKeyPressRepeatSeconds, Keys.Back);
+			Assert.True(input.HandleKeyboardEvent(KeyboardEvent.Press, Keys.Back));
+			Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.Back));
+		}
+
+		[Fact]
+		public void WhileAnEditableControlHasTheFocusAHotkeyThatChecksTheChatNeedsAlt()
+		{
+			var ui = CoreBusServices.Get<UserInterface>();
+			AControl focus = ui.KeyboardFocusControl;
+			ui.KeyboardFocusControl = new Typing { IsEditable = true };
+			try
+			{
+				var input = Poll(new InputManager(), 1, Keys.C);
+				Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.C, checkChatModal: true));
+				Assert.True(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.C));
+				Poll(Poll(input, 2), 3, Keys.LeftAlt, Keys.C);
+				Assert.True(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.C, checkChatModal: true));
+			}
+			finally
+			{
+				ui.KeyboardFocusControl = focus;
+			}
+		}
+
+		[Fact]
+		public void KeysGoToTheFocusedControlUnlessAnInputBlockerTakesThem()
+		{
+			var input = new InputManager();
+			var ui = new UserInterface(input);
+			var typing = ui.ChildAdd(new Typing());
+			ui.KeyboardFocusControl = typing;
+
+			Poll(input, 1, Keys.A);
+			ui.Update(1, 0.016);
+			Assert.Equal("a", typing.Typed);
+
+			ui.AddInputBlocker(this);
+			Poll(Poll(input, 2), 3, Keys.B);
+			ui.Update(3, 0.016);
+			Assert.Equal("a", typing.Typed);
+			Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.B));
+		}
+	}
+}
