@@ -132,16 +132,18 @@ namespace BELRIRA.Tests
 		}
 
 		[Fact]
-		public void KeysGoToTheFocusedControlUnlessAnInputBlockerTakesThem()
+		public void KeyPressesGoToTheFocusedControlWhichTakesThemIfEditableUnlessAnInputBlockerTakesAll()
 		{
 			var input = new InputManager();
 			var ui = new UserInterface(input);
-			var typing = ui.ChildAdd(new Typing());
+			var typing = ui.ChildAdd(new Typing { IsEditable = true });
 			ui.KeyboardFocusControl = typing;
 
 			Poll(input, 1, Keys.A);
 			ui.Update(1, 0.016);
 			Assert.Equal("a", typing.Typed);
+			Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Press, Keys.A));
+			Assert.True(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.A));
 
 			ui.AddInputBlocker(this);
 			Poll(Poll(input, 2), 3, Keys.B);

@@ -6,10 +6,11 @@
  * becomes MouseOverControl and gets the mouse over, out, down, up, click and wheel calls; a press
  * over a control brings its window to the front and gives it the keyboard focus if it takes it;
  * a press outside the open modal controls closes those that close on outside clicks; keyboard
- * events go to KeyboardFocusControl. While an input blocker is registered every event of the frame
- * is taken, so neither the controls nor the modes see it. Update then initializes newly added
- * controls, updates them, drops disposed ones and keeps the list ordered by UILayer; Draw draws
- * them in list order, then the pointer at the mouse.
+ * events go to KeyboardFocusControl, and an editable one (a text entry) takes the key presses
+ * typed into it, so that no mode acts on them as well. While an input blocker is registered every
+ * event of the frame is taken, so neither the controls nor the modes see it. Update then
+ * initializes newly added controls, updates them, drops disposed ones and keeps the list ordered
+ * by UILayer; Draw draws them in list order, then the pointer at the mouse.
  */
 using System;
 using System.Collections.Generic;
@@ -251,7 +252,10 @@ namespace BELRIRA.Core.UI
 			{
 				if (e.Handled) continue;
 				if (e.EventType == KeyboardEvent.Press)
+				{
 					focus.InvokeKeyboardEventPress(e);
+					if (focus.IsEditable) e.Handled = true;
+				}
 				else if (e.EventType == KeyboardEvent.Down)
 					focus.InvokeKeyboardEventDown(e);
 			}
