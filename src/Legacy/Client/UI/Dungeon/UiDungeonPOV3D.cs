@@ -143,7 +143,7 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
 				if (input.IsKeyDown(Keys.Enter))
 					moveDuration += 10f;
 
-				this.Camera.Move(UiDungeonPOV3D.CreateFromMapPoint(this._CameraPosition, this.Camera, zoom), duration: moveDuration, tween: DisplayCameraTween.EaseOut);
+				this.Camera.Move(UiDungeonPOV3D.CreateFromMapPoint(this._CameraPosition, this.Camera, zoom), seconds: moveDuration, tween: DisplayCameraTween.EaseOut);
 			}
 
 			if (input.HandleKeyboardEvent(KeyboardEvent.Press, Keys.D1))
