@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CommunityClient.Tests
 {
-	public class GraphicsTests
+	public partial class GraphicsTests
 	{
 		[Fact]
 		public void EncodedTexturesDecodeToTheSamePixels()
