@@ -98,7 +98,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 			};
 
 			//window buttons
-			_ControlActionBtns = new AControl[]
+			_ControlActionBtns = new Icon[]
 			{
 				CreateWindowButton_HiRes(307, 320, "inv", Explore_InventoryIcon_OnClick),
 				CreateWindowButton_HiRes(336, 320, "equip", Explore_EquipmentIcon_OnClick),
@@ -146,7 +146,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 			// movement buttons are not used in lo-res
 			_MovementBtnsHiRes = null;
 
-			_ControlActionBtns = new AControl[]
+			_ControlActionBtns = new Icon[]
 			{
 				_ControlBackdrop.ChildAdd(193, 172, new IconInput(BelriraTexture.FromFile(GameSafe.TexturePath("Textures/Ui/dungeon-ui-00.png")), Explore_MapIcon_OnClick).SetTextures(null, null, BelriraTexture.FromFile(GameSafe.TexturePath("Textures/Ui/dungeon-ui-01.png")))),
 				_ControlBackdrop.ChildAdd(224, 172, new IconInput(BelriraTexture.FromFile(GameSafe.TexturePath("Textures/Ui/dungeon-ui-02.png")), Explore_SpellIcon_OnClick).SetTextures(null, null, BelriraTexture.FromFile(GameSafe.TexturePath("Textures/Ui/dungeon-ui-03.png")))),
@@ -702,9 +702,9 @@ namespace BELRIRA.Legacy.Client.UI.Views
 						fillHue,
 						caption,
 						firstSlot,
-						20u,
+						20,
 						IsHiRes,
-						backgroundTex: "Common/Textures/DungeonUI/win-172-154.png"
+						bgTexturePath: "Common/Textures/DungeonUI/win-172-154.png"
 					)
 				);
 			}, true, true, false);
@@ -730,7 +730,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 				ToggleWindow(typeof(UiInventory), null, false, true, false); //close inv window when a bag (container) is double clicked
 				ToggleWindow(typeof(UiInventory), () =>
 				{
-					var sheet = UserInterface.ChildAdd(6, 6, UiInventory.CreateLootWindowTwoGroups(CoreBusServices.Get<ClientState>().GetPlayer(), Explore_OnCloseInventoryWindow, Color.Transparent, caption, 30u, 5u, "Inventory", 10, 20u, IsHiRes, backgroundTex: "Common/Textures/DungeonUI/win-172-218.png"));
+					var sheet = UserInterface.ChildAdd(6, 6, UiInventory.CreateLootWindowTwoGroups(CoreBusServices.Get<ClientState>().GetPlayer(), Explore_OnCloseInventoryWindow, Color.Transparent, caption, 30, 5, "Inventory", 10, 20, IsHiRes, bgTexturePath: "Common/Textures/DungeonUI/win-172-218.png"));
 					sheet.IsLootWindow = true;
 					sheet.ChildAdd(3, 3, new Icon(BelriraTexture.FromFile("Common/Textures/ui.png").GetNamedLocalTexture("icon-window-locked-hires"))
 					{
@@ -744,7 +744,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 			{
 				ToggleWindow(typeof(UiInventory), () =>
 				{
-					var sheet = UserInterface.ChildAdd(2, 2, UiInventory.CreateLootWindowTwoGroups(CoreBusServices.Get<ClientState>().GetPlayer(), Explore_OnCloseInventoryWindow, BELRIRA.Assets.Colors.BlueDark, caption, 30u, 5u, "Inventory", 10, 20u, IsHiRes));
+					var sheet = UserInterface.ChildAdd(2, 2, UiInventory.CreateLootWindowTwoGroups(CoreBusServices.Get<ClientState>().GetPlayer(), Explore_OnCloseInventoryWindow, BELRIRA.Assets.Colors.BlueDark, caption, 30, 5, "Inventory", 10, 20, IsHiRes));
 					sheet.IsLootWindow = true;
 					return sheet;
 				}, true, true, false);
