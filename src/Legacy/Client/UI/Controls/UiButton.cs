@@ -1,8 +1,7 @@
 /*
  * The game's button: a Button with the legacy looks the UI builders give it (a hover fill, a
  * text shadow, an open bottom edge when drawn as a tab) and a noise, a sound effect played when it
- * is clicked (UI_Button_Yes unless set; None for silence). The noise is played by UiButton.Noise.cs,
- * which joins the build with the audio service.
+ * is clicked (UI_Button_Yes unless set; None for silence), through the audio service.
  */
 using Microsoft.Xna.Framework;
 using BELRIRA.Core.Input;
@@ -13,7 +12,7 @@ using BELRIRA.Legacy.Assets.Constants;
 
 namespace BELRIRA.Legacy.Client.UI.Controls
 {
-	internal partial class UiButton : Button
+	internal class UiButton : Button
 	{
 		internal bool DrawTextShadow { get; set; }
 		internal bool DrawAsTab { get; set; }
@@ -29,12 +28,10 @@ namespace BELRIRA.Legacy.Client.UI.Controls
 
 		protected override bool DrawBottomEdge => !DrawAsTab;
 
-		partial void PlayNoise();
-
 		protected override void MouseClick(int x, int y, MouseButton button)
 		{
 			if (button == MouseButton.Left && Noise != ELegacySound.None)
-				PlayNoise();
+				CoreBusServices.Get<AudioService>()?.PlaySoundEffect(Noise);
 		}
 
 		protected override void DrawCaption(IUIDisplayBatch batch, RenderedText caption, Point at)
