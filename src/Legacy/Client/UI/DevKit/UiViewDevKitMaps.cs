@@ -2,10 +2,10 @@
  * The DevKit's map viewer and editor (SubmodeDevKitMaps). Its Map menu sits beside the DevKit's
  * Mode menu: New starts an empty map, Load asks the server for its maps and shows their paths as
  * buttons (a click asks for that map), Save is the submode's. With a map loaded the editor shows
- * the dungeon's point of view (UiDungeonPOV at twice the legacy size) from the editing position,
- * the buttons that turn and move it (as Q W E A S D do), the mini map, the event ids of the tile
- * and, as swatches, the values the map uses: the walls, the wall items and the floors, the one of
- * the wall faced and of the tile marked. A wall or wall item swatch sets the faced wall of the
+ * the dungeon's point of view (UiDungeonPOV, at twice the legacy size where the sub view has room)
+ * from the editing position with the event ids of the tile over it, the mini map, the buttons
+ * that turn and move it (as Q W E A S D do) and, as swatches, the values the map uses: the walls,
+ * the wall items and the floors, the one of the wall faced and of the tile marked. A wall or wall item swatch sets the faced wall of the
  * tile, a floor swatch its floor.
  */
 using System;
@@ -24,7 +24,7 @@ namespace BELRIRA.Legacy.Client.UI.DevKit
 {
 	internal class UiViewDevKitMaps : ASubViewDevKit<SubmodeDevKitMaps>
 	{
-		private const int SwatchSize = 22;
+		private const int SwatchSize = 18;
 
 		private Label _EventIDs;
 		private Frame _SwatchWalls, _SwatchWallItems, _SwatchFloors;
@@ -69,28 +69,29 @@ namespace BELRIRA.Legacy.Client.UI.DevKit
 			ChildrenClear();
 			IsEnabled = true;
 
-			POV = ChildAdd(4, 4, new UiDungeonPOV(368, 232, 184, 116, true));
+			// Twice the legacy size where the sub view leaves room beside it for the other controls.
+			int scale = Width - 8 >= 2 * 184 + 100 ? 2 : 1;
+			POV = ChildAdd(4, 4, new UiDungeonPOV(184 * scale, 116 * scale, 184, 116, scale > 1));
+			_EventIDs = POV.ChildAdd(2, 2, new Label(POV.Width - 4, 20, string.Empty) { DrawTextShadow = true });
 
-			int x = POV.Right + 8, y = 4;
-			ChildAdd(x, y, new UiDungeonMapControl(Mode, false));
-			y = ChildLast.Bottom + 8;
+			int x = POV.Right + 6, width = (Width - x - 8) / 3;
+			ChildAdd(x, 4, new UiDungeonMapControl(Mode, false));
+			int y = ChildLast.Bottom + 4;
 
 			string[] captions = { "Turn L", "Fwd", "Turn R", "Left", "Back", "Right" };
 			ControlEventHandler[] moves = { Mode.BtnTurnLeft_OnClick, Mode.BtnMoveForward_OnClick, Mode.BtnTurnRight_OnClick, Mode.BtnMoveLeft_OnClick, Mode.BtnMoveBack_OnClick, Mode.BtnMoveRight_OnClick };
 			for (int i = 0; i < moves.Length; i++)
-				this.CreateButton_Standard(x + (i % 3) * 44, y + (i / 3) * 17, 42, 15, Html.Build(Html.SpanDefault000, captions[i]), Colors.GreyMedium, null, moves[i]);
+				this.CreateButton_Standard(x + (i % 3) * (width + 2), y + (i / 3) * 15, width, 13, Html.Build(Html.SpanDefault000, captions[i]), Colors.GreyMedium, null, moves[i]);
 
-			_EventIDs = ChildAdd(x, y + 40, new Label(Width - x - 4, 48, string.Empty));
-
-			y = POV.Bottom + 6;
+			y = Math.Max(POV.Bottom, y + 30) + 4;
 			_SwatchWalls = AddSwatchRow("Walls", y);
-			_SwatchWallItems = AddSwatchRow("Items", y + SwatchSize + 4);
-			_SwatchFloors = AddSwatchRow("Floors", y + 2 * (SwatchSize + 4));
+			_SwatchWallItems = AddSwatchRow("Items", y + SwatchSize + 3);
+			_SwatchFloors = AddSwatchRow("Floors", y + 2 * (SwatchSize + 3));
 		}
 
 		private Frame AddSwatchRow(string caption, int y)
 		{
-			ChildAdd(4, y + 6, new Label(44, 12, Html.Build(Html.SpanDefaultFff, caption)));
+			ChildAdd(4, y + 4, new Label(44, 12, Html.Build(Html.SpanDefaultFff, caption)));
 			return ChildAdd(50, y, new Frame(Width - 54, SwatchSize, Colors.EdgeBlack, Colors.Blackish) { WillExpandToFitContents = false });
 		}
 
