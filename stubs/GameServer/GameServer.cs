@@ -48,6 +48,9 @@ namespace BELRIRA.Stubs
 			LoginHandlers.Register(this);
 			GalleryHandlers.Register(this);
 			KeepHandlers.Register(this);
+			new BoardHandlers(this);
+			new RecordHandlers(this);
+			new DevKitHandlers(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
