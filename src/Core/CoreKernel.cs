@@ -1,7 +1,7 @@
 /*
  * The host of the client on MonoGame's Game. The constructor makes the graphics device manager,
  * hands it to ResolutionOutput and registers the kernel on CoreBusServices; Initialize registers
- * the input (IInput) and the UserInterface, sizes the back buffer from the internal resolution and
+ * the input (IInput) and the UserInterface in place of any registered before, sizes the back buffer from the internal resolution and
  * Settings.ScaleFactor, and makes the DisplayBatch. A mode given to LoadMode waits in the
  * ModeManager until the next frame, which disposes the current mode and initializes it. Each
  * frame Update sets the bus's time, polls the input, updates the UI (which hands the input to the
@@ -56,8 +56,8 @@ namespace BELRIRA.Core
 		protected override void Initialize()
 		{
 			Reflections.Compile();
-			CoreBusServices.Register<IInput>(_Input);
-			_UserInterface = CoreBusServices.Register(new UserInterface(_Input));
+			CoreBusServices.Register<IInput>(_Input, true);
+			_UserInterface = CoreBusServices.Register(new UserInterface(_Input), true);
 
 			if (Settings.IsFullScreen)
 				ResolutionOutput.SetFullscreen();

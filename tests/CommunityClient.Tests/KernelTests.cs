@@ -56,7 +56,8 @@ namespace BELRIRA.Tests
 		}
 	}
 
-	[CollectionDefinition("Kernel")]
+	// Run alone, after the parallel tests: some of those register a UserInterface of their own.
+	[CollectionDefinition("Kernel", DisableParallelization = true)]
 	public sealed class KernelCollection : ICollectionFixture<KernelFixture> { }
 
 	[Collection("Kernel")]
