@@ -137,7 +137,9 @@ namespace BELRIRA
             // directories.
             if (!Directory.Exists(Platform.PathLocalSettings)) { Directory.CreateDirectory(Platform.PathLocalSettings); }
             string settingsFile = Path.Combine(Platform.PathLocalSettings, "settings.xml");
-            // Each attempt rewrites the whole file. An IOException, such as another process
+            // Each attempt writes the whole file beside it, then moves it over settings.xml, so a
+            // process loading it meanwhile (the local client app the launcher starts as it exits)
+            // reads the old or the new file, never a half-written one. An IOException, such as another process
             // holding the file, waits DelayOnRetry milliseconds and tries again, up to
             // NumberOfRetries attempts. A successful pass reaches the break and leaves the loop.
             // Other exception types are not caught here and go to the caller.
@@ -145,7 +147,7 @@ namespace BELRIRA
             {
                 try
                 {
-                    using (StreamWriter sw = new StreamWriter(settingsFile))
+                    using (StreamWriter sw = new StreamWriter(settingsFile + ".tmp"))
                     {
                         XmlTextWriter writer = new XmlTextWriter(sw) { Formatting = Formatting.Indented, IndentChar = ' ', Indentation = 2 };
                         writer.WriteStartDocument(true);
@@ -176,6 +178,7 @@ namespace BELRIRA
                         // block disposes the stream.
                         writer.Close();
                     }
+                    File.Move(settingsFile + ".tmp", settingsFile, true);
                 }
                 catch (IOException) when (i < NumberOfRetries)
                 {

@@ -109,7 +109,7 @@ namespace BELRIRA.Legacy.Client.Modes.Loading
 				// If we have not overridden the default font do so now to our serif default.
 				//	This must be done once all the raw glyphmaps have been loaded so it's not caught in
 				//	the automatic comparison system for updating raw assets.
-				if (CoreBusAssets.GetAsset<IFont>("default") == null)
+				if (CoreBusAssets.GetAsset<IFont>("default", false) == null)
 				{
 					CoreFontProvider fonts = CoreBusAssets.GetAssetProvider<CoreFontProvider>();
 

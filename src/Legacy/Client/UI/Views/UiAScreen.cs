@@ -7,6 +7,7 @@
  * layout with the gallery's buttons, and a sub screen with a title and back and next buttons.
  */
 using System;
+using BELRIRA.Core.FileSystem;
 using Microsoft.Xna.Framework;
 using BELRIRA.Assets;
 using BELRIRA.Core.Display;
@@ -59,6 +60,12 @@ namespace BELRIRA.Legacy.Client.UI.Views
 		internal static int ShowDisclaimerAndVersionString(UiAScreen owner)
 		{
 			ShowVersionString(owner);
+			// The disclaimer is a localized string: before the file system is loaded (the patch view
+			// of a fresh local client app) Localized cannot load, and the version line stands alone.
+			if (!CoreBusServices.ServiceExists<LPKFileSystem>())
+			{
+				return owner.Height - 14;
+			}
 			var disclaimer = new Label(owner.Width - 24, 0, Html.Build(Html.Center, Html.SpanSmallDdd, AutoLocalizeNumbers.Localize(LocIdx.Disclaimer)));
 			owner.ChildAdd(12, owner.Height - 14 - disclaimer.Height, disclaimer);
 			return disclaimer.Y;
