@@ -1,7 +1,7 @@
 /*
  * A piece of Html.Build markup laid out at the label's width. Setting Caption renders it again
- * (RenderedText, collapsed to its widest line when collapse is set); the label never gets shorter
- * than the rendered text, so a label made with height 0 takes the height of its text. Draw puts the
+ * (RenderedText, collapsed to its widest line when collapse is set, and the label with it: the
+ * width given is then the most it takes); the label never gets shorter than the rendered text, so a label made with height 0 takes the height of its text. Draw puts the
  * text at the position the parent hands in, with a one-pixel shadow down and to the left when
  * DrawTextShadow is set.
  */
@@ -13,6 +13,7 @@ namespace BELRIRA.Core.UI.Controls
 	internal class Label : AControl
 	{
 		private readonly bool _Collapse;
+		private readonly int _MaxWidth;
 		private string _Caption;
 		private RenderedText _Rendered;
 
@@ -22,6 +23,7 @@ namespace BELRIRA.Core.UI.Controls
 		{
 			Size = new Point(width, height);
 			_Collapse = collapse;
+			_MaxWidth = width;
 			Caption = caption;
 		}
 
@@ -31,7 +33,9 @@ namespace BELRIRA.Core.UI.Controls
 			set
 			{
 				_Caption = value ?? string.Empty;
-				_Rendered = new RenderedText(_Caption, Width, _Collapse);
+				_Rendered = new RenderedText(_Caption, _MaxWidth, _Collapse);
+				if (_Collapse)
+					Width = _Rendered.Width;
 				if (_Rendered.Height > Height)
 					Height = _Rendered.Height;
 			}

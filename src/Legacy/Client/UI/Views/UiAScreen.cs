@@ -1,8 +1,8 @@
 /*
  * The base of the game's screens (patch, login, gallery, tavern, street, dungeon views): a frame
  * that covers the screen, filled with the screen's hue and bevelled from its edge hue (the fill's
- * when none is given). A hi-res screen takes the whole internal resolution; a lo-res one is the
- * legacy 320 by 200 and is centred in it. The helpers build the parts several screens share: the
+ * when none is given). The screen being built sets the internal resolution to its own: hi-res
+ * 480 by 360 or the legacy 320 by 200. The helpers build the parts several screens share: the
  * disclaimer and version lines at the bottom, the main and right panels of the two-column
  * layout with the gallery's buttons, and a sub screen with a title and back and next buttons.
  */
@@ -33,6 +33,9 @@ namespace BELRIRA.Legacy.Client.UI.Views
 			: base(0, 0, hueEdge ?? hueFill ?? Color.Transparent, hueFill ?? Color.Transparent)
 		{
 			BevelAmount = bevelAmount;
+			// Each screen says whether it is hi-res: the screen being built sets the internal
+			// resolution (and the hi-res variants of the controls built for it).
+			Settings.IsHiResMode = IsHiRes;
 			Size = ScreenSize;
 		}
 
