@@ -23,8 +23,9 @@ namespace CommunityClient.Tests
 				Assert.Equal(c, ((BelriraFontCharacter)font.GetCharacter(c)).Letter);
 			}
 			Assert.Equal('?', ((BelriraFontCharacter)font.GetCharacter('\u00e9')).Letter);
-			// A glyph measures its rightmost pixel plus 2: 2 for a blank one, 6 for the 5-wide '#'.
-			Assert.Equal((2, 6), (font.GetCharacter('A').Width, font.GetCharacter('#').Width));
+			// A glyph measures its rightmost pixel plus 2: 2 for the blank space, 6 for the 5-wide
+			// placeholder box and for the '#' AddHash draws.
+			Assert.Equal((2, 6, 6), (font.GetCharacter(' ').Width, font.GetCharacter('A').Width, font.GetCharacter('#').Width));
 		}
 	}
 }
