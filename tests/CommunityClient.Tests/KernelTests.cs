@@ -19,6 +19,10 @@ using BELRIRA.Legacy.Client.UI.Controls;
 using BELRIRA.Legacy.Client.UI.Views;
 using Xunit;
 
+// The client keeps its services on one static bus (CoreBusServices): test classes that register
+// them (a UserInterface, the file system, the kernel) run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BELRIRA.Tests
 {
 	public sealed class KernelFixture : IDisposable
