@@ -1,7 +1,7 @@
 /*
  * The stand-in server's core: the listener on 127.0.0.1, the open sessions, the accounts it keeps in
  * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login,
- * gallery, street and keep now; chat, guilds, boards, the map and fights add theirs the same way). Handlers run one at
+ * gallery, street and keep, the tavern's room and chat now; guilds, boards, the map and fights add theirs the same way). Handlers run one at
  * a time under Sync, whatever session they came from, so they can read and change the shared state
  * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session.
  */
@@ -48,9 +48,15 @@ namespace BELRIRA.Stubs
 			LoginHandlers.Register(this);
 			GalleryHandlers.Register(this);
 			KeepHandlers.Register(this);
+			ChatHandlers.Register(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
+
+		/// <summary>
+		/// The open sessions; read under Sync.
+		/// </summary>
+		internal IEnumerable<Session> Sessions => _Sessions;
 
 		internal void Register(int code, PacketHandler handler)
 		{
@@ -101,6 +107,7 @@ namespace BELRIRA.Stubs
 			lock (Sync)
 			{
 				_Sessions.Remove(session);
+				ChatHandlers.LeaveTavern(session);
 				if (session.Account?.Session == session)
 				{
 					session.Account.Session = null;

@@ -2,9 +2,9 @@
  * The stand-in server's answers where the street leads, for the character playing: the keep (its
  * attribute maxima on entering; the epithet, appearance and points the editor sends, put in and the
  * character sent anew; the bank's expansion, at a cost in gold that grows with the bank), the street
- * again, and the exit sign back to the gallery. The stand-in keeps no wares, so the keep's vendor
- * request has nothing to answer. A place it has no answer for yet breaks the protocol as an unknown
- * packet does.
+ * again (out of the tavern's room), the tavern (ChatHandlers), and the exit sign back to the
+ * gallery. The stand-in keeps no wares, so the keep's vendor request has nothing to answer. A place
+ * it has no answer for yet breaks the protocol as an unknown packet does.
  */
 using System;
 using BELRIRA.Core.Network;
@@ -62,6 +62,10 @@ namespace BELRIRA.Stubs
 					session.Send(keep);
 					break;
 				case EGameMode.InStreet:
+					ChatHandlers.LeaveTavern(session);
+					break;
+				case EGameMode.InTavern:
+					ChatHandlers.EnterTavern(session);
 					break;
 				case EGameMode.ExitSign:
 					session.Character = null;

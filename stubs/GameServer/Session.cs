@@ -3,7 +3,7 @@
  * length as an int32, the code as a uint16, the body, all little-endian) on a thread of its own and
  * hands each to the server's handler table, sends frames back built with the client's SendPacket, and
  * holds what the handshake has settled: the state reached, the session's key, the account logged in,
- * the game chosen and the character playing.
+ * the game chosen, the character playing and whether it is in the tavern.
  */
 using System;
 using System.Buffers.Binary;
@@ -29,6 +29,10 @@ namespace BELRIRA.Stubs
 		internal Account Account;
 		internal int GameID;
 		internal Character Character;
+		/// <summary>
+		/// In the tavern's room (ChatHandlers).
+		/// </summary>
+		internal bool InTavern;
 
 		private readonly int _ID = Interlocked.Increment(ref _Count);
 		private readonly TcpClient _Client;
