@@ -1,8 +1,8 @@
 extern alias server;
 
 /*
- * The rules the choice of game and the gallery rest on: the games a login's features enable (and
- * the DevKit for developers only), and the gallery's acks as the client reads them from the stand-in:
+ * The rules the choice of game and the gallery rest on: the games the last login's features enable
+ * (and the DevKit for developers only), and the gallery's acks as the client reads them from the stand-in:
  * a creation done or refused (the slot taken, the name another's), the list showing each character
  * in its slot (GenericPlayer's deserialization), a delete answered with the list anew or refused,
  * the world entered with the character chosen.
@@ -25,7 +25,7 @@ namespace CommunityClient.Tests
 	public class ModesTests
 	{
 		[Fact]
-		public void SelectGame_OffersTheGamesEnabledAndNotBlockedAndTheDevKitToDevelopers()
+		public void SelectGame_OffersTheGamesTheLoginEnabledAndNotBlockedAndTheDevKitToDevelopers()
 		{
 			var features = new LegacyFeatures(LegacyFeatures.FeatureYserbius | LegacyFeatures.FeatureTwinion);
 			features.BlockFeatures(LegacyFeatures.FeatureTwinion);
@@ -34,8 +34,14 @@ namespace CommunityClient.Tests
 			var mode = new ModeSelectGame();
 
 			Assert.Equal((true, false, false), (mode.AllowsYserbius, mode.AllowsTwinion, mode.AllowsDevKit));
-			features.AddAccessLevel(EAccessLevel.Developer);
-			Assert.True(mode.AllowsDevKit);
+
+			// A later login in the same run (after a log out) brings its account's own features.
+			var login = new ModeLogin();
+			var developer = new LegacyFeatures(LegacyFeatures.FeatureTwinion);
+			developer.AddAccessLevel(EAccessLevel.Developer);
+			EventSink.InvokeLoginAcknowledged(ELoginAttemptResponseCodes.Success, developer);
+			login.Dispose();
+			Assert.Equal((false, true, true), (mode.AllowsYserbius, mode.AllowsTwinion, mode.AllowsDevKit));
 		}
 
 		private static CmsgGalleryCreate Create(int slot, string name) =>

@@ -433,7 +433,7 @@ namespace BELRIRA.Legacy.Client.Modes
             switch (responseCode) {
                 case ELoginAttemptResponseCodes.Success:
                     // Register game features to manage UI state.
-                    CoreBusServices.Register(features, false);
+                    CoreBusServices.Register(features, true);
                     break;
 
                 default:
