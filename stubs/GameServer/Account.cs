@@ -1,7 +1,7 @@
 /*
  * An account the stand-in server keeps in memory from its creation (the login's create-account flag)
- * until the server ends: the credentials it was created with, what it enables, the session logged
- * in to it, if any, and its characters in every game's gallery.
+ * until the server ends: the credentials it was created with, what it enables, the agreement it
+ * agreed to, the session logged in to it, if any, and its characters in every game's gallery.
  */
 using System;
 using System.Collections.Generic;
@@ -25,6 +25,10 @@ namespace BELRIRA.Stubs
 		internal string Email;
 		internal bool OptInNewsletter;
 		internal bool OptInTesting;
+		/// <summary>
+		/// The agreement's name and both CRCs as the account's last agreement ack gave them.
+		/// </summary>
+		internal (string, uint, uint) Agreed;
 		internal Session Session;
 		internal readonly DateTime Created = DateTime.UtcNow;
 		internal readonly List<Character> Characters = new List<Character>();

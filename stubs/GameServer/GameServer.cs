@@ -3,7 +3,8 @@
  * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login,
  * gallery, street and keep, the tavern's room and chat now; guilds, boards, the map and fights add theirs the same way). Handlers run one at
  * a time under Sync, whatever session they came from, so they can read and change the shared state
- * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session.
+ * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session. Given the client's
+ * resource folder, it asks each account at login to agree to the agreement file there (LoginHandlers).
  */
 using System;
 using System.Collections.Generic;
@@ -26,6 +27,10 @@ namespace BELRIRA.Stubs
 		/// The one client build id that the version check accepts, asked at each check.
 		/// </summary>
 		internal readonly Func<long> AcceptedBuildID;
+		/// <summary>
+		/// The client's resource folder (KitCommunityRes), where the agreement file is read; null: none asked.
+		/// </summary>
+		internal readonly string Resources;
 		internal readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
 		/// <summary>
 		/// The last mobile serial given to a character.
@@ -38,9 +43,10 @@ namespace BELRIRA.Stubs
 		private readonly Timer _Heartbeat;
 		private readonly TimeSpan _HeartbeatInterval;
 
-		internal GameServer(int port, Func<long> acceptedBuildID, double heartbeatSeconds = 30)
+		internal GameServer(int port, Func<long> acceptedBuildID, double heartbeatSeconds = 30, string resources = null)
 		{
 			AcceptedBuildID = acceptedBuildID;
+			Resources = resources;
 			_Listener = new TcpListener(IPAddress.Loopback, port);
 			_HeartbeatInterval = TimeSpan.FromSeconds(heartbeatSeconds);
 			_Heartbeat = new Timer(_ => SendHeartbeats());

@@ -1,12 +1,16 @@
 /*
  * The stand-in server's answers to the login handshake and the session messages: the version check
  * against the one build id it accepts, the key exchange, login and account creation from the accounts
- * it keeps, the email the client may send, the choice of game among those the account enables (made
- * for it at login when it has one), the heartbeat's round trip (answered with the ping), and the
+ * it keeps, the agreement (asked at login until the account has agreed to the file the resource folder
+ * holds now: its name as the client's packs know it and both CRCs, read anew each time), the email the
+ * client may send, the choice of game among those the account enables (made for it when it has one),
+ * the heartbeat's round trip (answered with the ping), and the
  * client's goodbye. Each reads the packet in the layout of the client's Cmsg class of the same name
  * and answers in that of the Smsg class.
  */
 using System;
+using System.IO;
+using BELRIRA.Core.FileSystem;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Core.Network.Packets;
 using BELRIRA.Legacy;
@@ -18,11 +22,17 @@ namespace BELRIRA.Stubs
 {
 	internal static class LoginHandlers
 	{
+		/// <summary>
+		/// The agreement's path in the resource folder, and its name in the client's packs.
+		/// </summary>
+		internal const string AgreementFile = "common/agreement.txt";
+
 		internal static void Register(GameServer server)
 		{
 			server.Register(OpCodes.CMSG_VERSION, Version);
 			server.Register(OpCodes.CMSG_ENCRYPTION, Encryption);
 			server.Register(OpCodes.CMSG_LOGIN, Login);
+			server.Register(OpCodes.CMSG_AGREEMENT_ACK, AgreementAck);
 			server.Register(OpCodes.CMSG_EMAIL, Email);
 			server.Register(OpCodes.CMSG_SELECT_GAME, SelectGame);
 			server.Register(OpCodes.CMSG_HEARTBEAT_RESPONSE, HeartbeatResponse);
@@ -120,6 +130,62 @@ namespace BELRIRA.Stubs
 			features._Stream.Write7BitInt(account.Features.BlockedValue);
 			session.Send(features);
 
+			if (!AskAgreement(session))
+			{
+				OfferGames(session);
+			}
+		}
+
+		/// <summary>
+		/// The agreement file's name and both its CRCs, read now; null without a resource folder or file.
+		/// </summary>
+		private static (string, uint, uint)? Agreement(GameServer server)
+		{
+			string path = server.Resources == null ? null : Path.Combine(server.Resources, AgreementFile);
+			if (path == null || !File.Exists(path))
+			{
+				return null;
+			}
+			byte[] bytes = File.ReadAllBytes(path);
+			return (AgreementFile, CRC32.ComputeChecksum(bytes), CRC32.ComputeChecksumReverse(bytes));
+		}
+
+		/// <summary>
+		/// Asks for the agreement when the account has not agreed to the one held now.
+		/// </summary>
+		private static bool AskAgreement(Session session)
+		{
+			(string, uint, uint)? agreement = Agreement(session.Server);
+			if (agreement == null || session.Account.Agreed == agreement.Value)
+			{
+				return false;
+			}
+			SendPacket request = new SendPacket(OpCodes.SMSG_AGREEMENT_REQ);
+			request._Stream.WriteAsciiPrefix(agreement.Value.Item1);
+			request._Stream.Write(agreement.Value.Item2);
+			request._Stream.Write(agreement.Value.Item3);
+			session.Send(request);
+			return true;
+		}
+
+		private static void AgreementAck(Session session, PacketReader reader)
+		{
+			if (!session.Require(SessionState.LoggedIn))
+			{
+				return;
+			}
+
+			session.Account.Agreed = (reader.ReadAsciiPrefix(), reader.ReadUInt(), reader.ReadUInt());
+			Console.WriteLine($"{session}: agrees to {session.Account.Agreed}.");
+			if (!AskAgreement(session))
+			{
+				OfferGames(session);
+			}
+		}
+
+		private static void OfferGames(Session session)
+		{
+			Account account = session.Account;
 			// The choice of game when the account has several; the one it has, chosen for it, when not.
 			if (account.Features.EnabledGamesCount == 1)
 			{
@@ -146,7 +212,7 @@ namespace BELRIRA.Stubs
 
 		private static void SelectGame(Session session, PacketReader reader)
 		{
-			if (!session.Require(SessionState.LoggedIn))
+			if (!session.Require(SessionState.LoggedIn) || AskAgreement(session))
 			{
 				return;
 			}

@@ -11,6 +11,7 @@
  * given (by default the one in the client's build output, src/bin/Debug/net10.0/build-id.txt, read at
  * each check so that a rebuilt client is accepted) and refuses every other. Lines typed while it runs: "kick NAME" kicks that account's connection;
  * "access NAME LEVEL" gives the account that access level (EAccessLevel, 100 a developer) from its next login.
+ * It asks each account to agree to KitCommunityRes/common/agreement.txt, read at each login (see LoginHandlers).
  * Ctrl+C (or SIGTERM) kicks everyone as the server shutting down and ends it.
  */
 using System;
@@ -23,12 +24,13 @@ namespace BELRIRA.Stubs
 	internal static class Program
 	{
 		private const string DefaultBuildIDFile = "src/bin/Debug/net10.0/build-id.txt";
+		private const string Resources = "KitCommunityRes";
 
 		private static int Main(string[] args)
 		{
 			int port = args.Length > 0 ? int.Parse(args[0]) : 46244;
 			string buildID = args.Length > 1 ? args[1] : DefaultBuildIDFile;
-			using GameServer server = new GameServer(port, () => ReadBuildID(buildID));
+			using GameServer server = new GameServer(port, () => ReadBuildID(buildID), resources: Resources);
 			server.Start();
 			Console.WriteLine($"Stand-in game server on 127.0.0.1:{server.Port}, accepting build {ReadBuildID(buildID)} ({buildID}).");
 

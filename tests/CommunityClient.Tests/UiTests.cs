@@ -39,7 +39,7 @@ namespace CommunityClient.Tests
 			}
 		}
 
-		private class TestFonts : IAssetProvider, IFont
+		internal class TestFonts : IAssetProvider, IFont
 		{
 			private readonly TestGlyph _Glyph = new TestGlyph();
 			public Type[] TypesProvided => new[] { typeof(IFont) };

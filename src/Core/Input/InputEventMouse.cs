@@ -1,7 +1,8 @@
 /*
  * One mouse event of a frame: a button going down or up, or a wheel scroll, with the window-pixel
  * point where it happened and the modifier keys held. WheelValue is the scroll amount of a
- * WheelScroll event, positive away from the user.
+ * WheelScroll event in notches (MonoGame counts 120 a notch), positive toward the user: down a list,
+ * which ScrollBar moves ScrollDelta pixels a notch.
  */
 using Microsoft.Xna.Framework;
 

@@ -81,7 +81,7 @@ namespace BELRIRA.Core.Input
 			AddMouseButtonEvents(MouseButton.Right, _Mouse.RightButton, mouse.RightButton, modifiers);
 			AddMouseButtonEvents(MouseButton.Middle, _Mouse.MiddleButton, mouse.MiddleButton, modifiers);
 			if (mouse.ScrollWheelValue != _Mouse.ScrollWheelValue)
-				MouseEvents.Add(new InputEventMouse(MouseEvent.WheelScroll, MouseButton.None, MousePosition, mouse.ScrollWheelValue - _Mouse.ScrollWheelValue, modifiers));
+				MouseEvents.Add(new InputEventMouse(MouseEvent.WheelScroll, MouseButton.None, MousePosition, (_Mouse.ScrollWheelValue - mouse.ScrollWheelValue) / 120, modifiers));
 			bool moved = mouse.Position != _Mouse.Position;
 			_Mouse = mouse;
 
