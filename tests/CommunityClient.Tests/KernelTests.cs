@@ -1,16 +1,21 @@
 /*
- * The start and the input rules. MonoGame allows one Game per process, so one fixture starts the
- * client through its own entry point on a thread (SDL's offscreen video, from test.runsettings),
- * with an empty local folder whose settings point the patch site at a port of this machine where
- * nothing answers; at the end it presses Quit and checks that the client ended and saved its
- * settings. The input tests feed keyboard states to InputManagers of their own.
+ * The start, the effects and the input rules. MonoGame allows one Game per process, so one fixture
+ * starts the client through its own entry point on a thread (SDL's offscreen video, from
+ * test.runsettings), in the test process's empty local folder, with settings that point the patch
+ * site at a port of this machine where nothing answers; at the end it presses Quit and checks that
+ * the client ended and saved its settings. The input tests feed keyboard states to InputManagers
+ * of their own.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using BELRIRA.Core;
+using BELRIRA.Core.Display;
 using BELRIRA.Core.Input;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Text;
@@ -25,6 +30,14 @@ using Xunit;
 
 namespace BELRIRA.Tests
 {
+	// Platform keeps the first local folder it reads (Tracer logs there, the kernel's settings lie
+	// there): the test process gets one empty folder before any test runs.
+	internal static class LocalFolder
+	{
+		[ModuleInitializer]
+		internal static void Create() => Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("client-tests").FullName);
+	}
+
 	public sealed class KernelFixture : IDisposable
 	{
 		private readonly string _Settings;
@@ -33,8 +46,7 @@ namespace BELRIRA.Tests
 
 		public KernelFixture()
 		{
-			string local = Directory.CreateTempSubdirectory("kernel-tests").FullName;
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", local);
+			string local = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
 			Directory.CreateDirectory(Path.Combine(local, "CommunityKit", "Settings"));
 			_Settings = Path.Combine(local, "CommunityKit", "Settings", "settings.xml");
 			File.WriteAllText(_Settings, "<settings patchSite=\"http://127.0.0.1:1\" serverIP=\"127.0.0.1\" />");
@@ -88,6 +100,29 @@ namespace BELRIRA.Tests
 			KernelFixture.WaitFor(() => ui.GetControlOrChildMatchingThisType<UiButton>()?.IsInitialized == true);
 			string[] status = ui.GetControlOrChildMatchingThisType<RenderedTextList>().GetAllEntries().ToArray();
 			Assert.Contains(status, s => s.Contains("unable to connect to the patch server"));
+		}
+
+		[Fact]
+		public void EveryEffectFindsEachParameterItsSetupSets()
+		{
+			// Effects.cs sets parameters by name; one that the compiled shader dropped is null. The
+			// setups run on the game thread, before a frame's draw, on the kernel's device.
+			var failures = new List<string>();
+			bool done = false;
+			EventSink.DrawHandler setUpAll = null;
+			setUpAll = (batch, totalSeconds) =>
+			{
+				EventSink.BeforeDraw -= setUpAll;
+				foreach (EffectState state in CoreBusAssets.GetAll<EffectState>())
+				{
+					try { state.DoSetup(batch, new EffectStateAndExtras(state), CoreBusServices.Get<CoreKernel>().GraphicsDevice, Matrix.Identity, Matrix.Identity, Matrix.Identity); }
+					catch (Exception x) { failures.Add(state.Effect.Name + ": " + x.Message); }
+				}
+				done = true;
+			};
+			EventSink.BeforeDraw += setUpAll;
+			KernelFixture.WaitFor(() => done);
+			Assert.Empty(failures);
 		}
 
 		[Fact]

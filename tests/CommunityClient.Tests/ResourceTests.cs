@@ -23,9 +23,12 @@ namespace CommunityClient.Tests
         static ResourceTests()
         {
             // Platform.PlatformType asks SDL, whose library the entry point's resolver finds; a
-            // test may run before any start, so SDL2 is found here when nothing else found it.
+            // test may run before any start, so SDL2 is found here when nothing else found it, and
+            // Platform's paths are worked out as the entry point does before anything is logged
+            // (Tracer writes to Platform.PathLocalLogs).
             AssemblyLoadContext.Default.ResolvingUnmanagedDll += (assembly, name) =>
                 name == "SDL2" ? NativeLibrary.Load(OperatingSystem.IsWindows() ? "SDL2.dll" : OperatingSystem.IsMacOS() ? "libSDL2-2.0.0.dylib" : "libSDL2-2.0.so.0", assembly, null) : IntPtr.Zero;
+            Platform.Initialize();
         }
 
         private readonly string _Folder = Directory.CreateTempSubdirectory("res-tests").FullName;
