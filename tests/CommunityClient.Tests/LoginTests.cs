@@ -126,8 +126,9 @@ namespace CommunityClient.Tests
 		}
 	}
 
-	// In the kernel's collection: the client's handlers write to its log, and settings.xml lies, in the
-	// local folder that the kernel's fixture gives the process.
+	// In the kernel's collection: the client's handlers log (Tracer), which needs SDL and Platform set
+	// up as the entry point does, and the kernel's fixture has started it; settings.xml lies in its
+	// local folder.
 	[Collection("Kernel")]
 	public class LoginSessionTests
 	{

@@ -23,8 +23,8 @@ using GameServer = server::BELRIRA.Stubs.GameServer;
 
 namespace CommunityClient.Tests
 {
-	// In the kernel's collection: the client's handlers write to its log (Tracer), which lies in the
-	// local folder that the kernel's fixture gives the process.
+	// In the kernel's collection: the client's handlers log (Tracer), which needs SDL and Platform set
+	// up as the entry point does, and the kernel's fixture has started it.
 	[Collection("Kernel")]
 	public class NetworkTests
 	{
