@@ -16,7 +16,6 @@ using BELRIRA.Core.Display;
 using BELRIRA.Core.Input;
 using BELRIRA.Core.Modes;
 using BELRIRA.Core.UI;
-using BELRIRA.Core.Utilities;
 
 namespace BELRIRA.Core
 {
@@ -56,7 +55,6 @@ namespace BELRIRA.Core
 
 		protected override void Initialize()
 		{
-			Reflections.Compile();
 			CoreBusServices.Register<IInput>(_Input, true);
 			_UserInterface = CoreBusServices.Register(new UserInterface(_Input), true);
 
