@@ -150,11 +150,9 @@ namespace BELRIRA.Core.FileSystem
 				int position = 0;
 				while (chunks.Position < chunks.Length)
 				{
-					int size = chunks.Read7BitInt();
-					var chunk = new byte[size];
-					Deflate.Decompress(chunks.ReadBytes(chunks.Read7BitInt()), size, chunk);
-					Array.Copy(chunk, 0, data, position, size);
-					position += size;
+					var chunk = Deflate.ReadCompressedDataPrefixed(chunks);
+					Array.Copy(chunk, 0, data, position, chunk.Length);
+					position += chunk.Length;
 				}
 			}
 			return data;
