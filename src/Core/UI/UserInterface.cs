@@ -268,7 +268,7 @@ namespace BELRIRA.Core.UI
 		private AControl GetMouseOverControl(Point position)
 		{
 			AControl[] open = Snapshot();
-			bool modalOnly = open.Any(c => c.IsModal && !c.IsDisposed);
+			bool modalOnly = IsModalControlOpen;
 			var hits = new List<AControl>();
 			for (int i = open.Length - 1; i >= 0; i--)
 			{
