@@ -45,16 +45,7 @@ namespace BELRIRA.Core.UI.Controls
 			}
 		}
 
-		public int ScrollMax
-		{
-			get
-			{
-				int bottom = 0;
-				for (int i = 0; i < _Items.Count; i++)
-					bottom = Math.Max(bottom, _ItemPositions[i].Y + _Items[i].Height);
-				return Math.Max(0, bottom + MarginPixels - VisibleHeight);
-			}
-		}
+		public int ScrollMax => Math.Max(0, ContentBottom + MarginPixels - VisibleHeight);
 
 		public int VisibleHeight => Height;
 
@@ -75,10 +66,21 @@ namespace BELRIRA.Core.UI.Controls
 		/// </summary>
 		internal T AddContainerItem<T>(T item) where T : AControl
 		{
-			int y = MarginPixels;
-			for (int i = 0; i < _Items.Count; i++)
-				y = Math.Max(y, _ItemPositions[i].Y + _Items[i].Height);
-			return AddContainerItem(MarginPixels, y, item);
+			return AddContainerItem(MarginPixels, Math.Max(MarginPixels, ContentBottom), item);
+		}
+
+		/// <summary>
+		/// The lowest item bottom in the scrolled content, 0 without items.
+		/// </summary>
+		private int ContentBottom
+		{
+			get
+			{
+				int bottom = 0;
+				for (int i = 0; i < _Items.Count; i++)
+					bottom = Math.Max(bottom, _ItemPositions[i].Y + _Items[i].Height);
+				return bottom;
+			}
 		}
 
 		/// <summary>
