@@ -2,7 +2,8 @@
  * An icon that works as a button: it takes the mouse, a left click runs the handler given to the
  * constructor, and it shows other textures for the pointer's state: the pressed texture while the
  * left button is held on it, the hover texture while the mouse is over it, the disabled texture
- * while it is disabled; a state without its own texture shows the normal one.
+ * while it is disabled. Pressed without a pressed texture shows the hover one; any other state
+ * without its own texture shows the normal one.
  */
 using BELRIRA.Assets;
 using BELRIRA.Core.Input;
