@@ -20,11 +20,11 @@
  * as one deflate stream, or, with CompressedDeflateChunked, as Deflate's chunks (7bit size, 7bit
  * deflated size, deflated bytes, per chunk of up to 512 KiB). Every file is offered to the
  * processors with compression allowed (sounds and model lists take it away); deflating is then
- * kept only when Deflate recommends it (or always when forced, unless it does not shrink the
- * data); blocks and tables under 64 bytes are stored as they are. Chunks are used when the build
- * allows them and the processor's decoder supports them. With Obfuscate0 the
- * stored bytes are XORed with a key byte that depends only on their position. When hashes are
- * condensed, names whose stored blocks are identical share one block.
+ * kept only when Deflate recommends it (or always when forced, unless it comes out exactly as
+ * long as the data, which would read as not deflated); blocks and tables under 64 bytes are stored
+ * as they are. Chunks are used when the build allows them and the processor's decoder supports
+ * them. With Obfuscate0 the stored bytes are XORed with a key byte that depends only on their
+ * position. When hashes are condensed, names whose stored blocks are identical share one block.
  *
  * A build writes the pack in the intermediate folder and moves it over the built pack when done.
  * With a verification list, a file whose source CRC equals the one in the pack being replaced

@@ -28,8 +28,8 @@ namespace BELRIRA.Core.FileSystem.LPKData
 		}
 
 		/// <summary>
-		/// Deflated when the stored size differs from the size (LPKWriter stores a block as it is
-		/// when deflating does not shrink it).
+		/// Deflated when the stored size differs from the size (LPKWriter never keeps a deflated
+		/// block that is as long as the data).
 		/// </summary>
 		internal bool IsCompressed => StoredSize != Size;
 
