@@ -98,9 +98,19 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal void WritePortrait(IWriter writer)
 		{
+			WritePortraitNames(writer);
+			WritePortraitLooks(writer);
+		}
+
+		private void WritePortraitNames(IWriter writer)
+		{
 			writer.WriteAsciiPrefix(Name);
 			writer.WriteAsciiPrefix(Epithet);
 			writer.WriteAsciiPrefix(string.Empty);
+		}
+
+		private void WritePortraitLooks(IWriter writer)
+		{
 			writer.Write(Level);
 			writer.Write(Class);
 			writer.Write(Race);
@@ -118,9 +128,7 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal void WritePlayer(IWriter writer)
 		{
-			writer.WriteAsciiPrefix(Name);
-			writer.WriteAsciiPrefix(Epithet);
-			writer.WriteAsciiPrefix(string.Empty);
+			WritePortraitNames(writer);
 			writer.Write7BitInt(Health);
 			writer.Write7BitInt(Health);
 			writer.Write7BitInt(Mana);
@@ -130,14 +138,7 @@ namespace BELRIRA.Stubs
 			writer.Write((byte)0);
 			writer.Write((byte)0);
 			writer.Write7BitInt(0);
-			writer.Write(Level);
-			writer.Write(Class);
-			writer.Write(Race);
-			writer.Write(Alignment);
-			foreach (ushort part in Appearance)
-			{
-				writer.Write7BitInt(part);
-			}
+			WritePortraitLooks(writer);
 			foreach (int value in Attributes)
 			{
 				writer.Write7BitInt(value);
