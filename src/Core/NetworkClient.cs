@@ -93,16 +93,17 @@ namespace BELRIRA.Core
 				return;
 			}
 
+			NetworkStream stream = client.GetStream();
 			int connection;
 			lock (_ConnectionLock)
 			{
 				connection = ++_Connection;
 				_Client = client;
-				_Stream = client.GetStream();
+				_Stream = stream;
 				IsDecompressionEnabled = false;
 			}
 
-			new Thread(() => ReceiveLoop(client.GetStream(), connection)) { IsBackground = true, Name = "NetworkClient receive" }.Start();
+			new Thread(() => ReceiveLoop(stream, connection)) { IsBackground = true, Name = "NetworkClient receive" }.Start();
 			Queue(EventSink.InvokeConnectionSuccess);
 		}
 
