@@ -299,10 +299,18 @@ internal class UiViewCharEdit : UiAScreen
 
 	#region Stats
 
+	/// <summary>
+	/// The attributes of the stats page's rows, in their order, before the points put in, and
+	/// their maxima.
+	/// </summary>
+	private int[] StatValues => new int[] { _Mode.AttributeStrength, _Mode.AttributeDefense, _Mode.AttributeAgility, _Mode.AttributeInitiative };
+
+	private int[] StatMaxima => new int[] { _Mode.StrengthMax, _Mode.DefenseMax, _Mode.AgilityMax, _Mode.InitiativeMax };
+
 	private void CreateStatsPage()
 	{
-		int[] values = { _Mode.AttributeStrength, _Mode.AttributeDefense, _Mode.AttributeAgility, _Mode.AttributeInitiative };
-		int[] maxima = { _Mode.StrengthMax, _Mode.DefenseMax, _Mode.AgilityMax, _Mode.InitiativeMax };
+		int[] values = StatValues;
+		int[] maxima = StatMaxima;
 		string[] stats = AutoLocalizeNumbers.Localize(QuestStringType.Stats).AsArray();
 		string[] names = { "Strength", "Defense", "Agility", "Initiative" };
 		AddLine(8, 30, 300, Html.Build("Points to spend: ", _Mode.AttributePoints - _Mode.AttributePointsSpent));
@@ -332,9 +340,7 @@ internal class UiViewCharEdit : UiAScreen
 
 	private void Stat_OnMore(AControl c, int x, int y, MouseButton btn)
 	{
-		int[] values = { _Mode.AttributeStrength, _Mode.AttributeDefense, _Mode.AttributeAgility, _Mode.AttributeInitiative };
-		int[] maxima = { _Mode.StrengthMax, _Mode.DefenseMax, _Mode.AgilityMax, _Mode.InitiativeMax };
-		if (_Mode.AttributePointsSpent < _Mode.AttributePoints && values[c.ID] + _Mode.AttributePointAllocations[c.ID] < maxima[c.ID])
+		if (_Mode.AttributePointsSpent < _Mode.AttributePoints && StatValues[c.ID] + _Mode.AttributePointAllocations[c.ID] < StatMaxima[c.ID])
 		{
 			_Mode.AttributePointAllocations[c.ID]++;
 			_Mode.AttributePointsSpent++;
@@ -375,10 +381,11 @@ internal class UiViewCharEdit : UiAScreen
 
 	#region Spells and skills
 
+	private int PointsLeft(bool isSpell) => isSpell ? _Mode.SpellPoints - _Mode.SpellPointsSpent : _Mode.SkillPoints - _Mode.SkillPointsSpent;
+
 	private void CreatePointsPage(List<PointAllocation> list, bool isSpell)
 	{
-		int points = isSpell ? _Mode.SpellPoints - _Mode.SpellPointsSpent : _Mode.SkillPoints - _Mode.SkillPointsSpent;
-		AddLine(8, 30, 300, Html.Build("Points to spend: ", points));
+		AddLine(8, 30, 300, Html.Build("Points to spend: ", PointsLeft(isSpell)));
 		string[] descriptions = AutoLocalizeNumbers.Localize(isSpell ? QuestStringType.Magic : QuestStringType.Skills).AsArray();
 		for (int i = 0; i < list.Count; i++)
 		{
@@ -402,8 +409,7 @@ internal class UiViewCharEdit : UiAScreen
 	{
 		bool isSpell = id >= 0;
 		PointAllocation d = isSpell ? _Mode.Spells[id] : _Mode.Skills[-1 - id];
-		int left = isSpell ? _Mode.SpellPoints - _Mode.SpellPointsSpent : _Mode.SkillPoints - _Mode.SkillPointsSpent;
-		if ((step < 0 && d.PtsAllocated > 0) || (step > 0 && left > 0 && d.Level + d.PtsAllocated < MaxSkillLevel))
+		if ((step < 0 && d.PtsAllocated > 0) || (step > 0 && PointsLeft(isSpell) > 0 && d.Level + d.PtsAllocated < MaxSkillLevel))
 		{
 			d.PtsAllocated = (byte)(d.PtsAllocated + step);
 			if (isSpell)
