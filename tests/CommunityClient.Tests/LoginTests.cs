@@ -43,12 +43,17 @@ namespace CommunityClient.Tests
 		/// <summary>
 		/// The packs LpkBuilder makes of the resource folder, as the stand-in patch server serves them.
 		/// </summary>
-		internal static readonly Lazy<LPKFileSystem> Packs = new Lazy<LPKFileSystem>(() =>
+		internal static readonly Lazy<LPKFileSystem> Packs = new Lazy<LPKFileSystem>(() => BuildPacks(Resources));
+
+		/// <summary>
+		/// Builds the client's packs of a folder by its manifest with LpkBuilder and loads them.
+		/// </summary>
+		internal static LPKFileSystem BuildPacks(string folder)
 		{
-			var desc = new LpkBuildDesc(Resources, flags: new[] { "clientonly" });
+			var desc = new LpkBuildDesc(folder, flags: new[] { "clientonly" });
 			Assert.True(LpkBuilder.DevOnly_BuildAndDeploy(desc, new NoConsole(), null));
 			return LPKFileSystem.Load(new[] { desc.PathBuildDirectory });
-		});
+		}
 
 		private static string FindResources(string folder) =>
 			Directory.Exists(Path.Combine(folder, "KitCommunityRes")) ? Path.Combine(folder, "KitCommunityRes") : FindResources(Path.GetDirectoryName(folder));

@@ -5,21 +5,13 @@ using System.Runtime.InteropServices;
 using System.Runtime.Loader;
 using BELRIRA;
 using BELRIRA.Core.FileSystem;
-using BELRIRA.Core.FileSystem.Building;
 using BELRIRA.Core.Initialization;
-using BELRIRA.Core.IO;
 using Xunit;
 
 namespace CommunityClient.Tests
 {
     public class ResourceTests : IDisposable
     {
-        private sealed class NoConsole : IConsole
-        {
-            public void Write(string value) { }
-            public void WriteLine(string value) { }
-        }
-
         static ResourceTests()
         {
             // Platform.PlatformType asks SDL, whose library the entry point's resolver finds; a
@@ -46,9 +38,7 @@ namespace CommunityClient.Tests
         private LPKFileSystem Build(string manifest)
         {
             Write("Manifest.txt", System.Text.Encoding.ASCII.GetBytes(manifest));
-            var desc = new LpkBuildDesc(_Folder, flags: new[] { "clientonly" });
-            Assert.True(LpkBuilder.DevOnly_BuildAndDeploy(desc, new NoConsole(), null));
-            return LPKFileSystem.Load(new[] { desc.PathBuildDirectory });
+            return LoginTests.BuildPacks(_Folder);
         }
 
         [Fact]
