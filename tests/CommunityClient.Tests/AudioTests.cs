@@ -29,12 +29,7 @@ namespace CommunityClient.Tests
 		/// </summary>
 		private static void RegisterPack(params string[] names)
 		{
-			string root = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(root, "KitCommunityRes")))
-			{
-				root = Path.GetDirectoryName(root);
-			}
-			var files = names.Select(n => (Name: n, Data: File.ReadAllBytes(Path.Combine(root, "KitCommunityRes", n)))).Append((Name: "junk.wav", Data: "RIFF junk"u8.ToArray())).ToArray();
+			var files = names.Select(n => (Name: n, Data: File.ReadAllBytes(Path.Combine(LoginTests.Resources, n)))).Append((Name: "junk.wav", Data: "RIFF junk"u8.ToArray())).ToArray();
 
 			string path = Path.Combine(Directory.CreateTempSubdirectory("audio-tests").FullName, "common.lpk");
 			using (BinaryWriter writer = new BinaryWriter(File.Create(path)))
