@@ -35,8 +35,8 @@ namespace BELRIRA.Stubs
 		{
 			foreach (Session other in Room(session.Server))
 			{
-				SendPortrait(session, other.Character);
-				SendPortrait(other, session.Character);
+				GalleryHandlers.SendActor(session, other.Character, false);
+				GalleryHandlers.SendActor(other, session.Character, false);
 			}
 			session.InTavern = true;
 			SendRoom(session.Server);
@@ -49,21 +49,6 @@ namespace BELRIRA.Stubs
 				session.InTavern = false;
 				SendRoom(session.Server);
 			}
-		}
-
-		/// <summary>
-		/// The character's portrait in the entity update's layout, as GalleryHandlers.SendPlayer sends the player.
-		/// </summary>
-		private static void SendPortrait(Session session, Character character)
-		{
-			SendPacket update = new SendPacket(OpCodes.SMSG_ACTOR_UPDATE);
-			update._Stream.Write((byte)1);
-			update._Stream.Write(character.Serial);
-			update._Stream.Write7BitInt(character.GameID);
-			update._Stream.Write7BitInt((int)Character.Portrait);
-			character.WritePortrait(update._Stream);
-			update._Stream.Write((byte)0);
-			session.Send(update);
 		}
 
 		private static void SendRoom(GameServer server)

@@ -186,22 +186,28 @@ namespace BELRIRA.Stubs
 			ack._Stream.Write(now.ToBinary());
 			ack._Stream.Write((float)(now - character.Created).TotalSeconds);
 			session.Send(ack);
-			SendPlayer(session);
+			SendActor(session, character, true);
 		}
 
 		/// <summary>
-		/// The playing character to its own client, in the entity update's layout: a 1, the serial,
-		/// the game and the sections, then a 0 ending the list.
+		/// A character to a client in the entity update's layout: a 1, the serial, the game and the
+		/// sections (ToPlayer to its own player, the portrait to others), then a 0 ending the list.
 		/// </summary>
-		internal static void SendPlayer(Session session)
+		internal static void SendActor(Session session, Character character, bool toPlayer)
 		{
-			Character character = session.Character;
 			SendPacket update = new SendPacket(OpCodes.SMSG_ACTOR_UPDATE);
 			update._Stream.Write((byte)1);
 			update._Stream.Write(character.Serial);
 			update._Stream.Write7BitInt(character.GameID);
-			update._Stream.Write7BitInt((int)Character.ToPlayer);
-			character.WritePlayer(update._Stream);
+			update._Stream.Write7BitInt((int)(toPlayer ? Character.ToPlayer : Character.Portrait));
+			if (toPlayer)
+			{
+				character.WritePlayer(update._Stream);
+			}
+			else
+			{
+				character.WritePortrait(update._Stream);
+			}
 			update._Stream.Write((byte)0);
 			session.Send(update);
 		}

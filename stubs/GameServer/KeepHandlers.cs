@@ -107,7 +107,7 @@ namespace BELRIRA.Stubs
 				character.Appearance[i] = reader.ReadUShort();
 			}
 			character.Apply(reader.ReadBytes(4), GalleryHandlers.ReadPoints(reader), GalleryHandlers.ReadPoints(reader));
-			GalleryHandlers.SendPlayer(session);
+			GalleryHandlers.SendActor(session, character, true);
 		}
 
 		private static void VendorContainer(Session session, PacketReader reader)
