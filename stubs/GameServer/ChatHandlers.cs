@@ -12,7 +12,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BELRIRA.Core.Network;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Core.Network.Packets;
 using BELRIRA.Legacy.Assets.Constants;
@@ -75,13 +74,12 @@ namespace BELRIRA.Stubs
 
 		private static void Message(Session session, PacketReader reader)
 		{
-			Character from = session.Character;
-			if (from == null)
+			if (!session.RequireCharacter())
 			{
-				session.Kick(DisconnectReason.ProtocolError);
 				return;
 			}
 
+			Character from = session.Character;
 			EMessageType type = (EMessageType)reader.Read7BitInt();
 			string recipient = reader.ReadAsciiPrefix();
 			string text = reader.ReadAsciiPrefix();

@@ -31,19 +31,9 @@ namespace BELRIRA.Stubs
 			server.Register(OpCodes.CMSG_AFK_UPDATE, AfkUpdate);
 		}
 
-		private static bool Playing(Session session)
-		{
-			if (session.Character != null)
-			{
-				return true;
-			}
-			session.Kick(DisconnectReason.ProtocolError);
-			return false;
-		}
-
 		private static void ChangeLocation(Session session, PacketReader reader)
 		{
-			if (!Playing(session))
+			if (!session.RequireCharacter())
 			{
 				return;
 			}
@@ -83,7 +73,7 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		private static void AfkUpdate(Session session, PacketReader reader)
 		{
-			if (Playing(session))
+			if (session.RequireCharacter())
 			{
 				session.Character.IsAfk = reader.ReadBool();
 			}
@@ -95,7 +85,7 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		private static void KeepUpdate(Session session, PacketReader reader)
 		{
-			if (!Playing(session))
+			if (!session.RequireCharacter())
 			{
 				return;
 			}
@@ -112,7 +102,7 @@ namespace BELRIRA.Stubs
 
 		private static void VendorContainer(Session session, PacketReader reader)
 		{
-			if (Playing(session))
+			if (session.RequireCharacter())
 			{
 				Console.WriteLine($"{session}: vendor {reader.ReadInt()}: the stand-in keeps no wares.");
 			}
@@ -124,7 +114,7 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		private static void BankExpand(Session session, PacketReader reader)
 		{
-			if (!Playing(session))
+			if (!session.RequireCharacter())
 			{
 				return;
 			}

@@ -106,6 +106,19 @@ namespace BELRIRA.Stubs
 			return false;
 		}
 
+		/// <summary>
+		/// True when a character is playing; otherwise the client broke the protocol and is kicked.
+		/// </summary>
+		internal bool RequireCharacter()
+		{
+			if (Character != null)
+			{
+				return true;
+			}
+			Kick(DisconnectReason.ProtocolError);
+			return false;
+		}
+
 		public override string ToString() => Account == null ? $"#{_ID}" : $"#{_ID} {Account.Name}";
 
 		private void ReceiveLoop()
