@@ -252,10 +252,7 @@ namespace BELRIRA.Stubs
 				packet._Stream.Write(post.TimeUtc.ToBinary());
 				packet._Stream.WriteAsciiPrefix(post.Text);
 				packet._Stream.Write(true);
-				packet._Stream.Write(post.Author.Serial);
-				packet._Stream.Write((ushort)post.Author.GameID);
-				packet._Stream.Write((ushort)Character.Portrait);
-				post.Author.WritePortrait(packet._Stream);
+				post.Author.WriteWithPortrait(packet._Stream);
 				packet._Stream.Write(post.EditorName != null);
 				if (post.EditorName != null)
 				{

@@ -93,6 +93,18 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
+		/// A player sent whole, as a gallery slot or a post's author: the serial, the game as a ushort,
+		/// the Portrait sections as a ushort, then the portrait.
+		/// </summary>
+		internal void WriteWithPortrait(IWriter writer)
+		{
+			writer.Write(Serial);
+			writer.Write((ushort)GameID);
+			writer.Write((ushort)Portrait);
+			WritePortrait(writer);
+		}
+
+		/// <summary>
 		/// GenericPlayer's portrait (name, epithet, guild title), then YsPlayer's (level, class, race,
 		/// alignment, the appearance).
 		/// </summary>

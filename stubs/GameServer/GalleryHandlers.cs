@@ -66,12 +66,13 @@ namespace BELRIRA.Stubs
 			for (int i = 0; i < SlotCount; i++)
 			{
 				Character character = InSlot(session, i);
-				list._Stream.Write(character?.Serial ?? -1);
-				if (character != null)
+				if (character == null)
 				{
-					list._Stream.Write((ushort)character.GameID);
-					list._Stream.Write((ushort)Character.Portrait);
-					character.WritePortrait(list._Stream);
+					list._Stream.Write(-1);
+				}
+				else
+				{
+					character.WriteWithPortrait(list._Stream);
 				}
 			}
 			session.Send(list);
