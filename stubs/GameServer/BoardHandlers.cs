@@ -184,6 +184,17 @@ namespace BELRIRA.Stubs
 			}
 		}
 
+		/// <summary>
+		/// The page asked for of a list, the last one when past the end, and how many pages it makes
+		/// (at least one, though empty).
+		/// </summary>
+		internal static (int Page, int PageCount, List<T> Shown) Page<T>(List<T> items, int perPage, int page)
+		{
+			int pageCount = Math.Max(1, (items.Count + perPage - 1) / perPage);
+			page = Math.Clamp(page, 0, pageCount - 1);
+			return (page, pageCount, items.Skip(page * perPage).Take(perPage).ToList());
+		}
+
 		private static SendPacket Start(ESocialBulletinMsgType type)
 		{
 			var packet = new SendPacket(OpCodes.SMSG_BULLETIN_MSG);
@@ -209,15 +220,13 @@ namespace BELRIRA.Stubs
 		private static void SendIndex(Session session, Board board, int page)
 		{
 			List<Thread> threads = board.Threads.OrderByDescending(t => t.Posts[^1].TimeUtc).ToList();
-			int pageCount = Math.Max(1, (threads.Count + ThreadsPerPage - 1) / ThreadsPerPage);
-			page = Math.Clamp(page, 0, pageCount - 1);
+			(page, int pageCount, List<Thread> shown) = Page(threads, ThreadsPerPage, page);
 
 			SendPacket packet = Start(ESocialBulletinMsgType.Smsg_BoardIndex_Response);
 			packet._Stream.Write7BitInt(board.ID);
 			packet._Stream.WriteAsciiPrefix(board.Name);
 			packet._Stream.Write7BitInt(page);
 			packet._Stream.Write7BitInt(pageCount);
-			List<Thread> shown = threads.Skip(page * ThreadsPerPage).Take(ThreadsPerPage).ToList();
 			packet._Stream.Write7BitInt(shown.Count);
 			foreach (Thread thread in shown)
 			{
@@ -232,8 +241,7 @@ namespace BELRIRA.Stubs
 
 		private static void SendThread(Session session, Board board, Thread thread, int page)
 		{
-			int pageCount = Math.Max(1, (thread.Posts.Count + PostsPerPage - 1) / PostsPerPage);
-			page = Math.Clamp(page, 0, pageCount - 1);
+			(page, int pageCount, List<Post> shown) = Page(thread.Posts, PostsPerPage, page);
 			bool isStaff = session.Account.AccessLevel >= EAccessLevel.Counselor;
 
 			SendPacket packet = Start(ESocialBulletinMsgType.Smsg_ThreadContents_Response);
@@ -244,7 +252,6 @@ namespace BELRIRA.Stubs
 			packet._Stream.Write7BitInt(pageCount);
 			packet._Stream.Write(isStaff);
 			packet._Stream.Write(isStaff);
-			List<Post> shown = thread.Posts.Skip(page * PostsPerPage).Take(PostsPerPage).ToList();
 			packet._Stream.Write7BitInt(shown.Count);
 			foreach (Post post in shown)
 			{

@@ -69,12 +69,10 @@ namespace BELRIRA.Stubs
 						break;
 					}
 
-					List<Entry> entries = game[id].Entries;
-					page = Math.Clamp(page, 0, Math.Max(0, (entries.Count - 1) / EntriesPerPage));
+					(page, _, List<Entry> shown) = BoardHandlers.Page(game[id].Entries, EntriesPerPage, page);
 					packet._Stream.Write((byte)ESocialRecordsMsgType.Smsg_RecordListPage);
 					packet._Stream.Write7BitInt(id);
 					packet._Stream.Write7BitInt(page);
-					var shown = entries.Skip(page * EntriesPerPage).Take(EntriesPerPage).ToList();
 					packet._Stream.Write7BitInt(shown.Count);
 					for (int i = 0; i < shown.Count; i++)
 					{
