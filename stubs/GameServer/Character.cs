@@ -17,7 +17,7 @@ namespace BELRIRA.Stubs
 	{
 		internal const ECharacterSerialization Portrait = ECharacterSerialization.Portrait;
 		internal const ECharacterSerialization ToPlayer = ECharacterSerialization.Portrait | ECharacterSerialization.StatePublic
-			| ECharacterSerialization.StatePrivate | ECharacterSerialization.Skills | ECharacterSerialization.GameStatePublic;
+			| ECharacterSerialization.StatePrivate | ECharacterSerialization.Skills | ECharacterSerialization.GameStatePublic | ECharacterSerialization.Items;
 
 		internal readonly int Serial;
 		internal readonly int GameID;
@@ -36,6 +36,10 @@ namespace BELRIRA.Stubs
 		internal int AttributePoints, SpellPoints, SkillPoints;
 		internal readonly byte[] Skills = new byte[24], Spells = new byte[24];
 		internal int BankSlots = 10;
+		/// <summary>
+		/// The item serial in each of the player's slots (EItemSlot), 0 for an empty one (ItemHandlers).
+		/// </summary>
+		internal readonly int[] Items = new int[(int)EItemSlot.Count];
 		internal bool IsAfk;
 
 		internal Character(int serial, int gameID, int slot, byte race, byte charClass)
@@ -135,7 +139,7 @@ namespace BELRIRA.Stubs
 
 		/// <summary>
 		/// The ToPlayer sections in GenericPlayer's then YsPlayer's order: the portrait's first part,
-		/// health and mana, where it is, then the rest of the portrait, the private state and the
+		/// health and mana, the item slots, where it is, then the rest of the portrait, the private state and the
 		/// skill and spell levels.
 		/// </summary>
 		internal void WritePlayer(IWriter writer)
@@ -145,6 +149,10 @@ namespace BELRIRA.Stubs
 			writer.Write7BitInt(Health);
 			writer.Write7BitInt(Mana);
 			writer.Write7BitInt(Mana);
+			foreach (int item in Items)
+			{
+				writer.Write(item);
+			}
 			writer.Write((byte)EGameMode.InStreet);
 			writer.Write(IsAfk);
 			writer.Write((byte)0);

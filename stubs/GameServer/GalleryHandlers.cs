@@ -118,6 +118,7 @@ namespace BELRIRA.Stubs
 				};
 				appearance.CopyTo(character.Appearance, 0);
 				character.Apply(attributePoints, ReadPoints(reader), ReadPoints(reader));
+				ItemHandlers.Outfit(server, character);
 				session.Account.Characters.Add(character);
 				response = CreateCharResponse.Success;
 			}

@@ -36,6 +36,7 @@ namespace BELRIRA.Stubs
 		/// The last mobile serial given to a character.
 		/// </summary>
 		internal int LastSerial;
+		internal readonly ItemStore Items = new ItemStore();
 
 		private readonly Dictionary<int, PacketHandler> _Handlers = new Dictionary<int, PacketHandler>();
 		private readonly List<Session> _Sessions = new List<Session>();
@@ -54,6 +55,7 @@ namespace BELRIRA.Stubs
 			LoginHandlers.Register(this);
 			GalleryHandlers.Register(this);
 			KeepHandlers.Register(this);
+			ItemHandlers.Register(this);
 			new BoardHandlers(this);
 			new RecordHandlers(this);
 			new DevKitHandlers(this);

@@ -3,8 +3,8 @@
  * attribute maxima on entering; the epithet, appearance and points the editor sends, put in and the
  * character sent anew; the bank's expansion, at a cost in gold that grows with the bank), the street
  * again (out of the tavern's room), the tavern (ChatHandlers), the exit sign back to the gallery,
- * and the client's away flag. The stand-in keeps no wares, so the keep's vendor request has nothing
- * to answer. A place it has no answer for yet breaks the protocol as an unknown packet does.
+ * and the client's away flag. The keep's vendor and items are ItemHandlers'. A place it has no
+ * answer for yet breaks the protocol as an unknown packet does.
  */
 using System;
 using BELRIRA.Core.Network;
@@ -26,7 +26,6 @@ namespace BELRIRA.Stubs
 		{
 			server.Register(OpCodes.CMSG_CHANGE_LOCATION, ChangeLocation);
 			server.Register(OpCodes.CMSG_KEEP_UPDATE, KeepUpdate);
-			server.Register(OpCodes.CMSG_VENDOR_CONTAINER_REQ, VendorContainer);
 			server.Register(OpCodes.CMSG_BANK_EXPAND_REQUEST, BankExpand);
 			server.Register(OpCodes.CMSG_AFK_UPDATE, AfkUpdate);
 		}
@@ -100,17 +99,9 @@ namespace BELRIRA.Stubs
 			GalleryHandlers.SendActor(session, character, true);
 		}
 
-		private static void VendorContainer(Session session, PacketReader reader)
-		{
-			if (session.RequireCharacter())
-			{
-				Console.WriteLine($"{session}: vendor {reader.ReadInt()}: the stand-in keeps no wares.");
-			}
-		}
-
 		/// <summary>
 		/// The next expansion's cost and the gold; an actual request first expands the bank when the
-		/// gold covers it.
+		/// gold covers it, and sends the bank item with its new slots and the character's gold.
 		/// </summary>
 		private static void BankExpand(Session session, PacketReader reader)
 		{
@@ -124,6 +115,10 @@ namespace BELRIRA.Stubs
 			{
 				character.Gold -= character.BankSlots * BankSlotCost;
 				character.BankSlots += BankExpandSlots;
+				Item bank = ItemHandlers.Bank(session);
+				Array.Resize(ref bank.Slots, character.BankSlots);
+				ItemHandlers.SendItems(session, new[] { bank });
+				GalleryHandlers.SendActor(session, character, true);
 			}
 			SendPacket answer = new SendPacket(OpCodes.SMSG_BANK_EXPAND_RESPONSE);
 			answer._Stream.Write7BitInt(character.BankSlots * BankSlotCost);

@@ -3,10 +3,12 @@
  * (KitCommunityRes/GAME/data/progression-initial.csv and progression-levels.csv, found from the
  * working folder up): a character's starting attributes by class and race, and the points each level
  * of its class brings. The stand-in builds a new character from them as the client's editor did.
+ * Table reads any CSV file of the resource folder the same way (the item tables: ItemStore).
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace BELRIRA.Stubs
 {
@@ -39,6 +41,20 @@ namespace BELRIRA.Stubs
 
 		private static Dictionary<string, int>[] Read(string path)
 		{
+			Dictionary<string, string>[] table = Table(path);
+			if (table.Length == 0)
+			{
+				Console.WriteLine($"No KitCommunityRes/{path} above {Directory.GetCurrentDirectory()}: new characters start at nothing.");
+			}
+			return Array.ConvertAll(table, row => row.ToDictionary(cell => cell.Key, cell => int.TryParse(cell.Value, out int value) ? value : 0));
+		}
+
+		/// <summary>
+		/// The rows of a CSV file of the resource folder (KitCommunityRes/PATH, found from the working
+		/// folder up), each by the names of the first line; none when there is no such file.
+		/// </summary>
+		internal static Dictionary<string, string>[] Table(string path)
+		{
 			for (DirectoryInfo folder = new DirectoryInfo(Directory.GetCurrentDirectory()); folder != null; folder = folder.Parent)
 			{
 				string file = Path.Combine(folder.FullName, "KitCommunityRes", path);
@@ -46,22 +62,21 @@ namespace BELRIRA.Stubs
 				{
 					string[] lines = File.ReadAllLines(file);
 					string[] fields = lines[0].Split(',');
-					var rows = new List<Dictionary<string, int>>();
+					var rows = new List<Dictionary<string, string>>();
 					for (int i = 1; i < lines.Length; i++)
 					{
 						string[] cells = lines[i].Split(',');
-						var row = new Dictionary<string, int>();
+						var row = new Dictionary<string, string>();
 						for (int f = 0; f < fields.Length && f < cells.Length; f++)
 						{
-							row[fields[f]] = int.TryParse(cells[f], out int value) ? value : 0;
+							row[fields[f]] = cells[f];
 						}
 						rows.Add(row);
 					}
 					return rows.ToArray();
 				}
 			}
-			Console.WriteLine($"No KitCommunityRes/{path} above {Directory.GetCurrentDirectory()}: new characters start at nothing.");
-			return Array.Empty<Dictionary<string, int>>();
+			return Array.Empty<Dictionary<string, string>>();
 		}
 	}
 }

@@ -123,6 +123,7 @@ namespace BELRIRA.Legacy.Client.Modes.CharEdit
 		private void ReceiveBankExpandResponse(SmsgBankExpandRequest packet)
 		{
 			this.Gold = packet.Gold;
+			this.View.UpdateGoldLabel(this.Gold);
 			this.View.ShowExpandBankButton(packet.NextBankExpandCost, true);
 		}
 

@@ -7,7 +7,8 @@
  * points from the game's progression tables. Stats, Spells and Skills: the points to put in each
  * attribute, spell and skill, up to the points the character has. Appearance: each part of the face
  * in turn, shown on the face. Buy: the vendor container's wares; Sell: what the inventory holds
- * that the vendor takes; Bank: the equipment, the inventory, the bank and its expansion. Done checks
+ * that the vendor takes; Bank: the equipment, the inventory, the bank and its expansion (in the keep
+ * an item picked up is drawn on the pointer, and wares that arrive show on the open Buy page). Done checks
  * the identity (ClientSideCharacterSanity) before handing on; the edits are kept in the mode's fields.
  */
 using System;
@@ -25,6 +26,7 @@ using BELRIRA.Legacy.Assets.Localization;
 using BELRIRA.Legacy.Client.Modes.CharEdit;
 using BELRIRA.Legacy.Client.Modes.CharEdit.Data;
 using BELRIRA.Legacy.Client.UI.Controls;
+using BELRIRA.Legacy.Client.UI.Cursors;
 using BELRIRA.Legacy.Client.UI.FaceRenderers;
 using BELRIRA.Legacy.Entities;
 using BELRIRA.Legacy.Entities.Yserbius;
@@ -101,8 +103,32 @@ internal class UiViewCharEdit : UiAScreen
 		if (!_Mode.IsCharacterCreation)
 		{
 			UpdateGoldLabel(_Mode.Gold);
+			EventSink.OnItemUpdated += EventSink_OnItemUpdated;
+			CoreBusServices.Get<UiPointerController>().ShowPickedupItemOnThisGameMode = true;
 		}
 		ShowPage(ECharacterPage.Identity);
+	}
+
+	internal override void Dispose()
+	{
+		if (!_Mode.IsCharacterCreation)
+		{
+			EventSink.OnItemUpdated -= EventSink_OnItemUpdated;
+			CoreBusServices.Get<UiPointerController>().ShowPickedupItemOnThisGameMode = false;
+		}
+		base.Dispose();
+	}
+
+	/// <summary>
+	/// The Buy page shows the vendor's wares as they arrive.
+	/// </summary>
+	private void EventSink_OnItemUpdated(GenericItem item)
+	{
+		GenericItem vendor = (_Mode as ModeEditChar)?.VendorContainer;
+		if (_Page == ECharacterPage.ItemsBuy && vendor != null && (item == vendor || vendor.HasItemBySerial(item.Serial)))
+		{
+			ShowPage(_Page);
+		}
 	}
 
 	#region Called by the mode

@@ -1,0 +1,241 @@
+extern alias server;
+
+/*
+ * The keep's and the items' jobs, each driven through the client's own ClientPacketHandlers and
+ * ClientState against the stand-in: a new character playing (its start gold and bank), the vendor's
+ * wares, buying (and a ware it can't afford), selling, the bank's expansion, picking up (a swap,
+ * throwing away), equipping and moving into the bank, and using an item (a charge, a consumable).
+ * The client is put on the bus in place of the kernel's, so the kernel's loop pumps it and the
+ * ClientState as the game does; the test acts and looks on the game thread. The keep's and street's
+ * modes are not loaded (the kernel keeps its own), so the world enter only sets the player's serial.
+ */
+using System;
+using System.Linq;
+using System.Reflection;
+using BELRIRA;
+using BELRIRA.Core;
+using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Client;
+using BELRIRA.Legacy.Client.Modes.CharEdit.Data;
+using BELRIRA.Legacy.Entities;
+using BELRIRA.Legacy.Entities.Yserbius;
+using BELRIRA.Legacy.Systems;
+using BELRIRA.Packets;
+using BELRIRA.Packets.Entities;
+using BELRIRA.Packets.Gallery;
+using BELRIRA.Packets.Login;
+using BELRIRA.Tests;
+using Xunit;
+using GameServer = server::BELRIRA.Stubs.GameServer;
+using ItemHandlers = server::BELRIRA.Stubs.ItemHandlers;
+
+namespace CommunityClient.Tests
+{
+	[Collection("Kernel")]
+	public class ItemsTests
+	{
+		/// <summary>
+		/// A new character of a new account playing on a stand-in of its own.
+		/// </summary>
+		private sealed class Playing : IDisposable
+		{
+			private readonly GameServer _StandIn = new GameServer(0, () => 42);
+			private readonly NetworkTests.ClientSession _Session;
+			private readonly ClientPacketHandlers _KernelClient = CoreBusServices.Get<ClientPacketHandlers>();
+			internal ClientState State;
+			internal (EItemBuySellAckCode, int, Serial)? Bought, Sold;
+			internal GenericItem Vendor;
+			private readonly (ItemBuyAckHandler, ItemSellAckHandler, VendorContainerAckHandler) _Saved = (EventSink.ItemBuyAck, EventSink.ItemSellAck, EventSink.VendorContainerAck);
+
+			internal Playing()
+			{
+				_StandIn.Start();
+				_Session = new NetworkTests.ClientSession(_StandIn.Port, 42, "keeper", "secret1", true);
+				_Session.Until(() => _Session.Response == ELoginAttemptResponseCodes.Success);
+				ClientPacketHandlers client = _Session.Client;
+				client.Register<SmsgGalleryChooseCharAck>(OpCodes.SMSG_GALLERY_CHOOSE_CHAR_ACK, p =>
+				{
+					State = CoreBusServices.Register(new ClientState(), true);
+					typeof(ClientState).GetProperty(nameof(ClientState.PlayerSerial), BindingFlags.Instance | BindingFlags.NonPublic).SetValue(State, p.Serial);
+				});
+				EventSink.ItemBuyAck = (ack, gold, serial) => Bought = (ack, gold, serial);
+				EventSink.ItemSellAck = (ack, gold, serial) => Sold = (ack, gold, serial);
+				EventSink.VendorContainerAck = (vendor, selling) => Vendor = State.GetItem(selling);
+				CoreBusServices.Register(client, true);
+
+				Serial serial = Serial.Zero;
+				GalleryListReceivedHandler listed = p => serial = p.Players[0]?.Serial ?? Serial.Zero;
+				EventSink.GalleryListReceived += listed;
+				Send(new CmsgSelectGame(GameIDs.Yserbius));
+				Send(new CmsgGalleryCreate(0, "Keeper", string.Empty, ECharacterRace.Human, ECharacterClass.Knight, ECharacterAlignment.Harmony,
+					new byte[4], new ushort[9], new System.Collections.Generic.List<PointAllocation>(), new System.Collections.Generic.List<PointAllocation>()));
+				Send(new CmsgGalleryList());
+				KernelFixture.WaitFor(() => serial.IsValid && GameSafe.GameID == GameIDs.Yserbius);
+				EventSink.GalleryListReceived -= listed;
+				Send(new CmsgGalleryChoose(serial));
+				Until(() => Player?.GetItem((int)EItemSlot.Bank)?.IsContainer == true);
+			}
+
+			internal YsPlayer Player => State?.GetPlayer() as YsPlayer;
+
+			/// <summary>
+			/// The items of the player's inventory slots.
+			/// </summary>
+			internal GenericItem[] Inventory => Enumerable.Range((int)EItemSlot.InventorySheet0, 20).Select(Player.GetItem).Where(i => i != null).ToArray();
+
+			/// <summary>
+			/// Runs on the game thread, before a frame's draw, and gives what it gave (what it threw, on this thread).
+			/// </summary>
+			internal T OnGameThread<T>(Func<T> action)
+			{
+				T result = default;
+				Exception failure = null;
+				bool done = false;
+				EventSink.DrawHandler once = null;
+				once = (batch, totalSeconds) =>
+				{
+					EventSink.BeforeDraw -= once;
+					try { result = action(); }
+					catch (Exception x) { failure = x; }
+					done = true;
+				};
+				EventSink.BeforeDraw += once;
+				KernelFixture.WaitFor(() => done);
+				return failure == null ? result : throw new InvalidOperationException("On the game thread", failure);
+			}
+
+			internal void Do(Action action) => OnGameThread(() => { action(); return true; });
+
+			internal void Send(BELRIRA.Core.Network.Packets.SendPacket packet) => Do(() => _Session.Client.Send(packet));
+
+			internal void Until(Func<bool> condition) => KernelFixture.WaitFor(() => OnGameThread(condition));
+
+			/// <summary>
+			/// The vendor's wares, once all have come.
+			/// </summary>
+			internal GenericItem[] Wares()
+			{
+				Send(new CmsgVendorContainerReq(Serial.Zero));
+				Until(() => Vendor is GenericItem v && v.IsContainer && v.GetItemsAll().Count() == v.ItemSlotCount && v.GetItemsAll().All(w => w.ClientOnly_HasName));
+				return OnGameThread(() => Vendor.GetItemsAll().ToArray());
+			}
+
+			/// <summary>
+			/// Buys the ware of that name and gives the item bought, in the inventory.
+			/// </summary>
+			internal GenericItem Buy(string name)
+			{
+				GenericItem ware = Wares().Single(w => w.Name == name);
+				Bought = null;
+				Send(new CmsgItemBuy(Serial.Zero, ware.Serial));
+				Until(() => Bought != null && (Bought.Value.Item1 != EItemBuySellAckCode.OK || Inventory.Any(i => i.Serial == Bought.Value.Item3 && i.Name == name)));
+				return Inventory.FirstOrDefault(i => i.Serial == Bought.Value.Item3);
+			}
+
+			public void Dispose()
+			{
+				Do(() =>
+				{
+					CoreBusServices.Register(_KernelClient, true);
+					State?.Dispose();
+				});
+				(EventSink.ItemBuyAck, EventSink.ItemSellAck, EventSink.VendorContainerAck) = _Saved;
+				_Session.Dispose();
+				_StandIn.Dispose();
+			}
+		}
+
+		[Fact]
+		public void Buy_TakesTheWaresPriceAndPutsItInTheInventoryOrRefusesWhatTheGoldDoesNotCover()
+		{
+			using Playing playing = new Playing();
+			Assert.Equal(ItemHandlers.StartGold, playing.Player.Gold);
+
+			GenericItem dagger = playing.Buy("Dagger");
+			Assert.Equal((EItemBuySellAckCode.OK, ItemHandlers.StartGold - dagger.BuyAt), (playing.Bought.Value.Item1, playing.Bought.Value.Item2));
+			playing.Until(() => playing.Player.Gold == ItemHandlers.StartGold - dagger.BuyAt);
+
+			Assert.Null(playing.Buy("Plate Armor"));
+			Assert.Equal(EItemBuySellAckCode.FailCouldNotAfford, playing.Bought.Value.Item1);
+		}
+
+		[Fact]
+		public void Sell_PaysTheSaleValueAndTakesTheItemFromTheInventory()
+		{
+			using Playing playing = new Playing();
+			GenericItem dagger = playing.Buy("Dagger");
+
+			playing.Send(new CmsgItemSell(dagger.Serial));
+			playing.Until(() => playing.Sold != null && playing.Inventory.Length == 0);
+			Assert.Equal((EItemBuySellAckCode.OK, ItemHandlers.StartGold - dagger.BuyAt + dagger.SellAt, dagger.Serial), playing.Sold.Value);
+
+			playing.Sold = null;
+			playing.Send(new CmsgItemSell(dagger.Serial));
+			playing.Until(() => playing.Sold != null);
+			Assert.Equal(EItemBuySellAckCode.FailError, playing.Sold.Value.Item1);
+		}
+
+		[Fact]
+		public void BankExpand_AddsSlotsToTheBankItemForItsCostInGold()
+		{
+			using Playing playing = new Playing();
+			GenericItem bank = playing.OnGameThread(() => playing.Player.GetItem((int)EItemSlot.Bank));
+			int slots = bank.ItemSlotCount;
+
+			playing.Send(new CmsgBankExpandRequest(true));
+			playing.Until(() => bank.ItemSlotCount > slots);
+			playing.Until(() => playing.Player.Gold == ItemHandlers.StartGold - slots * 10);
+		}
+
+		[Fact]
+		public void EquipAndMove_PutTheHeldItemInAnEquipmentSlotThenInTheBank()
+		{
+			using Playing playing = new Playing();
+			GenericItem cap = playing.Buy("Leather Cap");
+			GenericItem Held() => playing.State.PickedUpItem;
+
+			playing.Do(() => EventSink.InvokeItemPickup(cap.Serial));
+			playing.Until(() => Held() == cap && playing.Inventory.Length == 0);
+			playing.Do(() => EventSink.InvokeItemDrop(playing.Player.Serial, (byte)EItemSlot.Head));
+			playing.Until(() => Held() == null && playing.Player.GetItem((int)EItemSlot.Head) == cap);
+
+			GenericItem bank = playing.OnGameThread(() => playing.Player.GetItem((int)EItemSlot.Bank));
+			playing.Do(() => EventSink.InvokeItemPickup(cap.Serial));
+			playing.Until(() => Held() == cap);
+			playing.Do(() => EventSink.InvokeItemDrop(bank.Serial, 3));
+			playing.Until(() => Held() == null && bank.GetItem(3) == cap && playing.Player.GetItem((int)EItemSlot.Head) == null);
+		}
+
+		[Fact]
+		public void PickUp_HoldsTheItemADropOnAnotherSwapsThemAndTheHeldOneCanBeThrownAway()
+		{
+			using Playing playing = new Playing();
+			GenericItem dagger = playing.Buy("Dagger"), bow = playing.Buy("Short Bow");
+			int bowSlot = playing.OnGameThread(() => playing.Player.GetItemSlotIndex(bow.Serial));
+			GenericItem Held() => playing.State.PickedUpItem;
+
+			playing.Do(() => EventSink.InvokeItemPickup(dagger.Serial));
+			playing.Until(() => Held() == dagger);
+			playing.Do(() => EventSink.InvokeItemDrop(playing.Player.Serial, (byte)bowSlot));
+			playing.Until(() => Held() == bow && playing.Player.GetItem(bowSlot) == dagger);
+
+			playing.Do(() => EventSink.InvokeItemDrop(Serial.MinusOne, 0));
+			playing.Until(() => Held() == null && playing.Inventory.SequenceEqual(new[] { dagger }));
+		}
+
+		[Fact]
+		public void Use_TakesACharge_AndUsesUpAConsumable()
+		{
+			using Playing playing = new Playing();
+			GenericItem torch = playing.Buy("Torch");
+			int charges = torch.Charges;
+
+			playing.Do(() => EventSink.InvokeItemUse(torch.Serial));
+			playing.Until(() => torch.Charges == charges - 1);
+
+			GenericItem draught = playing.Buy("Healing Draught");
+			playing.Do(() => EventSink.InvokeItemUse(draught.Serial));
+			playing.Until(() => playing.Inventory.SequenceEqual(new[] { torch }));
+		}
+	}
+}
