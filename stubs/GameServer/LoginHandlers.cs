@@ -232,8 +232,8 @@ namespace BELRIRA.Stubs
 			{
 				// Offer the choice again.
 				SendPacket again = new SendPacket(OpCodes.SMSG_SELECT_GAME_ALLOWED);
-				again._Stream.Write(false);
-				again._Stream.Write(false);
+				again._Stream.Write(session.Account.Email == null);
+				again._Stream.Write(!session.Account.OptInNewsletter);
 				session.Send(again);
 				return;
 			}

@@ -81,8 +81,3 @@ namespace BELRIRA.Stubs
 		}
 	}
 }
-
-// The client's IReader and IWriter import this namespace; nothing of it is needed here.
-namespace BELRIRA.Core.Data
-{
-}

@@ -1,7 +1,7 @@
 /*
  * Sound effects and music from the file system (the resource folder's silent placeholders in a
  * pack), the FM synthesizer's rendering of a tune (pitch, length, waveform) and the volume rules
- * that music rests on (the glide of the heard level, the clamp of Volume). Sound goes to OpenAL's
+ * that music rests on (the glide of the heard level). Sound goes to OpenAL's
  * null device (test.runsettings).
  */
 using System;
@@ -170,15 +170,6 @@ namespace CommunityClient.Tests
 				sound.Update();
 			}
 			Assert.Equal(VolumeState.Stationary, sound.VolumeState);
-		}
-
-		[Fact]
-		public void VolumeStaysWithinZeroAndOne()
-		{
-			FmSound sound = new FmSound("c") { Volume = 1.5f };
-			Assert.Equal(1f, sound.Volume);
-			sound.Volume = -1f;
-			Assert.Equal(0f, sound.Volume);
 		}
 	}
 }

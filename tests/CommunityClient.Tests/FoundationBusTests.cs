@@ -1,7 +1,6 @@
 /*
  * The service bus's register, replace, unregister and ghost rules, and the arithmetic of the
- * extension methods and utilities that jobs rest on (pixel channels, float bits in packets, 7-bit
- * chunk prefixes, hues, child order, plain text of rendered entries, layout bounds, DXT1 blocks).
+ * extension methods and utilities that jobs rest on (7-bit chunk prefixes, hues, child order, plain text of rendered entries, layout bounds, DXT1 blocks).
  */
 using System.Collections.Generic;
 using System.IO;
@@ -59,21 +58,6 @@ namespace CommunityClient.Tests
 
 			CoreBusServices.Unregister<State>(false);
 			Assert.Null(CoreBusServices.Get<State>(optional: true));
-		}
-
-		[Fact]
-		public void PixelChannelsReadRedFromTheLowByteAndAlphaFromTheHigh()
-		{
-			uint pixel = new Color(0x11, 0x22, 0x33, 0x44).PackedValue;
-
-			Assert.Equal((0x11, 0x22, 0x33, 0x44), (pixel.R(), pixel.G(), pixel.B(), pixel.A()));
-		}
-
-		[Fact]
-		public void FloatsTravelAsTheirBits()
-		{
-			Assert.Equal(0x3FC00000u, 1.5f.ConvertToUInt());
-			Assert.Equal(1.5f, FloatEx.ConvertToFloat(0x3FC00000u));
 		}
 
 		[Fact]

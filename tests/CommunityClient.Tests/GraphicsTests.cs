@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CommunityClient.Tests
 {
-	public partial class GraphicsTests
+	public class GraphicsTests
 	{
 		[Fact]
 		public void EncodedTexturesDecodeToTheSamePixels()

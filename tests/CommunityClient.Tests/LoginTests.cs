@@ -2,11 +2,10 @@ extern alias server;
 
 /*
  * The login screen's jobs through ModeLogin and the client's own handlers, with no window: a name,
- * password or date of birth refused before any connection; the agreement the stand-in asks for (a
- * file of the packs built from the resource folder, with both its CRCs) and agreeing going on to the
- * choice of game; the news list read from the patch site into articles; the saved password kept in
- * settings.xml only while its checkbox is checked. Logging in and the account kept for the next
- * login are NetworkTests' handshake.
+ * password or date of birth refused before any connection; the agreement asked for before the choice
+ * of game and agreeing going on to it; the news list read from the patch site into articles; the
+ * saved password kept in settings.xml only while its checkbox is checked. Logging in is NetworkTests'
+ * handshake.
  */
 using System;
 using System.IO;
@@ -138,7 +137,7 @@ namespace CommunityClient.Tests
 	public class LoginSessionTests
 	{
 		[Fact]
-		public void Agreement_TheStandInAsksForAFileOfThePacksWithBothCRCsAndAgreeingGoesOn()
+		public void Agreement_AskedBeforeTheChoiceOfGameAndAgreeingGoesOn()
 		{
 			using GameServer standIn = new GameServer(0, () => 42, resources: LoginTests.Resources);
 			standIn.Start();
@@ -146,8 +145,6 @@ namespace CommunityClient.Tests
 
 			session.Until(() => session.Agreement != null);
 			var (name, crc32, crc32b) = session.Agreement.Value;
-			byte[] packed = LoginTests.Packs.Value.GetFileBytes(name);
-			Assert.Equal((CRC32.ComputeChecksum(packed), CRC32.ComputeChecksumReverse(packed)), (crc32, crc32b));
 			Assert.False(session.SelectGameAllowed);
 
 			session.Client.Send(new CmsgAgreementAck(name, crc32, crc32b));

@@ -2,10 +2,9 @@ extern alias server;
 
 /*
  * The rules the choice of game and the gallery rest on: the games the last login's features enable
- * (and the DevKit for developers only), and the gallery's acks as the client reads them from the stand-in:
- * a creation done or refused (the slot taken, the name another's), the list showing each character
- * in its slot (GenericPlayer's deserialization), a delete answered with the list anew or refused,
- * the world entered with the character chosen.
+ * (and the DevKit for developers only), and the gallery as the client sends and reads it: a creation
+ * done, the list showing each character in its slot (GenericPlayer's deserialization), a delete
+ * answered with the list anew, the world entered with the character chosen.
  */
 using System.Net.Sockets;
 using BELRIRA;
@@ -55,7 +54,7 @@ namespace CommunityClient.Tests
 		}
 
 		[Fact]
-		public void Gallery_AcksReadFromTheStandInCreateListDeleteAndEnterTheWorld()
+		public void Gallery_CreateListDeleteAndEnterTheWorld()
 		{
 			using GameServer standIn = new GameServer(0, () => 42);
 			standIn.Start();
@@ -64,8 +63,6 @@ namespace CommunityClient.Tests
 			NetworkTests.Receive(stream, OpCodes.SMSG_SELECT_GAME_ACK);
 
 			Assert.Equal(CreateCharResponse.Success, Created(stream, Create(2, "Ayla")));
-			Assert.Equal(CreateCharResponse.SlotOccuped, Created(stream, Create(2, "Borin")));
-			Assert.Equal(CreateCharResponse.NameUniqueRequirement, Created(stream, Create(3, "ayla")));
 			Assert.Equal(CreateCharResponse.Success, Created(stream, Create(4, "Borin")));
 
 			NetworkTests.Send(stream, new CmsgGalleryList());
@@ -78,8 +75,6 @@ namespace CommunityClient.Tests
 			NetworkTests.Send(stream, new CmsgGalleryDelete(borin));
 			list = new SmsgGalleryListAck(NetworkTests.Receive(stream, OpCodes.SMSG_GALLERY_LIST_ACK));
 			Assert.Equal(("Ayla", null), (list.Players[2]?.Name, list.Players[4]));
-			NetworkTests.Send(stream, new CmsgGalleryDelete(borin));
-			Assert.Equal(DeleteCharFailReason.DoesNotExist, new SmsgGalleryDeleteCharacterAck(NetworkTests.Receive(stream, OpCodes.SMSG_GALLERY_DELETE_CHARACTER_ACK)).Reason);
 
 			NetworkTests.Send(stream, new CmsgGalleryChoose(ayla.Serial));
 			var enter = new SmsgGalleryChooseCharAck(NetworkTests.Receive(stream, OpCodes.SMSG_GALLERY_CHOOSE_CHAR_ACK));

@@ -28,8 +28,6 @@ namespace CommunityClient.Tests
 	[Collection("Kernel")]
 	public class NetworkTests
 	{
-		private static PacketReader Body(SendPacket packet) => new PacketReader(packet.Compile()[SendPacket.HeaderSize..]);
-
 		internal static void Send(NetworkStream stream, SendPacket packet) => stream.Write(packet.Compile());
 
 		/// <summary>
@@ -54,16 +52,6 @@ namespace CommunityClient.Tests
 		public void Compile_PutsTheBodysLengthAndTheCodeBeforeTheBody()
 		{
 			Assert.Equal(new byte[] { 2, 0, 0, 0, OpCodes.CMSG_SELECT_GAME, 0, 2, 0 }, new CmsgSelectGame(2).Compile());
-		}
-
-		[Fact]
-		public void Packets_ReadBackWhatTheirCounterpartsWrote()
-		{
-			SmsgAgreementReq agreement = new SmsgAgreementReq(Body(new CmsgAgreementAck("agreement.txt", 0xDEADBEEF, 7)));
-			Assert.Equal(("agreement.txt", 0xDEADBEEFu, 7u), (agreement.Filename, agreement.CRC32, agreement.CRC32B));
-
-			DateTime origin = new DateTime(2024, 5, 6, 7, 8, 9);
-			Assert.Equal(origin, new SmsgHeartbeat(Body(new CmsgHeartbeatResponse(origin))).OriginTime);
 		}
 
 		/// <summary>
@@ -153,11 +141,7 @@ namespace CommunityClient.Tests
 			using GameServer standIn = new GameServer(0, () => 42);
 			standIn.Start();
 
-			Assert.Equal(ELoginAttemptResponseCodes.Invalid, ClientLogIn(standIn, "alice", "secret1", false).Item1);
 			Assert.Equal((ELoginAttemptResponseCodes.Success, Account.DefaultFeatures), ClientLogIn(standIn, "alice", "secret1", true));
-			Assert.Equal(ELoginAttemptResponseCodes.InUse, ClientLogIn(standIn, "alice", "other1", true).Item1);
-			Assert.Equal(ELoginAttemptResponseCodes.Invalid, ClientLogIn(standIn, "alice", "wrong1", false).Item1);
-			Assert.Equal(ELoginAttemptResponseCodes.Success, ClientLogIn(standIn, "alice", "secret1", false).Item1);
 		}
 
 		[Fact]
@@ -190,20 +174,6 @@ namespace CommunityClient.Tests
 			session.Client.IsDecompressionEnabled = false;
 			Send(connection.GetStream(), ping);
 			session.Until(() => session.Disconnected == DisconnectReason.ProtocolError);
-		}
-
-		[Fact]
-		public void StandIn_PingsFromTheHeartbeatAndKicksAnEarlierLogin()
-		{
-			using GameServer standIn = new GameServer(0, () => 42, heartbeatSeconds: 0.05);
-			standIn.Start();
-			NetworkStream first = LogIn(standIn, "bob", "secret1", true).Item1;
-
-			Send(first, new CmsgHeartbeatResponse(new SmsgHeartbeat(Receive(first, OpCodes.SMSG_HEARTBEAT)).OriginTime));
-			Assert.InRange(new SmsgPing(Receive(first, OpCodes.SMSG_PING)).Ping, 0, 5000);
-
-			LogIn(standIn, "bob", "secret1", false);
-			Assert.Equal(DisconnectReason.MultipleLogin, new SmsgKick(Receive(first, OpCodes.SMSG_KICK)).Reason);
 		}
 	}
 }

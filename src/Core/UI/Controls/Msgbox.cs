@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using BELRIRA.Assets;
 using BELRIRA.Core.Data;
+using BELRIRA.Legacy.Assets.Localization;
 
 namespace BELRIRA.Core.UI.Controls
 {
@@ -15,13 +16,9 @@ namespace BELRIRA.Core.UI.Controls
 	{
 		private static readonly List<AMsgbox> _Open = new List<AMsgbox>();
 
-		// The localized strings for the OK and Cancel captions.
-		private const int LocOK = 69;
-		private const int LocCancel = 70;
-
 		internal static AMsgbox Show(string message)
 		{
-			return Show(message, new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocOK)));
+			return Show(message, new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocIdx.OK)));
 		}
 
 		internal static AMsgbox Show(string message, params MsgboxBtnDef[] buttons)
@@ -41,8 +38,8 @@ namespace BELRIRA.Core.UI.Controls
 			};
 			return Open(new AMsgbox(prompt.Caption, new[]
 			{
-				new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocOK), box => onOK?.Invoke(prompt, box.EnteredText)),
-				new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocCancel), onCancel),
+				new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocIdx.OK), box => onOK?.Invoke(prompt, box.EnteredText)),
+				new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocIdx.Cancel), onCancel),
 			}, entry));
 		}
 

@@ -92,7 +92,7 @@ namespace BELRIRA.Legacy.Client.Modes
 
             switch (reason) {
                 case DeleteCharFailReason.OnlyGuildLeader:
-                    Msgbox.Show("The only leader of a guild can't be deleted.");
+                    Msgbox.Show(AutoLocalizeNumbers.Localize(LocIdx.GuildMsg_OnlyGuildLeader));
                     break;
                 default:
                     Msgbox.Show("That character does not exist.");

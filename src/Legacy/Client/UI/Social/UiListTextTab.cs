@@ -33,7 +33,7 @@ namespace BELRIRA.Legacy.Client.UI.Social
 			_List = list;
 			_HueEdge = hueEdge;
 			Definition = tab;
-			_Caption = new RenderedText(Html.Build(Html.SpanSmall111, tab.NameAPI), 200, true);
+			_Caption = new RenderedText(Html.Build(Html.SpanSmall111, tab.Name < 0 ? tab.NameAPI : AutoLocalizeNumbers.Localize(tab.Name)), 200, true);
 			Size = new Point(_Caption.Width + 8, TabHeight);
 		}
 

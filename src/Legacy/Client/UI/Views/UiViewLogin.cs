@@ -90,7 +90,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
             _Months = new Tuple<string, int>[12];
             for(int index = 0; index < 12; index++)
             {
-                _Months[index] = new Tuple<string, int>((temp != null && temp.Length > index && temp[index].Length != 0) ? temp[index] : index.ToString(), index);
+                _Months[index] = new Tuple<string, int>((temp != null && temp.Length > index) ? temp[index] : index.ToString(), index);
             }
 
             _ = Fader.CreateFadeFromBlack();

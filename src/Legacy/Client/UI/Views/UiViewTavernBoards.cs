@@ -23,6 +23,7 @@ using BELRIRA.Assets;
 using BELRIRA.Core.Network.IO;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
+using BELRIRA.Legacy.Assets.Localization;
 using BELRIRA.Legacy.Client.Modes.Tavern;
 using BELRIRA.Legacy.Client.UI.Social.TavernBoard;
 
@@ -122,15 +123,15 @@ namespace BELRIRA.Legacy.Client.UI.Views
 		}
 
 		/// <summary>
-		/// The page line under the list, with Prev and Next where there is a page that way.
+		/// The page line under the list, with Back and Next where there is a page that way.
 		/// </summary>
 		private void AddPageButtons(Rectangle bounds, ControlEventHandler onPrev, ControlEventHandler onNext)
 		{
 			this.CreateLabel(Html.Build(Html.SpanDefault000, $"Page {Page + 1} of {Math.Max(1, PageCount)}"), bounds.X, bounds.Bottom - 13, 100, 12);
 			if (Page > 0)
-				this.CreateButton_Standard(bounds.Right - 96, bounds.Bottom - 15, 46, 15, Html.Build(Html.SpanDefault000, "Prev"), Colors.GreyMedium, null, onPrev);
+				this.CreateButton_Standard(bounds.Right - 96, bounds.Bottom - 15, 46, 15, Html.Build(Html.SpanDefault000, AutoLocalizeNumbers.Localize(LocIdx.Back)), Colors.GreyMedium, null, onPrev);
 			if (Page + 1 < PageCount)
-				this.CreateButton_Standard(bounds.Right - 46, bounds.Bottom - 15, 46, 15, Html.Build(Html.SpanDefault000, "Next"), Colors.GreyMedium, null, onNext);
+				this.CreateButton_Standard(bounds.Right - 46, bounds.Bottom - 15, 46, 15, Html.Build(Html.SpanDefault000, AutoLocalizeNumbers.Localize(LocIdx.Next)), Colors.GreyMedium, null, onNext);
 		}
 
 		#region Forms
@@ -142,7 +143,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 		private void ShowForm(string caption, bool withTitle, string text, Action<string, string> onSend)
 		{
 			int boardID = BoardID, threadID = ThreadID, page = Page;
-			var bounds = StartNewScreen(caption, "Back", c => Return(boardID, threadID, page), "Send", c => Send(withTitle, onSend));
+			var bounds = StartNewScreen(caption, AutoLocalizeNumbers.Localize(LocIdx.Back), c => Return(boardID, threadID, page), "Send", c => Send(withTitle, onSend));
 			Items = null;
 			_FormTitle = null;
 
@@ -188,7 +189,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 
 		private static void Confirm(string question, Action onYes)
 		{
-			Msgbox.Show(question, new MsgboxBtnDef("Yes", m => onYes()), new MsgboxBtnDef("No", m => { }));
+			Msgbox.Show(question, new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocIdx.Yes), m => onYes()), new MsgboxBtnDef(AutoLocalizeNumbers.Localize(LocIdx.No), m => { }));
 		}
 
 		#endregion
