@@ -4,7 +4,8 @@
  * at the SDL that MonoGame ships (one SDL in the process, the one whose video MonoGame starts)
  * before the first SDL call, runs the static Initialize hooks (Platform's paths, GameSafe's game
  * id, the face renderers, the automap's requests), loads the settings, runs the game
- * until it exits and saves the settings.
+ * until it exits and saves the settings. What ends the game goes to an exception file in the local
+ * Logs folder, which the next login sends to the server (ClientPacketHandlers.SendStackTraces).
  */
 using System;
 using System.IO;
@@ -29,7 +30,15 @@ namespace BELRIRA
 
 			using (var kernel = new GameKernel())
 			{
-				kernel.Run();
+				try
+				{
+					kernel.Run();
+				}
+				catch (Exception x)
+				{
+					Tracer.LogToExceptionFile(x.ToString());
+					throw;
+				}
 			}
 
 			Settings.Save();

@@ -1,12 +1,14 @@
 /*
  * An account the stand-in server keeps in memory from its creation (the login's create-account flag)
  * until the server ends: the credentials it was created with, what it enables, the agreement it
- * agreed to, the session logged in to it, if any, and its characters in every game's gallery.
+ * agreed to, the session logged in to it, if any, its characters in every game's gallery, its
+ * achievements and the notes staff keep on it.
  */
 using System;
 using System.Collections.Generic;
 using BELRIRA.Legacy;
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Systems.Achievements;
 
 namespace BELRIRA.Stubs
 {
@@ -32,6 +34,8 @@ namespace BELRIRA.Stubs
 		internal Session Session;
 		internal readonly DateTime Created = DateTime.UtcNow;
 		internal readonly List<Character> Characters = new List<Character>();
+		internal readonly Dictionary<uint, AchievementStatus> Achievements = new Dictionary<uint, AchievementStatus>();
+		internal readonly List<ServiceHandlers.Note> Notes = new List<ServiceHandlers.Note>();
 
 		internal Account(string name, string password)
 		{

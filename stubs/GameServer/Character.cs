@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using BELRIRA.Core.IO;
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Systems.Achievements;
 
 namespace BELRIRA.Stubs
 {
@@ -37,6 +38,10 @@ namespace BELRIRA.Stubs
 		internal readonly byte[] Skills = new byte[24], Spells = new byte[24];
 		internal int BankSlots = 10;
 		internal bool IsAfk;
+		internal readonly Dictionary<uint, AchievementStatus> Achievements = new Dictionary<uint, AchievementStatus>();
+		internal bool SpeedRunSP, SpeedRunMP;
+		internal float SpeedRunSeconds;
+		internal DateTime SpeedRunSince;
 
 		internal Character(int serial, int gameID, int slot, byte race, byte charClass)
 		{

@@ -3,7 +3,7 @@
  * list (the account's characters of that game by slot), the creation of a character from what the
  * client sent (refused when the slot is taken or out of range, or the name is another character's),
  * its deletion (refused when the account holds no such character; done, the list anew), the choice
- * of one to play (the world enter, with the character sent to its player), and the account's data
+ * of one to play (the world enter, with the character sent to its player and the achievements), and the account's data
  * for the account page. The stand-in counts
  * an account's and a character's time played from their creation. Each reads the packet in the
  * layout of the client's Cmsg class of the same name and answers in that of the Smsg class.
@@ -188,6 +188,7 @@ namespace BELRIRA.Stubs
 			ack._Stream.Write((float)(now - character.Created).TotalSeconds);
 			session.Send(ack);
 			SendActor(session, character, true);
+			ServiceHandlers.SendAchievements(session);
 		}
 
 		/// <summary>
@@ -235,19 +236,14 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// The stand-in keeps no speed runs: the character is eligible for none.
+		/// The speed runs the character playing is eligible for (ServiceHandlers).
 		/// </summary>
 		private static void SpeedRunData(Session session, PacketReader reader)
 		{
-			if (!session.Require(SessionState.GameSelected))
+			if (session.Require(SessionState.GameSelected))
 			{
-				return;
+				ServiceHandlers.SendSpeedRun(session);
 			}
-
-			SendPacket data = new SendPacket(OpCodes.SMSG_SPEEDRUNDATA_RESPONSE);
-			data._Stream.Write(false);
-			data._Stream.Write(false);
-			session.Send(data);
 		}
 	}
 }

@@ -9,8 +9,10 @@
  *
  * It listens on 127.0.0.1 only, port 46244 unless given. It accepts the one client build id it is
  * given (by default the one in the client's build output, src/bin/Debug/net10.0/build-id.txt, read at
- * each check so that a rebuilt client is accepted) and refuses every other. Lines typed while it runs: "kick NAME" kicks that account's connection;
- * "access NAME LEVEL" gives the account that access level (EAccessLevel, 100 a developer) from its next login.
+ * each check so that a rebuilt client is accepted) and refuses every other. Lines typed while it runs: "kick NAME [REASON]" kicks that account's
+ * connection (a DisconnectReason: ClientKicked unless given, ClientBanned, ServerLockdown...);
+ * "access NAME LEVEL" gives the account that access level (EAccessLevel, 100 a developer) from its next login;
+ * the windows' and services' lines (achieve, speedrun, msg, locmsg, sound, prompt, menu) are ServiceHandlers.Command's.
  * It asks each account to agree to KitCommunityRes/common/agreement.txt, read at each login (see LoginHandlers).
  * Ctrl+C (or SIGTERM) kicks everyone as the server shutting down and ends it.
  */
@@ -18,6 +20,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
+using BELRIRA.Core.Network;
 
 namespace BELRIRA.Stubs
 {
@@ -61,9 +64,10 @@ namespace BELRIRA.Stubs
 			while ((line = Console.ReadLine()) != null)
 			{
 				string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-				if (words.Length == 2 && words[0] == "kick")
+				DisconnectReason reason = DisconnectReason.ClientKicked;
+				if ((words.Length == 2 || (words.Length == 3 && Enum.TryParse(words[2], true, out reason))) && words[0] == "kick")
 				{
-					Console.WriteLine(server.Kick(words[1]) ? $"Kicked {words[1]}." : $"{words[1]} is not connected.");
+					Console.WriteLine(server.Kick(words[1], reason) ? $"Kicked {words[1]}: {reason}." : $"{words[1]} is not connected.");
 				}
 				else if (words.Length == 3 && words[0] == "access" && int.TryParse(words[2], out int level))
 				{
@@ -76,6 +80,10 @@ namespace BELRIRA.Stubs
 						}
 						Console.WriteLine(known ? $"{words[1]}: access level {level}." : $"No account {words[1]}.");
 					}
+				}
+				else
+				{
+					server.Services.Command(words);
 				}
 			}
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using BELRIRA.Assets;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.UI.Controls;
@@ -143,6 +144,21 @@ namespace BELRIRA.Legacy.Client
             if (showNewsletterSignupButton != null)
             {
                 ShowNewsletterSignup = (bool)showNewsletterSignupButton;
+            }
+        }
+
+        /// <summary>
+        /// Sends the exception files the entry point left in the local Logs folder, each once.
+        /// </summary>
+        internal void SendStackTraces()
+        {
+            if (!Directory.Exists(Platform.PathLocalLogs))
+                return;
+
+            foreach (string file in Directory.GetFiles(Platform.PathLocalLogs, "trace-exception-*.txt"))
+            {
+                Send(new CmsgClientStackTrace(Path.GetFileName(file), File.ReadAllText(file)));
+                File.Delete(file);
             }
         }
 

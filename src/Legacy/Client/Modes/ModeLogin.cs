@@ -434,6 +434,7 @@ namespace BELRIRA.Legacy.Client.Modes
                 case ELoginAttemptResponseCodes.Success:
                     // Register game features to manage UI state.
                     CoreBusServices.Register(features, true);
+                    CoreBusServices.Get<ClientPacketHandlers>(true)?.SendStackTraces();
                     break;
 
                 default:

@@ -4,6 +4,7 @@ using BELRIRA.Assets;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Controls;
+using BELRIRA.Legacy.Client.UI.Windows;
 
 namespace BELRIRA.Legacy.Client.UI.Controls;
 
@@ -30,7 +31,7 @@ internal class UiTimerIcon : AControl {
         _ = this.ChildAdd(
             new IconInput(
                 BelriraTexture.FromFile("Common\\Textures\\ui.png")
-                    .GetNamedLocalTexture("timer")).SetTextures(
+                    .GetNamedLocalTexture("timer"), c => UiWindowSpeedRunData.Show(null, Settings.IsHiResMode)).SetTextures(
                 BelriraTexture.FromFile("Common\\Textures\\ui.png")
                     .GetNamedLocalTexture("timer-over")));
         this._LabelPlayedTime =

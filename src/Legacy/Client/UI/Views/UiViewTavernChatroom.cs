@@ -252,10 +252,13 @@ namespace BELRIRA.Legacy.Client.UI.Views
 						break;
 					case MouseButton.Right:
 						Point mousePosition = CoreBusServices.Get<UserInterface>(true).UiMousePosition;
-						UiWindowToolTipContextMenu.Show(
-							new ContextMenu(player.Name, _ClickedSerial)
+						ContextMenu menu = new ContextMenu(player.Name, _ClickedSerial)
 									.AddMenuItem( new ContextMenuItem( "Whisper", 0 ) )
-									.AddMenuItem( new ContextMenuItem( "Complain", 1 ) )
+									.AddMenuItem( new ContextMenuItem( "Complain", 1 ) );
+						if (CoreBusServices.Get<LegacyFeatures>()?.AccessLevel >= EAccessLevel.Counselor)
+							menu.AddMenuItem( new ContextMenuItem( "Notes", 2 ) );
+						UiWindowToolTipContextMenu.Show(
+							menu
 							, mousePosition.X, mousePosition.X, mousePosition.Y
 							, PlayerContextMenu_OnClick
 						);
@@ -280,6 +283,10 @@ namespace BELRIRA.Legacy.Client.UI.Views
 
 				case (1):
 							_ChatHistory.AddEntryHued("The complaint system is still under construction. Check back later!", BELRIRA.Assets.Colors.ThiefRed);
+				break;
+
+				case (2):
+					PlayerContext_OnNotes();
 				break;
 			}
 		}
