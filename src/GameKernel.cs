@@ -7,6 +7,7 @@ using BELRIRA.Core.Display;
 using BELRIRA.Core.FileSystem;
 using BELRIRA.Core.IO;
 using BELRIRA.Core.Modes;
+using BELRIRA.Core.Modes.ModesFM;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.Utilities;
 using BELRIRA.Core.UI;
@@ -15,6 +16,7 @@ using BELRIRA.Assets;
 using BELRIRA.Legacy.Assets;
 using BELRIRA.Legacy.Client;
 using BELRIRA.Legacy.Client.Modes;
+using BELRIRA.Legacy.Client.Modes.DevKit;
 using BELRIRA.Legacy.Client.Modes.Loading;
 using BELRIRA.Legacy.Client.UI.Cursors;
 
@@ -191,9 +193,16 @@ namespace BELRIRA
 			Console.WriteLine(value);
 		}
 
-		private void LoadModeInit()
+		internal void LoadModeInit()
 		{
-			if (_TypeModeInit != null)
+			if (Platform.Args?.Length == 1 && Platform.Args[0] == Platform.ARG_TOOLS)
+			{
+				LoadMode(new ModeChoiceScreenNoDeps("Tools",
+					Tuple.Create<string, Action>("FM tracker", () => LoadMode(new ModeFMTracker())),
+					Tuple.Create<string, Action>("3D POV", () => LoadMode(new ModePov3D())),
+					Tuple.Create<string, Action>("Normal start", () => LoadMode(Reflections.Create<AMode>(_TypeModeInit)))));
+			}
+			else if (_TypeModeInit != null)
 			{
 				LoadMode(Reflections.Create<AMode>(_TypeModeInit));
 			}

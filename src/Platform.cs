@@ -56,6 +56,7 @@ namespace BELRIRA
         internal const string BUILD_ID_FILE = "build-id.txt";
         internal const string MINIMUM_ID_FILE = "minimum-id.txt";
         internal const string ARG_RUN_WITHOUT_LAUNCHER = "NO_LAUNCHER";
+        internal const string ARG_TOOLS = "TOOLS";
 
         //
         // Initialization

@@ -133,6 +133,15 @@ namespace CommunityClient.Tests
 		}
 
 		[Fact]
+		public void ATuneNamedByAFileInContentPlaysThatFilesNotes()
+		{
+			// The FM tracker plays "Test": Content/Test.fm's notes, not the one E that the name spells.
+			short[] samples = Render(new FmSound("Test"), FmSound.SampleRate);
+			int RisingEdges(int from) => Enumerable.Range(from, 4000).Count(i => samples[i - 1] <= 0 && samples[i] > 0);
+			Assert.NotEqual(RisingEdges(1000), RisingEdges(FmSound.SampleRate / 2));
+		}
+
+		[Fact]
 		public void TheWaveformShapesTheSamples()
 		{
 			FmSound sound = new FmSound("c1");

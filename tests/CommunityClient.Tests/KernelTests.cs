@@ -17,8 +17,13 @@ using Microsoft.Xna.Framework.Input;
 using BELRIRA.Core;
 using BELRIRA.Core.Display;
 using BELRIRA.Core.Input;
+using BELRIRA.Core.Modes;
+using BELRIRA.Core.Modes.ModesFM;
 using BELRIRA.Core.UI;
+using BELRIRA.Core.UI.Controls;
+using BELRIRA.Core.UI.Controls.Stacks;
 using BELRIRA.Core.UI.Text;
+using BELRIRA.Legacy.Client.Modes.DevKit;
 using BELRIRA.Legacy.Client.Modes.Loading;
 using BELRIRA.Legacy.Client.UI.Controls;
 using BELRIRA.Legacy.Client.UI.Views;
@@ -100,6 +105,33 @@ namespace BELRIRA.Tests
 			KernelFixture.WaitFor(() => ui.GetControlOrChildMatchingThisType<UiButton>()?.IsInitialized == true);
 			string[] status = ui.GetControlOrChildMatchingThisType<RenderedTextList>().GetAllEntries().ToArray();
 			Assert.Contains(status, s => s.Contains("unable to connect to the patch server"));
+		}
+
+		[Fact]
+		public void TheToolsArgumentOpensTheChoiceScreenWhoseEntriesOpenTheTrackerThePovAndTheNormalStart()
+		{
+			var kernel = CoreBusServices.Get<GameKernel>();
+			var ui = CoreBusServices.Get<UserInterface>();
+			bool hiRes = Settings.IsHiResMode;
+			Platform.Args = new[] { Platform.ARG_TOOLS };
+			try
+			{
+				Type[] modes = { typeof(ModeFMTracker), typeof(ModePov3D), typeof(ModeLoading) };
+				for (int i = 0; i < modes.Length; i++)
+				{
+					kernel.LoadModeInit();
+					KernelFixture.WaitFor(() => kernel.CurrentMode is ModeChoiceScreenNoDeps && ui.GetControlOrChildMatchingThisType<VStack>()?.IsInitialized == true);
+					Button choice = ui.GetControlOrChildMatchingThisType<VStack>().Children.OfType<Button>().ElementAt(i);
+					choice.InvokeMouseClick(choice.AreaScreen.Center, MouseButton.Left);
+					KernelFixture.WaitFor(() => kernel.CurrentMode.GetType() == modes[i]);
+				}
+			}
+			finally
+			{
+				Platform.Args = new string[0];
+				Settings.IsHiResMode = hiRes;
+			}
+			KernelFixture.WaitFor(() => ui.GetControlOrChildMatchingThisType<UiButton>()?.IsInitialized == true);
 		}
 
 		[Fact]

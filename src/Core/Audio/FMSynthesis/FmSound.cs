@@ -1,6 +1,7 @@
 /*
  * A small FM synthesizer that plays a tune written as text, looping, as a mono 44.1 kHz stream.
- * The text is read left to right, case ignored; any other character is skipped:
+ * A tune is given as its text or by its name: the text of the file Content/NAME.fm (the tracker
+ * plays "Test"). The text is read left to right, case ignored; any other character is skipped:
  *   c d e f g a b   a note, then optionally # or + (sharp) or - (flat), a length, a dot (x1.5)
  *   r               a rest, with a length and dot as a note
  *   oN  < >         octave N (4 at first, a4 = 440 Hz), one octave down, one octave up
@@ -15,6 +16,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.IO;
 using BELRIRA.Legacy.Runtime;
 using Microsoft.Xna.Framework.Audio;
 
@@ -40,7 +42,8 @@ namespace BELRIRA.Core.Audio.FMSynthesis
 
 		internal FmSound(string tune)
 		{
-			string text = tune.ToLowerInvariant();
+			string file = Path.Combine("Content", tune + ".fm");
+			string text = (File.Exists(file) ? File.ReadAllText(file) : tune).ToLowerInvariant();
 			int octave = 4, length = 4, tempo = 120;
 			int i = 0;
 			while (i < text.Length)

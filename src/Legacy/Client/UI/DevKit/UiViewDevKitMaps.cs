@@ -76,7 +76,7 @@ namespace BELRIRA.Legacy.Client.UI.DevKit
 
 			int x = POV.Right + 6, width = (Width - x - 8) / 3;
 			ChildAdd(x, 4, new UiDungeonMapControl(Mode, false));
-			int y = ChildLast.Bottom + 4;
+			int y = ChildLast.Y + 90 + 4; // the low-def mini map draws 117 x 90 from its corner (Draw_LoDef), past its 96 x 80
 
 			string[] captions = { "Turn L", "Fwd", "Turn R", "Left", "Back", "Right" };
 			ControlEventHandler[] moves = { Mode.BtnTurnLeft_OnClick, Mode.BtnMoveForward_OnClick, Mode.BtnTurnRight_OnClick, Mode.BtnMoveLeft_OnClick, Mode.BtnMoveBack_OnClick, Mode.BtnMoveRight_OnClick };
