@@ -33,6 +33,10 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal readonly int[] Attributes = new int[4], AttributesMax = new int[4];
 		internal int Dexterity, Health, Mana, Gold, Experience, ExpAtNextLevel;
+		/// <summary>
+		/// The health lost in battles (Battle), less than Health.
+		/// </summary>
+		internal int HealthLost;
 		internal int AttributePoints, SpellPoints, SkillPoints;
 		internal readonly byte[] Skills = new byte[24], Spells = new byte[24];
 		internal int BankSlots = 10;
@@ -141,7 +145,7 @@ namespace BELRIRA.Stubs
 		internal void WritePlayer(IWriter writer)
 		{
 			WritePortraitNames(writer);
-			writer.Write7BitInt(Health);
+			writer.Write7BitInt(Health - HealthLost);
 			writer.Write7BitInt(Health);
 			writer.Write7BitInt(Mana);
 			writer.Write7BitInt(Mana);

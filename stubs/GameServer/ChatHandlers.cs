@@ -6,8 +6,8 @@
  * sends the room the serials that are left. A chat line (CmsgMessage: type, recipient, text) goes,
  * in SmsgMessage's layout (type, sender, text, class colour), to those who hear it: speech and
  * emotes to the room (out of the tavern only the speaker is there), a whisper to the character of
- * that name with a copy to the sender, global chat to everyone playing. The stand-in keeps no
- * parties or guilds, so their lines reach only the sender.
+ * that name with a copy to the sender, global chat to everyone playing, party chat to the
+ * party's members (PartyHandlers). The stand-in keeps no guilds, so their lines reach only the sender.
  */
 using System;
 using System.Collections.Generic;
@@ -104,6 +104,12 @@ namespace BELRIRA.Stubs
 					}
 					Send(to, EMessageType.Whisper, from.Name, text, classColor);
 					Send(session, EMessageType.Whisper, string.Empty, $"to {to.Character.Name}: {text}", classColor);
+					break;
+				case EMessageType.Party:
+					foreach (Session s in PartyHandlers.Members(session))
+					{
+						Send(s, type, from.Name, text, classColor);
+					}
 					break;
 				case EMessageType.Global:
 					foreach (Session s in Playing(session.Server))

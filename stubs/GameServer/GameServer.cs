@@ -1,7 +1,7 @@
 /*
  * The stand-in server's core: the listener on 127.0.0.1, the open sessions, the accounts it keeps in
  * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login,
- * gallery, street and keep, boards, records, the DevKit's maps, the tavern's room and chat now; guilds, the map and fights add theirs the same way). Handlers run one at
+ * gallery, street and keep, boards, records, the DevKit's maps, the tavern's room and chat, parties, battles and challenges now; guilds and the map add theirs the same way). Handlers run one at
  * a time under Sync, whatever session they came from, so they can read and change the shared state
  * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session. Given the client's
  * resource folder, it asks each account at login to agree to the agreement file there (LoginHandlers).
@@ -58,6 +58,8 @@ namespace BELRIRA.Stubs
 			new RecordHandlers(this);
 			new DevKitHandlers(this);
 			ChatHandlers.Register(this);
+			PartyHandlers.Register(this);
+			CombatHandlers.Register(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
@@ -117,6 +119,8 @@ namespace BELRIRA.Stubs
 			{
 				_Sessions.Remove(session);
 				ChatHandlers.LeaveTavern(session);
+				session.Battle?.Leave(session);
+				PartyHandlers.Closed(session);
 				if (session.Account?.Session == session)
 				{
 					session.Account.Session = null;

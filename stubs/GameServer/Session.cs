@@ -3,10 +3,11 @@
  * length as an int32, the code as a uint16, the body, all little-endian) on a thread of its own and
  * hands each to the server's handler table, sends frames back built with the client's SendPacket, and
  * holds what the handshake has settled: the state reached, the session's key, the account logged in,
- * the game chosen, the character playing and whether it is in the tavern.
+ * the game chosen, the character playing, whether it is in the tavern, its party and battle.
  */
 using System;
 using System.Buffers.Binary;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -33,6 +34,14 @@ namespace BELRIRA.Stubs
 		/// In the tavern's room (ChatHandlers).
 		/// </summary>
 		internal bool InTavern;
+		/// <summary>
+		/// The party's members, leader first, shared by them all; null when alone (PartyHandlers). The
+		/// one whose party request this session's player has still to answer, and the one whose
+		/// challenge; the battle it fights (CombatHandlers).
+		/// </summary>
+		internal List<Session> Party;
+		internal Session PartyRequester, Challenger;
+		internal Battle Battle;
 
 		private readonly int _ID = Interlocked.Increment(ref _Count);
 		private readonly TcpClient _Client;

@@ -35,7 +35,12 @@ namespace CommunityClient.Tests
 		/// <summary>
 		/// Reads frames until one with the given code comes, and gives its body.
 		/// </summary>
-		internal static PacketReader Receive(NetworkStream stream, int code)
+		internal static PacketReader Receive(NetworkStream stream, int code) => Receive(stream, out _, code);
+
+		/// <summary>
+		/// Reads frames until one with one of the codes comes, and gives its code and body.
+		/// </summary>
+		internal static PacketReader Receive(NetworkStream stream, out int received, params int[] codes)
 		{
 			byte[] header = new byte[SendPacket.HeaderSize];
 			while (true)
@@ -43,7 +48,8 @@ namespace CommunityClient.Tests
 				stream.ReadExactly(header);
 				byte[] body = new byte[BinaryPrimitives.ReadInt32LittleEndian(header)];
 				stream.ReadExactly(body);
-				if (BinaryPrimitives.ReadUInt16LittleEndian(header.AsSpan(4)) == code)
+				received = BinaryPrimitives.ReadUInt16LittleEndian(header.AsSpan(4));
+				if (Array.IndexOf(codes, received) >= 0)
 				{
 					return new PacketReader(body);
 				}

@@ -472,7 +472,6 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
             if (player != null)
             {
                 player.HealthCurrent = count;
-                player.ManaCurrent = healthAsPercent;
                 _View.Combat_UpdateTileAsPlayer(player);
 
                 if (player.Serial == CoreBusServices.Get<ClientState>(true)?.PlayerSerial &&

@@ -177,6 +177,9 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
 
         private void EventSink_PartySendRequest(Serial serial)
         {
+            if (!serial.IsValid)
+                return;
+
             _View.Explore_ShowPartyJoinWaiting(BtnPartyRequestCancel_OnClick);
         }
 
