@@ -21,9 +21,9 @@ namespace BELRIRA.Stubs
 	{
 		internal static void Register(GameServer server)
 		{
-			server.Register(OpCodes.CMSG_BATTLE_STATE_ACK, StateAck);
+			server.Register(OpCodes.CMSG_BATTLE_STATE_ACK, (session, reader) => Reach(session, Battle.Steps.Acked));
 			server.Register(OpCodes.CMSG_BATTLE_CHOOSE_ACTION, ChooseAction);
-			server.Register(OpCodes.CMSG_BATTLE_ROUND_PLAYED, RoundPlayed);
+			server.Register(OpCodes.CMSG_BATTLE_ROUND_PLAYED, (session, reader) => Reach(session, Battle.Steps.Played));
 			server.Register(OpCodes.CMSG_DUNGEON_CHALLENGE_REQUEST, ChallengeRequest);
 			server.Register(OpCodes.CMSG_DUNGEON_CHALLENGE_RESPONSE, ChallengeResponse);
 		}
@@ -39,42 +39,30 @@ namespace BELRIRA.Stubs
 			}
 		}
 
-		private static Battle.Fighter Fighter(Session session) =>
-			session.RequireCharacter() ? session.Battle?.Fighters.FirstOrDefault(f => f.Session == session) : null;
-
-		private static void StateAck(Session session, PacketReader reader)
+		/// <summary>
+		/// The session's fighter reaches the step and its battle goes on.
+		/// </summary>
+		private static void Reach(Session session, Battle.Steps step)
 		{
-			Battle.Fighter fighter = Fighter(session);
+			Battle.Fighter fighter = session.RequireCharacter() ? session.Battle?.Fighters.FirstOrDefault(f => f.Session == session) : null;
 			if (fighter != null)
 			{
-				fighter.Step = Battle.Steps.Acked;
+				fighter.Step = step;
 				session.Battle.Next();
 			}
 		}
 
 		private static void ChooseAction(Session session, PacketReader reader)
 		{
-			Battle.Fighter fighter = Fighter(session);
-			if (fighter == null)
-			{
-				return;
-			}
-			fighter.Action = (EBattleActionType)reader.ReadByte();
-			fighter.Offset = reader.ReadInt();
-			fighter.Target = reader.ReadInt();
-			fighter.MoveTo = reader.ReadByte();
-			fighter.Step = Battle.Steps.Chosen;
-			session.Battle.Next();
-		}
-
-		private static void RoundPlayed(Session session, PacketReader reader)
-		{
-			Battle.Fighter fighter = Fighter(session);
+			Battle.Fighter fighter = session.Battle?.Fighters.FirstOrDefault(f => f.Session == session);
 			if (fighter != null)
 			{
-				fighter.Step = Battle.Steps.Played;
-				session.Battle.Next();
+				fighter.Action = (EBattleActionType)reader.ReadByte();
+				fighter.Offset = reader.ReadInt();
+				fighter.Target = reader.ReadInt();
+				fighter.MoveTo = reader.ReadByte();
 			}
+			Reach(session, Battle.Steps.Chosen);
 		}
 
 		private static void ChallengeRequest(Session session, PacketReader reader)
@@ -84,32 +72,14 @@ namespace BELRIRA.Stubs
 				return;
 			}
 
-			int serial = reader.ReadInt();
-			foreach (Session asked in session.Server.Sessions.Where(s => s.Challenger == session))
-			{
-				asked.Challenger = null;
-				PartyHandlers.SendSerial(asked, OpCodes.SMSG_DUNGEON_CHALLENGE, -1);
-			}
-			if (serial == -1)
+			Session target = PartyHandlers.Ask(session, reader, OpCodes.SMSG_DUNGEON_CHALLENGE, other =>
+				other.Battle != null || session.Battle != null ? $"{other.Character.Name} cannot take up a challenge now."
+				: PartyHandlers.Members(session).Contains(other) ? "You cannot challenge your own party."
+				: null);
+			if (target == null)
 			{
 				return;
 			}
-
-			Session target = PartyHandlers.Playing(session.Server, serial);
-			string refusal = target == null || target == session || !PartyHandlers.Beside(session, target) ? "No one by that name is beside you."
-				: target.Battle != null || target.Challenger != null || session.Battle != null ? $"{target.Character.Name} cannot take up a challenge now."
-				: PartyHandlers.Members(session).Contains(target) ? "You cannot challenge your own party."
-				: null;
-			Console.WriteLine($"{session}: challenges {target?.Character.Name ?? serial.ToString()}: {refusal ?? "asked"}");
-			if (refusal != null)
-			{
-				PartyHandlers.SendSerial(session, OpCodes.SMSG_DUNGEON_CHALLENGE, -1);
-				PartyHandlers.Tell(session, refusal);
-				return;
-			}
-
-			target.Challenger = session;
-			PartyHandlers.SendSerial(target, OpCodes.SMSG_DUNGEON_CHALLENGE, session.Character.Serial);
 			Character other = target.Character;
 			SendPacket portrait = new SendPacket(OpCodes.SMSG_DUNGEON_PORTRAIT);
 			portrait._Stream.Write(other.Serial);
@@ -133,17 +103,15 @@ namespace BELRIRA.Stubs
 			}
 
 			bool accept = reader.ReadBool();
-			Session challenger = session.Challenger;
-			session.Challenger = null;
-			if (challenger?.Character == null)
+			Session challenger = PartyHandlers.Answered(session, OpCodes.SMSG_DUNGEON_CHALLENGE);
+			if (challenger == null)
 			{
 				return;
 			}
 			Console.WriteLine($"{session}: {(accept ? "takes up" : "refuses")} {challenger.Character.Name}'s challenge.");
-			if (!accept || challenger.Battle != null)
+			if (!accept || challenger.Battle != null || session.Battle != null)
 			{
-				PartyHandlers.SendSerial(challenger, OpCodes.SMSG_DUNGEON_CHALLENGE, -1);
-				PartyHandlers.Tell(challenger, $"{session.Character.Name} refuses your challenge.");
+				PartyHandlers.Refuse(challenger, OpCodes.SMSG_DUNGEON_CHALLENGE, $"{session.Character.Name} refuses your challenge.");
 				return;
 			}
 			new Battle(PartyHandlers.Members(challenger), PartyHandlers.Members(session)).Start();

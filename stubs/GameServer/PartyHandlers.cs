@@ -48,16 +48,6 @@ namespace BELRIRA.Stubs
 		internal static bool Beside(Session one, Session other) =>
 			one.Character != null && other.Character != null && one.Character.GameID == other.Character.GameID;
 
-		internal static void Tell(Session session, string text)
-		{
-			SendPacket message = new SendPacket(OpCodes.SMSG_MESSAGE);
-			message._Stream.Write7BitInt((int)EMessageType.System);
-			message._Stream.WriteAsciiPrefix(string.Empty);
-			message._Stream.WriteAsciiPrefix(text);
-			message._Stream.Write((sbyte)-1);
-			session.Send(message);
-		}
-
 		/// <summary>
 		/// A packet of the code with one int: a serial, or -1 to close the dialogs.
 		/// </summary>
@@ -68,40 +58,66 @@ namespace BELRIRA.Stubs
 			session.Send(packet);
 		}
 
+		/// <summary>
+		/// A question (a party request, a challenge) to the player of the serial the packet reads, sent
+		/// with the asker's serial by the code given, unless nobody answers to it beside the asker or
+		/// the refusal given says why not; what the asker asked before by that code is withdrawn (the
+		/// dialogs closed by a -1), and a -1 serial asks nothing. Gives the one asked.
+		/// </summary>
+		internal static Session Ask(Session session, PacketReader reader, int code, Func<Session, string> refusal)
+		{
+			int serial = reader.ReadInt();
+			foreach (Session asked in session.Server.Sessions.Where(s => s.AskedBy.GetValueOrDefault(code) == session))
+			{
+				asked.AskedBy.Remove(code);
+				SendSerial(asked, code, -1);
+			}
+			Session target = Playing(session.Server, serial);
+			string refused = serial == -1 ? string.Empty
+				: target == null || target == session || !Beside(session, target) ? "No one by that name is beside you."
+				: target.AskedBy.ContainsKey(code) ? $"{target.Character.Name} is answering another."
+				: refusal(target);
+			Console.WriteLine($"{session}: {code} to {target?.Character.Name ?? serial.ToString()}: {refused ?? "asked"}");
+			if (refused != null)
+			{
+				Refuse(session, code, refused);
+				return null;
+			}
+			target.AskedBy[code] = session;
+			SendSerial(target, code, session.Character.Serial);
+			return target;
+		}
+
+		/// <summary>
+		/// The asker's dialogs closed (a -1 by the code), with the reason, if any.
+		/// </summary>
+		internal static void Refuse(Session asker, int code, string reason)
+		{
+			SendSerial(asker, code, -1);
+			if (reason.Length > 0)
+			{
+				ChatHandlers.Send(asker, EMessageType.System, string.Empty, reason, -1);
+			}
+		}
+
+		/// <summary>
+		/// Who asked the session's player by the code, if it still plays, no longer waiting.
+		/// </summary>
+		internal static Session Answered(Session session, int code)
+		{
+			session.AskedBy.Remove(code, out Session asker);
+			return asker?.Character != null ? asker : null;
+		}
+
 		private static void JoinRequest(Session session, PacketReader reader)
 		{
-			if (!session.RequireCharacter())
+			if (session.RequireCharacter())
 			{
-				return;
+				Ask(session, reader, OpCodes.SMSG_PARTY_REQUEST, target =>
+					session.Party != null ? "You are in a party already."
+					: Members(target).Count >= MaxMembers ? $"{target.Character.Name}'s party is full."
+					: null);
 			}
-
-			int serial = reader.ReadInt();
-			foreach (Session asked in session.Server.Sessions.Where(s => s.PartyRequester == session))
-			{
-				asked.PartyRequester = null;
-				SendSerial(asked, OpCodes.SMSG_PARTY_REQUEST, -1);
-			}
-			if (serial == -1)
-			{
-				SendSerial(session, OpCodes.SMSG_PARTY_REQUEST, -1);
-				return;
-			}
-
-			Session target = Playing(session.Server, serial);
-			string refusal = target == null || target == session || !Beside(session, target) ? "No one by that name is beside you."
-				: session.Party != null ? "You are in a party already."
-				: target.PartyRequester != null ? $"{target.Character.Name} is answering another request."
-				: Members(target).Count >= MaxMembers ? $"{target.Character.Name}'s party is full."
-				: null;
-			Console.WriteLine($"{session}: asks {target?.Character.Name ?? serial.ToString()} for a party: {refusal ?? "asked"}");
-			if (refusal != null)
-			{
-				SendSerial(session, OpCodes.SMSG_PARTY_REQUEST, -1);
-				Tell(session, refusal);
-				return;
-			}
-			target.PartyRequester = session;
-			SendSerial(target, OpCodes.SMSG_PARTY_REQUEST, session.Character.Serial);
 		}
 
 		private static void JoinResponse(Session session, PacketReader reader)
@@ -112,16 +128,14 @@ namespace BELRIRA.Stubs
 			}
 
 			bool approve = reader.ReadBool();
-			Session requester = session.PartyRequester;
-			session.PartyRequester = null;
-			if (requester?.Character == null)
+			Session requester = Answered(session, OpCodes.SMSG_PARTY_REQUEST);
+			if (requester == null)
 			{
 				return;
 			}
 			if (!approve || requester.Party != null || Members(session).Count >= MaxMembers)
 			{
-				SendSerial(requester, OpCodes.SMSG_PARTY_REQUEST, -1);
-				Tell(requester, $"{session.Character.Name} does not take you in.");
+				Refuse(requester, OpCodes.SMSG_PARTY_REQUEST, $"{session.Character.Name} does not take you in.");
 				return;
 			}
 
@@ -217,17 +231,18 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// A closed session leaves its party and drops the requests and challenges it asked.
+		/// A closed session leaves its party and withdraws what it asked.
 		/// </summary>
 		internal static void Closed(Session session)
 		{
 			Remove(session);
-			foreach (Session asked in session.Server.Sessions.Where(s => s.PartyRequester == session || s.Challenger == session))
+			foreach (Session asked in session.Server.Sessions)
 			{
-				int code = asked.PartyRequester == session ? OpCodes.SMSG_PARTY_REQUEST : OpCodes.SMSG_DUNGEON_CHALLENGE;
-				asked.PartyRequester = asked.PartyRequester == session ? null : asked.PartyRequester;
-				asked.Challenger = asked.Challenger == session ? null : asked.Challenger;
-				SendSerial(asked, code, -1);
+				foreach (int code in asked.AskedBy.Where(a => a.Value == session).Select(a => a.Key).ToList())
+				{
+					asked.AskedBy.Remove(code);
+					SendSerial(asked, code, -1);
+				}
 			}
 		}
 	}

@@ -35,12 +35,12 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal bool InTavern;
 		/// <summary>
-		/// The party's members, leader first, shared by them all; null when alone (PartyHandlers). The
-		/// one whose party request this session's player has still to answer, and the one whose
-		/// challenge; the battle it fights (CombatHandlers).
+		/// The party's members, leader first, shared by them all; null when alone (PartyHandlers). Who
+		/// asked this session's player what it has still to answer, by the code that asked it (a party
+		/// request, a challenge); the battle it fights (CombatHandlers).
 		/// </summary>
 		internal List<Session> Party;
-		internal Session PartyRequester, Challenger;
+		internal readonly Dictionary<int, Session> AskedBy = new Dictionary<int, Session>();
 		internal Battle Battle;
 
 		private readonly int _ID = Interlocked.Increment(ref _Count);
