@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using BELRIRA.Core.IO;
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Systems.Achievements;
 
 namespace BELRIRA.Stubs
 {
@@ -33,10 +34,18 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal readonly int[] Attributes = new int[4], AttributesMax = new int[4];
 		internal int Dexterity, Health, Mana, Gold, Experience, ExpAtNextLevel;
+		/// <summary>
+		/// The health lost in battles (Battle), less than Health.
+		/// </summary>
+		internal int HealthLost;
 		internal int AttributePoints, SpellPoints, SkillPoints;
 		internal readonly byte[] Skills = new byte[24], Spells = new byte[24];
 		internal int BankSlots = 10;
 		internal bool IsAfk;
+		internal readonly Dictionary<uint, AchievementStatus> Achievements = new Dictionary<uint, AchievementStatus>();
+		internal bool SpeedRunSP, SpeedRunMP;
+		internal float SpeedRunSeconds;
+		internal DateTime SpeedRunSince;
 
 		internal Character(int serial, int gameID, int slot, byte race, byte charClass)
 		{
@@ -141,7 +150,7 @@ namespace BELRIRA.Stubs
 		internal void WritePlayer(IWriter writer)
 		{
 			WritePortraitNames(writer);
-			writer.Write7BitInt(Health);
+			writer.Write7BitInt(Health - HealthLost);
 			writer.Write7BitInt(Health);
 			writer.Write7BitInt(Mana);
 			writer.Write7BitInt(Mana);
