@@ -6,8 +6,8 @@
  * sends the room the serials that are left. A chat line (CmsgMessage: type, recipient, text) goes,
  * in SmsgMessage's layout (type, sender, text, class colour), to those who hear it: speech and
  * emotes to the room (out of the tavern only the speaker is there), a whisper to the character of
- * that name with a copy to the sender, global chat to everyone playing. The stand-in keeps no
- * parties or guilds, so their lines reach only the sender.
+ * that name with a copy to the sender, global chat to everyone playing, guild chat to the guild's
+ * members playing (GuildHandlers). The stand-in keeps no parties, so their lines reach only the sender.
  */
 using System;
 using System.Collections.Generic;
@@ -29,6 +29,12 @@ namespace BELRIRA.Stubs
 		private static IEnumerable<Session> Playing(GameServer server) => server.Sessions.Where(s => s.Character != null);
 
 		private static IEnumerable<Session> Room(GameServer server) => Playing(server).Where(s => s.InTavern);
+
+		/// <summary>
+		/// The session playing the character of that name, if any.
+		/// </summary>
+		internal static Session Playing(GameServer server, string name) =>
+			Playing(server).FirstOrDefault(s => string.Equals(s.Character.Name, name, StringComparison.OrdinalIgnoreCase));
 
 		internal static void EnterTavern(Session session)
 		{
@@ -96,7 +102,7 @@ namespace BELRIRA.Stubs
 					}
 					break;
 				case EMessageType.Whisper:
-					Session to = Playing(session.Server).FirstOrDefault(s => string.Equals(s.Character.Name, recipient, StringComparison.OrdinalIgnoreCase));
+					Session to = Playing(session.Server, recipient);
 					if (to == null)
 					{
 						Send(session, EMessageType.System, string.Empty, $"No one named {recipient} is playing.", -1);
@@ -106,7 +112,8 @@ namespace BELRIRA.Stubs
 					Send(session, EMessageType.Whisper, string.Empty, $"to {to.Character.Name}: {text}", classColor);
 					break;
 				case EMessageType.Global:
-					foreach (Session s in Playing(session.Server))
+				case EMessageType.Guild:
+					foreach (Session s in type == EMessageType.Global ? Playing(session.Server) : session.Server.Guilds.OnlineMembers(session))
 					{
 						Send(s, type, from.Name, text, classColor);
 					}

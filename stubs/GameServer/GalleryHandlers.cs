@@ -188,6 +188,7 @@ namespace BELRIRA.Stubs
 			ack._Stream.Write((float)(now - character.Created).TotalSeconds);
 			session.Send(ack);
 			SendActor(session, character, true);
+			session.Server.Guilds.SendData(character);
 		}
 
 		/// <summary>

@@ -1,7 +1,7 @@
 /*
  * The stand-in server's core: the listener on 127.0.0.1, the open sessions, the accounts it keeps in
  * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login,
- * gallery, street and keep, boards, records, the DevKit's maps, the tavern's room and chat now; guilds, the map and fights add theirs the same way). Handlers run one at
+ * gallery, street and keep, boards, records, the DevKit's maps, the tavern's room and chat, guilds now; the map and fights add theirs the same way). Handlers run one at
  * a time under Sync, whatever session they came from, so they can read and change the shared state
  * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session. Given the client's
  * resource folder, it asks each account at login to agree to the agreement file there (LoginHandlers).
@@ -36,6 +36,8 @@ namespace BELRIRA.Stubs
 		/// The last mobile serial given to a character.
 		/// </summary>
 		internal int LastSerial;
+		internal readonly GuildHandlers Guilds;
+		internal readonly RecordHandlers Records;
 
 		private readonly Dictionary<int, PacketHandler> _Handlers = new Dictionary<int, PacketHandler>();
 		private readonly List<Session> _Sessions = new List<Session>();
@@ -55,9 +57,10 @@ namespace BELRIRA.Stubs
 			GalleryHandlers.Register(this);
 			KeepHandlers.Register(this);
 			new BoardHandlers(this);
-			new RecordHandlers(this);
+			Records = new RecordHandlers(this);
 			new DevKitHandlers(this);
 			ChatHandlers.Register(this);
+			Guilds = new GuildHandlers(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;

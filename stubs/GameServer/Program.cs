@@ -10,7 +10,10 @@
  * It listens on 127.0.0.1 only, port 46244 unless given. It accepts the one client build id it is
  * given (by default the one in the client's build output, src/bin/Debug/net10.0/build-id.txt, read at
  * each check so that a rebuilt client is accepted) and refuses every other. Lines typed while it runs: "kick NAME" kicks that account's connection;
- * "access NAME LEVEL" gives the account that access level (EAccessLevel, 100 a developer) from its next login.
+ * "access NAME LEVEL" gives the account that access level (EAccessLevel, 100 a developer) from its next login;
+ * "ginvite FROM TO" has character FROM invite character TO to FROM's guild (GuildHandlers); "achieve NAME APINAME"
+ * unlocks an achievement for the character playing and "speedrun NAME SECONDS" has it finish a speed run
+ * (RecordHandlers: the Hall of Records takes it in where it qualifies).
  * It asks each account to agree to KitCommunityRes/common/agreement.txt, read at each login (see LoginHandlers).
  * Ctrl+C (or SIGTERM) kicks everyone as the server shutting down and ends it.
  */
@@ -76,6 +79,18 @@ namespace BELRIRA.Stubs
 						}
 						Console.WriteLine(known ? $"{words[1]}: access level {level}." : $"No account {words[1]}.");
 					}
+				}
+				else if (words.Length == 3 && words[0] == "ginvite")
+				{
+					Console.WriteLine(server.Guilds.Invite(words[1], words[2]));
+				}
+				else if (words.Length == 3 && words[0] == "achieve")
+				{
+					Console.WriteLine(server.Records.Achieve(words[1], words[2]));
+				}
+				else if (words.Length == 3 && words[0] == "speedrun" && float.TryParse(words[2], out float seconds))
+				{
+					Console.WriteLine(server.Records.SpeedRun(words[1], seconds));
 				}
 			}
 		}

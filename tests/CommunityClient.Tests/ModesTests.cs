@@ -44,7 +44,7 @@ namespace CommunityClient.Tests
 			Assert.Equal((false, true, true), (mode.AllowsYserbius, mode.AllowsTwinion, mode.AllowsDevKit));
 		}
 
-		private static CmsgGalleryCreate Create(int slot, string name) =>
+		internal static CmsgGalleryCreate Create(int slot, string name) =>
 			new CmsgGalleryCreate(slot, name, "the Bold", ECharacterRace.Elf, ECharacterClass.Ranger, ECharacterAlignment.Chaos,
 				new byte[] { 1, 0, 0, 0 }, new ushort[9], new System.Collections.Generic.List<PointAllocation>(), new System.Collections.Generic.List<PointAllocation>());
 

@@ -216,6 +216,7 @@ namespace BELRIRA.Legacy.Systems.Guilds
         private void ReceiveGuildRequests(IReader reader)
         {
             int cnt = reader.Read7BitInt();
+            Requests.Clear();
             for(int i=0;i<cnt;i++)
             {
                 Requests.Add(new GuildRequest(reader));

@@ -409,7 +409,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
                 return;
             }
 
-            if (!guild.MyRank.Permissions.HasFlag(EGuildPermission.Promote))
+            if (!guild.MyRank.Permissions.HasFlag(EGuildPermission.Kick))
             {
                 return;
             }
@@ -901,7 +901,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
             {
                 GuildInfoScreen_ShowInfo();
             }
-            else if (hasGuild && guild.GuildState == EGuildState.Active)
+            else if (hasGuild && guild.GuildState != EGuildState.Active)
             {
                 GuildPendingScreen_Show();
             }

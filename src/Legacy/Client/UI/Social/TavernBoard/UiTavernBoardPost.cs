@@ -48,7 +48,7 @@ namespace BELRIRA.Legacy.Client.UI.Social.TavernBoard
                 Legacy.Assets.Constants.ECharacterSerialization serializationLevel = (Legacy.Assets.Constants.ECharacterSerialization)reader.ReadUShort();
 
                 
-                Entities.GenericPlayer m = state.GetPlayer(poster, versionEntity);
+                Entities.GenericPlayer m = state.GetPlayer(poster, versionEntity, true);
                 m.Deserialize(reader, serializationLevel, ref positionEntity);
 
                 int faceHeight = Settings.IsHiResMode ? 82 : 68;
