@@ -6,8 +6,8 @@
  * sends the room the serials that are left. A chat line (CmsgMessage: type, recipient, text) goes,
  * in SmsgMessage's layout (type, sender, text, class colour), to those who hear it: speech and
  * emotes to the room (out of the tavern only the speaker is there), a whisper to the character of
- * that name with a copy to the sender, global chat to everyone playing, guild chat to the guild's
- * members playing (GuildHandlers). The stand-in keeps no parties, so their lines reach only the sender.
+ * that name with a copy to the sender, global chat to everyone playing, party chat to the
+ * party's members (PartyHandlers), guild chat to the guild's members playing (GuildHandlers).
  */
 using System;
 using System.Collections.Generic;
@@ -68,7 +68,7 @@ namespace BELRIRA.Stubs
 			room.ForEach(s => s.Send(serials));
 		}
 
-		private static void Send(Session session, EMessageType type, string sender, string text, sbyte classColor)
+		internal static void Send(Session session, EMessageType type, string sender, string text, sbyte classColor)
 		{
 			SendPacket message = new SendPacket(OpCodes.SMSG_MESSAGE);
 			message._Stream.Write7BitInt((int)type);
@@ -111,9 +111,11 @@ namespace BELRIRA.Stubs
 					Send(to, EMessageType.Whisper, from.Name, text, classColor);
 					Send(session, EMessageType.Whisper, string.Empty, $"to {to.Character.Name}: {text}", classColor);
 					break;
-				case EMessageType.Global:
+				case EMessageType.Party:
 				case EMessageType.Guild:
-					foreach (Session s in type == EMessageType.Global ? Playing(session.Server) : session.Server.Guilds.OnlineMembers(session))
+				case EMessageType.Global:
+					foreach (Session s in type == EMessageType.Party ? PartyHandlers.Members(session)
+						: type == EMessageType.Guild ? session.Server.Guilds.OnlineMembers(session) : Playing(session.Server))
 					{
 						Send(s, type, from.Name, text, classColor);
 					}

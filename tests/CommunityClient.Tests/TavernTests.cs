@@ -125,10 +125,11 @@ namespace CommunityClient.Tests
 		public void Records_AnAchievementAndASpeedRunFromTheConsoleFillTheRecordsTheyMeet()
 		{
 			(NetworkStream ann, _) = Play(_StandIn, "Ann");
-			Assert.Equal("Ann unlocks YS_E_K_L (" + CRC32.ComputeChecksum("YS_E_K_L") + ").", _StandIn.Records.Achieve("Ann", "YS_E_K_L"));
+			NetworkTests.Receive(ann, OpCodes.SMSG_ACHIEVEMENT_UPDATE); // the lists after the world enter
+			_StandIn.Services.Command(new[] { "achieve", "Ann", "YS_E_K_L" });
 			var achievement = new SmsgAchievementUpdate(NetworkTests.Receive(ann, OpCodes.SMSG_ACHIEVEMENT_UPDATE)).CharacterData.Single();
 			Assert.Equal((CRC32.ComputeChecksum("YS_E_K_L"), true), (achievement.ID, achievement.IsUnlocked));
-			_StandIn.Records.SpeedRun("Ann", 3725);
+			_StandIn.Services.Command(new[] { "speedrun", "Ann", "3725" });
 			var speedRun = new SmsgSpeedRunData(NetworkTests.Receive(ann, OpCodes.SMSG_SPEEDRUNDATA_RESPONSE));
 			Assert.Equal((true, 3725f), (speedRun.IsSpeedRunEligibleSP, speedRun.SpeedRunTimeSeconds));
 
