@@ -12,6 +12,7 @@
  * each check so that a rebuilt client is accepted) and refuses every other. Lines typed while it runs: "kick NAME [REASON]" kicks that account's
  * connection (a DisconnectReason: ClientKicked unless given, ClientBanned, ServerLockdown...);
  * "access NAME LEVEL" gives the account that access level (EAccessLevel, 100 a developer) from its next login;
+ * "ginvite FROM TO" has character FROM invite character TO to FROM's guild (GuildHandlers);
  * the windows' and services' lines (achieve, speedrun, msg, locmsg, sound, prompt, menu) are ServiceHandlers.Command's.
  * It asks each account to agree to KitCommunityRes/common/agreement.txt, read at each login (see LoginHandlers).
  * Ctrl+C (or SIGTERM) kicks everyone as the server shutting down and ends it.
@@ -80,6 +81,10 @@ namespace BELRIRA.Stubs
 						}
 						Console.WriteLine(known ? $"{words[1]}: access level {level}." : $"No account {words[1]}.");
 					}
+				}
+				else if (words.Length == 3 && words[0] == "ginvite")
+				{
+					Console.WriteLine(server.Guilds.Invite(words[1], words[2]));
 				}
 				else
 				{
