@@ -4,7 +4,7 @@
  * points), a serial of its own, and what it starts with at level 1 from its game's progression
  * tables (Progression): the attributes of its race and class, the points of the level less those put
  * in. The keep changes it (Apply). It writes itself in the layouts the client's YsPlayer reads: the
- * portrait for the gallery, the player's own sections for the world.
+ * portrait for the gallery, the player's own sections for the world, what others on its dungeon map see.
  */
 using System;
 using System.Collections.Generic;
@@ -33,10 +33,27 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal readonly int[] Attributes = new int[4], AttributesMax = new int[4];
 		internal int Dexterity, Health, Mana, Gold, Experience, ExpAtNextLevel;
+		/// <summary>
+		/// Health and mana now; Health and Mana are their maxima.
+		/// </summary>
+		internal int HealthCurrent, ManaCurrent;
 		internal int AttributePoints, SpellPoints, SkillPoints;
 		internal readonly byte[] Skills = new byte[24], Spells = new byte[24];
 		internal int BankSlots = 10;
 		internal bool IsAfk;
+		/// <summary>
+		/// Where it is (the street, keep, tavern or dungeon); in a dungeon (DungeonHandlers) its map,
+		/// tile and facing, its status, and the automaps its client saved, by map index.
+		/// </summary>
+		internal EGameMode Place = EGameMode.InStreet;
+		internal DungeonMap Map;
+		internal byte X, Y, Facing;
+		internal EDungeonStatus DungeonStatus;
+		internal readonly Dictionary<int, (int Length, byte[] Deflated)> Automaps = new Dictionary<int, (int, byte[])>();
+		/// <summary>
+		/// The tiles it has stood on, by map index.
+		/// </summary>
+		internal readonly HashSet<(int Map, int X, int Y)> Visited = new HashSet<(int, int, int)>();
 
 		internal Character(int serial, int gameID, int slot, byte race, byte charClass)
 		{
@@ -55,6 +72,8 @@ namespace BELRIRA.Stubs
 			Dexterity = initial.GetValueOrDefault("Dex");
 			Health = initial.GetValueOrDefault("HP");
 			Mana = initial.GetValueOrDefault("MP");
+			HealthCurrent = Health;
+			ManaCurrent = Mana;
 			ExpAtNextLevel = level.GetValueOrDefault("Exp");
 			AttributePoints = level.GetValueOrDefault("AbiPts");
 			SpellPoints = level.GetValueOrDefault("SpPts");
@@ -141,15 +160,8 @@ namespace BELRIRA.Stubs
 		internal void WritePlayer(IWriter writer)
 		{
 			WritePortraitNames(writer);
-			writer.Write7BitInt(Health);
-			writer.Write7BitInt(Health);
-			writer.Write7BitInt(Mana);
-			writer.Write7BitInt(Mana);
-			writer.Write((byte)EGameMode.InStreet);
-			writer.Write(IsAfk);
-			writer.Write((byte)0);
-			writer.Write((byte)0);
-			writer.Write7BitInt(0);
+			WriteStatePublic(writer);
+			WriteGameStatePublic(writer);
 			WritePortraitLooks(writer);
 			foreach (int value in Attributes)
 			{
@@ -168,6 +180,36 @@ namespace BELRIRA.Stubs
 			writer.Write7BitInt(SkillPoints);
 			writer.Write(Skills);
 			writer.Write(Spells);
+		}
+
+		/// <summary>
+		/// The ToMap sections, what others on its map see: the portrait's first part, health and mana,
+		/// no buffs, where it is, then the rest of the portrait.
+		/// </summary>
+		internal void WriteToMap(IWriter writer)
+		{
+			WritePortraitNames(writer);
+			WriteStatePublic(writer);
+			writer.Write7BitInt(0);
+			WriteGameStatePublic(writer);
+			WritePortraitLooks(writer);
+		}
+
+		private void WriteStatePublic(IWriter writer)
+		{
+			writer.Write7BitInt(HealthCurrent);
+			writer.Write7BitInt(Health);
+			writer.Write7BitInt(ManaCurrent);
+			writer.Write7BitInt(Mana);
+		}
+
+		private void WriteGameStatePublic(IWriter writer)
+		{
+			writer.Write((byte)Place);
+			writer.Write(IsAfk);
+			writer.Write((byte)DungeonStatus);
+			writer.Write((byte)0);
+			writer.Write7BitInt(0);
 		}
 	}
 }

@@ -62,7 +62,7 @@ namespace BELRIRA.Stubs
 			room.ForEach(s => s.Send(serials));
 		}
 
-		private static void Send(Session session, EMessageType type, string sender, string text, sbyte classColor)
+		internal static void Send(Session session, EMessageType type, string sender, string text, sbyte classColor)
 		{
 			SendPacket message = new SendPacket(OpCodes.SMSG_MESSAGE);
 			message._Stream.Write7BitInt((int)type);

@@ -192,18 +192,24 @@ namespace BELRIRA.Stubs
 
 		/// <summary>
 		/// A character to a client in the entity update's layout: a 1, the serial, the game and the
-		/// sections (ToPlayer to its own player, the portrait to others), then a 0 ending the list.
+		/// sections (ToPlayer to its own player; to others ToMap while it is in a dungeon, else the
+		/// portrait), then a 0 ending the list.
 		/// </summary>
 		internal static void SendActor(Session session, Character character, bool toPlayer)
 		{
+			bool toMap = !toPlayer && character.Place == EGameMode.InDungeon;
 			SendPacket update = new SendPacket(OpCodes.SMSG_ACTOR_UPDATE);
 			update._Stream.Write((byte)1);
 			update._Stream.Write(character.Serial);
 			update._Stream.Write7BitInt(character.GameID);
-			update._Stream.Write7BitInt((int)(toPlayer ? Character.ToPlayer : Character.Portrait));
+			update._Stream.Write7BitInt((int)(toPlayer ? Character.ToPlayer : toMap ? ECharacterSerialization.ToMap : Character.Portrait));
 			if (toPlayer)
 			{
 				character.WritePlayer(update._Stream);
+			}
+			else if (toMap)
+			{
+				character.WriteToMap(update._Stream);
 			}
 			else
 			{

@@ -58,6 +58,7 @@ namespace BELRIRA.Stubs
 			new RecordHandlers(this);
 			new DevKitHandlers(this);
 			ChatHandlers.Register(this);
+			DungeonHandlers.Register(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
@@ -117,6 +118,7 @@ namespace BELRIRA.Stubs
 			{
 				_Sessions.Remove(session);
 				ChatHandlers.LeaveTavern(session);
+				DungeonHandlers.Closed(session);
 				if (session.Account?.Session == session)
 				{
 					session.Account.Session = null;

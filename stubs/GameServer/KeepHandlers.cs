@@ -58,6 +58,10 @@ namespace BELRIRA.Stubs
 				case EGameMode.InTavern:
 					ChatHandlers.EnterTavern(session);
 					break;
+				case EGameMode.InDungeon:
+				case EGameMode.InDungeonLower_ClientOnly:
+					DungeonHandlers.Enter(session, place);
+					break;
 				case EGameMode.ExitSign:
 					session.Character = null;
 					session.Send(new SendPacket(OpCodes.SMSG_LOGOUT_TO_GALLERY_ACK));

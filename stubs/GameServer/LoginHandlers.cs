@@ -5,7 +5,8 @@
  * holds now: its name as the client's packs know it and both CRCs, read anew each time), the email the
  * client may send, the choice of game among those the account enables (made for it when it has one),
  * the heartbeat's round trip (answered with the ping), and the
- * client's goodbye. Each reads the packet in the layout of the client's Cmsg class of the same name
+ * client's goodbye (an instant one leaves the closing to the client, which still sends its dungeon's
+ * automap after it). Each reads the packet in the layout of the client's Cmsg class of the same name
  * and answers in that of the Smsg class.
  */
 using System;
@@ -265,8 +266,8 @@ namespace BELRIRA.Stubs
 			if (!isInstant)
 			{
 				session.Send(new SendPacket(OpCodes.SMSG_DISCONNECT_ACK));
+				session.Close();
 			}
-			session.Close();
 		}
 	}
 }

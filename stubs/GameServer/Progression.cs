@@ -24,6 +24,11 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal static Dictionary<string, int> Level(int gameID, int charClass, int level) => Row(gameID, "progression-levels.csv", charClass * 26 + Math.Clamp(level, 0, 25));
 
+		/// <summary>
+		/// The row of a spell's level (0 the first) in spells.csv, as QuarizaSpellData reads twelve rows a spell.
+		/// </summary>
+		internal static Dictionary<string, int> Spell(int gameID, int spell, int level) => Row(gameID, "spells.csv", spell * 12 + level);
+
 		private static Dictionary<string, int> Row(int gameID, string file, int index)
 		{
 			string path = Path.Combine(gameID == 2 ? "twinion" : "yserbius", "data", file);
@@ -60,7 +65,7 @@ namespace BELRIRA.Stubs
 					return rows.ToArray();
 				}
 			}
-			Console.WriteLine($"No KitCommunityRes/{path} above {Directory.GetCurrentDirectory()}: new characters start at nothing.");
+			Console.WriteLine($"No KitCommunityRes/{path} above {Directory.GetCurrentDirectory()}: its values read as nothing.");
 			return Array.Empty<Dictionary<string, int>>();
 		}
 	}

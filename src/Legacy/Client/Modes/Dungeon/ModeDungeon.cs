@@ -134,7 +134,7 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
 			this.SubMode?.Update(totalSeconds, frameSeconds);
 
 			this.UpdatePOV();
-			if (this._MustUpdatePOV)
+			if (this._MustUpdatePOV && this.View?.IsInitialized == true)
 			{
 				this._MustUpdatePOV = false;
 				this.View?.UpdatePOV(this._Map, this.MyPosition);
@@ -187,7 +187,7 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
 
 			if (move.Serial == CoreBusServices.Get<ClientState>(true).PartyLeaderSerial)
 			{
-				if (find.Position.X != this._CachedPosition.X || find.Position.Y != this._CachedPosition.Y)
+				if (this._CachedPosition != null && (find.Position.X != this._CachedPosition.X || find.Position.Y != this._CachedPosition.Y))
 				{
 					// Got a move, whether or not our facing changed
 					CoreBusServices.Get<AudioService>(true).PlayRandomStep();

@@ -165,7 +165,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 			if (_ControlPortrait != null)
 				return;
 
-			if (_ControlPOV.DrawDecoOverlay == 128)
+			if (_ControlPOV?.DrawDecoOverlay == 128)
 				ShowPortrait(0, new YsAppearanceData(0, 66));
 		}
 
