@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using BELRIRA.Core.IO;
 using BELRIRA.Legacy.Assets.Constants;
+using BELRIRA.Legacy.Systems.Achievements;
 
 namespace BELRIRA.Stubs
 {
@@ -54,6 +55,10 @@ namespace BELRIRA.Stubs
 		/// The tiles it has stood on, by map index.
 		/// </summary>
 		internal readonly HashSet<(int Map, int X, int Y)> Visited = new HashSet<(int, int, int)>();
+		internal readonly Dictionary<uint, AchievementStatus> Achievements = new Dictionary<uint, AchievementStatus>();
+		internal bool SpeedRunSP, SpeedRunMP;
+		internal float SpeedRunSeconds;
+		internal DateTime SpeedRunSince;
 
 		internal Character(int serial, int gameID, int slot, byte race, byte charClass)
 		{
