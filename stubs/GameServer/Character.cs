@@ -35,9 +35,10 @@ namespace BELRIRA.Stubs
 		internal readonly int[] Attributes = new int[4], AttributesMax = new int[4];
 		internal int Dexterity, Health, Mana, Gold, Experience, ExpAtNextLevel;
 		/// <summary>
-		/// Health and mana now; Health and Mana are their maxima.
+		/// The health lost in battles (Battle), less than Health, and the mana spent on spells
+		/// (DungeonHandlers), at most Mana.
 		/// </summary>
-		internal int HealthCurrent, ManaCurrent;
+		internal int HealthLost, ManaSpent;
 		internal int AttributePoints, SpellPoints, SkillPoints;
 		internal readonly byte[] Skills = new byte[24], Spells = new byte[24];
 		internal int BankSlots = 10;
@@ -77,8 +78,6 @@ namespace BELRIRA.Stubs
 			Dexterity = initial.GetValueOrDefault("Dex");
 			Health = initial.GetValueOrDefault("HP");
 			Mana = initial.GetValueOrDefault("MP");
-			HealthCurrent = Health;
-			ManaCurrent = Mana;
 			ExpAtNextLevel = level.GetValueOrDefault("Exp");
 			AttributePoints = level.GetValueOrDefault("AbiPts");
 			SpellPoints = level.GetValueOrDefault("SpPts");
@@ -202,9 +201,9 @@ namespace BELRIRA.Stubs
 
 		private void WriteStatePublic(IWriter writer)
 		{
-			writer.Write7BitInt(HealthCurrent);
+			writer.Write7BitInt(Health - HealthLost);
 			writer.Write7BitInt(Health);
-			writer.Write7BitInt(ManaCurrent);
+			writer.Write7BitInt(Mana - ManaSpent);
 			writer.Write7BitInt(Mana);
 		}
 

@@ -93,8 +93,7 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal static void Death(Session session)
 		{
-			session.Character.HealthCurrent = session.Character.Health;
-			session.Character.ManaCurrent = session.Character.Mana;
+			(session.Character.HealthLost, session.Character.ManaSpent) = (0, 0);
 			Leave(session, OpCodes.SMSG_DUNGEON_DEATH);
 		}
 
@@ -152,7 +151,8 @@ namespace BELRIRA.Stubs
 
 			Character character = session.Character;
 			DungeonMap map = character.Map;
-			if (!map.CanMove(character.X, character.Y, direction))
+			List<Session> party = PartyHandlers.Members(session);
+			if (party[0] != session || !map.CanMove(character.X, character.Y, direction))
 			{
 				SendPacket deny = new SendPacket(OpCodes.SMSG_DUNGEON_MOVE_DENY);
 				deny._Stream.Write((ushort)0);
@@ -161,8 +161,11 @@ namespace BELRIRA.Stubs
 			}
 
 			(int x, int y) = DungeonMap.Next(character.X, character.Y, direction);
-			(character.X, character.Y) = ((byte)x, (byte)y);
-			SendView(session);
+			foreach (Session member in party)
+			{
+				(member.Character.X, member.Character.Y) = ((byte)x, (byte)y);
+				SendView(member);
+			}
 			switch (map.EventAt(x, y))
 			{
 				case TileEvent.Exit:
@@ -177,6 +180,9 @@ namespace BELRIRA.Stubs
 					break;
 				case TileEvent.Secret:
 					SendSecrets(session, AutomapSecret.Hidden);
+					break;
+				case TileEvent.Encounter:
+					CombatHandlers.Encounter(session);
 					break;
 			}
 		}
@@ -327,11 +333,11 @@ namespace BELRIRA.Stubs
 			bool isSpell = (flags & 0x100) == 0;
 			byte[] levels = isSpell ? caster.Spells : caster.Skills;
 			int level = index < levels.Length ? levels[index] : 0;
-			Session to = target == -1 || target == caster.Serial ? session : null;
+			Session to = target == -1 ? session : PartyHandlers.Members(session).FirstOrDefault(s => s.Character.Serial == target);
 			int mana = isSpell && level > 0 ? Progression.Spell(caster.GameID, index, level - 1).GetValueOrDefault("Mana") : 0;
 			string refusal = level == 0 ? "You know nothing of that."
 				: to == null ? "Your target is not in your party."
-				: caster.ManaCurrent < mana ? "You have not enough mana for that."
+				: caster.Mana - caster.ManaSpent < mana ? "You have not enough mana for that."
 				: null;
 			string what = $"{(isSpell ? "spell" : "skill")} {index}";
 			Console.WriteLine($"{session}: {caster.Name} uses {what} on {target}{(refusal == null ? "" : ": refused")}.");
@@ -341,12 +347,12 @@ namespace BELRIRA.Stubs
 				return;
 			}
 
-			caster.ManaCurrent -= mana;
+			caster.ManaSpent += mana;
 			Character character = to.Character;
 			if (isSpell && index == TwIndexes.SPELL_HEAL)
 			{
-				int healed = Math.Min(character.Health - character.HealthCurrent, HealPerLevel * level);
-				character.HealthCurrent += healed;
+				int healed = Math.Min(character.HealthLost, HealPerLevel * level);
+				character.HealthLost -= healed;
 				SendFloatingText(to, character, EBattleTextColor.Heal, $"+{healed}");
 			}
 			else if (isSpell ? index == TwIndexes.SPELL_TRUE_SEEING : index == TwIndexes.SKILL_DETECT || index == TwIndexes.SKILL_READ_TRACKS)
@@ -355,6 +361,10 @@ namespace BELRIRA.Stubs
 			}
 			ChatHandlers.Send(session, EMessageType.Flavor, string.Empty, $"{caster.Name} uses {what} on {character.Name}.", -1);
 			GalleryHandlers.SendActor(session, caster, true);
+			if (to != session)
+			{
+				GalleryHandlers.SendActor(to, character, true);
+			}
 		}
 	}
 }

@@ -27,27 +27,8 @@ namespace CommunityClient.Tests
 {
 	public class DungeonTests
 	{
-		/// <summary>
-		/// Logs in, creates the character (with a point in the heal spell) unless it exists, and plays it.
-		/// </summary>
-		private static NetworkStream Play(GameServer standIn, string name, bool create = true)
-		{
-			NetworkStream stream = NetworkTests.LogIn(standIn, name, "secret1", create).Item1;
-			NetworkTests.Send(stream, new CmsgSelectGame(GameIDs.Yserbius));
-			NetworkTests.Receive(stream, OpCodes.SMSG_SELECT_GAME_ACK);
-			if (create)
-			{
-				var heal = new List<PointAllocation> { new PointAllocation(TwIndexes.SPELL_HEAL, 0) { PtsAllocated = 1 } };
-				NetworkTests.Send(stream, new CmsgGalleryCreate(0, name, "the Bold", ECharacterRace.Elf, ECharacterClass.Ranger, ECharacterAlignment.Chaos,
-					new byte[4], new ushort[9], heal, new List<PointAllocation>()));
-				NetworkTests.Receive(stream, OpCodes.SMSG_GALLERY_CREATE_CHARACTER_ACK);
-			}
-			NetworkTests.Send(stream, new CmsgGalleryList());
-			Serial serial = new SmsgGalleryListAck(NetworkTests.Receive(stream, OpCodes.SMSG_GALLERY_LIST_ACK)).Players[0].Serial;
-			NetworkTests.Send(stream, new CmsgGalleryChoose(serial));
-			NetworkTests.Receive(stream, OpCodes.SMSG_GALLERY_CHOOSE_CHAR_ACK);
-			return stream;
-		}
+		private static NetworkStream Play(GameServer standIn) =>
+			PartyTests.Play(standIn, "Ayla", new List<PointAllocation> { new PointAllocation(TwIndexes.SPELL_HEAL, 0) { PtsAllocated = 1 } }).Item1;
 
 		/// <summary>
 		/// Enters by the entrance, and gives the map after the view of the start tile has come.
@@ -70,7 +51,7 @@ namespace CommunityClient.Tests
 		{
 			using GameServer standIn = new GameServer(0, () => 42);
 			standIn.Start();
-			NetworkStream stream = Play(standIn, "Ayla");
+			NetworkStream stream = Play(standIn);
 
 			SmsgDungeonMap map = Enter(stream, EGameMode.InDungeon);
 			QuarizaMap geometry = new QuarizaMap((byte)map.Width, (byte)map.Height, map.CompressedMapGeometry);
@@ -95,7 +76,7 @@ namespace CommunityClient.Tests
 		{
 			using GameServer standIn = new GameServer(0, () => 42);
 			standIn.Start();
-			NetworkStream stream = Play(standIn, "Ayla");
+			NetworkStream stream = Play(standIn);
 			Enter(stream, EGameMode.InDungeon);
 
 			NetworkTests.Send(stream, new CmsgDungeonMove(EDirection4.North));
@@ -119,7 +100,7 @@ namespace CommunityClient.Tests
 		{
 			using GameServer standIn = new GameServer(0, () => 42);
 			standIn.Start();
-			NetworkStream stream = Play(standIn, "Ayla");
+			NetworkStream stream = Play(standIn);
 			Enter(stream, EGameMode.InDungeon);
 			AutomapData automap = new AutomapData(0);
 			automap.DataFloors[2 * 16 + 14] = AutomapData.AM_FLOOR_SPECIAL;
@@ -131,7 +112,10 @@ namespace CommunityClient.Tests
 			{
 			}
 
-			stream = Play(standIn, "Ayla", false);
+			stream = NetworkTests.LogIn(standIn, "Ayla", "secret1", false).Item1;
+			NetworkTests.Send(stream, new CmsgSelectGame(GameIDs.Yserbius));
+			NetworkTests.Send(stream, new CmsgGalleryList());
+			NetworkTests.Send(stream, new CmsgGalleryChoose(new SmsgGalleryListAck(NetworkTests.Receive(stream, OpCodes.SMSG_GALLERY_LIST_ACK)).Players[0].Serial));
 			NetworkTests.Send(stream, new CmsgChangeLocation(EGameMode.InDungeon));
 			SmsgDungeonAutomapData saved = new SmsgDungeonAutomapData(NetworkTests.Receive(stream, OpCodes.SMSG_DUNGEON_AUTOMAP_DATA));
 			byte[] data = new byte[saved.UncompressedLength];
@@ -144,7 +128,7 @@ namespace CommunityClient.Tests
 		{
 			using GameServer standIn = new GameServer(0, () => 42);
 			standIn.Start();
-			NetworkStream stream = Play(standIn, "Ayla");
+			NetworkStream stream = Play(standIn);
 			Enter(stream, EGameMode.InDungeon);
 
 			NetworkTests.Send(stream, new CmsgDungeonUseSkill(TwIndexes.SPELL_HEAL, true, Serial.MinusOne));
