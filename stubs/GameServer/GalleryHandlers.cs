@@ -189,6 +189,7 @@ namespace BELRIRA.Stubs
 			session.Send(ack);
 			SendActor(session, character, true);
 			ServiceHandlers.SendAchievements(session);
+			session.Server.Guilds.SendData(character);
 		}
 
 		/// <summary>

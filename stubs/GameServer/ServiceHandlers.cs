@@ -80,10 +80,12 @@ namespace BELRIRA.Stubs
 					case "achieve":
 						bool account = words[^1] == "account";
 						Achieve(session, words[2], account, words.Length > (account ? 4 : 3) ? int.Parse(words[3]) : (int?)null);
+						_Server.Records.Qualify(session.Character);
 						return true;
 					case "speedrun":
 						SetSpeedRun(session.Character, float.Parse(words[2]), words.Length > 3 && words[3] == "mp");
 						SendSpeedRun(session);
+						_Server.Records.Qualify(session.Character);
 						return true;
 					case "msg" when words.Length > 3:
 						ChatHandlers.Send(session, Enum.Parse<EMessageType>(words[2], true), string.Empty, string.Join(' ', words.Skip(3)), -1);
