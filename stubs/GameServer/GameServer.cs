@@ -61,6 +61,7 @@ namespace BELRIRA.Stubs
 			Records = new RecordHandlers(this);
 			new DevKitHandlers(this);
 			ChatHandlers.Register(this);
+			DungeonHandlers.Register(this);
 			Services = new ServiceHandlers(this);
 			PartyHandlers.Register(this);
 			CombatHandlers.Register(this);
@@ -126,6 +127,7 @@ namespace BELRIRA.Stubs
 				ChatHandlers.LeaveTavern(session);
 				session.Battle?.Leave(session);
 				PartyHandlers.Closed(session);
+				DungeonHandlers.Closed(session);
 				if (session.Account?.Session == session)
 				{
 					session.Account.Session = null;

@@ -27,15 +27,15 @@ namespace CommunityClient.Tests
 	public class PartyTests
 	{
 		/// <summary>
-		/// A new account's new character, playing.
+		/// A new account's new character (with the spell points given), playing.
 		/// </summary>
-		private static (NetworkStream, Serial) Play(GameServer standIn, string name)
+		internal static (NetworkStream, Serial) Play(GameServer standIn, string name, List<PointAllocation> spells = null)
 		{
 			NetworkStream stream = NetworkTests.LogIn(standIn, name, "secret1", true).Item1;
 			NetworkTests.Send(stream, new CmsgSelectGame(GameIDs.Yserbius));
 			NetworkTests.Receive(stream, OpCodes.SMSG_SELECT_GAME_ACK);
 			NetworkTests.Send(stream, new CmsgGalleryCreate(0, name, "", ECharacterRace.Human, ECharacterClass.Barbarian, ECharacterAlignment.Chaos,
-				new byte[4], new ushort[9], new List<PointAllocation>(), new List<PointAllocation>()));
+				new byte[4], new ushort[9], spells ?? new List<PointAllocation>(), new List<PointAllocation>()));
 			NetworkTests.Receive(stream, OpCodes.SMSG_GALLERY_CREATE_CHARACTER_ACK);
 			NetworkTests.Send(stream, new CmsgGalleryList());
 			Serial serial = new SmsgGalleryListAck(NetworkTests.Receive(stream, OpCodes.SMSG_GALLERY_LIST_ACK)).Players[0].Serial;
