@@ -3,7 +3,7 @@
  * list (the account's characters of that game by slot), the creation of a character from what the
  * client sent (refused when the slot is taken or out of range, or the name is another character's),
  * its deletion (refused when the account holds no such character; done, the list anew), the choice
- * of one to play (the world enter, with the character sent to its player), and the account's data
+ * of one to play (the world enter, with the character sent to its player and the achievements), and the account's data
  * for the account page. The stand-in counts
  * an account's and a character's time played from their creation. Each reads the packet in the
  * layout of the client's Cmsg class of the same name and answers in that of the Smsg class.
@@ -189,22 +189,30 @@ namespace BELRIRA.Stubs
 			ack._Stream.Write((float)(now - character.Created).TotalSeconds);
 			session.Send(ack);
 			SendActor(session, character, true);
+			ServiceHandlers.SendAchievements(session);
+			session.Server.Guilds.SendData(character);
 		}
 
 		/// <summary>
 		/// A character to a client in the entity update's layout: a 1, the serial, the game and the
-		/// sections (ToPlayer to its own player, the portrait to others), then a 0 ending the list.
+		/// sections (ToPlayer to its own player; to others ToMap while it is in a dungeon, else the
+		/// portrait), then a 0 ending the list.
 		/// </summary>
 		internal static void SendActor(Session session, Character character, bool toPlayer)
 		{
+			bool toMap = !toPlayer && character.Place == EGameMode.InDungeon;
 			SendPacket update = new SendPacket(OpCodes.SMSG_ACTOR_UPDATE);
 			update._Stream.Write((byte)1);
 			update._Stream.Write(character.Serial);
 			update._Stream.Write7BitInt(character.GameID);
-			update._Stream.Write7BitInt((int)(toPlayer ? Character.ToPlayer : Character.Portrait));
+			update._Stream.Write7BitInt((int)(toPlayer ? Character.ToPlayer : toMap ? ECharacterSerialization.ToMap : Character.Portrait));
 			if (toPlayer)
 			{
 				character.WritePlayer(update._Stream);
+			}
+			else if (toMap)
+			{
+				character.WriteToMap(update._Stream);
 			}
 			else
 			{
@@ -236,19 +244,14 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// The stand-in keeps no speed runs: the character is eligible for none.
+		/// The speed runs the character playing is eligible for (ServiceHandlers).
 		/// </summary>
 		private static void SpeedRunData(Session session, PacketReader reader)
 		{
-			if (!session.Require(SessionState.GameSelected))
+			if (session.Require(SessionState.GameSelected))
 			{
-				return;
+				ServiceHandlers.SendSpeedRun(session);
 			}
-
-			SendPacket data = new SendPacket(OpCodes.SMSG_SPEEDRUNDATA_RESPONSE);
-			data._Stream.Write(false);
-			data._Stream.Write(false);
-			session.Send(data);
 		}
 	}
 }

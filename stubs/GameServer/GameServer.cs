@@ -1,7 +1,7 @@
 /*
  * The stand-in server's core: the listener on 127.0.0.1, the open sessions, the accounts it keeps in
  * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login,
- * gallery, street and keep, boards, records, the DevKit's maps, the tavern's room and chat now; guilds, the map and fights add theirs the same way). Handlers run one at
+ * gallery, street and keep, boards, records, the DevKit's maps, the tavern's room and chat, the windows and services, parties, battles and challenges, guilds now; the map adds its own the same way). Handlers run one at
  * a time under Sync, whatever session they came from, so they can read and change the shared state
  * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session. Given the client's
  * resource folder, it asks each account at login to agree to the agreement file there (LoginHandlers).
@@ -37,6 +37,9 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		internal int LastSerial;
 		internal readonly ItemStore Items = new ItemStore();
+		internal readonly ServiceHandlers Services;
+		internal readonly GuildHandlers Guilds;
+		internal readonly RecordHandlers Records;
 
 		private readonly Dictionary<int, PacketHandler> _Handlers = new Dictionary<int, PacketHandler>();
 		private readonly List<Session> _Sessions = new List<Session>();
@@ -57,9 +60,14 @@ namespace BELRIRA.Stubs
 			KeepHandlers.Register(this);
 			ItemHandlers.Register(this);
 			new BoardHandlers(this);
-			new RecordHandlers(this);
+			Records = new RecordHandlers(this);
 			new DevKitHandlers(this);
 			ChatHandlers.Register(this);
+			DungeonHandlers.Register(this);
+			Services = new ServiceHandlers(this);
+			PartyHandlers.Register(this);
+			CombatHandlers.Register(this);
+			Guilds = new GuildHandlers(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
@@ -101,14 +109,14 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// Kicks the connection logged in to this account, if any.
+		/// Kicks the connection logged in to this account, if any, for the reason given.
 		/// </summary>
-		internal bool Kick(string accountName)
+		internal bool Kick(string accountName, DisconnectReason reason = DisconnectReason.ClientKicked)
 		{
 			lock (Sync)
 			{
 				Session session = Accounts.TryGetValue(accountName, out Account account) ? account.Session : null;
-				session?.Kick(DisconnectReason.ClientKicked);
+				session?.Kick(reason);
 				return session != null;
 			}
 		}
@@ -119,6 +127,9 @@ namespace BELRIRA.Stubs
 			{
 				_Sessions.Remove(session);
 				ChatHandlers.LeaveTavern(session);
+				session.Battle?.Leave(session);
+				PartyHandlers.Closed(session);
+				DungeonHandlers.Closed(session);
 				if (session.Account?.Session == session)
 				{
 					session.Account.Session = null;
