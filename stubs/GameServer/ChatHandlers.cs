@@ -8,6 +8,7 @@
  * emotes to the room (out of the tavern only the speaker is there), a whisper to the character of
  * that name with a copy to the sender, global chat to everyone playing, party chat to the
  * party's members (PartyHandlers). The stand-in keeps no guilds, so their lines reach only the sender.
+ * The room hears when one of it goes away or comes back (SendAway).
  */
 using System;
 using System.Collections.Generic;
@@ -47,6 +48,33 @@ namespace BELRIRA.Stubs
 			{
 				session.InTavern = false;
 				SendRoom(session.Server);
+			}
+		}
+
+		/// <summary>
+		/// The character's public game state (in the tavern, away or not) to the others in the room,
+		/// whose player lists hide those away.
+		/// </summary>
+		internal static void SendAway(Session session)
+		{
+			if (!session.InTavern)
+			{
+				return;
+			}
+			SendPacket update = new SendPacket(OpCodes.SMSG_ACTOR_UPDATE);
+			update._Stream.Write((byte)1);
+			update._Stream.Write(session.Character.Serial);
+			update._Stream.Write7BitInt(session.Character.GameID);
+			update._Stream.Write7BitInt((int)ECharacterSerialization.GameStatePublic);
+			update._Stream.Write((byte)EGameMode.InTavern);
+			update._Stream.Write(session.Character.IsAfk);
+			update._Stream.Write((byte)0);
+			update._Stream.Write((byte)0);
+			update._Stream.Write7BitInt(0);
+			update._Stream.Write((byte)0);
+			foreach (Session other in Room(session.Server).Where(s => s != session))
+			{
+				other.Send(update);
 			}
 		}
 

@@ -69,13 +69,16 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// The client's away flag, kept on the character (the player's public game state).
+		/// The client's away flag, kept on the character (the player's public game state) and told to
+		/// the tavern's room when it is there.
 		/// </summary>
 		private static void AfkUpdate(Session session, PacketReader reader)
 		{
 			if (session.RequireCharacter())
 			{
 				session.Character.IsAfk = reader.ReadBool();
+				Console.WriteLine($"{session}: {session.Character.Name} is {(session.Character.IsAfk ? "away" : "back")}.");
+				ChatHandlers.SendAway(session);
 			}
 		}
 

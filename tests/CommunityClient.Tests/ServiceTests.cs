@@ -201,13 +201,15 @@ namespace CommunityClient.Tests
 		}
 
 		[Fact]
-		public void Kick_ABanShowsItsMessageAndAProtocolErrorNone()
+		public void Kick_ABanShowsItsMessageWhichAClickCloses()
 		{
 			SendPacket kick = new SendPacket(OpCodes.SMSG_KICK);
 			kick._Stream.Write((short)DisconnectReason.ClientBanned);
 			Send(kick, () => _Session.Disconnected == DisconnectReason.ClientBanned);
 
-			Assert.NotNull(_Ui.GetControlOrChildMatchingThisType<AMsgbox>());
+			AMsgbox box = _Ui.GetControlOrChildMatchingThisType<AMsgbox>();
+			box.InvokeMouseClick(box.AreaScreen.Center, MouseButton.Left);
+			Assert.True(box.IsDisposed);
 		}
 
 		[Fact]

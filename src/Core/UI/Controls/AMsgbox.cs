@@ -3,7 +3,8 @@
  * receives the prompt and the entered text. AMsgbox is the box Msgbox opens: a modal frame in the
  * middle of the screen, on top of everything and dimming what is behind it, with the message and a
  * row of buttons under it (and, for a prompt, a text entry between them). A click on a button
- * closes the box and then calls the button's action with it. Enter in a prompt's text entry
+ * closes the box and then calls the button's action with it; a box without buttons closes on a
+ * click on it. Enter in a prompt's text entry
  * counts as its first button. Disposing the box, by a button or by code, reports it closed to
  * Msgbox.
  */
@@ -56,7 +57,12 @@ namespace BELRIRA.Core.UI.Controls
 				y = _Entry.Bottom + Margin;
 			}
 
-			if (_Buttons.Length > 0)
+			// A box without buttons (the kick's and the shutdown's) closes on a click on it.
+			if (_Buttons.Length == 0)
+			{
+				SubscribeToMouseClickLMB(c => Dispose());
+			}
+			else
 			{
 				int gap = 4;
 				int w = System.Math.Min(70, (Width - Margin * 2 - gap * (_Buttons.Length - 1)) / _Buttons.Length);
