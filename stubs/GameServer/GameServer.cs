@@ -5,6 +5,7 @@
  * a time under Sync, whatever session they came from, so they can read and change the shared state
  * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session. Given the client's
  * resource folder, it asks each account at login to agree to the agreement file there (LoginHandlers).
+ * A client's report of a localized string it lacks (42) is logged.
  */
 using System;
 using System.Collections.Generic;
@@ -58,6 +59,7 @@ namespace BELRIRA.Stubs
 			new RecordHandlers(this);
 			new DevKitHandlers(this);
 			ChatHandlers.Register(this);
+			Register(OpCodes.CMSG_LOCALIZATION_MISSING, LocalizationMissing);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
@@ -96,6 +98,17 @@ namespace BELRIRA.Stubs
 					session.Kick(DisconnectReason.ProtocolError);
 				}
 			}
+		}
+
+		/// <summary>
+		/// CmsgMessageLocalizedMissing: the client lacks a localized string (an index, and whether a
+		/// line of its file follows); it is logged, not kicked.
+		/// </summary>
+		private static void LocalizationMissing(Session session, PacketReader reader)
+		{
+			int index = reader.Read7BitInt();
+			string line = reader.ReadBool() ? $" line {reader.Read7BitInt()}" : string.Empty;
+			Console.WriteLine($"{session}: localization {index}{line} missing.");
 		}
 
 		/// <summary>

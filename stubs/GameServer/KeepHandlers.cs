@@ -41,6 +41,12 @@ namespace BELRIRA.Stubs
 			Character character = session.Character;
 			EGameMode place = (EGameMode)reader.ReadUShort();
 			Console.WriteLine($"{session}: {character.Name} goes to {place}.");
+			if (place == EGameMode.InKeep || place == EGameMode.InStreet || place == EGameMode.InTavern)
+			{
+				// The player's own update tells it where it now is, before the place's answer.
+				character.Place = place;
+				GalleryHandlers.SendActor(session, character, true);
+			}
 			switch (place)
 			{
 				case EGameMode.InKeep:
