@@ -243,12 +243,15 @@ namespace BELRIRA.Stubs
 				{
 					continue;
 				}
-				fighter.Character.HealthLost = lost ? 0 : fighter.Character.Health - Math.Max(1, fighter.Health);
 				if (lost)
 				{
 					DungeonHandlers.Death(session);
 				}
-				GalleryHandlers.SendActor(session, fighter.Character, true);
+				else
+				{
+					fighter.Character.HealthLost = fighter.Character.Health - Math.Max(1, fighter.Health);
+					GalleryHandlers.SendActor(session, fighter.Character, true);
+				}
 			}
 		}
 

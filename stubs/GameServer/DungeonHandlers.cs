@@ -3,18 +3,20 @@
  * Either entrance of the street (the change of location to InDungeon or InDungeonLower_ClientOnly)
  * puts the character on the start tile of that entrance's map (DungeonMap), facing north: its own
  * update, the map with everyone on it, the automap its client saved there last, the automap's update.
- * Those already on the map see it come and go. A move (an absolute direction) that stays on the map
- * and crosses no blocking wall goes to everyone on the map, with the map's changes in view (the loot
- * lying on its tile) and the automap's update; anything else is denied. A turn goes the same way, and
- * a floating text tells when it faces an open way to a tile the character has not stood on. The exit
- * tile asks the client for its automap and sends it back to the street, the loot tile opens the loot
- * window (the character's status blocked until the client says it closed it), the tiles beside the
- * secret passage show it on the automap. Death (Death, from the fights) leaves the same way, healed.
- * A skill or spell (its index, the skill bit, the target) is refused as a message when the character
- * has no points in it, its mana does not cover the spell's cost (the Mana column of the game's
- * spells.csv at that level) or the target is not the caster or in its party (the stand-in keeps no
- * parties yet); else it costs the mana, heals the heal spell's target, shows the secrets to the
- * secret-finding skills and spell, and tells the caster, with the caster's and the target's updates.
+ * Those already on the map see it come and go. A move (an absolute direction) of a party's leader, or
+ * of one alone, out of battle, that stays on the map and crosses no blocking wall takes the whole
+ * party, and goes to everyone on the map, with the map's changes in view (the loot lying on its tile)
+ * and the automap's update; anything else is denied. A turn goes the same way, and a floating text
+ * tells when it faces an open way to a tile the character has not stood on. The exit tile asks each
+ * member's client for its automap and sends it back to the street, the loot tile opens the loot window
+ * (the character's status blocked until the client says it closed it), the tiles beside the secret
+ * passage show it on the automap, the encounter tile starts a battle (CombatHandlers). Death (Death,
+ * from the fights) leaves the same way, healed. A skill or spell (its index, the skill bit, the
+ * target) is refused as a message when the character has no points in it, its mana does not cover the
+ * spell's cost (the Mana column of the game's spells.csv at that level) or the target is not the
+ * caster or in its party; else it costs the mana, heals the heal spell's target, shows the secrets to
+ * the secret-finding skills and spell, and tells the caster, with the caster's and the target's
+ * updates.
  */
 using System;
 using System.Collections.Generic;
@@ -152,7 +154,7 @@ namespace BELRIRA.Stubs
 			Character character = session.Character;
 			DungeonMap map = character.Map;
 			List<Session> party = PartyHandlers.Members(session);
-			if (party[0] != session || !map.CanMove(character.X, character.Y, direction))
+			if (party[0] != session || session.Battle != null || !map.CanMove(character.X, character.Y, direction))
 			{
 				SendPacket deny = new SendPacket(OpCodes.SMSG_DUNGEON_MOVE_DENY);
 				deny._Stream.Write((ushort)0);
@@ -169,7 +171,7 @@ namespace BELRIRA.Stubs
 			switch (map.EventAt(x, y))
 			{
 				case TileEvent.Exit:
-					Leave(session, OpCodes.SMSG_DUNGEON_EXIT);
+					party.ForEach(member => Leave(member, OpCodes.SMSG_DUNGEON_EXIT));
 					break;
 				case TileEvent.Loot:
 					character.DungeonStatus = EDungeonStatus.BlockedLootWindowOpen;

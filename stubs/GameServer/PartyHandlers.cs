@@ -43,10 +43,11 @@ namespace BELRIRA.Stubs
 			server.Sessions.FirstOrDefault(s => s.Character != null && s.Character.Serial == serial);
 
 		/// <summary>
-		/// Both play the same game beside each other, where a party or a challenge can be asked.
+		/// Both stand on one tile of one dungeon map, where a party or a challenge can be asked.
 		/// </summary>
 		internal static bool Beside(Session one, Session other) =>
-			one.Character != null && other.Character != null && one.Character.GameID == other.Character.GameID;
+			one.Character?.Place == EGameMode.InDungeon && other.Character?.Place == EGameMode.InDungeon && one.Character.Map == other.Character.Map
+			&& one.Character.X == other.Character.X && one.Character.Y == other.Character.Y;
 
 		/// <summary>
 		/// A packet of the code with one int: a serial, or -1 to close the dialogs.

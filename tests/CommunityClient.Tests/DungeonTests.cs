@@ -33,7 +33,7 @@ namespace CommunityClient.Tests
 		/// <summary>
 		/// Enters by the entrance, and gives the map after the view of the start tile has come.
 		/// </summary>
-		private static SmsgDungeonMap Enter(NetworkStream stream, EGameMode entrance)
+		internal static SmsgDungeonMap Enter(NetworkStream stream, EGameMode entrance)
 		{
 			NetworkTests.Send(stream, new CmsgChangeLocation(entrance));
 			SmsgDungeonMap map = new SmsgDungeonMap(NetworkTests.Receive(stream, OpCodes.SMSG_DUNGEON_MAP));

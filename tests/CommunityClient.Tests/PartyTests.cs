@@ -2,14 +2,16 @@ extern alias server;
 
 /*
  * The dungeon's party, challenge and battle jobs as the client's packets read them from the
- * stand-in: a party asked, cancelled, asked again, formed and left; a challenge refused, then taken
- * up and fought to the end; a battle against monsters fought to a win.
+ * stand-in, players on one dungeon tile: a party asked, cancelled, asked again, formed (the leader
+ * walks it, a follower cannot), led and left; a challenge refused, then taken up and fought to the
+ * end; a battle against the monsters of the encounter tile fought to a win.
  */
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using BELRIRA;
+using BELRIRA.Assets.Maps;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client.Modes.CharEdit.Data;
 using BELRIRA.Packets;
@@ -19,7 +21,6 @@ using BELRIRA.Packets.Dungeon.Party;
 using BELRIRA.Packets.Gallery;
 using BELRIRA.Packets.Login;
 using Xunit;
-using CombatHandlers = server::BELRIRA.Stubs.CombatHandlers;
 using GameServer = server::BELRIRA.Stubs.GameServer;
 
 namespace CommunityClient.Tests
@@ -44,6 +45,16 @@ namespace CommunityClient.Tests
 			return (stream, serial);
 		}
 
+		/// <summary>
+		/// A new character playing on the upper map's start tile.
+		/// </summary>
+		private static (NetworkStream, Serial) InDungeon(GameServer standIn, string name)
+		{
+			var played = Play(standIn, name);
+			DungeonTests.Enter(played.Item1, EGameMode.InDungeon);
+			return played;
+		}
+
 		private static Serial[] Party(NetworkStream stream) => new SmsgPartyUpdate(NetworkTests.Receive(stream, OpCodes.SMSG_PARTY_UPDATE)).Members;
 
 		private static Serial Asked(NetworkStream stream, int code) =>
@@ -54,8 +65,8 @@ namespace CommunityClient.Tests
 		{
 			using GameServer standIn = new GameServer(0, () => 42);
 			standIn.Start();
-			var (ann, annSerial) = Play(standIn, "Ann");
-			var (bob, bobSerial) = Play(standIn, "Bob");
+			var (ann, annSerial) = InDungeon(standIn, "Ann");
+			var (bob, bobSerial) = InDungeon(standIn, "Bob");
 
 			NetworkTests.Send(ann, new CmsgPartyJoinRequest(bobSerial));
 			Assert.Equal(annSerial, Asked(bob, OpCodes.SMSG_PARTY_REQUEST));
@@ -67,6 +78,12 @@ namespace CommunityClient.Tests
 			NetworkTests.Send(bob, new CmsgPartyJoinResponse(true));
 			Assert.Equal(new[] { bobSerial, annSerial }, Party(ann));
 			Assert.Equal(new[] { bobSerial, annSerial }, Party(bob));
+
+			NetworkTests.Send(ann, new CmsgDungeonMove(EDirection4.North));
+			new SmsgDungeonMoveDeny(NetworkTests.Receive(ann, OpCodes.SMSG_DUNGEON_MOVE_DENY));
+			NetworkTests.Send(bob, new CmsgDungeonMove(EDirection4.North));
+			var moved = new SmsgDungeonMove(NetworkTests.Receive(ann, OpCodes.SMSG_DUNGEON_MOVE)).MoveData;
+			Assert.Equal((bobSerial, 13), (moved.Serial, moved.Position.Y));
 
 			NetworkTests.Send(ann, new CmsgPartyLeader(annSerial));    // not the leader: nothing
 			NetworkTests.Send(bob, new CmsgPartyLeader(annSerial));
@@ -83,8 +100,8 @@ namespace CommunityClient.Tests
 		{
 			using GameServer standIn = new GameServer(0, () => 42);
 			standIn.Start();
-			var (ann, annSerial) = Play(standIn, "Cid");
-			var (bob, bobSerial) = Play(standIn, "Dee");
+			var (ann, annSerial) = InDungeon(standIn, "Cid");
+			var (bob, bobSerial) = InDungeon(standIn, "Dee");
 
 			NetworkTests.Send(ann, new CmsgChallengeRequest(bobSerial));
 			Assert.Equal(annSerial, Asked(bob, OpCodes.SMSG_DUNGEON_CHALLENGE));
@@ -107,10 +124,10 @@ namespace CommunityClient.Tests
 		{
 			using GameServer standIn = new GameServer(0, () => 42);
 			standIn.Start();
-			var (stream, serial) = Play(standIn, "Eve");
-			lock (standIn.Sync)
+			var (stream, serial) = InDungeon(standIn, "Eve");
+			foreach (EDirection4 step in new[] { EDirection4.North, EDirection4.North }.Concat(Enumerable.Repeat(EDirection4.East, 10)))
 			{
-				CombatHandlers.Encounter(standIn.Sessions.Single());
+				NetworkTests.Send(stream, new CmsgDungeonMove(step));
 			}
 
 			var end = Fight((stream, serial, state => new CmsgBattleChooseAction(EBattleActionType.PhysicalAttack, 0, state.Monsters.Single().Serial, 0xFF))).Single();
