@@ -1,11 +1,10 @@
 /*
  * The stand-in server's core: the listener on 127.0.0.1, the open sessions, the accounts it keeps in
  * memory, and one handler table by opcode. Each area registers its handlers in the constructor (login,
- * gallery, street and keep, boards, records, the DevKit's maps, the tavern's room and chat now; guilds, the map and fights add theirs the same way). Handlers run one at
+ * gallery, street and keep, boards, records, the DevKit's maps, the tavern's room and chat, the windows and services, parties, battles and challenges, guilds now; the map adds its own the same way). Handlers run one at
  * a time under Sync, whatever session they came from, so they can read and change the shared state
  * freely. A heartbeat goes every HeartbeatSeconds to each logged-in session. Given the client's
  * resource folder, it asks each account at login to agree to the agreement file there (LoginHandlers).
- * A client's report of a localized string it lacks (42) is logged.
  */
 using System;
 using System.Collections.Generic;
@@ -37,6 +36,9 @@ namespace BELRIRA.Stubs
 		/// The last mobile serial given to a character.
 		/// </summary>
 		internal int LastSerial;
+		internal readonly ServiceHandlers Services;
+		internal readonly GuildHandlers Guilds;
+		internal readonly RecordHandlers Records;
 
 		private readonly Dictionary<int, PacketHandler> _Handlers = new Dictionary<int, PacketHandler>();
 		private readonly List<Session> _Sessions = new List<Session>();
@@ -56,10 +58,14 @@ namespace BELRIRA.Stubs
 			GalleryHandlers.Register(this);
 			KeepHandlers.Register(this);
 			new BoardHandlers(this);
-			new RecordHandlers(this);
+			Records = new RecordHandlers(this);
 			new DevKitHandlers(this);
 			ChatHandlers.Register(this);
-			Register(OpCodes.CMSG_LOCALIZATION_MISSING, LocalizationMissing);
+			DungeonHandlers.Register(this);
+			Services = new ServiceHandlers(this);
+			PartyHandlers.Register(this);
+			CombatHandlers.Register(this);
+			Guilds = new GuildHandlers(this);
 		}
 
 		internal int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
@@ -101,25 +107,14 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// CmsgMessageLocalizedMissing: the client lacks a localized string (an index, and whether a
-		/// line of its file follows); it is logged, not kicked.
+		/// Kicks the connection logged in to this account, if any, for the reason given.
 		/// </summary>
-		private static void LocalizationMissing(Session session, PacketReader reader)
-		{
-			int index = reader.Read7BitInt();
-			string line = reader.ReadBool() ? $" line {reader.Read7BitInt()}" : string.Empty;
-			Console.WriteLine($"{session}: localization {index}{line} missing.");
-		}
-
-		/// <summary>
-		/// Kicks the connection logged in to this account, if any.
-		/// </summary>
-		internal bool Kick(string accountName)
+		internal bool Kick(string accountName, DisconnectReason reason = DisconnectReason.ClientKicked)
 		{
 			lock (Sync)
 			{
 				Session session = Accounts.TryGetValue(accountName, out Account account) ? account.Session : null;
-				session?.Kick(DisconnectReason.ClientKicked);
+				session?.Kick(reason);
 				return session != null;
 			}
 		}
@@ -130,6 +125,9 @@ namespace BELRIRA.Stubs
 			{
 				_Sessions.Remove(session);
 				ChatHandlers.LeaveTavern(session);
+				session.Battle?.Leave(session);
+				PartyHandlers.Closed(session);
+				DungeonHandlers.Closed(session);
 				if (session.Account?.Session == session)
 				{
 					session.Account.Session = null;

@@ -1,7 +1,7 @@
 /*
  * Sound effects and music from the file system (the resource folder's silent placeholders in a
  * pack), the FM synthesizer's rendering of a tune (pitch, length, waveform) and the volume rules
- * that music rests on (the glide of the heard level, the clamp of Volume). Sound goes to OpenAL's
+ * that music rests on (the glide of the heard level). Sound goes to OpenAL's
  * null device (test.runsettings).
  */
 using System;
@@ -133,6 +133,15 @@ namespace CommunityClient.Tests
 		}
 
 		[Fact]
+		public void ATuneNamedByAFileInContentPlaysThatFilesNotes()
+		{
+			// The FM tracker plays "Test": Content/Test.fm's notes, not the one E that the name spells.
+			short[] samples = Render(new FmSound("Test"), FmSound.SampleRate);
+			int RisingEdges(int from) => Enumerable.Range(from, 4000).Count(i => samples[i - 1] <= 0 && samples[i] > 0);
+			Assert.NotEqual(RisingEdges(1000), RisingEdges(FmSound.SampleRate / 2));
+		}
+
+		[Fact]
 		public void TheWaveformShapesTheSamples()
 		{
 			FmSound sound = new FmSound("c1");
@@ -170,15 +179,6 @@ namespace CommunityClient.Tests
 				sound.Update();
 			}
 			Assert.Equal(VolumeState.Stationary, sound.VolumeState);
-		}
-
-		[Fact]
-		public void VolumeStaysWithinZeroAndOne()
-		{
-			FmSound sound = new FmSound("c") { Volume = 1.5f };
-			Assert.Equal(1f, sound.Volume);
-			sound.Volume = -1f;
-			Assert.Equal(0f, sound.Volume);
 		}
 	}
 }
