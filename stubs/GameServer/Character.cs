@@ -19,6 +19,10 @@ namespace BELRIRA.Stubs
 		internal const ECharacterSerialization Portrait = ECharacterSerialization.Portrait;
 		internal const ECharacterSerialization ToPlayer = ECharacterSerialization.Portrait | ECharacterSerialization.StatePublic
 			| ECharacterSerialization.StatePrivate | ECharacterSerialization.Skills | ECharacterSerialization.GameStatePublic;
+		/// <summary>
+		/// What other players are sent: the portrait and the public game state (where it is).
+		/// </summary>
+		internal const ECharacterSerialization Seen = ECharacterSerialization.Portrait | ECharacterSerialization.GameStatePublic;
 
 		internal readonly int Serial;
 		internal readonly int GameID;
@@ -46,6 +50,10 @@ namespace BELRIRA.Stubs
 		internal bool SpeedRunSP, SpeedRunMP;
 		internal float SpeedRunSeconds;
 		internal DateTime SpeedRunSince;
+		/// <summary>
+		/// Where it is (street, keep, tavern, dungeon), sent in its public game state.
+		/// </summary>
+		internal EGameMode Place = EGameMode.InStreet;
 
 		internal Character(int serial, int gameID, int slot, byte race, byte charClass)
 		{
@@ -143,6 +151,29 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
+		/// The Seen sections: the portrait's first part, the public game state, the rest of the portrait.
+		/// </summary>
+		internal void WriteSeen(IWriter writer)
+		{
+			WritePortraitNames(writer);
+			WriteGameState(writer);
+			WritePortraitLooks(writer);
+		}
+
+		/// <summary>
+		/// GenericPlayer's public game state: where it is, the away flag, the dungeon status, the halo
+		/// and the achievement points.
+		/// </summary>
+		private void WriteGameState(IWriter writer)
+		{
+			writer.Write((byte)Place);
+			writer.Write(IsAfk);
+			writer.Write((byte)0);
+			writer.Write((byte)0);
+			writer.Write7BitInt(0);
+		}
+
+		/// <summary>
 		/// The ToPlayer sections in GenericPlayer's then YsPlayer's order: the portrait's first part,
 		/// health and mana, where it is, then the rest of the portrait, the private state and the
 		/// skill and spell levels.
@@ -154,11 +185,7 @@ namespace BELRIRA.Stubs
 			writer.Write7BitInt(Health);
 			writer.Write7BitInt(Mana);
 			writer.Write7BitInt(Mana);
-			writer.Write((byte)EGameMode.InStreet);
-			writer.Write(IsAfk);
-			writer.Write((byte)0);
-			writer.Write((byte)0);
-			writer.Write7BitInt(0);
+			WriteGameState(writer);
 			WritePortraitLooks(writer);
 			foreach (int value in Attributes)
 			{

@@ -3,7 +3,8 @@
  * puts the session in the room: the newcomer gets the portraits of those already there, they get
  * the newcomer's, and everyone in the room gets the room's serials (SmsgSocialAllSerials, which
  * takes a client that is not in the tavern yet into it). Leaving, for the street or by closing,
- * sends the room the serials that are left. A chat line (CmsgMessage: type, recipient, text) goes,
+ * sends the room the serials that are left and the leaver's update (in the street, or out of the
+ * world); a change of the away flag sends the room the update too. A chat line (CmsgMessage: type, recipient, text) goes,
  * in SmsgMessage's layout (type, sender, text, class colour), to those who hear it: speech and
  * emotes to the room (out of the tavern only the speaker is there), a whisper to the character of
  * that name with a copy to the sender, global chat to everyone playing, party chat to the
@@ -53,6 +54,19 @@ namespace BELRIRA.Stubs
 			{
 				session.InTavern = false;
 				SendRoom(session.Server);
+				SendToRoom(session);
+			}
+		}
+
+		/// <summary>
+		/// The character's update as others see it (where it is, whether it is away) to the others in
+		/// the room, whose lists change by it.
+		/// </summary>
+		internal static void SendToRoom(Session session)
+		{
+			foreach (Session other in Room(session.Server).Where(s => s != session))
+			{
+				GalleryHandlers.SendActor(other, session.Character, false);
 			}
 		}
 

@@ -179,6 +179,7 @@ namespace BELRIRA.Stubs
 			}
 
 			session.Character = character;
+			character.Place = EGameMode.InStreet;
 			DateTime now = DateTime.UtcNow;
 			SendPacket ack = new SendPacket(OpCodes.SMSG_GALLERY_CHOOSE_CHAR_ACK);
 			ack._Stream.Write(character.Serial);
@@ -194,7 +195,7 @@ namespace BELRIRA.Stubs
 
 		/// <summary>
 		/// A character to a client in the entity update's layout: a 1, the serial, the game and the
-		/// sections (ToPlayer to its own player, the portrait to others), then a 0 ending the list.
+		/// sections (ToPlayer to its own player, Seen to others), then a 0 ending the list.
 		/// </summary>
 		internal static void SendActor(Session session, Character character, bool toPlayer)
 		{
@@ -202,14 +203,14 @@ namespace BELRIRA.Stubs
 			update._Stream.Write((byte)1);
 			update._Stream.Write(character.Serial);
 			update._Stream.Write7BitInt(character.GameID);
-			update._Stream.Write7BitInt((int)(toPlayer ? Character.ToPlayer : Character.Portrait));
+			update._Stream.Write7BitInt((int)(toPlayer ? Character.ToPlayer : Character.Seen));
 			if (toPlayer)
 			{
 				character.WritePlayer(update._Stream);
 			}
 			else
 			{
-				character.WritePortrait(update._Stream);
+				character.WriteSeen(update._Stream);
 			}
 			update._Stream.Write((byte)0);
 			session.Send(update);

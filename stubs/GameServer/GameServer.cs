@@ -123,6 +123,10 @@ namespace BELRIRA.Stubs
 			lock (Sync)
 			{
 				_Sessions.Remove(session);
+				if (session.Character != null)
+				{
+					session.Character.Place = BELRIRA.Legacy.Assets.Constants.EGameMode.NotInWorld;
+				}
 				ChatHandlers.LeaveTavern(session);
 				session.Battle?.Leave(session);
 				PartyHandlers.Closed(session);

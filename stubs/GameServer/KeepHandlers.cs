@@ -41,6 +41,12 @@ namespace BELRIRA.Stubs
 			Character character = session.Character;
 			EGameMode place = (EGameMode)reader.ReadUShort();
 			Console.WriteLine($"{session}: {character.Name} goes to {place}.");
+			if (place == EGameMode.InKeep || place == EGameMode.InStreet || place == EGameMode.InTavern)
+			{
+				// The player's own update tells it where it now is, before the place's answer.
+				character.Place = place;
+				GalleryHandlers.SendActor(session, character, true);
+			}
 			switch (place)
 			{
 				case EGameMode.InKeep:
@@ -69,13 +75,18 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// The client's away flag, kept on the character (the player's public game state).
+		/// The client's away flag, kept on the character (the player's public game state) and told to
+		/// the tavern's room.
 		/// </summary>
 		private static void AfkUpdate(Session session, PacketReader reader)
 		{
 			if (session.RequireCharacter())
 			{
 				session.Character.IsAfk = reader.ReadBool();
+				if (session.InTavern)
+				{
+					ChatHandlers.SendToRoom(session);
+				}
 			}
 		}
 

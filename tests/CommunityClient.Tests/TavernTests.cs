@@ -2,7 +2,8 @@ extern alias server;
 
 /*
  * The tavern's jobs as the client reads them from the stand-in: the room's serials and its chat
- * lines (speech to the room, a whisper to the character named), a guild created, an invitation
+ * lines (speech to the room, a whisper to the character named), the updates its list goes by (away
+ * in the tavern, gone to the street), a guild created, an invitation
  * accepted, a guild line and a leave through LegacyClientGuildCache, a board post whose author the
  * reader has not met shown by UiViewTavernBoards, and the Hall of Records' lists filled by the
  * console's achievement and speed run as UiViewTavernRecords shows them.
@@ -19,6 +20,7 @@ using BELRIRA.Core.UI;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client;
 using BELRIRA.Legacy.Client.UI.Views;
+using BELRIRA.Legacy.Entities.Yserbius;
 using BELRIRA.Legacy.Systems.Guilds;
 using BELRIRA.Packets;
 using BELRIRA.Packets.Gallery;
@@ -63,8 +65,30 @@ namespace CommunityClient.Tests
 		private static void Read(NetworkStream stream, LegacyClientGuildCache guild) =>
 			guild.ReceiveMessage(new SmsgGuildMessage(NetworkTests.Receive(stream, OpCodes.SMSG_GUILD_MSG)));
 
+		/// <summary>
+		/// The next actor update of that serial, read as the client's YsPlayer reads it.
+		/// </summary>
+		private static YsPlayer Seen(NetworkStream stream, Serial serial)
+		{
+			while (true)
+			{
+				PacketReader update = NetworkTests.Receive(stream, OpCodes.SMSG_ACTOR_UPDATE);
+				update.ReadByte();
+				Serial which = update.ReadInt();
+				update.Read7BitInt();
+				ECharacterSerialization sections = (ECharacterSerialization)update.Read7BitInt();
+				if (which == serial)
+				{
+					YsPlayer player = new YsPlayer(serial);
+					int version = 0;
+					player.Deserialize(update, sections, ref version);
+					return player;
+				}
+			}
+		}
+
 		[Fact]
-		public void Chat_TheRoomHasBothAndHearsSpeechAndTheNamedCharacterAWhisper()
+		public void Chat_TheRoomHasBothHearsSpeechTheNamedCharacterAWhisperAndSeesOneGoAwayAndLeave()
 		{
 			(NetworkStream ann, Serial annSerial) = Play(_StandIn, "Ann");
 			(NetworkStream bob, Serial bobSerial) = Play(_StandIn, "Bob");
@@ -82,6 +106,13 @@ namespace CommunityClient.Tests
 			Heard(ann); // her own speech first
 			SmsgMessage whisper = Heard(ann);
 			Assert.Equal((EMessageType.Whisper, "Bob", "psst"), (whisper.MsgType, whisper.Sender, whisper.Message));
+
+			// What Bob's list goes by: Ann away in the tavern, then in the street.
+			NetworkTests.Send(ann, new CmsgAfkUpdate(true));
+			YsPlayer away = Seen(bob, annSerial);
+			Assert.Equal((EGameMode.InTavern, true), (away.GameMode, away.IsAfk));
+			NetworkTests.Send(ann, new CmsgChangeLocation(EGameMode.InStreet));
+			Assert.Equal(EGameMode.InStreet, Seen(bob, annSerial).GameMode);
 		}
 
 		[Fact]
