@@ -246,21 +246,10 @@ namespace BELRIRA.Stubs
 				fighter.Character.HealthLost = lost ? 0 : fighter.Character.Health - Math.Max(1, fighter.Health);
 				if (lost)
 				{
-					Die(session);
+					DungeonHandlers.Death(session);
 				}
 				GalleryHandlers.SendActor(session, fighter.Character, true);
 			}
-		}
-
-		/// <summary>
-		/// The player's death: the automap asked for, then the death (the client goes back to the street).
-		/// </summary>
-		private static void Die(Session session)
-		{
-			SendPacket request = new SendPacket(OpCodes.SMSG_DUNGEON_AUTOMAP_DATA_REQ);
-			request._Stream.Write(0);
-			session.Send(request);
-			session.Send(new SendPacket(OpCodes.SMSG_DUNGEON_DEATH));
 		}
 
 		/// <summary>

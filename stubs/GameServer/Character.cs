@@ -4,7 +4,7 @@
  * points), a serial of its own, and what it starts with at level 1 from its game's progression
  * tables (Progression): the attributes of its race and class, the points of the level less those put
  * in. The keep changes it (Apply). It writes itself in the layouts the client's YsPlayer reads: the
- * portrait for the gallery, the player's own sections for the world.
+ * portrait for the gallery, the player's own sections for the world, what others on its dungeon map see.
  */
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ namespace BELRIRA.Stubs
 		internal const ECharacterSerialization ToPlayer = ECharacterSerialization.Portrait | ECharacterSerialization.StatePublic
 			| ECharacterSerialization.StatePrivate | ECharacterSerialization.Skills | ECharacterSerialization.GameStatePublic;
 		/// <summary>
-		/// What other players are sent: the portrait and the public game state (where it is).
+		/// What other players out of the dungeon are sent: the portrait and the public game state (where it is).
 		/// </summary>
 		internal const ECharacterSerialization Seen = ECharacterSerialization.Portrait | ECharacterSerialization.GameStatePublic;
 
@@ -39,21 +39,31 @@ namespace BELRIRA.Stubs
 		internal readonly int[] Attributes = new int[4], AttributesMax = new int[4];
 		internal int Dexterity, Health, Mana, Gold, Experience, ExpAtNextLevel;
 		/// <summary>
-		/// The health lost in battles (Battle), less than Health.
+		/// The health lost in battles (Battle), less than Health, and the mana spent on spells
+		/// (DungeonHandlers), at most Mana.
 		/// </summary>
-		internal int HealthLost;
+		internal int HealthLost, ManaSpent;
 		internal int AttributePoints, SpellPoints, SkillPoints;
 		internal readonly byte[] Skills = new byte[24], Spells = new byte[24];
 		internal int BankSlots = 10;
 		internal bool IsAfk;
+		/// <summary>
+		/// Where it is (the street, keep, tavern or dungeon); in a dungeon (DungeonHandlers) its map,
+		/// tile and facing, its status, and the automaps its client saved, by map index.
+		/// </summary>
+		internal EGameMode Place = EGameMode.InStreet;
+		internal DungeonMap Map;
+		internal byte X, Y, Facing;
+		internal EDungeonStatus DungeonStatus;
+		internal readonly Dictionary<int, (int Length, byte[] Deflated)> Automaps = new Dictionary<int, (int, byte[])>();
+		/// <summary>
+		/// The tiles it has stood on, by map index.
+		/// </summary>
+		internal readonly HashSet<(int Map, int X, int Y)> Visited = new HashSet<(int, int, int)>();
 		internal readonly Dictionary<uint, AchievementStatus> Achievements = new Dictionary<uint, AchievementStatus>();
 		internal bool SpeedRunSP, SpeedRunMP;
 		internal float SpeedRunSeconds;
 		internal DateTime SpeedRunSince;
-		/// <summary>
-		/// Where it is (street, keep, tavern, dungeon), sent in its public game state.
-		/// </summary>
-		internal EGameMode Place = EGameMode.InStreet;
 
 		internal Character(int serial, int gameID, int slot, byte race, byte charClass)
 		{
@@ -151,29 +161,6 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// The Seen sections: the portrait's first part, the public game state, the rest of the portrait.
-		/// </summary>
-		internal void WriteSeen(IWriter writer)
-		{
-			WritePortraitNames(writer);
-			WriteGameState(writer);
-			WritePortraitLooks(writer);
-		}
-
-		/// <summary>
-		/// GenericPlayer's public game state: where it is, the away flag, the dungeon status, the halo
-		/// and the achievement points.
-		/// </summary>
-		private void WriteGameState(IWriter writer)
-		{
-			writer.Write((byte)Place);
-			writer.Write(IsAfk);
-			writer.Write((byte)0);
-			writer.Write((byte)0);
-			writer.Write7BitInt(0);
-		}
-
-		/// <summary>
 		/// The ToPlayer sections in GenericPlayer's then YsPlayer's order: the portrait's first part,
 		/// health and mana, where it is, then the rest of the portrait, the private state and the
 		/// skill and spell levels.
@@ -181,11 +168,8 @@ namespace BELRIRA.Stubs
 		internal void WritePlayer(IWriter writer)
 		{
 			WritePortraitNames(writer);
-			writer.Write7BitInt(Health - HealthLost);
-			writer.Write7BitInt(Health);
-			writer.Write7BitInt(Mana);
-			writer.Write7BitInt(Mana);
-			WriteGameState(writer);
+			WriteStatePublic(writer);
+			WriteGameStatePublic(writer);
 			WritePortraitLooks(writer);
 			foreach (int value in Attributes)
 			{
@@ -204,6 +188,46 @@ namespace BELRIRA.Stubs
 			writer.Write7BitInt(SkillPoints);
 			writer.Write(Skills);
 			writer.Write(Spells);
+		}
+
+		/// <summary>
+		/// The Seen sections: the portrait's first part, the public game state, the rest of the portrait.
+		/// </summary>
+		internal void WriteSeen(IWriter writer)
+		{
+			WritePortraitNames(writer);
+			WriteGameStatePublic(writer);
+			WritePortraitLooks(writer);
+		}
+
+		/// <summary>
+		/// The ToMap sections, what others on its map see: the portrait's first part, health and mana,
+		/// no buffs, where it is, then the rest of the portrait.
+		/// </summary>
+		internal void WriteToMap(IWriter writer)
+		{
+			WritePortraitNames(writer);
+			WriteStatePublic(writer);
+			writer.Write7BitInt(0);
+			WriteGameStatePublic(writer);
+			WritePortraitLooks(writer);
+		}
+
+		private void WriteStatePublic(IWriter writer)
+		{
+			writer.Write7BitInt(Health - HealthLost);
+			writer.Write7BitInt(Health);
+			writer.Write7BitInt(Mana - ManaSpent);
+			writer.Write7BitInt(Mana);
+		}
+
+		private void WriteGameStatePublic(IWriter writer)
+		{
+			writer.Write((byte)Place);
+			writer.Write(IsAfk);
+			writer.Write((byte)DungeonStatus);
+			writer.Write((byte)0);
+			writer.Write7BitInt(0);
 		}
 	}
 }

@@ -61,6 +61,7 @@ namespace BELRIRA.Stubs
 			Records = new RecordHandlers(this);
 			new DevKitHandlers(this);
 			ChatHandlers.Register(this);
+			DungeonHandlers.Register(this);
 			Services = new ServiceHandlers(this);
 			PartyHandlers.Register(this);
 			CombatHandlers.Register(this);
@@ -123,13 +124,14 @@ namespace BELRIRA.Stubs
 			lock (Sync)
 			{
 				_Sessions.Remove(session);
-				if (session.Character != null)
+				if (session.InTavern)
 				{
 					session.Character.Place = BELRIRA.Legacy.Assets.Constants.EGameMode.NotInWorld;
 				}
 				ChatHandlers.LeaveTavern(session);
 				session.Battle?.Leave(session);
 				PartyHandlers.Closed(session);
+				DungeonHandlers.Closed(session);
 				if (session.Account?.Session == session)
 				{
 					session.Account.Session = null;
