@@ -20,7 +20,7 @@ namespace BELRIRA.Stubs
 		internal const ECharacterSerialization ToPlayer = ECharacterSerialization.Portrait | ECharacterSerialization.StatePublic
 			| ECharacterSerialization.StatePrivate | ECharacterSerialization.Skills | ECharacterSerialization.GameStatePublic;
 		/// <summary>
-		/// What other players out of a dungeon are sent: the portrait and the public game state (where it is).
+		/// What other players out of the dungeon are sent: the portrait and the public game state (where it is).
 		/// </summary>
 		internal const ECharacterSerialization Seen = ECharacterSerialization.Portrait | ECharacterSerialization.GameStatePublic;
 
@@ -191,7 +191,7 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// The Seen sections: the portrait's first part, where it is, then the rest of the portrait.
+		/// The Seen sections: the portrait's first part, the public game state, the rest of the portrait.
 		/// </summary>
 		internal void WriteSeen(IWriter writer)
 		{

@@ -195,8 +195,8 @@ namespace BELRIRA.Stubs
 
 		/// <summary>
 		/// A character to a client in the entity update's layout: a 1, the serial, the game and the
-		/// sections (ToPlayer to its own player; to others ToMap while it is in a dungeon, else Seen),
-		/// then a 0 ending the list.
+		/// sections (ToPlayer to its own player; to others ToMap while it is in a dungeon, else
+		/// Seen), then a 0 ending the list.
 		/// </summary>
 		internal static void SendActor(Session session, Character character, bool toPlayer)
 		{

@@ -79,13 +79,18 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// The client's away flag, kept on the character (the player's public game state).
+		/// The client's away flag, kept on the character (the player's public game state) and told to
+		/// the tavern's room.
 		/// </summary>
 		private static void AfkUpdate(Session session, PacketReader reader)
 		{
 			if (session.RequireCharacter())
 			{
 				session.Character.IsAfk = reader.ReadBool();
+				if (session.InTavern)
+				{
+					ChatHandlers.SendToRoom(session);
+				}
 			}
 		}
 
