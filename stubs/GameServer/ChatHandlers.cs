@@ -3,12 +3,12 @@
  * puts the session in the room: the newcomer gets the portraits of those already there, they get
  * the newcomer's, and everyone in the room gets the room's serials (SmsgSocialAllSerials, which
  * takes a client that is not in the tavern yet into it). Leaving, for the street or by closing,
- * sends the room the serials that are left. A chat line (CmsgMessage: type, recipient, text) goes,
+ * sends the room the serials that are left and the leaver's update (in the street, or out of the
+ * world); a change of the away flag sends the room the update too. A chat line (CmsgMessage: type, recipient, text) goes,
  * in SmsgMessage's layout (type, sender, text, class colour), to those who hear it: speech and
  * emotes to the room (out of the tavern only the speaker is there), a whisper to the character of
  * that name with a copy to the sender, global chat to everyone playing, party chat to the
- * party's members (PartyHandlers). The stand-in keeps no guilds, so their lines reach only the sender.
- * The room hears when one of it goes away or comes back (SendAway).
+ * party's members (PartyHandlers), guild chat to the guild's members playing (GuildHandlers).
  */
 using System;
 using System.Collections.Generic;
@@ -31,6 +31,12 @@ namespace BELRIRA.Stubs
 
 		private static IEnumerable<Session> Room(GameServer server) => Playing(server).Where(s => s.InTavern);
 
+		/// <summary>
+		/// The session playing the character of that name, if any.
+		/// </summary>
+		internal static Session Playing(GameServer server, string name) =>
+			Playing(server).FirstOrDefault(s => string.Equals(s.Character.Name, name, StringComparison.OrdinalIgnoreCase));
+
 		internal static void EnterTavern(Session session)
 		{
 			foreach (Session other in Room(session.Server))
@@ -48,33 +54,19 @@ namespace BELRIRA.Stubs
 			{
 				session.InTavern = false;
 				SendRoom(session.Server);
+				SendToRoom(session);
 			}
 		}
 
 		/// <summary>
-		/// The character's public game state (in the tavern, away or not) to the others in the room,
-		/// whose player lists hide those away.
+		/// The character's update as others see it (where it is, whether it is away) to the others in
+		/// the room, whose lists change by it.
 		/// </summary>
-		internal static void SendAway(Session session)
+		internal static void SendToRoom(Session session)
 		{
-			if (!session.InTavern)
-			{
-				return;
-			}
-			SendPacket update = new SendPacket(OpCodes.SMSG_ACTOR_UPDATE);
-			update._Stream.Write((byte)1);
-			update._Stream.Write(session.Character.Serial);
-			update._Stream.Write7BitInt(session.Character.GameID);
-			update._Stream.Write7BitInt((int)ECharacterSerialization.GameStatePublic);
-			update._Stream.Write((byte)EGameMode.InTavern);
-			update._Stream.Write(session.Character.IsAfk);
-			update._Stream.Write((byte)0);
-			update._Stream.Write((byte)0);
-			update._Stream.Write7BitInt(0);
-			update._Stream.Write((byte)0);
 			foreach (Session other in Room(session.Server).Where(s => s != session))
 			{
-				other.Send(update);
+				GalleryHandlers.SendActor(other, session.Character, false);
 			}
 		}
 
@@ -124,7 +116,7 @@ namespace BELRIRA.Stubs
 					}
 					break;
 				case EMessageType.Whisper:
-					Session to = Playing(session.Server).FirstOrDefault(s => string.Equals(s.Character.Name, recipient, StringComparison.OrdinalIgnoreCase));
+					Session to = Playing(session.Server, recipient);
 					if (to == null)
 					{
 						Send(session, EMessageType.System, string.Empty, $"No one named {recipient} is playing.", -1);
@@ -134,13 +126,10 @@ namespace BELRIRA.Stubs
 					Send(session, EMessageType.Whisper, string.Empty, $"to {to.Character.Name}: {text}", classColor);
 					break;
 				case EMessageType.Party:
-					foreach (Session s in PartyHandlers.Members(session))
-					{
-						Send(s, type, from.Name, text, classColor);
-					}
-					break;
+				case EMessageType.Guild:
 				case EMessageType.Global:
-					foreach (Session s in Playing(session.Server))
+					foreach (Session s in type == EMessageType.Party ? PartyHandlers.Members(session)
+						: type == EMessageType.Guild ? session.Server.Guilds.OnlineMembers(session) : Playing(session.Server))
 					{
 						Send(s, type, from.Name, text, classColor);
 					}

@@ -41,6 +41,12 @@ namespace BELRIRA.Stubs
 			Character character = session.Character;
 			EGameMode place = (EGameMode)reader.ReadUShort();
 			Console.WriteLine($"{session}: {character.Name} goes to {place}.");
+			if (place == EGameMode.InKeep || place == EGameMode.InStreet || place == EGameMode.InTavern)
+			{
+				// The player's own update tells it where it now is, before the place's answer.
+				character.Place = place;
+				GalleryHandlers.SendActor(session, character, true);
+			}
 			switch (place)
 			{
 				case EGameMode.InKeep:
@@ -58,6 +64,10 @@ namespace BELRIRA.Stubs
 				case EGameMode.InTavern:
 					ChatHandlers.EnterTavern(session);
 					break;
+				case EGameMode.InDungeon:
+				case EGameMode.InDungeonLower_ClientOnly:
+					DungeonHandlers.Enter(session, place);
+					break;
 				case EGameMode.ExitSign:
 					session.Character = null;
 					session.Send(new SendPacket(OpCodes.SMSG_LOGOUT_TO_GALLERY_ACK));
@@ -70,7 +80,7 @@ namespace BELRIRA.Stubs
 
 		/// <summary>
 		/// The client's away flag, kept on the character (the player's public game state) and told to
-		/// the tavern's room when it is there.
+		/// the tavern's room.
 		/// </summary>
 		private static void AfkUpdate(Session session, PacketReader reader)
 		{
@@ -78,7 +88,10 @@ namespace BELRIRA.Stubs
 			{
 				session.Character.IsAfk = reader.ReadBool();
 				Console.WriteLine($"{session}: {session.Character.Name} is {(session.Character.IsAfk ? "away" : "back")}.");
-				ChatHandlers.SendAway(session);
+				if (session.InTavern)
+				{
+					ChatHandlers.SendToRoom(session);
+				}
 			}
 		}
 
