@@ -19,6 +19,10 @@ namespace BELRIRA.Stubs
 		internal const ECharacterSerialization Portrait = ECharacterSerialization.Portrait;
 		internal const ECharacterSerialization ToPlayer = ECharacterSerialization.Portrait | ECharacterSerialization.StatePublic
 			| ECharacterSerialization.StatePrivate | ECharacterSerialization.Skills | ECharacterSerialization.GameStatePublic | ECharacterSerialization.Items;
+		/// <summary>
+		/// What other players out of the dungeon are sent: the portrait and the public game state (where it is).
+		/// </summary>
+		internal const ECharacterSerialization Seen = ECharacterSerialization.Portrait | ECharacterSerialization.GameStatePublic;
 
 		internal readonly int Serial;
 		internal readonly int GameID;
@@ -192,6 +196,16 @@ namespace BELRIRA.Stubs
 			writer.Write7BitInt(SkillPoints);
 			writer.Write(Skills);
 			writer.Write(Spells);
+		}
+
+		/// <summary>
+		/// The Seen sections: the portrait's first part, the public game state, the rest of the portrait.
+		/// </summary>
+		internal void WriteSeen(IWriter writer)
+		{
+			WritePortraitNames(writer);
+			WriteGameStatePublic(writer);
+			WritePortraitLooks(writer);
 		}
 
 		/// <summary>

@@ -180,6 +180,7 @@ namespace BELRIRA.Stubs
 			}
 
 			session.Character = character;
+			character.Place = EGameMode.InStreet;
 			DateTime now = DateTime.UtcNow;
 			SendPacket ack = new SendPacket(OpCodes.SMSG_GALLERY_CHOOSE_CHAR_ACK);
 			ack._Stream.Write(character.Serial);
@@ -195,8 +196,8 @@ namespace BELRIRA.Stubs
 
 		/// <summary>
 		/// A character to a client in the entity update's layout: a 1, the serial, the game and the
-		/// sections (ToPlayer to its own player; to others ToMap while it is in a dungeon, else the
-		/// portrait), then a 0 ending the list.
+		/// sections (ToPlayer to its own player; to others ToMap while it is in a dungeon, else
+		/// Seen), then a 0 ending the list.
 		/// </summary>
 		internal static void SendActor(Session session, Character character, bool toPlayer)
 		{
@@ -205,7 +206,7 @@ namespace BELRIRA.Stubs
 			update._Stream.Write((byte)1);
 			update._Stream.Write(character.Serial);
 			update._Stream.Write7BitInt(character.GameID);
-			update._Stream.Write7BitInt((int)(toPlayer ? Character.ToPlayer : toMap ? ECharacterSerialization.ToMap : Character.Portrait));
+			update._Stream.Write7BitInt((int)(toPlayer ? Character.ToPlayer : toMap ? ECharacterSerialization.ToMap : Character.Seen));
 			if (toPlayer)
 			{
 				character.WritePlayer(update._Stream);
@@ -216,7 +217,7 @@ namespace BELRIRA.Stubs
 			}
 			else
 			{
-				character.WritePortrait(update._Stream);
+				character.WriteSeen(update._Stream);
 			}
 			update._Stream.Write((byte)0);
 			session.Send(update);

@@ -126,6 +126,10 @@ namespace BELRIRA.Stubs
 			lock (Sync)
 			{
 				_Sessions.Remove(session);
+				if (session.InTavern)
+				{
+					session.Character.Place = BELRIRA.Legacy.Assets.Constants.EGameMode.NotInWorld;
+				}
 				ChatHandlers.LeaveTavern(session);
 				session.Battle?.Leave(session);
 				PartyHandlers.Closed(session);
