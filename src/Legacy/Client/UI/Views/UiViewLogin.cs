@@ -561,7 +561,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
             }
             
             String monthText = _Months.Where(cc => cc.Item2 == _DateValueMonth.GetValueOrDefault() - 1).FirstOrDefault()?.Item1 ?? "___";
-            if(monthText.Length > 0 && Char.IsLetter(monthText[0]))
+            if(Char.IsLetter(monthText[0]))
             {
                 monthText = Char.ToUpperInvariant(monthText[0]) + monthText.Substring(1);
             }
