@@ -72,7 +72,7 @@ namespace BELRIRA.Stubs
 		/// <summary>
 		/// One change of a container's contents (the character's serial for its own slots).
 		/// </summary>
-		private static void SendChange(Session session, int container, int item, bool added, int slot = 0)
+		internal static void SendChange(Session session, int container, int item, bool added, int slot = 0)
 		{
 			SendPacket change = new SendPacket(OpCodes.SMSG_WORLD_ITEM_CONTENTS_CHANGED);
 			change._Stream.Write(container);

@@ -29,6 +29,7 @@ namespace BELRIRA.Stubs
 			server.Register(OpCodes.CMSG_PARTY_LEADER, Lead);
 			server.Register(OpCodes.CMSG_PARTY_KICK, Kick);
 			server.Register(OpCodes.CMSG_PARTY_LEAVE, Leave);
+			server.Register(OpCodes.CMSG_DUNGEON_TRADE_ITEM, TradeItem);
 		}
 
 		/// <summary>
@@ -229,6 +230,45 @@ namespace BELRIRA.Stubs
 			{
 				Remove(session);
 			}
+		}
+
+		/// <summary>
+		/// CmsgDungeonTradeItem: the party member and the item held (in the PickedUp slot). The item goes
+		/// whole into the member's first free inventory slot; an item not held is ignored, another
+		/// player or a member without room is refused with a line of text.
+		/// </summary>
+		private static void TradeItem(Session session, PacketReader reader)
+		{
+			if (!session.RequireCharacter())
+			{
+				return;
+			}
+
+			Character character = session.Character;
+			Session member = Playing(session.Server, reader.ReadInt());
+			int serial = reader.ReadInt();
+			Item item = serial != 0 && character.Items[(int)EItemSlot.PickedUp] == serial ? session.Server.Items.Get(serial) : null;
+			int slot = member == null ? -1 : Array.IndexOf(member.Character.Items, 0, (int)EItemSlot.InventorySheet0, EItemSlot.InventoryFinal - EItemSlot.InventorySheet0 + 1);
+			string refused = item == null ? string.Empty
+				: member == null || member == session || !Members(session).Contains(member) ? "Only a member of your party can take it."
+				: slot < 0 ? $"{member.Character.Name} has no room for it."
+				: null;
+			Console.WriteLine($"{session}: {character.Name} hands {item?.Name ?? serial.ToString("X8")} to {member?.Character.Name ?? "nobody"}: {refused ?? "taken"}");
+			if (refused != null)
+			{
+				if (refused.Length > 0)
+				{
+					ChatHandlers.Send(session, EMessageType.System, string.Empty, refused, -1);
+				}
+				return;
+			}
+
+			character.Items[(int)EItemSlot.PickedUp] = 0;
+			member.Character.Items[slot] = serial;
+			ItemHandlers.SendChange(session, character.Serial, serial, false);
+			ItemHandlers.SendItems(member, new[] { item });
+			ItemHandlers.SendChange(member, member.Character.Serial, serial, true, slot);
+			ChatHandlers.Send(member, EMessageType.System, string.Empty, $"{character.Name} hands you the {item.Name}.", -1);
 		}
 
 		/// <summary>

@@ -3,8 +3,9 @@ extern alias server;
 /*
  * The dungeon's party, challenge and battle jobs as the client's packets read them from the
  * stand-in, players on one dungeon tile: a party asked, cancelled, asked again, formed (the leader
- * walks it, a follower cannot), led and left; a challenge refused, then taken up and fought to the
- * end; a battle against the monsters of the encounter tile fought to a win.
+ * walks it, a follower cannot), led and left; an item handed to a party member; a challenge refused,
+ * then taken up and fought to the end; a battle against the monsters of the encounter tile fought to
+ * a win.
  */
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,7 @@ using BELRIRA.Packets;
 using BELRIRA.Packets.Dungeon;
 using BELRIRA.Packets.Dungeon.Battle;
 using BELRIRA.Packets.Dungeon.Party;
+using BELRIRA.Packets.Entities;
 using BELRIRA.Packets.Gallery;
 using BELRIRA.Packets.Login;
 using Xunit;
@@ -79,13 +81,14 @@ namespace CommunityClient.Tests
 			Assert.Equal(new[] { bobSerial, annSerial }, Party(ann));
 			Assert.Equal(new[] { bobSerial, annSerial }, Party(bob));
 
+			// Ann's denied move comes after her lead is ignored, so that Bob's lead can't come first.
+			NetworkTests.Send(ann, new CmsgPartyLeader(annSerial));    // not the leader: nothing
 			NetworkTests.Send(ann, new CmsgDungeonMove(EDirection4.North));
 			new SmsgDungeonMoveDeny(NetworkTests.Receive(ann, OpCodes.SMSG_DUNGEON_MOVE_DENY));
 			NetworkTests.Send(bob, new CmsgDungeonMove(EDirection4.North));
 			var moved = new SmsgDungeonMove(NetworkTests.Receive(ann, OpCodes.SMSG_DUNGEON_MOVE)).MoveData;
 			Assert.Equal((bobSerial, 13), (moved.Serial, moved.Position.Y));
 
-			NetworkTests.Send(ann, new CmsgPartyLeader(annSerial));    // not the leader: nothing
 			NetworkTests.Send(bob, new CmsgPartyLeader(annSerial));
 			Assert.Equal(new[] { annSerial, bobSerial }, Party(bob));
 
@@ -93,6 +96,33 @@ namespace CommunityClient.Tests
 			Assert.Null(Party(bob));
 			Assert.Equal(new[] { annSerial, bobSerial }, Party(ann));
 			Assert.Null(Party(ann));
+		}
+
+		[Fact]
+		public void Trade_TheHeldItemGoesIntoAPartyMembersInventory()
+		{
+			using GameServer standIn = new GameServer(0, () => 42);
+			standIn.Start();
+			var (ann, annSerial) = InDungeon(standIn, "Fay");
+			var (bob, bobSerial) = InDungeon(standIn, "Gus");
+			NetworkTests.Send(ann, new CmsgPartyJoinRequest(bobSerial));
+			Asked(bob, OpCodes.SMSG_PARTY_REQUEST);
+			NetworkTests.Send(bob, new CmsgPartyJoinResponse(true));
+			Party(ann);
+
+			NetworkTests.Send(ann, new CmsgVendorContainerReq(Serial.Zero));
+			NetworkTests.Send(ann, new CmsgItemContentsRequest(new SmsgVendorContainer(NetworkTests.Receive(ann, OpCodes.SMSG_VENDOR_CONTAINER_SERIAL)).SellingContainerSerial));
+			NetworkTests.Send(ann, new CmsgItemBuy(Serial.Zero, new SmsgItemContentsAck(NetworkTests.Receive(ann, OpCodes.SMSG_WORLD_ITEM_CONTENTS_ACK)).Slots[0]));
+			Serial item = new SmsgItemBuyAck(NetworkTests.Receive(ann, OpCodes.SMSG_VENDOR_BUY_ITEM_ACK)).Serial;
+			NetworkTests.Send(ann, new CmsgDungeonPickupItem(item, 1));
+			NetworkTests.Receive(ann, OpCodes.SMSG_WORLD_PICKUP_ITEM_ACK);
+			NetworkTests.Send(ann, new CmsgDungeonTradeItem(bobSerial, item));
+
+			var given = new SmsgEntityContentsChanged(NetworkTests.Receive(ann, OpCodes.SMSG_WORLD_ITEM_CONTENTS_CHANGED));
+			Assert.Equal((annSerial, item, false), (given.ContainingSerial, given.ItemSerial, given.WasAdded));
+			NetworkTests.Receive(bob, OpCodes.SMSG_ACTOR_UPDATE);
+			var taken = new SmsgEntityContentsChanged(NetworkTests.Receive(bob, OpCodes.SMSG_WORLD_ITEM_CONTENTS_CHANGED));
+			Assert.Equal((bobSerial, item, true, (int)EItemSlot.InventorySheet0), (taken.ContainingSerial, taken.ItemSerial, taken.WasAdded, taken.NewSlot));
 		}
 
 		[Fact]
