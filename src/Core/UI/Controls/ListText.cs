@@ -143,12 +143,12 @@ namespace BELRIRA.Core.UI.Controls
 			if (TryGetEntryAt(x, y, out int key, out Rectangle area))
 				OnOverEntry(key, area);
 			else
-				OverEntryKey = NoEntry;
+				OnOverEntry(NoEntry, Rectangle.Empty);
 		}
 
 		protected override void MouseOut(int x, int y)
 		{
-			OverEntryKey = NoEntry;
+			OnOverEntry(NoEntry, Rectangle.Empty);
 		}
 
 		protected override void MouseClick(int x, int y, MouseButton button)
