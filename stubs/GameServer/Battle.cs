@@ -241,6 +241,8 @@ namespace BELRIRA.Stubs
 				session.Send(packet);
 				if (_Champion)
 				{
+					// A challenge costs no health: the rounds' health goes back to what the characters keep.
+					Fighters.ForEach(other => GalleryHandlers.SendActor(session, other.Character, other == fighter));
 					continue;
 				}
 				if (lost)
