@@ -131,7 +131,7 @@ namespace CommunityClient.Tests
 			notes._Stream.Write(DateTime.UtcNow.ToBinary());
 			notes._Stream.Write(DateTime.UtcNow.ToBinary());
 			notes._Stream.WriteAsciiPrefix("staff");
-			Send(notes, () => _Ui.GetControlOrChildMatchingThisType<UiWindowAccountNotes>() != null);
+			Send(notes, () => _Ui.GetControlOrChildMatchingThisType<UiWindowAccountNotes>()?.Children.OfType<UiWindowAccountNote>().Any() == true);
 
 			UiWindowAccountNotes window = _Ui.GetControlOrChildMatchingThisType<UiWindowAccountNotes>();
 			Assert.Single(window.Children.OfType<UiWindowAccountNote>());
