@@ -20,6 +20,8 @@
  */
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.Network.IO;
@@ -154,7 +156,9 @@ namespace BELRIRA.Stubs
 			Character character = session.Character;
 			DungeonMap map = character.Map;
 			List<Session> party = PartyHandlers.Members(session);
-			if (party[0] != session || session.Battle != null || !map.CanMove(character.X, character.Y, direction))
+			bool moves = party[0] == session && session.Battle == null && map.CanMove(character.X, character.Y, direction);
+			Console.WriteLine($"{session}: {character.Name} at ({character.X}, {character.Y}) moves {direction}{(moves ? "" : ": denied")}.");
+			if (!moves)
 			{
 				SendPacket deny = new SendPacket(OpCodes.SMSG_DUNGEON_MOVE_DENY);
 				deny._Stream.Write((ushort)0);
@@ -313,7 +317,12 @@ namespace BELRIRA.Stubs
 				int length = reader.Read7BitInt();
 				if (length > 0)
 				{
-					session.Character.Automaps[index] = (length, reader.ReadBytes(reader.Read7BitInt()));
+					byte[] deflated = reader.ReadBytes(reader.Read7BitInt());
+					session.Character.Automaps[index] = (length, deflated);
+					using DeflateStream floors = new DeflateStream(new MemoryStream(deflated), CompressionMode.Decompress);
+					byte[] seen = new byte[DungeonMap.Size * DungeonMap.Size];
+					floors.ReadExactly(seen);
+					Console.WriteLine($"{session}: {session.Character.Name}'s automap of map {index} kept, {seen.Count(b => b != byte.MaxValue)} tiles seen.");
 				}
 			}
 		}
