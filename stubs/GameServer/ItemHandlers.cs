@@ -207,7 +207,7 @@ namespace BELRIRA.Stubs
 				: character.Gold < ware.BuyAt ? EItemBuySellAckCode.FailCouldNotAfford
 				: slot < 0 ? EItemBuySellAckCode.FailInventoryFull
 				: EItemBuySellAckCode.OK;
-			Console.WriteLine($"{session}: {character.Name} buys {ware?.Name ?? serial.ToString("X8")}: {ack}.");
+			Console.WriteLine($"{session}: {character.Name} buys {ware?.Name ?? serial.ToString("X8")}: {ack}, gold {character.Gold - (ack == EItemBuySellAckCode.OK ? ware.BuyAt : 0)}.");
 			if (ack != EItemBuySellAckCode.OK)
 			{
 				BuySellAck(session, OpCodes.SMSG_VENDOR_BUY_ITEM_ACK, ack);
@@ -237,7 +237,7 @@ namespace BELRIRA.Stubs
 			int serial = reader.ReadInt();
 			int slot = Array.IndexOf(character.Items, serial, (int)EItemSlot.InventorySheet0, EItemSlot.InventoryFinal - EItemSlot.InventorySheet0 + 1);
 			Item item = serial != 0 && slot >= 0 ? session.Server.Items.Get(serial) : null;
-			Console.WriteLine($"{session}: {character.Name} sells {item?.Name ?? serial.ToString("X8")}.");
+			Console.WriteLine($"{session}: {character.Name} sells {item?.Name ?? serial.ToString("X8")}, gold {character.Gold + (item?.SellAt > 0 ? item.SaleValue : 0)}.");
 			if (item == null || item.SellAt <= 0)
 			{
 				BuySellAck(session, OpCodes.SMSG_VENDOR_SELL_ITEM_ACK, EItemBuySellAckCode.FailError);
@@ -276,6 +276,7 @@ namespace BELRIRA.Stubs
 				SendChange(session, character.Serial, serial, true, (int)EItemSlot.PickedUp);
 			}
 
+			Console.WriteLine($"{session}: {character.Name} picks up {session.Server.Items.Get(serial)?.Name ?? serial.ToString("X8")}: {(item != null ? "held" : "refused")}.");
 			SendPacket ack = new SendPacket(OpCodes.SMSG_WORLD_PICKUP_ITEM_ACK);
 			ack._Stream.Write(serial);
 			ack._Stream.Write7BitInt((int)(item != null ? EItemPickupResponse.Success : EItemPickupResponse.Failure));

@@ -136,6 +136,7 @@ namespace BELRIRA.Stubs
 				ItemHandlers.SendItems(session, new[] { bank });
 				GalleryHandlers.SendActor(session, character, true);
 			}
+			Console.WriteLine($"{session}: {character.Name}'s bank: {character.BankSlots} slots, gold {character.Gold}.");
 			SendPacket answer = new SendPacket(OpCodes.SMSG_BANK_EXPAND_RESPONSE);
 			answer._Stream.Write7BitInt(character.BankSlots * BankSlotCost);
 			answer._Stream.Write7BitInt(character.Gold);
