@@ -1,22 +1,28 @@
 extern alias server;
 
 /*
- * The keep's and the items' jobs, each driven through the client's own ClientPacketHandlers and
- * ClientState against the stand-in: a new character playing (its start gold and bank), the vendor's
- * wares, buying (and a ware it can't afford), selling, the bank's expansion, picking up (a swap,
- * throwing away), equipping and moving into the bank, and using an item (a charge, a consumable).
- * The client is put on the bus in place of the kernel's, so the kernel's loop pumps it and the
- * ClientState as the game does; the test acts and looks on the game thread. The keep's and street's
- * modes are not loaded (the kernel keeps its own), so the world enter only sets the player's serial.
+ * The keep's and the items' jobs, each driven through the client's own ClientPacketHandlers,
+ * ClientState and modes against the stand-in: a new character playing (its start gold and bank), the
+ * vendor's wares, buying (and a ware it can't afford), selling, the bank's expansion, picking up (a
+ * swap, throwing away), equipping and moving into the bank, and using an item (a charge, a
+ * consumable). The client is put on the bus in place of the kernel's, so the kernel's loop pumps it;
+ * the game is chosen in the kernel's ModeSelectGame, the world enter loads the street and the keep's
+ * answer ModeEditChar, which asks for the vendor and the bank and hears the acks as in the game. The
+ * test sends what the pages' buttons send, and acts and looks on the game thread.
  */
 using System;
 using System.Linq;
-using System.Reflection;
 using BELRIRA;
 using BELRIRA.Core;
+using BELRIRA.Core.FileSystem;
+using BELRIRA.Core.UI.Interfaces;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client;
+using BELRIRA.Legacy.Client.Modes;
+using BELRIRA.Legacy.Client.Modes.CharEdit;
+using BELRIRA.Legacy.Client.Modes.Loading;
 using BELRIRA.Legacy.Client.Modes.CharEdit.Data;
+using BELRIRA.Legacy.Client.UI.Cursors;
 using BELRIRA.Legacy.Entities;
 using BELRIRA.Legacy.Entities.Yserbius;
 using BELRIRA.Legacy.Systems;
@@ -42,39 +48,46 @@ namespace CommunityClient.Tests
 			private readonly GameServer _StandIn = new GameServer(0, () => 42);
 			private readonly NetworkTests.ClientSession _Session;
 			private readonly ClientPacketHandlers _KernelClient = CoreBusServices.Get<ClientPacketHandlers>();
-			internal ClientState State;
+			private readonly GameKernel _Kernel = CoreBusServices.Get<GameKernel>();
 			internal (EItemBuySellAckCode, int, Serial)? Bought, Sold;
-			internal GenericItem Vendor;
-			private readonly (ItemBuyAckHandler, ItemSellAckHandler, VendorContainerAckHandler) _Saved = (EventSink.ItemBuyAck, EventSink.ItemSellAck, EventSink.VendorContainerAck);
 
 			internal Playing()
 			{
 				_StandIn.Start();
 				_Session = new NetworkTests.ClientSession(_StandIn.Port, 42, "keeper", "secret1", true);
 				_Session.Until(() => _Session.Response == ELoginAttemptResponseCodes.Success);
-				ClientPacketHandlers client = _Session.Client;
-				client.Register<SmsgGalleryChooseCharAck>(OpCodes.SMSG_GALLERY_CHOOSE_CHAR_ACK, p =>
-				{
-					State = CoreBusServices.Register(new ClientState(), true);
-					typeof(ClientState).GetProperty(nameof(ClientState.PlayerSerial), BindingFlags.Instance | BindingFlags.NonPublic).SetValue(State, p.Serial);
-				});
-				EventSink.ItemBuyAck = (ack, gold, serial) => Bought = (ack, gold, serial);
-				EventSink.ItemSellAck = (ack, gold, serial) => Sold = (ack, gold, serial);
-				EventSink.VendorContainerAck = (vendor, selling) => Vendor = State.GetItem(selling);
-				CoreBusServices.Register(client, true);
+				EventSink.ItemBuyAck += OnBought;
+				EventSink.ItemSellAck += OnSold;
+				CoreBusServices.Register(_Session.Client, true);
 
+				// The modes' views read the packs the patch mode loads and the pointer the login mode sets up.
+				Do(() => CoreBusServices.Register(LoginTests.Packs.Value, true));
+				Do(() => CoreBusServices.Register<IPointerController>(CoreBusServices.Get<IPointerController>(false) ?? new UiPointerController(), true));
+				Do(() => _Kernel.LoadMode(new ModeSelectGame()));
+				Until(() => _Kernel.CurrentMode is ModeSelectGame);
+				Do(() => ((ModeSelectGame)_Kernel.CurrentMode).SelectGame(GameIDs.Yserbius));
+				Until(() => _Kernel.CurrentMode is ModeGallery);
 				Serial serial = Serial.Zero;
 				GalleryListReceivedHandler listed = p => serial = p.Players[0]?.Serial ?? Serial.Zero;
 				EventSink.GalleryListReceived += listed;
-				Send(new CmsgSelectGame(GameIDs.Yserbius));
 				Send(new CmsgGalleryCreate(0, "Keeper", string.Empty, ECharacterRace.Human, ECharacterClass.Knight, ECharacterAlignment.Harmony,
 					new byte[4], new ushort[9], new System.Collections.Generic.List<PointAllocation>(), new System.Collections.Generic.List<PointAllocation>()));
 				Send(new CmsgGalleryList());
-				KernelFixture.WaitFor(() => serial.IsValid && GameSafe.GameID == GameIDs.Yserbius);
+				KernelFixture.WaitFor(() => serial.IsValid);
 				EventSink.GalleryListReceived -= listed;
 				Send(new CmsgGalleryChoose(serial));
-				Until(() => Player?.GetItem((int)EItemSlot.Bank)?.IsContainer == true);
+				Until(() => _Kernel.CurrentMode is ModeStreet && Player?.GetItem((int)EItemSlot.Bank)?.IsContainer == true);
+				Send(new CmsgChangeLocation(EGameMode.InKeep));
+				Until(() => Keep?.VendorContainer is GenericItem v && v.IsContainer && v.GetItemsAll().Count() == v.ItemSlotCount && v.GetItemsAll().All(w => w.ClientOnly_HasName));
 			}
+
+			private void OnBought(EItemBuySellAckCode ack, int gold, Serial serial) => Bought = (ack, gold, serial);
+
+			private void OnSold(EItemBuySellAckCode ack, int gold, Serial serial) => Sold = (ack, gold, serial);
+
+			internal ClientState State => CoreBusServices.Get<ClientState>();
+
+			internal ModeEditChar Keep => _Kernel.CurrentMode as ModeEditChar;
 
 			internal YsPlayer Player => State?.GetPlayer() as YsPlayer;
 
@@ -111,21 +124,11 @@ namespace CommunityClient.Tests
 			internal void Until(Func<bool> condition) => KernelFixture.WaitFor(() => OnGameThread(condition));
 
 			/// <summary>
-			/// The vendor's wares, once all have come.
-			/// </summary>
-			internal GenericItem[] Wares()
-			{
-				Send(new CmsgVendorContainerReq(Serial.Zero));
-				Until(() => Vendor is GenericItem v && v.IsContainer && v.GetItemsAll().Count() == v.ItemSlotCount && v.GetItemsAll().All(w => w.ClientOnly_HasName));
-				return OnGameThread(() => Vendor.GetItemsAll().ToArray());
-			}
-
-			/// <summary>
 			/// Buys the ware of that name and gives the item bought, in the inventory.
 			/// </summary>
 			internal GenericItem Buy(string name)
 			{
-				GenericItem ware = Wares().Single(w => w.Name == name);
+				GenericItem ware = OnGameThread(() => Keep.VendorContainer.GetItemsAll().Single(w => w.Name == name));
 				Bought = null;
 				Send(new CmsgItemBuy(Serial.Zero, ware.Serial));
 				Until(() => Bought != null && (Bought.Value.Item1 != EItemBuySellAckCode.OK || Inventory.Any(i => i.Serial == Bought.Value.Item3 && i.Name == name)));
@@ -138,8 +141,13 @@ namespace CommunityClient.Tests
 				{
 					CoreBusServices.Register(_KernelClient, true);
 					State?.Dispose();
+					CoreBusServices.Get<ClientAfkHandler>()?.Dispose();
+					_Kernel.LoadModeInit();
+					CoreBusServices.Unregister<LPKFileSystem>(false);
 				});
-				(EventSink.ItemBuyAck, EventSink.ItemSellAck, EventSink.VendorContainerAck) = _Saved;
+				KernelFixture.WaitFor(() => _Kernel.CurrentMode is ModeLoading);
+				EventSink.ItemBuyAck -= OnBought;
+				EventSink.ItemSellAck -= OnSold;
 				_Session.Dispose();
 				_StandIn.Dispose();
 			}
@@ -149,14 +157,15 @@ namespace CommunityClient.Tests
 		public void Buy_TakesTheWaresPriceAndPutsItInTheInventoryOrRefusesWhatTheGoldDoesNotCover()
 		{
 			using Playing playing = new Playing();
-			Assert.Equal(ItemHandlers.StartGold, playing.Player.Gold);
+			Assert.Equal(ItemHandlers.StartGold, playing.Keep.Gold);
 
 			GenericItem dagger = playing.Buy("Dagger");
 			Assert.Equal((EItemBuySellAckCode.OK, ItemHandlers.StartGold - dagger.BuyAt), (playing.Bought.Value.Item1, playing.Bought.Value.Item2));
-			playing.Until(() => playing.Player.Gold == ItemHandlers.StartGold - dagger.BuyAt);
+			playing.Until(() => playing.Keep.Gold == ItemHandlers.StartGold - dagger.BuyAt && playing.Player.Gold == playing.Keep.Gold);
 
 			Assert.Null(playing.Buy("Plate Armor"));
 			Assert.Equal(EItemBuySellAckCode.FailCouldNotAfford, playing.Bought.Value.Item1);
+			Assert.Equal(ItemHandlers.StartGold - dagger.BuyAt, playing.Keep.Gold);
 		}
 
 		[Fact]
@@ -168,6 +177,7 @@ namespace CommunityClient.Tests
 			playing.Send(new CmsgItemSell(dagger.Serial));
 			playing.Until(() => playing.Sold != null && playing.Inventory.Length == 0);
 			Assert.Equal((EItemBuySellAckCode.OK, ItemHandlers.StartGold - dagger.BuyAt + dagger.SellAt, dagger.Serial), playing.Sold.Value);
+			Assert.Equal(playing.Sold.Value.Item2, playing.Keep.Gold);
 
 			playing.Sold = null;
 			playing.Send(new CmsgItemSell(dagger.Serial));
@@ -184,7 +194,7 @@ namespace CommunityClient.Tests
 
 			playing.Send(new CmsgBankExpandRequest(true));
 			playing.Until(() => bank.ItemSlotCount > slots);
-			playing.Until(() => playing.Player.Gold == ItemHandlers.StartGold - slots * 10);
+			playing.Until(() => playing.Keep.Gold == ItemHandlers.StartGold - slots * 10);
 		}
 
 		[Fact]
