@@ -4,7 +4,8 @@
  * of them on team 1's side, with its names, how many are left and its picture. A round is computed
  * from the choices, in the order the players stand: an attack, a spell, a skill or an item used on
  * an enemy fells one monster of the group or takes PlayerHit from a player; used on oneself (-1) or
- * an ally, it heals Heal. The party's leader may flee a battle against monsters. Then the monsters
+ * an ally, it heals Heal. An item is used as out of a battle (a charge or one of its stack), and one
+ * that can't be does nothing. The party's leader may flee a battle against monsters. Then the monsters
  * left hit one standing player after another for MonsterHit each. The battle ends when one side
  * has no one standing, or after a flight. Against monsters the players keep what they lost; a
  * defeat is their death, which takes them back to the street with their health whole. A challenge
@@ -174,6 +175,10 @@ namespace BELRIRA.Stubs
 				{
 					_Fled = !_Champion && (fighter.Session.Party == null || fighter.Session.Party[0] == fighter.Session);
 					round.Message(EMessageType.Combat, _Fled ? $"{name} flees!" : $"{name} cannot flee.");
+				}
+				else if (fighter.Action == EBattleActionType.UseItem && !ItemHandlers.Use(fighter.Session, fighter.Offset))
+				{
+					round.Message(EMessageType.Combat, $"{name}'s item does nothing.");
 				}
 				else if (fighter.Target == MonsterSerial && _Monsters > 0)
 				{

@@ -373,20 +373,26 @@ namespace BELRIRA.Stubs
 		/// </summary>
 		private static void Use(Session session, PacketReader reader)
 		{
-			if (!session.RequireCharacter())
+			if (session.RequireCharacter())
 			{
-				return;
+				Use(session, reader.ReadInt());
 			}
+		}
 
+		/// <summary>
+		/// Uses the character's item as CmsgDungeonUseItem does (a battle's item action too); false
+		/// when nothing happens.
+		/// </summary>
+		internal static bool Use(Session session, int serial)
+		{
 			Character character = session.Character;
-			int serial = reader.ReadInt();
 			Item item = Find(session, serial, out int container, out int[] slots, out int slot) ? session.Server.Items.Get(serial) : null;
 			bool usable = item != null && ((item.MaxCharges > 0 && item.Charges > 0) || item.ItemType == EItemType.Consumable);
 			Console.WriteLine($"{session}: {character.Name} uses {item?.Name ?? serial.ToString("X8")}: {(usable ? "used" : "nothing happens")}.");
 			if (!usable)
 			{
 				ChatHandlers.Send(session, EMessageType.Flavor, string.Empty, "Nothing happens.", -1);
-				return;
+				return false;
 			}
 
 			if (item.MaxCharges > 0)
@@ -409,6 +415,7 @@ namespace BELRIRA.Stubs
 			}
 			GalleryHandlers.SendActor(session, character, true);
 			ChatHandlers.Send(session, EMessageType.Flavor, string.Empty, $"You use the {item.Name}.", -1);
+			return true;
 		}
 	}
 }
