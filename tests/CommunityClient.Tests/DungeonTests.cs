@@ -20,6 +20,13 @@ using BELRIRA.Packets;
 using BELRIRA.Packets.Dungeon;
 using BELRIRA.Packets.Gallery;
 using BELRIRA.Packets.Login;
+using BELRIRA.Core;
+using BELRIRA.Core.FileSystem;
+using BELRIRA.Core.UI.Interfaces;
+using BELRIRA.Legacy.Client.Modes.Dungeon;
+using BELRIRA.Legacy.Client.Modes.Loading;
+using BELRIRA.Legacy.Client.UI.Cursors;
+using BELRIRA.Tests;
 using Xunit;
 using GameServer = server::BELRIRA.Stubs.GameServer;
 
@@ -138,6 +145,49 @@ namespace CommunityClient.Tests
 			Expect(stream, "You know nothing of that.");
 			NetworkTests.Send(stream, new CmsgDungeonUseSkill(TwIndexes.SPELL_HEAL, true, (Serial)12345));
 			Expect(stream, "Your target is not in your party.");
+		}
+	}
+
+	/// <summary>
+	/// The skills and spells menu's job through the client's own explore mode in the running kernel:
+	/// the map's answer loads the dungeon's mode, a spell invoked as the menu's button does goes out
+	/// through the explore submode, and the stand-in's update takes its mana off the player. The
+	/// kernel stayed in its loading mode, so the test gives it what the login and game's choice would
+	/// have (the resource folder's packs, the pointer, the game's assets) and loads that mode again after.
+	/// </summary>
+	[Collection("Kernel")]
+	public class DungeonExploreTests
+	{
+		[Fact]
+		public void UseSkill_TheMenusSpellGoesOutThroughTheExploreModeAndItsManaComesOffThePlayer()
+		{
+			using ItemsTests.Playing playing = new ItemsTests.Playing(new List<PointAllocation> { new PointAllocation(0, 0) { PtsAllocated = 1 } });
+			GameKernel kernel = CoreBusServices.Get<GameKernel>();
+			LPKFileSystem files = playing.OnGameThread(() => CoreBusServices.Get<LPKFileSystem>(true));
+			try
+			{
+				playing.Do(() =>
+				{
+					CoreBusServices.Register(LoginTests.Packs.Value, true);
+					CoreBusServices.Register<IPointerController>(new UiPointerController(), true);
+					kernel.LoadAssetProviders(GameIDs.Yserbius);
+				});
+				playing.Send(new CmsgChangeLocation(EGameMode.InDungeon));
+				playing.Until(() => kernel.CurrentMode is ModeDungeon dungeon && dungeon.View?.IsInitialized == true && dungeon.MyPosition != null);
+				int mana = playing.Player.ManaCurrent;
+
+				playing.Do(() => EventSink.InvokeSkill(0, true, false));
+				playing.Until(() => playing.Player.ManaCurrent == mana - 1);
+			}
+			finally
+			{
+				playing.Do(() =>
+				{
+					CoreBusServices.Register(files, true);
+					kernel.LoadModeInit();
+				});
+				playing.Until(() => kernel.CurrentMode is ModeLoading);
+			}
 		}
 	}
 }

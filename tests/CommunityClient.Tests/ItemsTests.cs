@@ -35,9 +35,9 @@ namespace CommunityClient.Tests
 	public class ItemsTests
 	{
 		/// <summary>
-		/// A new character of a new account playing on a stand-in of its own.
+		/// A new character of a new account playing on a stand-in of its own, with points in the spells given.
 		/// </summary>
-		private sealed class Playing : IDisposable
+		internal sealed class Playing : IDisposable
 		{
 			private readonly GameServer _StandIn = new GameServer(0, () => 42);
 			private readonly NetworkTests.ClientSession _Session;
@@ -47,7 +47,7 @@ namespace CommunityClient.Tests
 			internal GenericItem Vendor;
 			private readonly (ItemBuyAckHandler, ItemSellAckHandler, VendorContainerAckHandler) _Saved = (EventSink.ItemBuyAck, EventSink.ItemSellAck, EventSink.VendorContainerAck);
 
-			internal Playing()
+			internal Playing(System.Collections.Generic.List<PointAllocation> spells = null)
 			{
 				_StandIn.Start();
 				_Session = new NetworkTests.ClientSession(_StandIn.Port, 42, "keeper", "secret1", true);
@@ -68,7 +68,7 @@ namespace CommunityClient.Tests
 				EventSink.GalleryListReceived += listed;
 				Send(new CmsgSelectGame(GameIDs.Yserbius));
 				Send(new CmsgGalleryCreate(0, "Keeper", string.Empty, ECharacterRace.Human, ECharacterClass.Knight, ECharacterAlignment.Harmony,
-					new byte[4], new ushort[9], new System.Collections.Generic.List<PointAllocation>(), new System.Collections.Generic.List<PointAllocation>()));
+					new byte[4], new ushort[9], spells ?? new System.Collections.Generic.List<PointAllocation>(), new System.Collections.Generic.List<PointAllocation>()));
 				Send(new CmsgGalleryList());
 				KernelFixture.WaitFor(() => serial.IsValid && GameSafe.GameID == GameIDs.Yserbius);
 				EventSink.GalleryListReceived -= listed;
