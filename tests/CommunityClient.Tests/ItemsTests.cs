@@ -41,9 +41,9 @@ namespace CommunityClient.Tests
 	public class ItemsTests
 	{
 		/// <summary>
-		/// A new character of a new account playing on a stand-in of its own.
+		/// A new character of a new account playing on a stand-in of its own, with points in the spells given.
 		/// </summary>
-		private sealed class Playing : IDisposable
+		internal sealed class Playing : IDisposable
 		{
 			private readonly GameServer _StandIn = new GameServer(0, () => 42);
 			private readonly NetworkTests.ClientSession _Session;
@@ -51,7 +51,7 @@ namespace CommunityClient.Tests
 			private readonly GameKernel _Kernel = CoreBusServices.Get<GameKernel>();
 			internal (EItemBuySellAckCode, int, Serial)? Bought, Sold;
 
-			internal Playing()
+			internal Playing(System.Collections.Generic.List<PointAllocation> spells = null)
 			{
 				_StandIn.Start();
 				_Session = new NetworkTests.ClientSession(_StandIn.Port, 42, "keeper", "secret1", true);
@@ -71,7 +71,7 @@ namespace CommunityClient.Tests
 				GalleryListReceivedHandler listed = p => serial = p.Players[0]?.Serial ?? Serial.Zero;
 				EventSink.GalleryListReceived += listed;
 				Send(new CmsgGalleryCreate(0, "Keeper", string.Empty, ECharacterRace.Human, ECharacterClass.Knight, ECharacterAlignment.Harmony,
-					new byte[4], new ushort[9], new System.Collections.Generic.List<PointAllocation>(), new System.Collections.Generic.List<PointAllocation>()));
+					new byte[4], new ushort[9], spells ?? new System.Collections.Generic.List<PointAllocation>(), new System.Collections.Generic.List<PointAllocation>()));
 				Send(new CmsgGalleryList());
 				KernelFixture.WaitFor(() => serial.IsValid);
 				EventSink.GalleryListReceived -= listed;
