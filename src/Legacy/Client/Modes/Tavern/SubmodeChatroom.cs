@@ -44,6 +44,8 @@ namespace BELRIRA.Legacy.Client.Modes.Tavern
 			if (this._RestoreChat)
 			{
 				this._View.ChatroomTextList.LoadMessages(this.Tavern.SavedChatMessages);
+				// The restored lines hold what the chat cache would hand out again (its tab selection reset them)
+				CoreBusServices.Get<ClientState>(true).ChatCache.PollForNewMessages(this._View.ChatroomTextList.MsgTypes);
 			}
 		}
 

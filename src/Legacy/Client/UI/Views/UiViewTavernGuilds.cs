@@ -304,7 +304,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
                 return;
             }
 
-            var member = guild.GetMember(serial);
+            var member = guild.GetMember(serial, false);
             var row = _GuildInfo_Roster.Rows.Where(d => d.Serial == serial).FirstOrDefault();
 
             if (member is null)
@@ -785,8 +785,6 @@ namespace BELRIRA.Legacy.Client.UI.Views
 
             if (guild is null || !guild.HasGuild)
             {
-                _TavernGuilds.Exit();
-
                 return;
             }
 
