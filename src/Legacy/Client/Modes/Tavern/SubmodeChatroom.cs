@@ -1,3 +1,4 @@
+using System.Linq;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.Utilities;
 using BELRIRA.Legacy.Assets.Constants;
@@ -44,8 +45,9 @@ namespace BELRIRA.Legacy.Client.Modes.Tavern
 			if (this._RestoreChat)
 			{
 				this._View.ChatroomTextList.LoadMessages(this.Tavern.SavedChatMessages);
-				// The restored lines hold what the chat cache would hand out again (its tab selection reset them)
-				CoreBusServices.Get<ClientState>(true).ChatCache.PollForNewMessages(this._View.ChatroomTextList.MsgTypes);
+				// The restored lines are the cache's oldest messages, which its tab selection handed out again: only newer ones are added
+				foreach (var shown in CoreBusServices.Get<ClientState>(true).ChatCache.PollForNewMessages(this._View.ChatroomTextList.MsgTypes, false).Take(this.Tavern.SavedChatMessages?.Length ?? 0))
+					shown.Handled = true;
 			}
 		}
 
