@@ -70,6 +70,14 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
+		/// The character's inventory slot that holds this serial (0: the first free one), or -1.
+		/// </summary>
+		internal static int InventorySlot(Character character, int serial)
+		{
+			return Array.IndexOf(character.Items, serial, (int)EItemSlot.InventorySheet0, EItemSlot.InventoryFinal - EItemSlot.InventorySheet0 + 1);
+		}
+
+		/// <summary>
 		/// One change of a container's contents (the character's serial for its own slots).
 		/// </summary>
 		internal static void SendChange(Session session, int container, int item, bool added, int slot = 0)
@@ -202,7 +210,7 @@ namespace BELRIRA.Stubs
 			Character character = session.Character;
 			int vendor = reader.ReadInt(), serial = reader.ReadInt();
 			Item ware = vendor == 0 && session.Server.Items.Vendor(character.GameID).Slots.Contains(serial) ? session.Server.Items.Get(serial) : null;
-			int slot = Array.IndexOf(character.Items, 0, (int)EItemSlot.InventorySheet0, EItemSlot.InventoryFinal - EItemSlot.InventorySheet0 + 1);
+			int slot = InventorySlot(character, 0);
 			EItemBuySellAckCode ack = ware == null ? EItemBuySellAckCode.FailError
 				: character.Gold < ware.BuyAt ? EItemBuySellAckCode.FailCouldNotAfford
 				: slot < 0 ? EItemBuySellAckCode.FailInventoryFull
@@ -235,7 +243,7 @@ namespace BELRIRA.Stubs
 
 			Character character = session.Character;
 			int serial = reader.ReadInt();
-			int slot = Array.IndexOf(character.Items, serial, (int)EItemSlot.InventorySheet0, EItemSlot.InventoryFinal - EItemSlot.InventorySheet0 + 1);
+			int slot = InventorySlot(character, serial);
 			Item item = serial != 0 && slot >= 0 ? session.Server.Items.Get(serial) : null;
 			Console.WriteLine($"{session}: {character.Name} sells {item?.Name ?? serial.ToString("X8")}, gold {character.Gold + (item?.SellAt > 0 ? item.SaleValue : 0)}.");
 			if (item == null || item.SellAt <= 0)

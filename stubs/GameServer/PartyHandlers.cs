@@ -248,7 +248,7 @@ namespace BELRIRA.Stubs
 			Session member = Playing(session.Server, reader.ReadInt());
 			int serial = reader.ReadInt();
 			Item item = serial != 0 && character.Items[(int)EItemSlot.PickedUp] == serial ? session.Server.Items.Get(serial) : null;
-			int slot = member == null ? -1 : Array.IndexOf(member.Character.Items, 0, (int)EItemSlot.InventorySheet0, EItemSlot.InventoryFinal - EItemSlot.InventorySheet0 + 1);
+			int slot = member == null ? -1 : ItemHandlers.InventorySlot(member.Character, 0);
 			string refused = item == null ? string.Empty
 				: member == null || member == session || !Members(session).Contains(member) ? "Only a member of your party can take it."
 				: slot < 0 ? $"{member.Character.Name} has no room for it."
