@@ -6,8 +6,8 @@
  * character its pending request and pending invitation. A guild message (CMSG_GUILD_MSG, the layouts
  * of the client's CmsgTavernGuildMessage) is answered in the layouts the client's
  * LegacyClientGuildCache reads (SMSG_GUILD_MSG): the create response, the guild's data to each
- * character it concerns, its updates (info and ranks, a member added, removed or ranked anew) to the
- * online members, the census, the requests to those who may approve them. What is refused gets
+ * character it concerns, its updates (info and ranks, a member added (then its online status),
+ * removed or ranked anew) to the online members, the census, the requests to those who may approve them. What is refused gets
  * Smsg_Cancel with the LocIdx message why. The client sends no invitation: the console's
  * "ginvite FROM TO" (Program) sends one (SMSG_GUILD_INVITE), answered by CMSG_GUILD_INVITE_RESPONSE.
  * The level the client names for creating a guild is not asked: stand-in characters stay at level 1.
@@ -138,13 +138,18 @@ namespace BELRIRA.Stubs
 			writer.WriteAsciiPrefix(member.Name);
 			writer.WriteAsciiPrefix($"Lvl {member.Level} {(ECharacterRace)member.Race} {(ECharacterClass)member.Class}");
 			writer.Write((ushort)member.Class);
+			WriteOnline(writer, member);
+			writer.Write7BitInt(guild.Members[member]);
+		}
+
+		private void WriteOnline(IWriter writer, Character member)
+		{
 			bool online = Online(member) != null;
 			writer.Write(online);
 			if (!online)
 			{
 				writer.Write(DateTime.UtcNow.ToBinary());
 			}
-			writer.Write7BitInt(guild.Members[member]);
 		}
 
 		/// <summary>
@@ -216,6 +221,8 @@ namespace BELRIRA.Stubs
 			RemoveRequest(character);
 			guild.Members[character] = guild.Ranks.Min(r => r.ID);
 			Update(guild, EGuildUpdateType.MemberAdd, w => WriteMember(w, guild, character), character);
+			// Then its online status, as for a member who comes online: the client's roster redraws on that update.
+			Update(guild, EGuildUpdateType.MemberOnlineStatus, w => { w.Write(character.Serial); WriteOnline(w, character); }, character);
 			SendData(character);
 		}
 

@@ -4,9 +4,10 @@ extern alias server;
  * The tavern's jobs as the client reads them from the stand-in: the room's serials and its chat
  * lines (speech to the room, a whisper to the character named), the updates its list goes by (away
  * in the tavern, gone to the street), a guild created, an invitation
- * accepted, a guild line and a leave through LegacyClientGuildCache, a board post whose author the
- * reader has not met shown by UiViewTavernBoards, and the Hall of Records' lists filled by the
- * console's achievement and speed run as UiViewTavernRecords shows them.
+ * accepted (the roster redrawn for the newcomer), a guild line and a leave through LegacyClientGuildCache, a board post whose author the
+ * reader has not met shown by UiViewTavernBoards, the chat room restored after the boards (each line
+ * that came while away shown once), and the Hall of Records' lists filled by the console's achievement
+ * and speed run as UiViewTavernRecords shows them.
  */
 using System;
 using System.Linq;
@@ -19,6 +20,7 @@ using BELRIRA.Core.Network.Packets;
 using BELRIRA.Core.UI;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client;
+using BELRIRA.Legacy.Client.Modes;
 using BELRIRA.Legacy.Client.UI.Views;
 using BELRIRA.Legacy.Entities.Yserbius;
 using BELRIRA.Legacy.Systems.Guilds;
@@ -50,6 +52,7 @@ namespace CommunityClient.Tests
 		internal static (NetworkStream, Serial) Play(GameServer standIn, string name)
 		{
 			NetworkStream stream = NetworkTests.LogIn(standIn, name.ToLower(), "secret1", true).Item1;
+			stream.ReadTimeout = 10000; // a packet that doesn't come fails the test
 			NetworkTests.Send(stream, new CmsgSelectGame(GameIDs.Yserbius));
 			NetworkTests.Receive(stream, OpCodes.SMSG_SELECT_GAME_ACK);
 			NetworkTests.Send(stream, ModesTests.Create(0, name));
@@ -138,6 +141,13 @@ namespace CommunityClient.Tests
 			NetworkTests.Send(bob, new CmsgGuildInvitationResponse(true));
 			Read(bob, bobGuild);
 			Read(ann, annGuild);
+			// The roster redraws on a member's update: the newcomer's online status follows its addition.
+			Serial redrawn = Serial.Zero;
+			Action<Serial> roster = serial => redrawn = serial;
+			EventSink.GuildRosterMemberUpdate += roster;
+			try { Read(ann, annGuild); }
+			finally { EventSink.GuildRosterMemberUpdate -= roster; }
+			Assert.Equal(bobSerial, redrawn);
 			Assert.Equal(new[] { annSerial, bobSerial }, bobGuild.Members.Select(m => m.Serial));
 			Assert.Equal((bobGuild.MinRankID, true), (annGuild.GetMember(bobSerial, false).Rank, annGuild.GetMember(bobSerial, false).IsOnline));
 
@@ -228,6 +238,30 @@ namespace CommunityClient.Tests
 
 			Assert.Null(failure);
 			Assert.Equal((thread, 1, "Ann"), (view.ThreadID, view.Items.Children.OfType<BELRIRA.Legacy.Client.UI.Social.TavernBoard.UiTavernBoardPost>().Count(), author));
+		}
+
+		[Fact]
+		public void Chatroom_RestoredAfterTheBoardsShowsEachLineThatCameWhileAwayOnce()
+		{
+			using ItemsTests.Playing playing = new ItemsTests.Playing();
+			GameKernel kernel = CoreBusServices.Get<GameKernel>();
+			UiViewTavernChatroom Room() => CoreBusServices.Get<UserInterface>().GetControlOrChildMatchingThisType<UiViewTavernChatroom>();
+			int Count(string word) => Room().ChatroomTextList.GetAllEntries().Count(line => line.Contains(word));
+			playing.Send(new CmsgChangeLocation(EGameMode.InTavern));
+			playing.Until(() => kernel.CurrentMode is ModeTavern && Room()?.IsInitialized == true);
+			playing.Do(() => EventSink.InvokeMessage(EMessageType.Speech, "Bob", "alpha"));
+			playing.Until(() => Count("alpha") == 1);
+			// The player menu's Complain answer: a line of the view's own, not of the chat cache.
+			playing.Do(() => Room().ChatroomTextList.AddEntryHued("complaint", BELRIRA.Assets.Colors.ThiefRed));
+
+			playing.Do(() => ((ModeTavern)kernel.CurrentMode).RequestSubmodeBoards());
+			playing.Until(() => Room() == null && CoreBusServices.Get<UserInterface>().GetControlOrChildMatchingThisType<UiViewTavernBoards>() != null);
+			string[] away = { "bravo", "charlie", "delta" };
+			playing.Do(() => Array.ForEach(away, word => EventSink.InvokeMessage(EMessageType.Speech, "Bob", word)));
+			playing.Do(() => ((ModeTavern)kernel.CurrentMode).RequestSubmodeChatroom());
+			playing.Until(() => Room()?.IsInitialized == true && Count("delta") > 0);
+
+			Assert.Equal(new[] { 1, 1, 1, 1, 1 }, playing.OnGameThread(() => new[] { "alpha", "complaint" }.Concat(away).Select(Count).ToArray()));
 		}
 	}
 }

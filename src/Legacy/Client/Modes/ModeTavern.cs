@@ -7,12 +7,14 @@ using BELRIRA.Packets.Login;
 using BELRIRA.Packets.Tavern;
 using BELRIRA.Legacy.Client.Modes.Tavern;
 using BELRIRA.Legacy.Client.UI.Views;
+using BELRIRA.Legacy.Systems.Chat;
 
 namespace BELRIRA.Legacy.Client.Modes
 {
     class ModeTavern : AMode
     {
         internal string[] SavedChatMessages;
+        internal ChatMessage[] ShownChatMessages;
 
         private ATavernSubmode _ChildMode;
 

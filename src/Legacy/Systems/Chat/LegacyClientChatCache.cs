@@ -64,6 +64,13 @@ namespace BELRIRA.Legacy.Systems.Chat
             }
         }
 
+        /// <summary>The messages of these types already taken.</summary>
+        internal ChatMessage[] GetHandledMessages(EMessageType[] msgTypes)
+        {
+            lock (_Messages)
+                return _Messages.Where(m => m.Handled && msgTypes.Contains(m.MessageType)).ToArray();
+        }
+
         internal void ResetChatMessageHandledState()
         {
             lock (_Messages)

@@ -1,10 +1,11 @@
-using System.Linq;
+using System;
 using BELRIRA.Core.Network;
 using BELRIRA.Core.Utilities;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client.UI;
 using BELRIRA.Legacy.Client.UI.Views;
 using BELRIRA.Legacy.Entities;
+using BELRIRA.Legacy.Systems.Chat;
 using BELRIRA.Legacy.Systems.Sanity;
 using BELRIRA.Packets;
 
@@ -34,6 +35,7 @@ namespace BELRIRA.Legacy.Client.Modes.Tavern
 		internal override void Dispose()
 		{
 			this.Tavern.SavedChatMessages = this._View.ChatroomTextList.SaveMessages();
+			this.Tavern.ShownChatMessages = CoreBusServices.Get<ClientState>(false)?.ChatCache.GetHandledMessages(this._View.ChatroomTextList.MsgTypes);
 
 			EventSink.OnMobileUpdated -= this.EventSink_OnMobileUpdated;
 
@@ -45,8 +47,8 @@ namespace BELRIRA.Legacy.Client.Modes.Tavern
 			if (this._RestoreChat)
 			{
 				this._View.ChatroomTextList.LoadMessages(this.Tavern.SavedChatMessages);
-				// The restored lines are the cache's oldest messages, which its tab selection handed out again: only newer ones are added
-				foreach (var shown in CoreBusServices.Get<ClientState>(true).ChatCache.PollForNewMessages(this._View.ChatroomTextList.MsgTypes, false).Take(this.Tavern.SavedChatMessages?.Length ?? 0))
+				// The restored lines hold the cache's messages shown before, which its tab selection handed out again: only the others are added
+				foreach (var shown in this.Tavern.ShownChatMessages ?? Array.Empty<ChatMessage>())
 					shown.Handled = true;
 			}
 		}
