@@ -14,7 +14,10 @@ using System;
 using System.Linq;
 using BELRIRA;
 using BELRIRA.Core;
+using BELRIRA.Core.Display;
 using BELRIRA.Core.FileSystem;
+using BELRIRA.Core.Input;
+using BELRIRA.Core.UI;
 using BELRIRA.Core.UI.Interfaces;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client;
@@ -22,6 +25,7 @@ using BELRIRA.Legacy.Client.Modes;
 using BELRIRA.Legacy.Client.Modes.CharEdit;
 using BELRIRA.Legacy.Client.Modes.Loading;
 using BELRIRA.Legacy.Client.Modes.CharEdit.Data;
+using BELRIRA.Legacy.Client.UI.Controls;
 using BELRIRA.Legacy.Client.UI.Cursors;
 using BELRIRA.Legacy.Entities;
 using BELRIRA.Legacy.Entities.Yserbius;
@@ -31,6 +35,8 @@ using BELRIRA.Packets.Entities;
 using BELRIRA.Packets.Gallery;
 using BELRIRA.Packets.Login;
 using BELRIRA.Tests;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 using GameServer = server::BELRIRA.Stubs.GameServer;
 using ItemHandlers = server::BELRIRA.Stubs.ItemHandlers;
@@ -231,6 +237,50 @@ namespace CommunityClient.Tests
 
 			playing.Do(() => EventSink.InvokeItemDrop(Serial.MinusOne, 0));
 			playing.Until(() => Held() == null && playing.Inventory.SequenceEqual(new[] { dagger }));
+		}
+
+		[Fact]
+		public void Drag_AnItemPressedInOneSlotAndLetGoOverAnEmptyOneOrAnotherItemLandsThere()
+		{
+			using Playing playing = new Playing();
+			GenericItem dagger = playing.Buy("Dagger"), bow = playing.Buy("Short Bow");
+			GenericItem Held() => playing.State.PickedUpItem;
+			int bowSlot = playing.OnGameThread(() => playing.Player.GetItemSlotIndex(bow.Serial)), emptySlot = bowSlot + 1;
+
+			// The inventory's slots in a UserInterface of the test's own, which is fed the mouse of a drag.
+			UserInterface kernelUi = CoreBusServices.Get<UserInterface>();
+			InputManager input = new InputManager();
+			UserInterface ui = new UserInterface(input);
+			UiInventory inventory = null;
+			double seconds = 0;
+			void Frame(Point at, ButtonState left) => playing.Do(() =>
+			{
+				CoreBusServices.Register(ui, true);
+				try
+				{
+					inventory ??= ui.ChildAdd(0, 0, UiInventory.CreateInventorySlots(playing.Player, (int)EItemSlot.InventorySheet0, 20, 5, true));
+					Vector2 scale = ResolutionInternal.ScaleFactorInput;
+					input.Update(seconds += 0.05, true, default, new MouseState((int)(at.X / scale.X), (int)(at.Y / scale.Y), 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+					ui.Update(seconds, 0.05);
+				}
+				finally { CoreBusServices.Register(kernelUi, true); }
+			});
+			Point Tile(int slot) => playing.OnGameThread(() => inventory.Children.Single(c => c is FrameClickable && c.ID == slot - (int)EItemSlot.InventorySheet0).AreaScreen.Center);
+			void Drag(GenericItem item, int toSlot)
+			{
+				Frame(Point.Zero, ButtonState.Released);
+				Frame(Point.Zero, ButtonState.Released); // the slots and their icons laid out
+				Point from = Tile(playing.OnGameThread(() => playing.Player.GetItemSlotIndex(item.Serial))), to = Tile(toSlot);
+				Frame(from, ButtonState.Pressed);
+				playing.Until(() => playing.State.AllowDropPickedUpItem);
+				Frame(to, ButtonState.Pressed);
+				Frame(to, ButtonState.Released);
+			}
+
+			Drag(dagger, emptySlot);
+			playing.Until(() => Held() == null && playing.Player.GetItem(emptySlot) == dagger);
+			Drag(dagger, bowSlot);
+			playing.Until(() => Held() == bow && playing.Player.GetItem(bowSlot) == dagger);
 		}
 
 		[Fact]

@@ -3,7 +3,8 @@
  * the internal resolution's coordinates (ResolutionInternal.Current). An open control has no
  * parent, so its Position is a screen point. Each frame Update first hands this frame's input to
  * the controls: the topmost control under the mouse (among the modal ones while one is open)
- * becomes MouseOverControl and gets the mouse over, out, down, up, click and wheel calls; a press
+ * becomes MouseOverControl and gets the mouse over, out, down, up, click and wheel calls (a release
+ * goes to the pressed control, unless it is disposed, and to the control under the mouse); a press
  * over a control brings its window to the front and gives it the keyboard focus if it takes it;
  * a press outside the open modal controls closes those that close on outside clicks; keyboard
  * events go to KeyboardFocusControl, and an editable one (a text entry) takes the key presses
@@ -240,8 +241,13 @@ namespace BELRIRA.Core.UI
 					AControl down = _MouseDownControls[(int)e.Button];
 					_MouseDownControls[(int)e.Button] = null;
 					if (down == null) continue;
-					down.InvokeMouseUp(position, e.Button);
-					if (down == over)
+					// The pressed control hears the release that ends its press (a slider's drag) unless it is gone, as
+					// the icon of an item picked up is; a control under the pointer that was not pressed hears it too, as a drop target.
+					if (!down.IsDisposed)
+						down.InvokeMouseUp(position, e.Button);
+					if (over != null && over != down)
+						over.InvokeMouseUp(position, e.Button);
+					else if (down == over)
 						over.InvokeMouseClick(position, e.Button);
 				}
 			}
