@@ -69,8 +69,8 @@ namespace BELRIRA.Legacy.Client.UI.DevKit
 			ChildrenClear();
 			IsEnabled = true;
 
-			// Twice the legacy size where the sub view leaves room beside it for the other controls.
-			int scale = Width - 8 >= 2 * 184 + 100 ? 2 : 1;
+			// Twice the legacy size where the sub view leaves room beside it for the mini map (117 wide, see below) and the buttons under it.
+			int scale = Width - 8 >= 2 * 184 + 6 + 117 ? 2 : 1;
 			POV = ChildAdd(4, 4, new UiDungeonPOV(184 * scale, 116 * scale, 184, 116, scale > 1));
 			_EventIDs = POV.ChildAdd(2, 2, new Label(POV.Width - 4, 20, string.Empty) { DrawTextShadow = true });
 
