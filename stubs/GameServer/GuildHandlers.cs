@@ -7,9 +7,10 @@
  * of the client's CmsgTavernGuildMessage) is answered in the layouts the client's
  * LegacyClientGuildCache reads (SMSG_GUILD_MSG): the create response, the guild's data to each
  * character it concerns, its updates (info and ranks, a member added (then its online status),
- * removed or ranked anew) to the online members, the census, the requests to those who may approve them. What is refused gets
- * Smsg_Cancel with the LocIdx message why. The client sends no invitation: the console's
- * "ginvite FROM TO" (Program) sends one (SMSG_GUILD_INVITE), answered by CMSG_GUILD_INVITE_RESPONSE.
+ * removed or ranked anew) to the online members, the census, the requests to those who may approve
+ * them. What is refused gets Smsg_Cancel with the LocIdx message why. The client sends no
+ * invitation: the console's "ginvite FROM TO" (Program) sends one (SMSG_GUILD_INVITE), answered by
+ * CMSG_GUILD_INVITE_RESPONSE.
  * The level the client names for creating a guild is not asked: stand-in characters stay at level 1.
  */
 using System;
