@@ -119,7 +119,7 @@ namespace BELRIRA.Assets
 
             if (loadRef.Data is Color[]) { texture.SetData(loadRef.Data as Color[], 0, loadRef.Width * loadRef.Height); }
             else if (loadRef.Data is uint[]) { texture.SetData(loadRef.Data as uint[], 0, loadRef.Width * loadRef.Height); }
-            else if (loadRef.Data is byte[]) { texture.SetData(loadRef.Data as byte[], 0, loadRef.Width * loadRef.Height); }
+            else if (loadRef.Data is byte[]) { texture.SetData(loadRef.Data as byte[], 0, loadRef.Width * loadRef.Height * 4); }
 
             BelriraTextureCache.Set(key, texture);
 
@@ -167,6 +167,7 @@ namespace BELRIRA.Assets
             : base(graphicsDevice, width, height, false, SurfaceFormat.Color)
         {
             this.Name = name;
+            this.Key = key;
 
             if(textureData != null)
             {
