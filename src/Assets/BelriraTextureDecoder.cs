@@ -235,7 +235,7 @@ namespace BELRIRA.Assets
 			{
 				unchecked
 				{
-					int newSize = _DestBuffer.Length;
+					int newSize = Math.Max(_DestBuffer.Length, 1);
 
 					for (; newSize < size; newSize *= 2)
 					{
