@@ -143,7 +143,7 @@ namespace BELRIRA.Assets.Fonts
                         }
                     }
                     maxWidth += 2;
-                    bitmap = BitmapArray;
+                    bitmap = (byte[])BitmapArray.Clone();
                 }
             }
             catch (Exception e)
