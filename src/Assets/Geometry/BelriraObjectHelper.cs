@@ -12,6 +12,7 @@ namespace BELRIRA.Assets.Geometry
 			0, 2, 4, 2, 6, 4, // Top face.
 			2, 3, 6, 3, 7, 6, // Bottom face.
 			1, 5, 3, 3, 5, 7, // Right face.
+			4, 6, 5, 5, 6, 7, // Back face.
 		};
 
 		private static readonly short[] TriVertIndices = new short[] { 0, 1, 2 };
