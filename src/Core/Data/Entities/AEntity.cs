@@ -67,6 +67,11 @@ namespace BELRIRA.Core.Data.Entities
             if (_EntitiesCollectionIsLocked > 0) { _EntitiesQueued.Add(entity); }
             else
             {
+                if (_AllEntities.TryGetValue(entity.Serial, out AEntity old) && old.IsDeleted)
+                {
+                    _AllEntities.Remove(old.Serial);
+                    foreach (global::System.Collections.Generic.List<AEntity> x in _EntitiesByType.Values) { x.Remove(old); }
+                }
                 _AllEntities.Add(entity.Serial, entity);
                 global::System.Type t = entity.GetType();
                 do
