@@ -656,7 +656,7 @@ namespace BELRIRA.Core.Display
 
 		private EffectStateAndExtras GetMatchingVertexList(EffectState effect, bool asTransparent, Rectangle? scissorRectState)
 		{
-			return _DisplayCallVertexList.Keys.FirstOrDefault(d => d.Effect == effect && d.IsTransparent == asTransparent && (!scissorRectState.HasValue || d.Scissor == scissorRectState.Value));
+			return _DisplayCallVertexList.Keys.FirstOrDefault(d => d.Effect == effect && d.IsTransparent == asTransparent && d.Scissor == scissorRectState);
 		}
 
 		private bool GetMatchingTextureByName(List<DisplayCallVertexList> calls, string textureName, out DisplayCallVertexList existing)
