@@ -128,7 +128,7 @@ namespace BELRIRA.Core.Display.DisplayCalls
             else
             {
                 effect.Parameters["DecalMaxZ"].SetValue(geoemtry.IsDecalHeightDependent ? 1f : 100f);
-                effect.Parameters["DecalMinZ"].SetValue(geoemtry.IsDecalHeightDependent ? -1f : -1f);
+                effect.Parameters["DecalMinZ"].SetValue(geoemtry.IsDecalHeightDependent ? -1f : -100f);
             }
 
             effect.Parameters["WorldMatrix"].SetValue(world);
