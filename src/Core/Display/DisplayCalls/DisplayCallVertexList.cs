@@ -159,6 +159,7 @@ namespace BELRIRA.Core.Display.DisplayCalls
                     _Vertices = newVU;
                     break;
                 case VxCountLarge:
+                    Array.Clear(_Vertices, _Count, _Vertices.Length - _Count);
                     _VerticesCompleteForLargeLists.Add(_Vertices);
                     _Vertices = _QueuedVxDataLarge.Count > 0 ? _QueuedVxDataLarge.Dequeue() : new VxData[VxCountLarge];
                     _Count = 0;
