@@ -93,7 +93,7 @@ namespace BELRIRA.Core.Display
 
 					float negativeChange = drawX + ch.Size.X - src.Width;
 					inSize.X -= negativeChange;
-					inUV.Z -= negativeChange / ch.Scale / ch.Texture.Width;
+					inUV.Z -= negativeChange / ch.Texture.Width;
 				}
 
 				yield return new DisplayCharacter(ch.Char, ch.Texture, inPosition, inSize, inUV, ch.Hue, ch.Data.Z);
