@@ -25,9 +25,9 @@ namespace BELRIRA.Core.FSM
 
 		internal FsmState(Action enter = null, Action exit = null, Action update = null)
 		{
-			Enter = enter;
-			Exit = exit;
-			Update = update;
+			Enter = enter ?? DoNothing;
+			Exit = exit ?? DoNothing;
+			Update = update ?? DoNothing;
 		}
 
 		private static void DoNothing()
