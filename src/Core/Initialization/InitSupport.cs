@@ -54,7 +54,10 @@ namespace BELRIRA.Core.Initialization
 				str.Append($" -flag={flag}");
 			}
 
-			Process.Start(pathExe, str.ToString()).WaitForExit();
+			using (var process = Process.Start(pathExe, str.ToString()))
+			{
+				process.WaitForExit();
+			}
 		}
 
 		internal static bool VerifyLocalFilesFromManifest(string pathManifestFile, string pathToVerify, ShowMessageDelegate showMessage, Action<string> onProgressChange, bool forceDownloadAll)

@@ -17,8 +17,10 @@ namespace BELRIRA.Core.FileSystem.Building
                 "..", "..", "..", "..", "Support", "Binaries", "LpkBuild"),
                 $"\"{pathOutput}\"");
 
-            var process = Process.Start(processInfo);
-            process.WaitForExit();
+            using (var process = Process.Start(processInfo))
+            {
+                process.WaitForExit();
+            }
         }
 
         internal static bool DevOnly_BuildAndDeploy(LpkBuildDesc desc, Core.IO.IConsole console, ShowMessageDelegate showMessage)
@@ -192,6 +194,7 @@ namespace BELRIRA.Core.FileSystem.Building
 
         private static bool MatchFlags(string packName, string[] flagsProvided, string[] flagsNeeded, Core.IO.IConsole console)
         {
+            flagsProvided = flagsProvided ?? Array.Empty<string>();
             if (flagsProvided.Contains("*"))
                 return true;
 
