@@ -113,7 +113,11 @@ namespace BELRIRA.Core.FileSystem.Processors
           int     preindex      = scanner.Index;
 
           while (!scanner.Match("\""))
+          {
+            if (scanner.IsAtEnd)
+              return false;
             scanner.Advance();
+          }
 
           int     length        = scanner.Index - preindex - 1;
           string  stringvalue   = scanner.Substring(preindex, length);
