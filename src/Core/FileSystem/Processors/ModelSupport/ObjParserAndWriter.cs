@@ -270,6 +270,10 @@ namespace BELRIRA.Core.FileSystem.Processors.ModelSupport
 
                 file.ConsumeLine();
             }
+
+            // unwelded faces refer to texture coordinate 1, provide a default one if the file has none
+            if (vtex.Indexes.Count == 0)
+                vtex.Add(vlib, new BelriraVector2(0f, 0f));
         }
 
         private static bool ReadVertex(StringScanner file, out VertexIndex3 vertex)
