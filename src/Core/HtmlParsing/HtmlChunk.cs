@@ -66,19 +66,23 @@ namespace BELRIRA.Core.HtmlParsing
                 }
 
                 _Parser.ChunkPush();
-
-                HtmlChunk child;
-                while ((child = _Parser.ParseNext(false)) != null)
+                try
                 {
-                    // The matching end tag is consumed but not yielded; a null from ParseNext also
-                    // ends the walk.
-                    if (child.TagName == TagName && child.IsEndTag)
-                        break;
+                    HtmlChunk child;
+                    while ((child = _Parser.ParseNext(false)) != null)
+                    {
+                        // The matching end tag is consumed but not yielded; a null from ParseNext also
+                        // ends the walk.
+                        if (child.TagName == TagName && child.IsEndTag)
+                            break;
 
-                    yield return child;
+                        yield return child;
+                    }
                 }
-
-                _Parser.ChunkPop();
+                finally
+                {
+                    _Parser.ChunkPop();
+                }
             }
         }
 
