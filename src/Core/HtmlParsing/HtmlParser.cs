@@ -150,7 +150,7 @@ namespace BELRIRA.Core.HtmlParsing
                     return tagChunk;
                 }
 
-                if (Peek() != CharEndOfStream)
+                if (_Index < Length)
                 {
                     return ReadTextChunk();
                 }
