@@ -23,6 +23,11 @@ namespace BELRIRA.Core.IO.Compression
         private const int ChunkSize = 512 * 1024;
 
         /// <summary>
+        /// Extra output space for deflate block headers and chunk size prefixes on very small inputs.
+        /// </summary>
+        private const int CompressionBufferPadding = 64;
+
+        /// <summary>
         /// Prepare and return compressed data, returns true if it recommends using it, no output if false.
         /// </summary>
         internal static bool ReccomendCompression(byte[] uncompressedData, out byte[] compressedData, bool chunk)
@@ -83,9 +88,9 @@ namespace BELRIRA.Core.IO.Compression
             // Compresses all the data at once.
             if (!chunk)
             {
-                // Output space is sized at one and a half times the input; the MemoryStream wraps
-                // this fixed buffer and can't grow past it.
-                var chunkByteBuffer = new SharedBuffer("Deflate Compression Buffer", (int)(uncompressedData.Length * 1.5f), true);
+                // Output space is sized at one and a half times the input plus a small padding; the
+                // MemoryStream wraps this fixed buffer and can't grow past it.
+                using (var chunkByteBuffer = new SharedBuffer("Deflate Compression Buffer", (int)(uncompressedData.Length * 1.5f) + CompressionBufferPadding, true))
                 using (MemoryStream commitDataStream = new MemoryStream(chunkByteBuffer.Buffer))
                 using (var compressor = new DeflateStream(commitDataStream, CompressionMode.Compress, true))
                 {
@@ -100,7 +105,6 @@ namespace BELRIRA.Core.IO.Compression
                     // than the result.
                     System.Array.Copy(chunkByteBuffer.Buffer, compressedData, commitDataStream.Position);
                 }
-                chunkByteBuffer.Dispose();
             }
             // Chunked compression, for larger files (chunkByteSize)
             else
@@ -108,7 +112,7 @@ namespace BELRIRA.Core.IO.Compression
                 // Data currently uncompressed.
                 var uncompressedDataPosition = 0;
 
-                var chunkByteBuffer = new SharedBuffer("Deflate Compression Buffer", (int)(uncompressedData.Length * 1.5f), true);
+                var chunkByteBuffer = new SharedBuffer("Deflate Compression Buffer", (int)(uncompressedData.Length * 1.5f) + CompressionBufferPadding, true);
                 using (MemoryStream commitDataStream = new MemoryStream(chunkByteBuffer.Buffer))
                 {
                     // With an empty input the loop never runs and the result is an empty array.
