@@ -104,6 +104,8 @@ namespace BELRIRA.Core.IO
 
                 start = end + 1;
             }
+            if (currentLine.Length > 0)
+                lines.Add(currentLine.ToString());
             return lines.ToArray();
         }
 
