@@ -420,7 +420,7 @@ namespace BELRIRA.Core.IO
 				return false;
 			}
 
-			if (!MatchNumber(out int _decimal))
+			if (Peek() == '-' || !MatchNumber(out int _decimal))
 			{
 				_Index = s;
 				return false;
