@@ -48,7 +48,7 @@ namespace BELRIRA.Core.Initialization
 
 			string pathExe = Path.Combine(Platform.PathRunning, ".." + Path.DirectorySeparatorChar + ".." + Path.DirectorySeparatorChar + ".." + Path.DirectorySeparatorChar + ".." + Path.DirectorySeparatorChar + "KitCommon" + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "Binaries" + Path.DirectorySeparatorChar + "LpkBuild");
 			StringBuilder str = new StringBuilder();
-			str.Append($"{pathInput} -output={pathOutput}");
+			str.Append($"\"{pathInput}\" -output=\"{pathOutput}\"");
 			foreach (string flag in flags)
 			{
 				str.Append($" -flag={flag}");
