@@ -12,7 +12,7 @@ namespace BELRIRA.Core.Input
 		Right = 0x02,
 		Middle = 0x04,
 		XButton1 = 0x08,
-		XButton2 = 0x0A,
+		XButton2 = 0x10,
 		None = 0x7F
 	}
 }
