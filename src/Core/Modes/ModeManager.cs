@@ -49,7 +49,8 @@ namespace BELRIRA.Core.Modes
 
         internal void Dispose()
         {
-            if (Current != null) Current.Dispose();
+            if (_Mode != null) _Mode.Dispose();
+            if (_Queued != null) _Queued.Dispose();
         }
     }
 }
