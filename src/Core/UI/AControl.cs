@@ -1055,7 +1055,7 @@ namespace BELRIRA.Core.UI
         /// <summary>
         /// A first click stores a deadline of now plus Settings.DoubleClickSeconds; a second click
         /// at or before it clears the deadline and is a double click. A click after the deadline
-        /// leaves the stored deadline unchanged and counts as a single click. Example: a click at
+        /// counts as a single click and stores a new deadline. Example: a click at
         /// 10.0 with a 0.5 setting stores 10.5, so a click at 10.3 is a double click.
         /// </summary>
         internal void InvokeMouseClick(Point position, MouseButton button)
@@ -1066,13 +1066,10 @@ namespace BELRIRA.Core.UI
             var total = CoreBusServices.TotalSeconds;
             var doubleClickFlag = false;
 
-            if (_MaxTimeForDoubleClick != 0)
+            if (_MaxTimeForDoubleClick != 0 && total <= _MaxTimeForDoubleClick)
             {
-                if (total <= _MaxTimeForDoubleClick)
-                {
-                    _MaxTimeForDoubleClick = 0;
-                    doubleClickFlag = true;
-                }
+                _MaxTimeForDoubleClick = 0;
+                doubleClickFlag = true;
             }
             else
             {
@@ -1227,7 +1224,7 @@ namespace BELRIRA.Core.UI
 
                 // If we didn't find one, try to search in the reverse direction again, this time
                 // starting from the end of our internal control list.
-                for (i = Children.Count - 1; i >= idx; i--)
+                for (i = Children.Count - 1; i > idx; i--)
                 {
                     if (Children[i].HandlesKeyboardFocus)
                     {
