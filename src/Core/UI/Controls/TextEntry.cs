@@ -620,6 +620,11 @@ namespace BELRIRA.Core.UI.Controls
 					string paste = ClipboardService.GetText();
 					paste = this.SanitizeInput(paste);
 
+					if (this.IsNumericOnly)
+					{
+						paste = new string(Array.FindAll(paste.ToCharArray(), Char.IsNumber));
+					}
+
 					if (this.MaxCharCount != 0 && this._Text.Length + paste.Length >= this.MaxCharCount)
 					{
 						int count = this.MaxCharCount - this._Text.Length;
@@ -686,7 +691,7 @@ namespace BELRIRA.Core.UI.Controls
 							this.Parent?.KeyboardTabToNextFocus(this, e.Shift);
 							break;
 						case Keys.Enter:
-							if (this.IsMultipleLine && this.AllowNewLineCharsIfMultiLine)
+							if (this.IsMultipleLine && this.AllowNewLineCharsIfMultiLine && (this.MaxCharCount == 0 || this._Text.Length < this.MaxCharCount))
 							{
 								this._LastMoveWasWithKeyboard = true;
 								this._Text = this._Text.Insert(this._CaratIndex++, "\n");
