@@ -97,7 +97,7 @@ namespace BELRIRA.Core.UI.Controls
 		protected override void MouseDown(int x, int y, MouseButton button)
 		{
 			foreach (var e in _MenuElements)
-				if (e.Area.Contains(x, y) && e.IsEnabled)
+				if (e.IsVisible && e.Area.Contains(x, y) && e.IsEnabled)
 				{
 					if (e.OnClick != null)
 						e.OnClick();
@@ -130,7 +130,8 @@ namespace BELRIRA.Core.UI.Controls
 								window.Dispose();
 							_OpenMenuElements.Clear();
 							_ClickedMenuElement = null;
-							OpenChildWindow(e);
+							if (e.Children != null)
+								OpenChildWindow(e);
 						}
 				}
 			if (!onAny && _ClickedMenuElement != null)
@@ -305,6 +306,8 @@ namespace BELRIRA.Core.UI.Controls
 
 		internal TopMenuElement GetChild(string caption)
 		{
+			if (Children == null)
+				return null;
 			foreach (var child in Children)
 				if (child.Caption == caption)
 					return child;
