@@ -199,7 +199,7 @@ namespace BELRIRA.Core.UI.Controls
                 }
                 int grabOffset = (int)(((float)_Contents.ScrollValue / (float)_Contents.ScrollMax) * (scrollHeight - grabHeight));
                 grabArea = new Rectangle(0, scrollTop + grabOffset, Width, grabHeight);
-                contentPixelsPerGrabberPixel = (float)_Contents.ScrollMax / (float)(scrollHeight - grabHeight);
+                contentPixelsPerGrabberPixel = (scrollHeight > grabHeight) ? (float)_Contents.ScrollMax / (float)(scrollHeight - grabHeight) : 0f;
                 return true;
             }
             grabArea = scrollArea;
@@ -208,7 +208,7 @@ namespace BELRIRA.Core.UI.Controls
         }
 
         private Vector2 GetBtnUpPosition() { if (_AllowLock) { return (!Settings.IsHiResMode ? new Vector2(0, 12) : new Vector2(0, 14)); } return new Vector2(0, 0); }
-        private Vector2 GetBtnDnPosition() { return new Vector2(0, Height - 8); }
+        private Vector2 GetBtnDnPosition() { return new Vector2(0, Height - BtnSize.Y); }
         private Vector2 GetBtnLockPosition() { return new Vector2(0, 0); }
 
         private bool IsContainedWithin(int x, int y, Vector2 btn, Vector2 size)
