@@ -50,7 +50,7 @@ namespace BELRIRA.Core.UI.Controls
 
 		#region Properties / Indexers
 
-		public bool ScrollIsAtMax => this.ScrollValue == this.ScrollMax;
+		public bool ScrollIsAtMax => this.ScrollValue >= this.ScrollMax;
 
 		public int ScrollMax => (this._RenderedText?.Height ?? 0) + 
 			((this.Text.Length > 0 && Text[Text.Length - 1] == '\n' && this._RenderedText.Length > 0)

@@ -33,7 +33,7 @@ namespace BELRIRA.Core.UI.Controls
 
         internal override bool HandlesMouseInput { get { return true; } }
 
-        public bool ScrollIsAtMax { get { return ScrollValue == ScrollMax; } }
+        public bool ScrollIsAtMax { get { return ScrollValue >= ScrollMax; } }
 
         public int ScrollMax { get { return (_ContentTotalHeight + MARGIN * 2) - _ContentVisibleHeight; } }
 
@@ -70,6 +70,14 @@ namespace BELRIRA.Core.UI.Controls
             set
             {
                 _Rows = value;
+                _ContentTotalHeight = (_Header != null) ? _Header.Height : 0;
+                foreach (T row in _Rows)
+                {
+                    row.Render(ColumnCount, _ColumnWidths);
+                    _ContentTotalHeight += row.Height;
+                }
+                if (_Selected >= _Rows.Count) { _Selected = _Rows.Count - 1; }
+                if (_Selected < 0 && _Rows.Count > 0) { _Selected = 0; }
                 if (EventSelectionChanged != null) { EventSelectionChanged(this, _Selected); }
             }
         }
@@ -152,6 +160,7 @@ namespace BELRIRA.Core.UI.Controls
 
         internal void SetHeader(TableRow header)
         {
+            if (_Header != null) { _ContentTotalHeight -= _Header.Height; }
             if (header == null)
             {
                 _Header = null;
