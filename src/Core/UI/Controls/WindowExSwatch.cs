@@ -53,6 +53,7 @@ namespace BELRIRA.Core.UI.Controls
 		internal WindowExSwatch SetSwatches(int swatchWidth, int swatchHeight, IEnumerable<Tuple<int, IBelriraTexture>> swatches)
 		{
 			_ContentArea.RemoveAllContainerItems();
+			_SelectedSwatchID = NULL_SWATCH;
 
 			_ = _ContentArea.WidthForItems / swatchWidth;// count of swatches along horz
 			int x = _ContentArea.MarginPixels,
@@ -82,6 +83,7 @@ namespace BELRIRA.Core.UI.Controls
 		internal WindowExSwatch SetSwatches(IEnumerable<Tuple<int, string>> swatches)
 		{
 			_ContentArea.RemoveAllContainerItems();
+			_SelectedSwatchID = NULL_SWATCH;
 
 			int wItem = _ContentArea.Width - _ContentArea.MarginPixels * 2;
 			int hItem = _ContentArea.Height;
