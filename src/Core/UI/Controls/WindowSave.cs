@@ -74,7 +74,7 @@ namespace BELRIRA.Core.UI.Controls
 				filename += ".map";
 
 			foreach (var path in _List.GetAllEntries())
-				if (path.ToLowerInvariant() == filename)
+				if (StripDirectories(path).ToLowerInvariant() == filename)
 				{
 					Msgbox.Show("Overwrite " + filename + "?", new[]
 					{
@@ -90,6 +90,11 @@ namespace BELRIRA.Core.UI.Controls
 					return;
 				}
 			Save(filename);
+		}
+
+		private static string StripDirectories(string path)
+		{
+			return path.Substring(path.LastIndexOf('>') + 1);
 		}
 
 		private void Save(string filename)
