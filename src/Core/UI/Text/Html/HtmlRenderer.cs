@@ -100,10 +100,10 @@ namespace BELRIRA.Core.UI.Text.Html
                         }
 
                         // entire block links
-                        if (nextStyle.IsHREF)
+                        if (nextStyle.IsHREF && !(atom is ImageElement))
                         {
-                            // Runs for every emitted atom, including nested blocks and images,
-                            // adding its whole layout box as a link area.
+                            // Runs for every emitted atom except images, which add their own area
+                            // above, adding its whole layout box as a link area.
                             links.AddLink(nextStyle, new Rectangle(nextX, nextY, atom.Width, atom.Height));
                         }
                     }
