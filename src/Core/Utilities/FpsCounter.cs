@@ -24,7 +24,7 @@ namespace BELRIRA.Core.Utilities {
 			// The window keeps twice the current rate, capped at 60 samples: at 20 fps (delta
 			// 0.05) only the newest 40 samples are kept.
 			var fc = CurrentFramesPerSecond*2f < MAXIMUM_SAMPLES ? CurrentFramesPerSecond*2f : MAXIMUM_SAMPLES;
-			while (_sampleBuffer.Count > (int)fc) {
+			while (_sampleBuffer.Count > 1 && _sampleBuffer.Count > (int)fc) {
 				_sampleBuffer.Dequeue();
 			}
 			AverageFramesPerSecond = _sampleBuffer.Average(i => i);
