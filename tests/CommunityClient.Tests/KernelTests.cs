@@ -217,10 +217,15 @@ namespace BELRIRA.Tests
 			Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Press, Keys.A));
 			Assert.True(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.A));
 
+			// The backslash key of a US keyboard.
+			Poll(Poll(input, 1.5), 2, Keys.OemPipe);
+			ui.Update(2, 0.016);
+			Assert.Equal("a\\", typing.Typed);
+
 			ui.AddInputBlocker(this);
 			Poll(Poll(input, 2), 3, Keys.B);
 			ui.Update(3, 0.016);
-			Assert.Equal("a", typing.Typed);
+			Assert.Equal("a\\", typing.Typed);
 			Assert.False(input.HandleKeyboardEvent(KeyboardEvent.Down, Keys.B));
 		}
 	}

@@ -96,6 +96,7 @@ namespace BELRIRA.Core.Utilities
 			Register(Keys.OemPeriod, '.', '>');
 			Register(Keys.OemQuestion, '/', '?');
 			Register(Keys.OemBackslash, '\\', '|');
+			Register(Keys.OemPipe, '\\', '|');
 			Register(Keys.OemSemicolon, ';', ':');
 		}
 
