@@ -54,7 +54,7 @@ namespace BELRIRA.Core.Utilities {
 		/// <summary>
 		/// Generates a random integer from a minimum and maximum range.
 		/// </summary>
-		public static int NextInt(int min, int max) { return min + _Random.Next(max); }
+		public static int NextInt(int min, int max) { return min + _Random.Next(max - min); }
 		/// <summary>
 		/// Generates a random integer from 0 to a maximum value.
 		/// </summary>
