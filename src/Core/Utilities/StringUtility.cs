@@ -88,9 +88,9 @@ namespace BELRIRA.Core.Utilities
 		/// input stream.</param>
 		internal static void FormatBuffer(StringBuilder builder, Stream input, int length)
 		{
-			// The requested length is capped at the stream's total Length. For example, asking for
-			// 100 bytes from a 40-byte stream dumps 40.
-			length = (int)Math.Min((long)length, input.Length);
+			// The requested length is capped at the bytes left from the stream's position. For
+			// example, asking for 100 bytes from a 40-byte stream at position 0 dumps 40.
+			length = (int)Math.Min((long)length, Math.Max(0L, input.Length - input.Position));
 
 			builder.AppendLine("      0  1  2  3  4  5  6  7  8  9  A  B  C  D  E  F");
 			builder.AppendLine("      -- -- -- -- -- -- -- -- -- -- -- -- -- -- -- --");
