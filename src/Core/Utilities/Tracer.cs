@@ -117,21 +117,30 @@ namespace BELRIRA.Core.Utilities
 		{
 			Log("Debug", text);
 
-			History.Add(new TracerMessage("Debug", text));
+			lock (_Lock)
+			{
+				History.Add(new TracerMessage("Debug", text));
+			}
 		}
 
 		internal static void Warn(string text)
 		{
 			Log("Warning", text);
 
-			History.Add(new TracerMessage("Warning", text));
+			lock (_Lock)
+			{
+				History.Add(new TracerMessage("Warning", text));
+			}
 		}
 
 		internal static void Error(string text)
 		{
 			Log("Error", text);
 
-			History.Add(new TracerMessage("Error", text));
+			lock (_Lock)
+			{
+				History.Add(new TracerMessage("Error", text));
+			}
 		}
 
 		private static bool _InCriticalError = false;
@@ -165,7 +174,10 @@ namespace BELRIRA.Core.Utilities
 
 			Log("Critical", text);
 
-			History.Add(new TracerMessage("Critical", text));
+			lock (_Lock)
+			{
+				History.Add(new TracerMessage("Critical", text));
+			}
 
 			Msgbox.Show(text);
 
