@@ -44,9 +44,8 @@ namespace BELRIRA.Legacy.Assets.Items
             ClassesAllowed           = csv.GetByte      ("Guilds",        0);
             ProtectionFlags          = csv.GetByte      ("Flags",         0);
             StrengthMod              = csv.GetSByteFromByte("StrMod",     0);
-            // DexMod is read with plain GetByte, while the other four stat modifiers use
-            // GetSByteFromByte.
-            DexterityMod             = csv.GetByte      ("DexMod",        0);
+            // DexMod is read with GetSByteFromByte, like the other four stat modifiers.
+            DexterityMod             = csv.GetSByteFromByte("DexMod",     0);
             DefenseMod               = csv.GetSByteFromByte("DefMod",     0);
             AgilityMod               = csv.GetSByteFromByte("AgiMod",     0);
             InitiativeMod            = csv.GetSByteFromByte("IniMod",     0);
