@@ -71,7 +71,7 @@ namespace BELRIRA.Legacy.Assets.Maps
 			{
 				case 1:
 					for (int i = 0; i < Width * Height; ++i)
-						Tiles[i] = handler(reader, floorType, wallType0, wallType1);
+						Tiles[i] = handler(reader, wallType0, wallType1, floorType);
 					break;
 				case 2:
 					for (int i = 0; i < Width * Height; ++i)
