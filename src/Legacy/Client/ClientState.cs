@@ -656,7 +656,7 @@ namespace BELRIRA.Legacy.Client
             if (item != null)
                 _Items[serial] = item;
 
-            if (!item.ClientOnly_HasName && !_UnknownItems.Contains(item.Serial))
+            if (item != null && !item.ClientOnly_HasName && !_UnknownItems.Contains(item.Serial))
                 _UnknownItems.Add(item.Serial);
 
             return item;
