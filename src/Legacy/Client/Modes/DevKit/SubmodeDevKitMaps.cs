@@ -145,6 +145,8 @@ namespace BELRIRA.Legacy.Client.Modes.DevKit
 
 		private void HandleKeyboardInput()
 		{
+			if (_Map == null)
+				return;
 			if (CoreBusServices.Get<IInput>(true).HandleKeyboardEvent(KeyboardEvent.Down, Keys.Q))
 			{
 				Action<EDirection4> cbFace = OnFacing;
