@@ -102,7 +102,8 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon.Data {
 						BELRIRA.Core.Utilities.Tracer.Warn( $"Could not delete {path}: {e.Message}" );
 					}
 				}
-			} catch {
+			} catch ( System.Exception e ) {
+				BELRIRA.Core.Utilities.Tracer.Warn( $"Could not load {path}: {e.Message}" );
 			}
 			return list;
 		}
