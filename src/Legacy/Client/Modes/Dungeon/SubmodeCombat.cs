@@ -310,10 +310,15 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
                     switch (skillData.TargetType(skillID))
                     {
                         case ETypeOfTarget.Self:
-                        case ETypeOfTarget.AllyOne:
                         case ETypeOfTarget.AllyAll:
                         case ETypeOfTarget.EnemyAll:
                             SendAction(EBattleActionType.UseItem, (int)itemSerial, Serial.MinusOne);
+                            break;
+
+                        case ETypeOfTarget.AllyOne:
+                            _View.AddMessageTyped(EMessageType.Flavor, "Select ally or [Esc] to cancel...");
+                            _View.Combat_SetActionPrompt("Use Item On...");
+                            CoreBusServices.Get<ClientState>(true).AddTargetItemAlly(itemSerial);
                             break;
 
                         case ETypeOfTarget.EnemyOne:
