@@ -157,7 +157,7 @@ namespace BELRIRA.Legacy.Client.Modes.Loading
 
 		private void DoPatchLogic_Debugger()
 		{
-			if (Platform.IsRunningInDebugger)
+			if (Platform.IsRunningInDebugger || Platform.IsDebugBuild || LoadingConfig.DEBUG_FORCE_DOWNLOAD_RESOURCES)
 			{
 				_View.ShowConsolePage();
 
@@ -280,8 +280,14 @@ namespace BELRIRA.Legacy.Client.Modes.Loading
 				try
 				{
 					var lpk = new LPKSingle(localPatchFile);
-					lpk.Explode(Path.GetDirectoryName(localPatchFile), true, false);
-					lpk.CloseFile();
+					try
+					{
+						lpk.Explode(Path.GetDirectoryName(localPatchFile), true, false);
+					}
+					finally
+					{
+						lpk.CloseFile();
+					}
 
 					InitSupport.WaitForFileUnlocked(localPatchFile, ViewShowMessage);
 
@@ -390,7 +396,7 @@ namespace BELRIRA.Legacy.Client.Modes.Loading
 				delegate ()
 				{
 					_View.ShowConsolePage();
-					DownloadAndInstallProgramUpdate(asDevServer);
+					if (!DownloadAndInstallProgramUpdate(asDevServer)) ViewCreateQuitBtn();
 				});
 		}
 
@@ -432,7 +438,7 @@ namespace BELRIRA.Legacy.Client.Modes.Loading
 					{
 						ViewShowMessage("Success.");
 						Platform.ResetBuildIDs();
-						DownloadAndInstallProgramUpdate(false);
+						if (!DownloadAndInstallProgramUpdate(false)) ViewCreateQuitBtn();
 					}
 					else
 					{
@@ -506,6 +512,8 @@ namespace BELRIRA.Legacy.Client.Modes.Loading
 			catch (Exception x)
 			{
 				Tracer.Error("InvokeLocalClientApp: Could not run Process.Start(). " + x.Message + "\n" + x.StackTrace);
+				ViewShowMessage($"Error: Could not start the game client: {x.Message}", 0, false, true);
+				ViewCreateQuitBtn();
 			}
 		}
 
