@@ -183,6 +183,7 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
             {
                 _ControlIconLocked?.Dispose(); _ControlIconLocked = null;
             }
+            _CachedDungeonStatus = EDungeonStatus.ClientOnly_NoValue;
             ClearStatusIcon();
             ClearCaption();
         }
@@ -265,6 +266,7 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
 
         internal void SetTileMonster(GenericMonster m)
         {
+            bool sameMonster = ID == (int)m.Serial;
             ID = (int)m.Serial;
             _IsDead = m.IsDead;
             _MonsterHealthAsPercent = (float)m.BattleHealthAsPercent / 100.0f;
@@ -275,7 +277,7 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
                 switch (m.Appearance.PortraitType)
                 {
                     case EPortraitType.Picture:
-                        if (!(_ControlFace is UiMonsterGraphicAnimated))
+                        if (!(_ControlFace is UiMonsterGraphicAnimated) || !sameMonster)
                         {
                             _ControlFace?.Dispose();
                             _ControlFace = ChildAdd(new UiMonsterGraphicAnimated(Width - 6, Height, m.Appearance, false, 1.2f));
@@ -286,19 +288,18 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
                         {
                             _ControlFace?.Dispose();
                             _ControlFace = ChildAdd(0, 0, new UiFaceRenderer(Width - 6, Height, false, 1.35F));
-
-                            ushort[] appearance = new ushort[] {
-                                (ushort)(m.Appearance.Data[1] == 1 ? 0 : 1),
-                                (ushort)(m.Appearance.Data[3] - 1),
-                                m.Appearance.Data[4],
-                                m.Appearance.Data[5],
-                                m.Appearance.Data[6],
-                                m.Appearance.Data[7],
-                                m.Appearance.Data[8]
-                            };
-                            (_ControlFace as UiFaceRenderer).ChangeAppearance(1, appearance);
-
                         }
+
+                        ushort[] appearance = new ushort[] {
+                            (ushort)(m.Appearance.Data[1] == 1 ? 0 : 1),
+                            (ushort)(m.Appearance.Data[3] - 1),
+                            m.Appearance.Data[4],
+                            m.Appearance.Data[5],
+                            m.Appearance.Data[6],
+                            m.Appearance.Data[7],
+                            m.Appearance.Data[8]
+                        };
+                        (_ControlFace as UiFaceRenderer).ChangeAppearance(1, appearance);
                         break;
                 }
             }
@@ -311,26 +312,25 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
                     if (m.Appearance.PortraitType == EPortraitType.RogueGallery)
                     {
                         color = Colors.GetColorFromClass((ECharacterClass)m.Appearance.Data[2]);
-                        tileID = m.Appearance.Data[0];
+                        tileID = m.Appearance.Data[0] - 447;
                     }
                     else
                     {
                         color = Colors.GreyLight;
-                        tileID = m.Appearance.Data[0];
+                        tileID = m.Appearance.Data[0] - 447;
                     }
                 }
                 HueEdge = HueFill = color;
                 if (!(_ControlFace is Icon))
                 {
                     _ControlFace?.Dispose();
-                    _ControlFace = ChildAdd(3, 3, new Icon(25, 22, null, UVs.Portrait)
-                    {
-                        Texture = BelriraTexture.FromFile(GameSafe.TexturePath(string.Format("Textures\\Ui\\char-icon-{0:D2}.png", tileID - 447)))
-                    });
+                    _ControlFace = ChildAdd(3, 3, new Icon(25, 22, null, UVs.Portrait));
                 }
+                (_ControlFace as Icon).Texture = BelriraTexture.FromFile(GameSafe.TexturePath(string.Format("Textures\\Ui\\char-icon-{0:D2}.png", tileID)));
             }
 
-            _ControlFace.Layer = UILayer.Below;
+            if (_ControlFace != null)
+                _ControlFace.Layer = UILayer.Below;
             SetCaption(m.Name, 0, _IsHiRes ? 7 : 5);
         }
         
