@@ -360,7 +360,7 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
                 if ( entry == null )
                     continue;
 
-				ChildAdd( 5, y + 3, new Label( Width - 10, y + 3, Html.Build( Html.Span( _IsHiRes ? Colors.ColorEEE : Colors.Color222 ), entry.Name ), true ) );
+				ChildAdd( 5, y + 3, new Label( Width - 10, btnHeight, Html.Build( Html.Span( _IsHiRes ? Colors.ColorEEE : Colors.Color222 ), entry.Name ), true ) );
 
 				if ( entry.Serial == world.GetPlayer().Serial )
 				{
