@@ -199,9 +199,7 @@ internal class UiDungeonSkillMenu : Frame {
                             this.GetButtonColor(i, this._IsSpells, canExecute))
                         .SubscribeToMouseClick(this.SkillBtn_OnClick);
                     this.ChildLast.IsEnabled = true;
-                    if(canExecute) {
-                        this.ChildLast.ID = i;
-                    }
+                    this.ChildLast.ID = i;
                 }
             }
         }
