@@ -90,11 +90,8 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon
 
 				this.DrawRectFilled(batch, new Rectangle(px, py, this._IconWidth, this._IconHeight), Colors.GreyDark);
 
-				if (this._IconTextures.TryGetValue(buff.IconFile, out IBelriraTexture tex))
+				if (this._IconTextures.TryGetValue(buff.IconFile, out IBelriraTexture tex) && tex != null)
 				{
-					if (tex == null)
-						return;
-
 					Vector4 source;
 
 					if (buff.IconIndex == UInt16.MaxValue)
