@@ -34,6 +34,7 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
 		{
 			if (gameID != face._GameID)
 			{
+				face._GameID = gameID;
 				Type t;
 				if (UiFaceRenderer._PlayerTypes.TryGetValue(gameID, out t))
 				{
