@@ -471,7 +471,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 
             if (menu.Serial.IsItem)
             {
-                CoreBusServices.Get<UserInterface>().GetControlOrChildMatchingThisType<UiItemIcon>((int)menu.Serial).SetContextMenu(menu);
+                CoreBusServices.Get<UserInterface>().GetControlOrChildMatchingThisType<UiItemIcon>((int)menu.Serial)?.SetContextMenu(menu);
             }
         }
 
