@@ -647,7 +647,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
             String textContent = Regex.Replace(_SavedAgreement, "<.*?>", String.Empty);
 
             // Build File & Path.
-            String tempName = String.Concat("CommunityKit-", _AgreementName.Replace(Path.DirectorySeparatorChar, '-'));
+            String tempName = String.Concat("CommunityKit-", _AgreementName.Replace(Path.DirectorySeparatorChar, '-').Replace(Path.AltDirectorySeparatorChar, '-'));
             String tempPath = Path.Combine(Platform.PathLocal, tempName);
 
             File.WriteAllText(tempPath, textContent);
