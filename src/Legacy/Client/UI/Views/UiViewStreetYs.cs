@@ -91,7 +91,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 		internal override void Dispose()
 		{
 			EventSink.BeforeDraw -= BeforeDraw;
-			_RenderTarget.Dispose();
+			_RenderTarget?.Dispose();
 
 			base.Dispose();
 		}
@@ -180,8 +180,6 @@ namespace BELRIRA.Legacy.Client.UI.Views
 				_MouseOverPlaceLabel?.Dispose();
 				_MouseOverPlaceLabel = null;
 			}
-
-			base.Initialize();
 		}
 
 		protected override void MouseOut(int x, int y)
