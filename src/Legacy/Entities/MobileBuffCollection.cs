@@ -199,9 +199,12 @@ namespace BELRIRA.Legacy.Entities
     {
       if ( !alwaysAllowMultiple && !buff.AllowMultipleInstances )
       {
-        foreach ( var bff in _Buffs.Where( d => d.GetType() == buff.GetType() ) )
+        lock ( _Buffs )
         {
-          bff.Delete();
+          foreach ( var bff in _Buffs.Where( d => d.GetType() == buff.GetType() ) )
+          {
+            bff.Delete();
+          }
         }
       }
 
@@ -312,24 +315,27 @@ namespace BELRIRA.Legacy.Entities
     {
       _TypeCache.Clear();
 
-      writer.Write7BitInt( _Buffs.Where( d => !d.HideFromClients ).Count() );
-
-      foreach ( var b in _Buffs )
+      lock ( _Buffs )
       {
-        if ( b.HideFromClients )
-          continue;
+        writer.Write7BitInt( _Buffs.Where( d => !d.HideFromClients ).Count() );
 
-        int typeIdx = _TypeCache.IndexOf( b.SerializeAsType );
-        if ( typeIdx == -1 )
+        foreach ( var b in _Buffs )
         {
-          writer.Write7BitInt( NEW_TYPE );
-          writer.WriteAsciiPrefix( b.SerializeAsType.ToString() );
-          _TypeCache.Add( b.SerializeAsType );
-          typeIdx = _TypeCache.Count - 1;
-        }
+          if ( b.HideFromClients )
+            continue;
 
-        writer.Write7BitInt( typeIdx );
-        b.Write( writer );
+          int typeIdx = _TypeCache.IndexOf( b.SerializeAsType );
+          if ( typeIdx == -1 )
+          {
+            writer.Write7BitInt( NEW_TYPE );
+            writer.WriteAsciiPrefix( b.SerializeAsType.ToString() );
+            _TypeCache.Add( b.SerializeAsType );
+            typeIdx = _TypeCache.Count - 1;
+          }
+
+          writer.Write7BitInt( typeIdx );
+          b.Write( writer );
+        }
       }
     }
 
