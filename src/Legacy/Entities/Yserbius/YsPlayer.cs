@@ -185,7 +185,7 @@ namespace BELRIRA.Legacy.Entities.Yserbius
          get { return _AttributeDexterity; }
          set
          {
-            AddNextUpdate(ECharacterSerialization.StatePublic);
+            AddNextUpdate(ECharacterSerialization.StatePrivate);
             _AttributeDexterity = (Int16) FloorZeroMax(value, LegacyConfig.MaxDexterity);
          }
       }
