@@ -39,7 +39,7 @@ namespace BELRIRA.Legacy.Systems.News
                 }
                 catch (Exception e)
                 {
-                    throw new Exception(string.Format("Failure parsing news item.\n{0}", e));
+                    Console.Error.WriteLine(string.Format("Failure parsing news item.\n{0}", e));
                 }
             });
         }
