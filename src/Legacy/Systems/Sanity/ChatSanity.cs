@@ -23,7 +23,7 @@ namespace BELRIRA.Legacy.Systems.Sanity
                 _StringBuilder.Clear();
                 foreach (char c in inMessage)
                 {//ASCII Text
-                    if (c >= ' ' && c <= (char)127)
+                    if (c >= ' ' && c < (char)127)
                         _StringBuilder.Append(c);
                     if (c >= (char)EONEmojicons.Eyes_Open_1 && c <= (char)EONEmojicons.Eyes_Open_Thick_4)
                         _StringBuilder.Append(c);
