@@ -268,7 +268,7 @@ namespace BELRIRA
             LoadAsArray();
             // An out-of-range index reports the missing sub-index and returns a message naming
             // both numbers, such as localization 12 missing subindex 5.
-            if (index < 0 || index >= _ValueAsArray.Length)
+            if (index < 0 || index >= (_ValueAsArray?.Length ?? 0))
             {
                 EventSink.InvokeLocalizationMissing(_Index, index);
                 return $"LOC_ERR: localization {_Index} missing subindex {index}.";
