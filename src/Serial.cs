@@ -17,7 +17,7 @@ namespace BELRIRA
         IComparable,
         IComparable<Serial>
     {
-        private static Serial _LastMobile = (Serial)0;
+        private static Serial _LastMobile = (Serial)1;
         private static Serial _LastItem = (Serial)0x40000000;
 
         public static Serial NewMobile => _LastMobile++;
