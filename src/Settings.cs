@@ -180,7 +180,7 @@ namespace BELRIRA
                     }
                     File.Move(settingsFile + ".tmp", settingsFile, true);
                 }
-                catch (IOException) when (i < NumberOfRetries)
+                catch (IOException) when (i < NumberOfRetries - 1)
                 {
                     Thread.Sleep(DelayOnRetry);
                     continue;
