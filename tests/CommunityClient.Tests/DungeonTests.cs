@@ -21,12 +21,16 @@ using BELRIRA.Packets.Dungeon;
 using BELRIRA.Packets.Gallery;
 using BELRIRA.Packets.Login;
 using BELRIRA.Core;
+using BELRIRA.Core.Data.ContextMenus;
+using BELRIRA.Core.Input;
 using BELRIRA.Core.FileSystem;
 using BELRIRA.Core.UI.Interfaces;
+using BELRIRA.Legacy.Client.Modes.DevKit;
 using BELRIRA.Legacy.Client.Modes.Dungeon;
 using BELRIRA.Legacy.Client.Modes.Loading;
 using BELRIRA.Legacy.Client.UI.Cursors;
 using BELRIRA.Tests;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 using GameServer = server::BELRIRA.Stubs.GameServer;
 
@@ -178,6 +182,9 @@ namespace CommunityClient.Tests
 
 				playing.Do(() => EventSink.InvokeSkill(0, true, false));
 				playing.Until(() => playing.Player.ManaCurrent == mana - 1);
+
+				// The server's menu for an item whose icon is not on screen (no inventory open) has nowhere to go.
+				playing.Do(() => EventSink.InvokeShowContextMenu(new ContextMenu("Sword", 0x40000009)));
 			}
 			finally
 			{
@@ -186,6 +193,49 @@ namespace CommunityClient.Tests
 					CoreBusServices.Register(files, true);
 					kernel.LoadModeInit();
 				});
+				playing.Until(() => kernel.CurrentMode is ModeLoading);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The DevKit's maps editor in the running kernel, as DungeonExploreTests does: a move key pressed
+	/// before New or Load, with no map to move on, moves nothing.
+	/// </summary>
+	[Collection("Kernel")]
+	public class DevKitMapsTests
+	{
+		[Fact]
+		public void Maps_AMoveKeyBeforeNewOrLoadMovesNothing()
+		{
+			using ItemsTests.Playing playing = new ItemsTests.Playing();
+			GameKernel kernel = CoreBusServices.Get<GameKernel>();
+			try
+			{
+				playing.Do(() => kernel.LoadMode(new ModeDevKit()));
+				playing.Until(() => kernel.CurrentMode is ModeDevKit devKit && devKit.View?.IsInitialized == true);
+				playing.Do(() =>
+				{
+					ModeDevKit devKit = (ModeDevKit)kernel.CurrentMode;
+					devKit.LoadSubmodeMaps();
+					IInput kernelInput = CoreBusServices.Get<IInput>();
+					InputManager input = new InputManager();
+					input.Update(1, true, new KeyboardState(Keys.W), default);
+					CoreBusServices.Register<IInput>(input, true);
+					try
+					{
+						devKit.Submode.Update(1, 0.016);
+					}
+					finally
+					{
+						CoreBusServices.Register(kernelInput, true);
+					}
+					Assert.Null(((SubmodeDevKitMaps)devKit.Submode).Map);
+				});
+			}
+			finally
+			{
+				playing.Do(() => kernel.LoadModeInit());
 				playing.Until(() => kernel.CurrentMode is ModeLoading);
 			}
 		}
