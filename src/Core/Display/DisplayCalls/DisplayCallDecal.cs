@@ -118,7 +118,7 @@ namespace BELRIRA.Core.Display.DisplayCalls
                 DrawRecursiveObject(graphics, effect, worldMatrix, child);
         }
 
-        private void DrawGeometry(GraphicsDevice graphics, Effect effect, BelriraGeometryMesh geoemtry, Matrix world, BelriraGeometrySubmesh submesh = null)
+        private void DrawGeometry(GraphicsDevice graphics, Effect effect, BelriraGeometryMesh geometry, Matrix world, BelriraGeometrySubmesh submesh = null)
         {
             if (_FlagIngoreZ)
             {
@@ -127,8 +127,8 @@ namespace BELRIRA.Core.Display.DisplayCalls
             }
             else
             {
-                effect.Parameters["DecalMaxZ"].SetValue(geoemtry.IsDecalHeightDependent ? 1f : 100f);
-                effect.Parameters["DecalMinZ"].SetValue(geoemtry.IsDecalHeightDependent ? -1f : -100f);
+                effect.Parameters["DecalMaxZ"].SetValue(geometry.IsDecalHeightDependent ? 1f : 100f);
+                effect.Parameters["DecalMinZ"].SetValue(geometry.IsDecalHeightDependent ? -1f : -100f);
             }
 
             effect.Parameters["WorldMatrix"].SetValue(world);
@@ -138,12 +138,12 @@ namespace BELRIRA.Core.Display.DisplayCalls
 
             if (submesh == null)
                 graphics.DrawUserIndexedPrimitives(
-                    PrimitiveType.TriangleList, geoemtry.Vertices, 0, geoemtry.Vertices.Length,
-                    geoemtry.Indices, 0, geoemtry.Indices.Length / 3, VxData.VertexDeclaration);
+                    PrimitiveType.TriangleList, geometry.Vertices, 0, geometry.Vertices.Length,
+                    geometry.Indices, 0, geometry.Indices.Length / 3, VxData.VertexDeclaration);
             else
                 graphics.DrawUserIndexedPrimitives(
-                    PrimitiveType.TriangleList, geoemtry.Vertices, 0, geoemtry.Vertices.Length,
-                    geoemtry.Indices, submesh.IndexStart, submesh.IndexCount/3, VxData.VertexDeclaration);
+                    PrimitiveType.TriangleList, geometry.Vertices, 0, geometry.Vertices.Length,
+                    geometry.Indices, submesh.IndexStart, submesh.IndexCount/3, VxData.VertexDeclaration);
         }
     }
 }
