@@ -70,7 +70,7 @@ namespace CommunityClient.Tests
 			Receive(stream, OpCodes.SMSG_VERSION_ACK);
 			EncryptionInstance encryption = new EncryptionInstance();
 			Send(stream, new CmsgEncryptionRequest(encryption));
-			encryption.ReadSymetricKey(new SmsgEncryptionAck(Receive(stream, OpCodes.SMSG_ENCRYPTION)).Reader);
+			encryption.ReadSymmetricKey(new SmsgEncryptionAck(Receive(stream, OpCodes.SMSG_ENCRYPTION)).Reader);
 			Send(stream, new CmsgLogin(encryption, name, password, 800, 600, 1f, createAccount, new DateTime(2000, 1, 2)));
 			return (stream, new SmsgLoginAck(Receive(stream, OpCodes.SMSG_LOGIN_ACK)));
 		}
@@ -106,7 +106,7 @@ namespace CommunityClient.Tests
 				};
 				EventSink.ConnectionEncryptionAcknowledged = reader =>
 				{
-					Assert.True(Client.Encryption.ReadSymetricKey(reader));
+					Assert.True(Client.Encryption.ReadSymmetricKey(reader));
 					Client.Send(new CmsgLogin(Client.Encryption, name, password, 800, 600, 1f, createAccount, new DateTime(2000, 1, 2)));
 				};
 				EventSink.LoginAcknowledged = (code, features) => (Response, Features) = (code, features);

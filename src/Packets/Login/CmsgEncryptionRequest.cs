@@ -7,7 +7,7 @@ namespace BELRIRA.Packets.Login
     {
         internal CmsgEncryptionRequest(EncryptionInstance encryption) : base(2)
         {
-            encryption.WriteMyAsymetricinternalKey(_Stream);
+            encryption.WriteMyAsymmetricPublicKey(_Stream);
         }
     }
 }

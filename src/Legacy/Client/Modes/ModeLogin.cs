@@ -382,7 +382,7 @@ namespace BELRIRA.Legacy.Client.Modes
                 Get<ClientPacketHandlers>(true);
 
             if (client == null ||
-                !client.Encryption.ReadSymetricKey(reader)) {
+                !client.Encryption.ReadSymmetricKey(reader)) {
                 EventSink_ConnectionFailure();
                 return;
             }
