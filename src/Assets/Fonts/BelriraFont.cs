@@ -31,7 +31,7 @@ namespace BELRIRA.Assets.Fonts
             var html = new HtmlParser(glyphmap);
             HtmlChunk cur;
             BelriraFont current = null;
-            int spanLength = 0;
+            int bmpIndex = 0;
             int height = 10;
             int baseline = 8;
             int yoffset = 0;
@@ -51,12 +51,12 @@ namespace BELRIRA.Assets.Fonts
                     else if (tn == "glyphmap")
                     {
                         if (current == null) { throw new Exception("Cannot interpret <glyphmap> outside of enclosing <font> tag."); }
-                        CreateFromGlyphMap_ReadGlyphMap(current, html, bitmap, charwidth, charheight, w, spanLength);
+                        CreateFromGlyphMap_ReadGlyphMap(current, html, bitmap, charwidth, charheight, w, bmpIndex);
                     }
                     else if (tn == "glyph")
                     {
                         if (current == null) { throw new Exception("Cannot interpret <glyph> outside of enclosing <font> tag."); }
-                        CreateFromGlyphMap_ReadSingleGlyphTag(current, cur, bitmap, charwidth, charheight, w, spanLength);
+                        CreateFromGlyphMap_ReadSingleGlyphTag(current, cur, bitmap, charwidth, charheight, w, bmpIndex);
                     }
                 }
             }

@@ -24,16 +24,16 @@ namespace BELRIRA.Packets.Dungeon
                     Appearance = new YsAppearanceData(pictureTexture, pictureFrame);
                     break;
                 case EPortraitType.RogueGallery:
-                    byte galleryVisor = reader.ReadByte();
-                    byte heads = reader.ReadByte();
-                    ushort menAndWomenTexture = reader.ReadUShort();
-                    ushort leggingsTexture = reader.ReadUShort();
-                    ushort bootsTexture = reader.ReadUShort();
-                    ushort shieldTexture = reader.ReadUShort();
-                    ushort clothingTexture = reader.ReadUShort();
-                    ushort capeTexture = reader.ReadUShort();
-                    ushort hairTexture = reader.ReadUShort();
-                    Appearance = new YsAppearanceData(hairTexture, galleryVisor, heads, menAndWomenTexture, leggingsTexture, bootsTexture, shieldTexture, clothingTexture, capeTexture);
+                    byte rogueGender = reader.ReadByte();
+                    byte rogueClass = reader.ReadByte();
+                    ushort rogueFace0 = reader.ReadUShort();
+                    ushort rogueFace1 = reader.ReadUShort();
+                    ushort rogueFace2 = reader.ReadUShort();
+                    ushort rogueFace3 = reader.ReadUShort();
+                    ushort rogueFace4 = reader.ReadUShort();
+                    ushort rogueFace5 = reader.ReadUShort();
+                    ushort rogueIconIndex = reader.ReadUShort();
+                    Appearance = new YsAppearanceData(rogueIconIndex, rogueGender, rogueClass, rogueFace0, rogueFace1, rogueFace2, rogueFace3, rogueFace4, rogueFace5);
                     break;
                 default:
                     Appearance = null;

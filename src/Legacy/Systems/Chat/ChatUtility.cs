@@ -71,9 +71,9 @@ namespace BELRIRA.Legacy.Systems.Chat
                     break;
                 case EMessageType.ClientOnly_WhisperReply:
                     ClientState state = CoreBusServices.Get<ClientState>(true);
-                    string wisperReplyTo = state.ChatCache.LastWhisperReceivedFrom;
-                    if (!string.IsNullOrEmpty(wisperReplyTo))
-                        chatEntry?.SetMessage(EMessageType.Whisper, null, wisperReplyTo);
+                    string whisperReplyTo = state.ChatCache.LastWhisperReceivedFrom;
+                    if (!string.IsNullOrEmpty(whisperReplyTo))
+                        chatEntry?.SetMessage(EMessageType.Whisper, null, whisperReplyTo);
                     else
                     {
                         chatList.AddMessageChat(new ChatMessage(EMessageType.System_NotPersistedBetweenModes, string.Empty, AutoLocalizeNumbers.Localize(LocIdx.CantReplyWithNoWhisper), 0));
@@ -100,14 +100,14 @@ namespace BELRIRA.Legacy.Systems.Chat
             EMessageType type = msgTypeToUse;
             if(type == EMessageType.ClientOnly_WhisperReply)
             {
-                string wisperReplyTo = CoreBusServices.Get<ClientState>(true).ChatCache.LastWhisperReceivedFrom;
-                if (string.IsNullOrEmpty(wisperReplyTo))
+                string whisperReplyTo = CoreBusServices.Get<ClientState>(true).ChatCache.LastWhisperReceivedFrom;
+                if (string.IsNullOrEmpty(whisperReplyTo))
                 {
                     history.AddMessageChat(new ChatMessage(EMessageType.System_NotPersistedBetweenModes, string.Empty, AutoLocalizeNumbers.Localize(LocIdx.CantReplyWithNoWhisper), 0));
                     return;
                 }
                 type = EMessageType.Whisper;
-                whisperTarget = wisperReplyTo;
+                whisperTarget = whisperReplyTo;
             }
 
             bool switchingHistoryTab = true;

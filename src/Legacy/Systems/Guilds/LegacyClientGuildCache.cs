@@ -62,8 +62,8 @@ namespace BELRIRA.Legacy.Systems.Guilds
         internal int PreviousRankID(int current)
         {
             int tmp = int.MinValue;
-            foreach(var asd in Ranks.Where(d=>(d.ID < current) && (d.ID > tmp)))
-                tmp = asd.ID;
+            foreach(var rank in Ranks.Where(d=>(d.ID < current) && (d.ID > tmp)))
+                tmp = rank.ID;
             if (tmp == int.MinValue)
                 tmp = current;
             return tmp;
@@ -73,8 +73,8 @@ namespace BELRIRA.Legacy.Systems.Guilds
         internal int NextRankID(int current)
         {
             int tmp = int.MaxValue;
-            foreach (var asd in Ranks.Where(d => (d.ID > current) && (d.ID < tmp)))
-                tmp = asd.ID;
+            foreach (var rank in Ranks.Where(d => (d.ID > current) && (d.ID < tmp)))
+                tmp = rank.ID;
             if (tmp == int.MaxValue)
                 tmp = current;
             return tmp;
@@ -152,11 +152,11 @@ namespace BELRIRA.Legacy.Systems.Guilds
                 case EGuildMsgType.Smsg_Cancel:
                     {
                         bool fail = p.Reader.ReadBool();
-                        var referece = p.Reader.ReadLocalizedMessage();
+                        var message = p.Reader.ReadLocalizedMessage();
                         if (fail)
-                            Msgbox.Show(referece);
+                            Msgbox.Show(message);
                         else
-                            Msgbox.Show(referece);
+                            Msgbox.Show(message);
                         break;
                     }
                 case EGuildMsgType.Cmsg_Census_Request:

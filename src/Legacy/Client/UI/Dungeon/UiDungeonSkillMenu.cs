@@ -17,8 +17,8 @@ namespace BELRIRA.Legacy.Client.UI.Dungeon;
 using Controls = BELRIRA.Core.UI.Controls;
 
 internal class UiDungeonSkillMenu : Frame {
-    internal const bool SKILLS = false;
-    internal const bool SPELLS = true;
+    internal const bool USE = false;
+    internal const bool HELP = true;
     private readonly QuarizaAssetProvider _Assets;
     private readonly bool _InCombat;
     private readonly bool _IsHiRes;
@@ -238,11 +238,11 @@ internal class UiDungeonSkillMenu : Frame {
         int x,
         int y,
         MouseButton btn) {
-        bool value;
+        bool isHelp;
         if(btn == MouseButton.Left) {
-            value = SKILLS;
+            isHelp = USE;
         }else if(btn == MouseButton.Right) {
-            value = SPELLS;
+            isHelp = HELP;
         }else {
             return;
         }
@@ -268,8 +268,8 @@ internal class UiDungeonSkillMenu : Frame {
                         .CanUse(this._InCombat, level);
             }
         }
-        EventSink.InvokeSkill(c.ID, this._IsSpells, value);
-        if(canExecute && value == SKILLS) {
+        EventSink.InvokeSkill(c.ID, this._IsSpells, isHelp);
+        if(canExecute && isHelp == USE) {
             this.Dispose();
         }
     }

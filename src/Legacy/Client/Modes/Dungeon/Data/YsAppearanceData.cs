@@ -29,9 +29,9 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon.Data
             _PortraitType = EPortraitType.RogueGallery;
 
             ushort gender = (ushort)((p.Appearance[0] == 0) ? 1 : 0);
-            ushort tapestry = (ushort)(p.Appearance[1] + 1);
+            ushort face = (ushort)(p.Appearance[1] + 1);
 
-            _Data = new ushort[] { 0, gender, (byte)p.Class, tapestry, p.Appearance[2], p.Appearance[3], p.Appearance[4], p.Appearance[5], p.Appearance[6] };
+            _Data = new ushort[] { 0, gender, (byte)p.Class, face, p.Appearance[2], p.Appearance[3], p.Appearance[4], p.Appearance[5], p.Appearance[6] };
         }
     }
 }

@@ -43,13 +43,13 @@ namespace BELRIRA.Legacy.Client.UI.Social.TavernBoard
             if (hasAuthorInfo)
             {
                 poster = (Serial)reader.ReadInt();
-                ushort versionEntity = reader.ReadUShort();
-                int positionEntity = 0;
+                ushort gameID = reader.ReadUShort();
+                int version = 0;
                 Legacy.Assets.Constants.ECharacterSerialization serializationLevel = (Legacy.Assets.Constants.ECharacterSerialization)reader.ReadUShort();
 
                 
-                Entities.GenericPlayer m = state.GetPlayer(poster, versionEntity, true);
-                m.Deserialize(reader, serializationLevel, ref positionEntity);
+                Entities.GenericPlayer m = state.GetPlayer(poster, gameID, true);
+                m.Deserialize(reader, serializationLevel, ref version);
 
                 int faceHeight = Settings.IsHiResMode ? 82 : 68;
 
