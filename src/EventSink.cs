@@ -25,7 +25,7 @@ namespace BELRIRA
 {
     internal static class EventSink
     {
-        internal static Action<Boolean>                 ConnectionVersionAcknoledged;
+        internal static Action<Boolean>                 ConnectionVersionAcknowledged;
 
         internal static Action<IReader>                 ConnectionEncryptionAcknowledged;
 
@@ -139,7 +139,7 @@ namespace BELRIRA
 
         internal static void InvokeVersionAck(
             Boolean versionIsAcceptable) =>
-            EventSink.ConnectionVersionAcknoledged?.Invoke(versionIsAcceptable);
+            EventSink.ConnectionVersionAcknowledged?.Invoke(versionIsAcceptable);
 
         internal static void InvokeEncryptionAck(
             IReader reader) =>

@@ -26,7 +26,7 @@ namespace BELRIRA.Assets
 		internal static IAssetProvider CreateEffectStateProvider(ContentManager content)
 		{
 			var result = new CoreEffectStateProvider();
-			result.AddAsset("anisotropic", new EffectState(LoadEffect(content, "EffectUpscale"), false, false, DoSetupAnisotripic));
+			result.AddAsset("anisotropic", new EffectState(LoadEffect(content, "EffectUpscale"), false, false, DoSetupAnisotropic));
 			result.AddAsset("model", new EffectState(LoadEffect(content, "EffectGeometryModel"), false, false, DoSetupGeometryModel));
 			result.AddAsset("billboard", new EffectState(LoadEffect(content, "EffectGeometryBillboard"), false, false, DoSetupGeometryBillboard));
 			result.AddAsset("decal", new EffectState(LoadEffect(content, "EffectGeometryDecal"), true, false, DoSetupGeometryDecal));
@@ -75,7 +75,7 @@ namespace BELRIRA.Assets
 			effect.Parameters["lightDiffuseIntensity"].SetValue(light.Intensity);
 		}
 
-		private static void DoSetupAnisotripic(DisplayBatch batch, EffectStateAndExtras effect, GraphicsDevice graphics, Matrix projection, Matrix view, Matrix world)
+		private static void DoSetupAnisotropic(DisplayBatch batch, EffectStateAndExtras effect, GraphicsDevice graphics, Matrix projection, Matrix view, Matrix world)
 		{
 			graphics.BlendState = BlendState.AlphaBlend;
 			graphics.SamplerStates[0] = SamplerState.LinearClamp;

@@ -90,12 +90,12 @@ namespace CommunityClient.Tests
 			internal bool SelectGameAllowed;
 			internal DisconnectReason? Disconnected;
 			private readonly (Action, Action<bool>, Action<IReader>, LoginAcknowledgedHandler, Action<string, uint, uint>, SelectGameAllowedHandler, EventSink.DisconnectedEventHandler) _Saved =
-				(EventSink.ConnectionSuccess, EventSink.ConnectionVersionAcknoledged, EventSink.ConnectionEncryptionAcknowledged, EventSink.LoginAcknowledged, EventSink.AgreementRequirement, EventSink.SelectGameAllowed, EventSink.Disconnect);
+				(EventSink.ConnectionSuccess, EventSink.ConnectionVersionAcknowledged, EventSink.ConnectionEncryptionAcknowledged, EventSink.LoginAcknowledged, EventSink.AgreementRequirement, EventSink.SelectGameAllowed, EventSink.Disconnect);
 
 			internal ClientSession(int port, long buildID, string name, string password, bool createAccount)
 			{
 				EventSink.ConnectionSuccess = () => Client.Send(new CmsgVersion(buildID));
-				EventSink.ConnectionVersionAcknoledged = accepted =>
+				EventSink.ConnectionVersionAcknowledged = accepted =>
 				{
 					VersionAccepted = accepted;
 					if (accepted)
@@ -130,7 +130,7 @@ namespace CommunityClient.Tests
 			public void Dispose()
 			{
 				Client.Disconnect(DisconnectReason.ClientDisconnectOK);
-				(EventSink.ConnectionSuccess, EventSink.ConnectionVersionAcknoledged, EventSink.ConnectionEncryptionAcknowledged, EventSink.LoginAcknowledged, EventSink.AgreementRequirement, EventSink.SelectGameAllowed, EventSink.Disconnect) = _Saved;
+				(EventSink.ConnectionSuccess, EventSink.ConnectionVersionAcknowledged, EventSink.ConnectionEncryptionAcknowledged, EventSink.LoginAcknowledged, EventSink.AgreementRequirement, EventSink.SelectGameAllowed, EventSink.Disconnect) = _Saved;
 			}
 		}
 

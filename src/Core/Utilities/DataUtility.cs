@@ -53,7 +53,7 @@ namespace BELRIRA.Core.Utilities {
 				);
 			}
 		}
-		internal static void SetBillbaordSkewXY(VxData[] v, float skewTop, float skewBtm) {
+		internal static void SetBillboardSkewXY(VxData[] v, float skewTop, float skewBtm) {
 			v[0].Data.X += skewTop;
 			v[1].Data.X += skewTop;
 			v[2].Data.X += skewBtm;

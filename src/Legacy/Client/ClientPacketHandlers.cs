@@ -86,7 +86,7 @@ namespace BELRIRA.Legacy.Client
             Register<SmsgSocialAllSerials>(150, ReceiveSocialAllSerials);
             Register<SmsgTavernBoardMessage>(145, ReceiveTavernBoardMessage);
             Register<SmsgTavernRecordsMessage>(152, ReceiveTavernRecordMessage);
-            Register<SmsgGuildMessage>(147, RecieveGuildMessage);
+            Register<SmsgGuildMessage>(147, ReceiveGuildMessage);
             Register<SmsgGuildInvitation>(148, ReceiveGuildInvitation);
 
             //commerce
@@ -514,7 +514,7 @@ namespace BELRIRA.Legacy.Client
             EventSink.InvokeSocialRecordsMessage(p);
         }
 
-        private void RecieveGuildMessage(SmsgGuildMessage p)
+        private void ReceiveGuildMessage(SmsgGuildMessage p)
         {
             EventSink.InvokeGuildMessageReceived(p);
         }

@@ -90,7 +90,7 @@ namespace BELRIRA.Legacy.Client
             EventSink.SpeedRunDataReceived += EventSink_SpeedRunData;
 
             EventSink.LocalizationMissing += EventSink_LocalizationMissing;
-            EventSink.MsgBoxDisplay += EevntSink_MsgBoxDisplay;
+            EventSink.MsgBoxDisplay += EventSink_MsgBoxDisplay;
         }
 
         public void Dispose()
@@ -136,7 +136,7 @@ namespace BELRIRA.Legacy.Client
             EventSink.SpeedRunDataReceived -= EventSink_SpeedRunData;
 
             EventSink.LocalizationMissing -= EventSink_LocalizationMissing;
-            EventSink.MsgBoxDisplay -= EevntSink_MsgBoxDisplay;
+            EventSink.MsgBoxDisplay -= EventSink_MsgBoxDisplay;
 
             CoreBusServices.Unregister<ClientState>();
         }
@@ -318,7 +318,7 @@ namespace BELRIRA.Legacy.Client
 
         }
 
-        private void EevntSink_MsgBoxDisplay(int count)
+        private void EventSink_MsgBoxDisplay(int count)
         {
             bool val = count == 0;
 

@@ -9,7 +9,7 @@ namespace BELRIRA.Packets.Gallery
         internal readonly short StrengthMax;
         internal readonly short DefenseMax;
         internal readonly short AgilityMax;
-        internal readonly short InitiatveMax;
+        internal readonly short InitiativeMax;
 
         internal SmsgKeepEnter(PacketReader reader)
         {
@@ -17,7 +17,7 @@ namespace BELRIRA.Packets.Gallery
             StrengthMax = (short)reader.Read7BitInt();
             DefenseMax = (short)reader.Read7BitInt();
             AgilityMax = (short)reader.Read7BitInt();
-            InitiatveMax = (short)reader.Read7BitInt();
+            InitiativeMax = (short)reader.Read7BitInt();
         }
     }
 }

@@ -39,7 +39,7 @@ namespace BELRIRA.Core.Data.ContextMenus
         }
         public ContextMenu AddMenuSeparator()
         {
-            _Items.Add(ContextMenuItem.CreteSeparator());
+            _Items.Add(ContextMenuItem.CreateSeparator());
             return this;
         }
 

@@ -9,7 +9,7 @@ namespace BELRIRA.Core.Data.ContextMenus
         public readonly int Index;
         public readonly bool IsEnabled;
 
-        internal static ContextMenuItem CreteSeparator()
+        internal static ContextMenuItem CreateSeparator()
         {
             return new ContextMenuItem("-", 0, true);
         }

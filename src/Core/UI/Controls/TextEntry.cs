@@ -253,7 +253,7 @@ namespace BELRIRA.Core.UI.Controls
 
 				if (totalSeconds >= this._NextCaratBlink)
 				{
-					this.SwitchCaratBlick();
+					this.SwitchCaratBlink();
 				}
 			}
 			else
@@ -268,7 +268,7 @@ namespace BELRIRA.Core.UI.Controls
 			base.Update(totalSeconds, frameSeconds);
 		}
 
-		protected void SwitchCaratBlick(bool forceOn = false)
+		protected void SwitchCaratBlink(bool forceOn = false)
 		{
 			this._NextCaratBlink = CoreBusServices.TotalSeconds + Settings.CaratBlinksSeconds;
 
@@ -640,7 +640,7 @@ namespace BELRIRA.Core.UI.Controls
 					this._Text = this._Text.Insert(this._CaratIndex, paste);
 					this._CaratIndex += paste.Length;
 
-					this.SwitchCaratBlick(true);
+					this.SwitchCaratBlink(true);
 
 					if (this.OnEdit != null)
 					{
@@ -675,7 +675,7 @@ namespace BELRIRA.Core.UI.Controls
 						string newStr = e.KeyChar.ToString();
 						this._Text = this._Text.Insert(this._CaratIndex, newStr);
 						this._CaratIndex++;
-						this.SwitchCaratBlick(true);
+						this.SwitchCaratBlink(true);
 
 						if (this.OnEdit != null)
 						{
@@ -695,7 +695,7 @@ namespace BELRIRA.Core.UI.Controls
 							{
 								this._LastMoveWasWithKeyboard = true;
 								this._Text = this._Text.Insert(this._CaratIndex++, "\n");
-								this.SwitchCaratBlick(true);
+								this.SwitchCaratBlink(true);
 
 								if (this.OnEdit != null)
 								{
@@ -734,7 +734,7 @@ namespace BELRIRA.Core.UI.Controls
 								this.OnEdit(this);
 							}
 
-							this.SwitchCaratBlick(true);
+							this.SwitchCaratBlink(true);
 							break;
 						case Keys.Delete:
 							this._LastMoveWasWithKeyboard = true;
@@ -758,7 +758,7 @@ namespace BELRIRA.Core.UI.Controls
 								this.OnEdit(this);
 							}
 
-							this.SwitchCaratBlick(true);
+							this.SwitchCaratBlink(true);
 							break;
 						case Keys.Left:
 							this._LastMoveWasWithKeyboard = true;
@@ -778,7 +778,7 @@ namespace BELRIRA.Core.UI.Controls
 							{
 								this._CaratIndex--;
 							}
-							this.SwitchCaratBlick(true);
+							this.SwitchCaratBlink(true);
 							break;
 
 						case Keys.Right:
@@ -799,7 +799,7 @@ namespace BELRIRA.Core.UI.Controls
 								this._CaratIndex++;
 							}
 
-							this.SwitchCaratBlick(true);
+							this.SwitchCaratBlink(true);
 							break;
 						case Keys.Up:
 						case Keys.Down:

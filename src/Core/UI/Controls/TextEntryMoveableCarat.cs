@@ -53,7 +53,7 @@ namespace BELRIRA.Core.UI.Controls
 
 			if (this._AllowDrag)
 			{
-				this.SwitchCaratBlick(true);
+				this.SwitchCaratBlink(true);
 				int newCaratPosition = this.GetMouseCaratPosition(x, y);
 
 				if (newCaratPosition != this._SelectionIndex)

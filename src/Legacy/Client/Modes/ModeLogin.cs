@@ -57,7 +57,7 @@ namespace BELRIRA.Legacy.Client.Modes
                 += EventSink_ConnectionSuccess;
             EventSink.ConnectionFailure
                 += EventSink_ConnectionFailure;
-            EventSink.ConnectionVersionAcknoledged
+            EventSink.ConnectionVersionAcknowledged
                 += EventSink_VersionAcknowledged;
             EventSink.ConnectionEncryptionAcknowledged
                 += EventSink_EncryptionAcknowledged;
@@ -150,7 +150,7 @@ namespace BELRIRA.Legacy.Client.Modes
                 -= EventSink_ConnectionSuccess;
             EventSink.ConnectionFailure
                 -= EventSink_ConnectionFailure;
-            EventSink.ConnectionVersionAcknoledged
+            EventSink.ConnectionVersionAcknowledged
                 -= EventSink_VersionAcknowledged;
             EventSink.ConnectionEncryptionAcknowledged
                 -= EventSink_EncryptionAcknowledged;

@@ -147,11 +147,11 @@ namespace BELRIRA.Legacy.Entities.Yserbius
       [CanModify]
       public Int16 Initiative
       {
-         get { return _AttributeInitiave; }
+         get { return _AttributeInitiative; }
          set
          {
             AddNextUpdate(ECharacterSerialization.StatePrivate);
-            _AttributeInitiave = (Int16) FloorZeroMax(value, 100);
+            _AttributeInitiative = (Int16) FloorZeroMax(value, 100);
          }
       }
 
@@ -175,8 +175,8 @@ namespace BELRIRA.Legacy.Entities.Yserbius
 
       public Int16 InitiativeMax
       {
-         get { return _AttributeInitiaveMax; }
-         set { _AttributeInitiaveMax = FloorZero(value); }
+         get { return _AttributeInitiativeMax; }
+         set { _AttributeInitiativeMax = FloorZero(value); }
       }
 
       [CanModify]
@@ -408,13 +408,13 @@ namespace BELRIRA.Legacy.Entities.Yserbius
             writer.Write7BitInt(this._AttributeStrength);
             writer.Write7BitInt(this._AttributeDefense);
             writer.Write7BitInt(this._AttributeAgility);
-            writer.Write7BitInt(this._AttributeInitiave);
+            writer.Write7BitInt(this._AttributeInitiative);
             writer.Write7BitInt(this._AttributeDexterity);
 
             writer.Write7BitInt(this._AttributeStrengthMax);
             writer.Write7BitInt(this._AttributeDefenseMax);
             writer.Write7BitInt(this._AttributeAgilityMax);
-            writer.Write7BitInt(this._AttributeInitiaveMax);
+            writer.Write7BitInt(this._AttributeInitiativeMax);
 
             writer.Write7BitInt(this._Gold);
             writer.Write7BitInt(this._Experience);
@@ -459,13 +459,13 @@ namespace BELRIRA.Legacy.Entities.Yserbius
             _AttributeStrength = (Int16) reader.Read7BitInt();
             _AttributeDefense = (Int16) reader.Read7BitInt();
             _AttributeAgility = (Int16) reader.Read7BitInt();
-            _AttributeInitiave = (Int16) reader.Read7BitInt();
+            _AttributeInitiative = (Int16) reader.Read7BitInt();
             _AttributeDexterity = (Int16) reader.Read7BitInt();
 
             _AttributeStrengthMax = (Int16) reader.Read7BitInt();
             _AttributeDefenseMax = (Int16) reader.Read7BitInt();
             _AttributeAgilityMax = (Int16) reader.Read7BitInt();
-            _AttributeInitiaveMax = (Int16) reader.Read7BitInt();
+            _AttributeInitiativeMax = (Int16) reader.Read7BitInt();
 
             _Gold = reader.Read7BitInt();
             _Experience = reader.Read7BitInt();
@@ -496,13 +496,13 @@ namespace BELRIRA.Legacy.Entities.Yserbius
       protected Int16 _AttributeStrength;
       protected Int16 _AttributeDefense;
       protected Int16 _AttributeAgility;
-      protected Int16 _AttributeInitiave;
+      protected Int16 _AttributeInitiative;
       protected Int16 _AttributeDexterity;
 
       protected Int16 _AttributeStrengthMax;
       protected Int16 _AttributeDefenseMax;
       protected Int16 _AttributeAgilityMax;
-      protected Int16 _AttributeInitiaveMax;
+      protected Int16 _AttributeInitiativeMax;
 
       protected UInt16 _AttributePointsRemaining;
       protected UInt16 _SpellPointsRemaining;

@@ -8,7 +8,7 @@ namespace BELRIRA.Legacy.Systems.Achievements
         internal uint ApiID;
         internal readonly string ApiName;
         internal readonly int GameID;
-        internal readonly EAchievementCriteria Critera;
+        internal readonly EAchievementCriteria Criteria;
         internal readonly EAchievementVarType VarType;
         internal readonly string Name;
         internal readonly string Description;
@@ -25,7 +25,7 @@ namespace BELRIRA.Legacy.Systems.Achievements
             ApiID = CRC32.ComputeChecksum(nameApi);
             ApiName = nameApi;
             GameID = gameID;
-            Critera = criteria;
+            Criteria = criteria;
             VarType = varType;
             Name = nameDisplay;
             Description = description;

@@ -32,7 +32,7 @@ namespace BELRIRA.Legacy.Client.Modes.CharEdit
 			this.StrengthMax = p.StrengthMax;
 			this.DefenseMax = p.DefenseMax;
 			this.AgilityMax = p.AgilityMax;
-			this.InitiativeMax = p.InitiatveMax;
+			this.InitiativeMax = p.InitiativeMax;
 		}
 
 		protected sealed override void OnInitialize()

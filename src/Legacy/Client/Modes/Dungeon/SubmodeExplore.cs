@@ -277,7 +277,7 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
             {
                 clientState.ClearTarget();
                 _View.Explore_UpdateEquipment(clientState.GetPlayer());
-                _View.Explore_DoKeybaordInput_Chat();
+                _View.Explore_DoKeyboardInput_Chat();
                 return;
             }
 
@@ -293,7 +293,7 @@ namespace BELRIRA.Legacy.Client.Modes.Dungeon
 
             _View.Explore_UpdateEquipment(clientState.GetPlayer());
             _View.Explore_UpdatePovPortrait();
-            _View.Explore_DoKeybaordInput(clientState);
+            _View.Explore_DoKeyboardInput(clientState);
         }
 
         private void DoTrashItem()

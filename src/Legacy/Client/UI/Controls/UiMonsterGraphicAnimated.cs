@@ -16,7 +16,7 @@ internal class UiMonsterGraphicAnimated : AControl {
     internal const int EnLiKil = 67;
     private readonly int _RenderWidth;
     private readonly int _RenderHeight;
-    private readonly YsAppearanceData _Apperance;
+    private readonly YsAppearanceData _Appearance;
     private readonly bool _DoAnimations;
 
     private readonly float _YFactor;
@@ -31,7 +31,7 @@ internal class UiMonsterGraphicAnimated : AControl {
         float yFactor = 1f) {
         this.Width = w;
         this.Height = h;
-        this._Apperance = appearance;
+        this._Appearance = appearance;
         this._DoAnimations = doAnimations;
         this._YFactor = yFactor;
         this._RenderWidth = 136;
@@ -42,16 +42,16 @@ internal class UiMonsterGraphicAnimated : AControl {
         EventSink.BeforeDraw += this.BeforeDraw;
         base.Initialize();
         // Create
-        int id = this._Apperance.Data[1] - 20 <= 20
-            ? this._Apperance.Data[1] - 20
+        int id = this._Appearance.Data[1] - 20 <= 20
+            ? this._Appearance.Data[1] - 20
             : 21;
         int iconId;
-        if(this._Apperance.Data[1] == FountainIndex) {
+        if(this._Appearance.Data[1] == FountainIndex) {
             iconId = 0x1F;
-        }else if(this._Apperance.Data[1] == EnLiKil) {
+        }else if(this._Appearance.Data[1] == EnLiKil) {
             iconId = 0x20;
         }else {
-            iconId = this._Apperance.Data[1] - 15;
+            iconId = this._Appearance.Data[1] - 15;
         }
         this._MonsterIcon = this.ChildAdd(
             new Icon(
@@ -61,7 +61,7 @@ internal class UiMonsterGraphicAnimated : AControl {
                     GameSafe.TexturePath(
                         $"Textures\\Images\\{iconId:D4}.png"))));
         if(this._DoAnimations && Settings.AnimationOn
-            && this._Apperance.Data[1] != FountainIndex) {
+            && this._Appearance.Data[1] != FountainIndex) {
             for(int i = 3; i >= 0; i--) {
                 QuarizaAnimationData animData =
                     CoreBusServices.Get<QuarizaAssetProvider>()

@@ -259,7 +259,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 
 		#region Controls for Movement
 
-		internal void Explore_DoKeybaordInput(ClientState world)
+		internal void Explore_DoKeyboardInput(ClientState world)
 		{
 			var input = CoreBusServices.Get<IInput>();
 
@@ -269,12 +269,12 @@ namespace BELRIRA.Legacy.Client.UI.Views
 				return;
 			}
 
-			Explore_DoKeybaordInput_Chat();
+			Explore_DoKeyboardInput_Chat();
 			Explore_DoKeyboardInput_Ui(world, input);
-			Explore_DoKeybaordInput_Movement(world, input);
+			Explore_DoKeyboardInput_Movement(world, input);
 		}
 
-		internal void Explore_DoKeybaordInput_Chat()
+		internal void Explore_DoKeyboardInput_Chat()
 		{
 			if (Settings.DungeonChatModal)
 			{
@@ -451,7 +451,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 			EventSink.InvokeSkill(index, isSpell, false);
 		}
 
-		void Explore_DoKeybaordInput_Movement(ClientState world, IInput input)
+		void Explore_DoKeyboardInput_Movement(ClientState world, IInput input)
 		{
 			// No movement when blocked
 			if (IsChatOpen || IsMovementBlocked)

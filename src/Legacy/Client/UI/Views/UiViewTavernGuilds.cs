@@ -79,7 +79,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
         {
             if (_Page == EGuildInfoPage.Roster)
             {
-                GuildInfoSCreen_RosterUpdate(serial);
+                GuildInfoScreen_RosterUpdate(serial);
             }
         }
 
@@ -295,7 +295,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
             ApplySort(UiTableGuildSortType.ByRankThenAlpha);
         }
 
-        private void GuildInfoSCreen_RosterUpdate(Serial serial)
+        private void GuildInfoScreen_RosterUpdate(Serial serial)
         {
             var guild = CoreBusServices.Get<ClientState>()?.GuildCache;
 

@@ -203,12 +203,12 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                         }
                     }
 
-                    if (gameId == def.GameID || def.Critera == EAchievementCriteria.PerAccount)
+                    if (gameId == def.GameID || def.Criteria == EAchievementCriteria.PerAccount)
                     {
                         if (isUnlocked)
                         {
                             string progressString = null;
-                            if (def.Critera == EAchievementCriteria.PerPlayer)
+                            if (def.Criteria == EAchievementCriteria.PerPlayer)
                             {
                                 progressString = GetProgressString(gameId, def, achievementAccountStatus, achievementCharacterStatus);
                             }
@@ -247,17 +247,17 @@ namespace BELRIRA.Legacy.Client.UI.Windows
 
         private string GetProgressString(int gameID, AchievementDefinition def, AchievementStatus account, AchievementStatus character)
         {
-            var playerLabel = (gameID == def.GameID && def.Critera == EAchievementCriteria.PerPlayer ? AutoLocalizeNumbers.Localize(LocIdx.Character) : AutoLocalizeNumbers.Localize(LocIdx.AccountWide));
+            var playerLabel = (gameID == def.GameID && def.Criteria == EAchievementCriteria.PerPlayer ? AutoLocalizeNumbers.Localize(LocIdx.Character) : AutoLocalizeNumbers.Localize(LocIdx.AccountWide));
 
             switch (def.VarType)
             {
                 case EAchievementVarType.AsBitfield:
-                    if (def.Critera == EAchievementCriteria.PerAccount)
+                    if (def.Criteria == EAchievementCriteria.PerAccount)
                     {
                         var count = account != null ? account.EventValue.NumberOfSetBits() : 0;
                         return $"{playerLabel}: {count}/{def.TriggerFlags.Length}";
                     }
-                    else if (def.Critera == EAchievementCriteria.PerPlayer)
+                    else if (def.Criteria == EAchievementCriteria.PerPlayer)
                     {
                         var count = character != null ? character.EventValue.NumberOfSetBits() : 0;
                         return $"{playerLabel}: {count}/{def.TriggerFlags.Length}";
@@ -265,12 +265,12 @@ namespace BELRIRA.Legacy.Client.UI.Windows
                     return $"0/{def.TriggerFlags.Length}";
                 case EAchievementVarType.AsIntAccumulating:
                 case EAchievementVarType.AsIntMaximumValue:
-                    if (def.Critera == EAchievementCriteria.PerAccount)
+                    if (def.Criteria == EAchievementCriteria.PerAccount)
                     {
                         var count = account != null ? account.EventValue : 0;
                         return $"{playerLabel}: {count}/{def.TriggerValue}";
                     }
-                    else if (def.Critera == EAchievementCriteria.PerPlayer)
+                    else if (def.Criteria == EAchievementCriteria.PerPlayer)
                     {
                         var count = character != null ? character.EventValue : 0;
                         return $"{playerLabel}: {count}/{def.TriggerValue}";

@@ -22,10 +22,10 @@ namespace BELRIRA.Legacy.Client.UI.Windows
         protected bool _MustUpdate;
 
 
-        protected UiWindowToolTip(int xLeftAlternate, int yBtmAltenate, bool isPersistent = false)
+        protected UiWindowToolTip(int xLeftAlternate, int yBtmAlternate, bool isPersistent = false)
         {
             _xLeftAlternate = xLeftAlternate;
-            _yBtmAlternate = yBtmAltenate;
+            _yBtmAlternate = yBtmAlternate;
             Layer = UILayer.Top;
             DrawShadow = true;
             if (isPersistent)
