@@ -20,13 +20,13 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
             6
         };
 
-        private const int GIZTURE_FACE_INDEX = 0;
-        private const int GIZTURE_CLOTHING_INDEX = 1;
-        private const int GIZTURE_HAIR_INDEX = 2;
-        private const int GIZTURE_NOSE_INDEX = 3;
-        private const int GIZTURE_EYE_INDEX = 4;
-        private const int GIZTURE_BEARD_INDEX = 5;
-        private const int GIZTURE_HALO_INDEX = 6;
+        private const int TEXTURE_FACE_INDEX = 0;
+        private const int TEXTURE_CLOTHING_INDEX = 1;
+        private const int TEXTURE_HAIR_INDEX = 2;
+        private const int TEXTURE_NOSE_INDEX = 3;
+        private const int TEXTURE_EYE_INDEX = 4;
+        private const int TEXTURE_BEARD_INDEX = 5;
+        private const int TEXTURE_HALO_INDEX = 6;
 
         private const ushort GENDER_MALE = 0;
         private const ushort GENDER_FEMALE = 1;
@@ -101,31 +101,31 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
             }
 
             IBelriraTexture texture;
-            if ((texture = _Textures[GIZTURE_HALO_INDEX]) != null)
+            if ((texture = _Textures[TEXTURE_HALO_INDEX]) != null)
             {
                 batch.DrawUI(texture, new Vector3(position.X, position.Y, 0f), new Vector2(texture.LocalWidth * xStretch, texture.LocalHeight * yScale));
             }
-            if ((texture = _Textures[GIZTURE_FACE_INDEX]) != null)
+            if ((texture = _Textures[TEXTURE_FACE_INDEX]) != null)
             {
                 batch.DrawUI(texture, new Vector3(position.X, position.Y, 0f), new Vector2(texture.LocalWidth * xStretch, texture.LocalHeight * yScale));
             }
-            if ((texture = _Textures[GIZTURE_CLOTHING_INDEX]) != null)
+            if ((texture = _Textures[TEXTURE_CLOTHING_INDEX]) != null)
             {
                 batch.DrawUI(texture, new Vector3(position.X, position.Y + 35 * yScale, 0f), new Vector2(texture.LocalWidth * xStretch, texture.LocalHeight * yScale));
             }
-            if ((texture = _Textures[GIZTURE_EYE_INDEX]) != null)
+            if ((texture = _Textures[TEXTURE_EYE_INDEX]) != null)
             {
                 batch.DrawUI(texture, new Vector3(position.X + 23 * xStretch, position.Y + 26 * yScale, 0f), new Vector2(texture.LocalWidth * xStretch, texture.LocalHeight * yScale));
             }
-            if ((texture = _Textures[GIZTURE_NOSE_INDEX]) != null)
+            if ((texture = _Textures[TEXTURE_NOSE_INDEX]) != null)
             {
                 batch.DrawUI(texture, new Vector3(position.X + 26 * xStretch, position.Y + 25 * yScale, 0f), new Vector2(texture.LocalWidth * xStretch, texture.LocalHeight * yScale));
             }
-            if ((texture = _Textures[GIZTURE_HAIR_INDEX]) != null)
+            if ((texture = _Textures[TEXTURE_HAIR_INDEX]) != null)
             {
                 batch.DrawUI(texture, new Vector3(position.X, position.Y, 0f), new Vector2(texture.LocalWidth * xStretch, texture.LocalHeight * yScale));
             }
-            if ((texture = _Textures[GIZTURE_BEARD_INDEX]) != null)
+            if ((texture = _Textures[TEXTURE_BEARD_INDEX]) != null)
             {
                 if (_Gender != GENDER_FEMALE || !FemaleHairsTheHideBeards.Contains(_Hair))
                 {
@@ -176,7 +176,7 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
                 if (_Face != value)
                 {
                     _Face = value;
-                    _MustRefreshTextures[GIZTURE_FACE_INDEX] = true;
+                    _MustRefreshTextures[TEXTURE_FACE_INDEX] = true;
                 }
             }
         } private ushort _Face;
@@ -189,7 +189,7 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
                 if (_Hair != value)
                 {
                     _Hair = value;
-                    _MustRefreshTextures[GIZTURE_HAIR_INDEX] = true;
+                    _MustRefreshTextures[TEXTURE_HAIR_INDEX] = true;
                 }
             }
         } private ushort _Hair;
@@ -202,7 +202,7 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
                 if (_Clothing != value)
                 {
                     _Clothing = value;
-                    _MustRefreshTextures[GIZTURE_CLOTHING_INDEX] = true;
+                    _MustRefreshTextures[TEXTURE_CLOTHING_INDEX] = true;
                 }
             }
         } private ushort _Clothing;
@@ -215,7 +215,7 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
                 if (_Nose != value)
                 {
                     _Nose = value;
-                    _MustRefreshTextures[GIZTURE_NOSE_INDEX] = true;
+                    _MustRefreshTextures[TEXTURE_NOSE_INDEX] = true;
                 }
             }
         } private ushort _Nose;
@@ -228,7 +228,7 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
                 if (_Eyes != value)
                 {
                     _Eyes = value;
-                    _MustRefreshTextures[GIZTURE_EYE_INDEX] = true;
+                    _MustRefreshTextures[TEXTURE_EYE_INDEX] = true;
                 }
             }
         } private ushort _Eyes;
@@ -241,7 +241,7 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
                 if (_Beard != value)
                 {
                     _Beard = value;
-                    _MustRefreshTextures[GIZTURE_BEARD_INDEX] = true;
+                    _MustRefreshTextures[TEXTURE_BEARD_INDEX] = true;
                 }
             }
         } private ushort _Beard;
@@ -254,7 +254,7 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
                 if (_Halo != value)
                 {
                     _Halo = value;
-                    _MustRefreshTextures[GIZTURE_HALO_INDEX] = true;
+                    _MustRefreshTextures[TEXTURE_HALO_INDEX] = true;
                 }
             }
         } private ushort _Halo;
@@ -269,40 +269,40 @@ namespace BELRIRA.Legacy.Client.UI.FaceRenderers
         {
             int offset = _Gender == GENDER_MALE ? MALE_OFFSET : FEMALE_OFFSET;
 
-            if (_MustRefreshTextures[GIZTURE_FACE_INDEX])
+            if (_MustRefreshTextures[TEXTURE_FACE_INDEX])
             {
-                _MustRefreshTextures[GIZTURE_FACE_INDEX] = false;
-                _Textures[GIZTURE_FACE_INDEX] = BelriraTexture.FromFile(MakeFacePath(offset + FACE_OFFSET + _Face));
+                _MustRefreshTextures[TEXTURE_FACE_INDEX] = false;
+                _Textures[TEXTURE_FACE_INDEX] = BelriraTexture.FromFile(MakeFacePath(offset + FACE_OFFSET + _Face));
             }
-            if (_MustRefreshTextures[GIZTURE_CLOTHING_INDEX])
+            if (_MustRefreshTextures[TEXTURE_CLOTHING_INDEX])
             {
-                _MustRefreshTextures[GIZTURE_CLOTHING_INDEX] = false;
-                _Textures[GIZTURE_CLOTHING_INDEX] = _Clothing == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + CLOTHING_OFFSET + _Clothing - 1));
+                _MustRefreshTextures[TEXTURE_CLOTHING_INDEX] = false;
+                _Textures[TEXTURE_CLOTHING_INDEX] = _Clothing == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + CLOTHING_OFFSET + _Clothing - 1));
             }
-            if (_MustRefreshTextures[GIZTURE_NOSE_INDEX])
+            if (_MustRefreshTextures[TEXTURE_NOSE_INDEX])
             {
-                _MustRefreshTextures[GIZTURE_NOSE_INDEX] = false;
-                _Textures[GIZTURE_NOSE_INDEX] = _Nose == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + NOSE_OFFSET + _Nose - 1));
+                _MustRefreshTextures[TEXTURE_NOSE_INDEX] = false;
+                _Textures[TEXTURE_NOSE_INDEX] = _Nose == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + NOSE_OFFSET + _Nose - 1));
             }
-            if (_MustRefreshTextures[GIZTURE_EYE_INDEX])
+            if (_MustRefreshTextures[TEXTURE_EYE_INDEX])
             {
-                _MustRefreshTextures[GIZTURE_EYE_INDEX] = false;
-                _Textures[GIZTURE_EYE_INDEX] = _Eyes == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + EYE_OFFSET + _Eyes - 1));
+                _MustRefreshTextures[TEXTURE_EYE_INDEX] = false;
+                _Textures[TEXTURE_EYE_INDEX] = _Eyes == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + EYE_OFFSET + _Eyes - 1));
             }
-            if (_MustRefreshTextures[GIZTURE_BEARD_INDEX])
+            if (_MustRefreshTextures[TEXTURE_BEARD_INDEX])
             {
-                _MustRefreshTextures[GIZTURE_BEARD_INDEX] = false;
-                _Textures[GIZTURE_BEARD_INDEX] = _Beard == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + BEARD_OFFSET + _Beard - 1));
+                _MustRefreshTextures[TEXTURE_BEARD_INDEX] = false;
+                _Textures[TEXTURE_BEARD_INDEX] = _Beard == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + BEARD_OFFSET + _Beard - 1));
             }
-            if (_MustRefreshTextures[GIZTURE_HAIR_INDEX])
+            if (_MustRefreshTextures[TEXTURE_HAIR_INDEX])
             {
-                _MustRefreshTextures[GIZTURE_HAIR_INDEX] = false;
-                _Textures[GIZTURE_HAIR_INDEX] = _Hair == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + HAIR_OFFSET + _Hair - 1));
+                _MustRefreshTextures[TEXTURE_HAIR_INDEX] = false;
+                _Textures[TEXTURE_HAIR_INDEX] = _Hair == 0 ? null : BelriraTexture.FromFile(MakeFacePath(offset + HAIR_OFFSET + _Hair - 1));
             }
-            if (_MustRefreshTextures[GIZTURE_HALO_INDEX])
+            if (_MustRefreshTextures[TEXTURE_HALO_INDEX])
             {
-                _MustRefreshTextures[GIZTURE_HALO_INDEX] = false;
-                _Textures[GIZTURE_HALO_INDEX] = _Halo == 0 ? null : BelriraTexture.FromFile(MakeFacePath(BEGIN_OFFSET + HALO_OFFSET));
+                _MustRefreshTextures[TEXTURE_HALO_INDEX] = false;
+                _Textures[TEXTURE_HALO_INDEX] = _Halo == 0 ? null : BelriraTexture.FromFile(MakeFacePath(BEGIN_OFFSET + HALO_OFFSET));
             }
         }
 
