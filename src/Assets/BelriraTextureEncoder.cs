@@ -607,7 +607,7 @@ namespace BELRIRA.Assets
                     }
                     else
                     {
-                        AddValueToByteList(allData, (byte)QOI_OP_RUN_LONG);
+                        AddValueToByteList(allData, QOI_OP_RUN_LONG);
                         AddValueToByteList_7BitInt(allData, runCount);
                     }
                 }
@@ -624,7 +624,7 @@ namespace BELRIRA.Assets
                     }
                     else
                     {
-                        AddValueToByteList(allData, (byte)QOI_OP_RUN_LONG);
+                        AddValueToByteList(allData, QOI_OP_RUN_LONG);
                         AddValueToByteList_7BitInt(allData, runCount);
                     }
                     runCount = 0;
@@ -664,7 +664,7 @@ namespace BELRIRA.Assets
                     }
                     else
                     {
-                        AddValueToByteList(allData, (byte)QOI_OP_RGB);
+                        AddValueToByteList(allData, QOI_OP_RGB);
                         AddValueToByteList(allData, (byte)r);
                         AddValueToByteList(allData, (byte)g);
                         AddValueToByteList(allData, (byte)b);
@@ -673,7 +673,7 @@ namespace BELRIRA.Assets
                 else
                 {
                     //Alpha changed, send RGBA
-                    AddValueToByteList(allData, (byte)QOI_OP_RGBA);
+                    AddValueToByteList(allData, QOI_OP_RGBA);
                     AddValueToByteList(allData, current);
                 }
 

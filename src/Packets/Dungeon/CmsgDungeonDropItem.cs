@@ -8,7 +8,7 @@ namespace BELRIRA.Packets.Dungeon
             : base(98)
         {
             _Stream.Write((int)target);
-            _Stream.Write((byte)slot);
+            _Stream.Write(slot);
         }
     }
 }

@@ -126,7 +126,7 @@ namespace BELRIRA.Core.IO.Compression
 
                         // Each chunk gets a fresh deflate stream in a temporary buffer twice the
                         // chunk size, so every chunk is a complete deflate stream of its own.
-                        using (SharedBuffer chunk2Buffer = new SharedBuffer("Deflate Compression Buffer Temporary", (int)ChunkSize * 2, false))
+                        using (SharedBuffer chunk2Buffer = new SharedBuffer("Deflate Compression Buffer Temporary", ChunkSize * 2, false))
                         using (MemoryStream chunkStream = new MemoryStream(chunk2Buffer.Buffer))
                         {
                             // Gets the compressed data.

@@ -402,15 +402,14 @@ namespace BELRIRA.Core.UI.Controls
                 new RenderedText[Cells.Length];
             for (int i = 0; i < rendered.Length; i++)
             {
-                int index = i;
-                string cell = Cells[index];
+                string cell = Cells[i];
                 if (cell == null || string.IsNullOrWhiteSpace(cell))
                 {
                     rendered[i] = null;
                     continue;
                 }
 
-                rendered[i] = new RenderedText(cell, (int)columnWidths[i], false, false);
+                rendered[i] = new RenderedText(cell, columnWidths[i], false, false);
 
                 if (height < rendered[i].Height) { height = rendered[i].Height; }
             }

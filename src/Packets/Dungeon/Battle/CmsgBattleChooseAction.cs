@@ -11,7 +11,7 @@ namespace BELRIRA.Packets.Dungeon.Battle
             _Stream.Write((byte)action);
             _Stream.Write(offset);
             _Stream.Write((int)target);
-            _Stream.Write((byte)tile);
+            _Stream.Write(tile);
         }
     }
 }
