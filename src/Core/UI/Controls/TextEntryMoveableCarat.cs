@@ -85,8 +85,7 @@ namespace BELRIRA.Core.UI.Controls
 				if (this._IsDragInProgress)
 				{
 					this._HasSelection = true;
-					int newCaratPosition = this.GetMouseCaratPosition(x, y);
-					this._CaratIndex = newCaratPosition;
+					this._CaratIndex = this.GetMouseCaratPosition(x, y);
 					this._SavedXForUpDnArrowCaratMovement = -1;
 				}
 				else

@@ -149,70 +149,58 @@ namespace BELRIRA.Legacy.Client.Modes.DevKit
 				return;
 			if (CoreBusServices.Get<IInput>(true).HandleKeyboardEvent(KeyboardEvent.Down, Keys.Q))
 			{
-				Action<EDirection4> cbFace = OnFacing;
-				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.TurnLeft, OnMove, cbFace);
+				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.TurnLeft, OnMove, OnFacing);
 			}
 			if (CoreBusServices.Get<IInput>(true).HandleKeyboardEvent(KeyboardEvent.Down, Keys.W))
 			{
-				Action<EDirection4> cbFace = OnFacing;
-				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Forward, OnMove, cbFace);
+				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Forward, OnMove, OnFacing);
 			}
 			if (CoreBusServices.Get<IInput>(true).HandleKeyboardEvent(KeyboardEvent.Down, Keys.E))
 			{
-				Action<EDirection4> cbFace = OnFacing;
-				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.TurnRight, OnMove, cbFace);
+				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.TurnRight, OnMove, OnFacing);
 			}
 			if (CoreBusServices.Get<IInput>(true).HandleKeyboardEvent(KeyboardEvent.Down, Keys.A))
 			{
-				Action<EDirection4> cbFace = OnFacing;
-				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Left, OnMove, cbFace);
+				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Left, OnMove, OnFacing);
 			}
 			if (CoreBusServices.Get<IInput>(true).HandleKeyboardEvent(KeyboardEvent.Down, Keys.S))
 			{
-				Action<EDirection4> cbFace = OnFacing;
-				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Back, OnMove, cbFace);
+				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Back, OnMove, OnFacing);
 			}
 			if (CoreBusServices.Get<IInput>(true).HandleKeyboardEvent(KeyboardEvent.Down, Keys.D))
 			{
-				Action<EDirection4> cbFace = OnFacing;
-				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Right, OnMove, cbFace);
+				QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Right, OnMove, OnFacing);
 			}
 		}
 
 		internal void BtnTurnLeft_OnClick(AControl control)
 		{
-			Action<EDirection4> cbFace = OnFacing;
-			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.TurnLeft, OnMove, cbFace);
+			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.TurnLeft, OnMove, OnFacing);
 		}
 
 		internal void BtnMoveForward_OnClick(AControl control)
 		{
-			Action<EDirection4> cbFace = OnFacing;
-			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Forward, OnMove, cbFace);
+			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Forward, OnMove, OnFacing);
 		}
 
 		internal void BtnTurnRight_OnClick(AControl control)
 		{
-			Action<EDirection4> cbFace = OnFacing;
-			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.TurnRight, OnMove, cbFace);
+			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.TurnRight, OnMove, OnFacing);
 		}
 
 		internal void BtnMoveLeft_OnClick(AControl control)
 		{
-			Action<EDirection4> cbFace = OnFacing;
-			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Left, OnMove, cbFace);
+			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Left, OnMove, OnFacing);
 		}
 
 		internal void BtnMoveBack_OnClick(AControl control)
 		{
-			Action<EDirection4> cbFace = OnFacing;
-			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Back, OnMove, cbFace);
+			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Back, OnMove, OnFacing);
 		}
 
 		internal void BtnMoveRight_OnClick(AControl control)
 		{
-			Action<EDirection4> cbFace = OnFacing;
-			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Right, OnMove, cbFace);
+			QuarizaMoveHelper.DoMoveActionCallback(_MyPosition.Facing, EMoveActionType.Right, OnMove, OnFacing);
 		}
 
 		internal void SwatchWalls_OnClick(int swatchID)

@@ -54,8 +54,7 @@ namespace BELRIRA.Legacy.Client.UI.Windows
 					continue;
 				}
 
-				ContextMenuItem chosen = item;
-				var line = ChildAdd(4, y, new LabelClickable(120, 10, Html.Build(item.IsEnabled ? Html.SpanDefaultFff : Html.SpanDefault666, item.Name), false, c => Choose(chosen)));
+				var line = ChildAdd(4, y, new LabelClickable(120, 10, Html.Build(item.IsEnabled ? Html.SpanDefaultFff : Html.SpanDefault666, item.Name), false, c => Choose(item)));
 				line.IsEnabled = item.IsEnabled;
 				y = line.Bottom + 1;
 			}
