@@ -264,8 +264,8 @@ namespace BELRIRA.Legacy.Client.UI.Views
         {
             const int baseWidth = 184;
             const int baseHeight = 116;
-            int width = IsHiRes ? HiResPOVWidth : 184;
-            int height = IsHiRes ? 240 : 116;
+            int width = IsHiRes ? HiResPOVWidth : baseWidth;
+            int height = IsHiRes ? 240 : baseHeight;
             int x = IsHiRes ? 0 : 3; // hi=>0, lo=>3
             int y = IsHiRes ? 0 : 3; // hi=>0, lo=>3
 
