@@ -40,10 +40,7 @@ namespace BELRIRA.Core.UI.Controls
 			if (button == MouseButton.Left && _List.TryGetEntry(itemKey, out string path))
 			{
 				// the path only needs to be the filename and extension, strip any prefacing directories
-				for (; path.IndexOf('>') != -1; path = path.Substring(path.IndexOf('>') + 1))
-				{
-				}
-				_Filename.Text = path;
+				_Filename.Text = StripDirectories(path);
 			}
 		}
 
