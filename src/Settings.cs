@@ -147,7 +147,8 @@ namespace BELRIRA
             {
                 try
                 {
-                    using (StreamWriter sw = new StreamWriter(settingsFile + ".tmp"))
+                    // The file may hold the saved password, so on Unix only its owner may read it.
+                    using (StreamWriter sw = new StreamWriter(settingsFile + ".tmp", new FileStreamOptions { Mode = FileMode.Create, Access = FileAccess.Write, UnixCreateMode = OperatingSystem.IsWindows() ? null : UnixFileMode.UserRead | UnixFileMode.UserWrite }))
                     {
                         XmlTextWriter writer = new XmlTextWriter(sw) { Formatting = Formatting.Indented, IndentChar = ' ', Indentation = 2 };
                         writer.WriteStartDocument(true);

@@ -162,6 +162,8 @@ namespace CommunityClient.Tests
 			(Settings.SavePassword, Settings.SavedPassword) = (false, null);
 			Settings.Load();
 			Assert.Equal((true, "tulip42x"), (Settings.SavePassword, Settings.SavedPassword));
+			if (!OperatingSystem.IsWindows())
+				Assert.Equal(UnixFileMode.UserRead | UnixFileMode.UserWrite, File.GetUnixFileMode(file));
 
 			mode.SavePassword(false, "tulip42x");
 			Settings.Save();
