@@ -70,6 +70,11 @@ namespace CommunityClient.Tests
             Assert.True(block.StoredSize < block.Size / 10);
             Assert.Equal(repeated, files.GetFileBytes("data/repeated.dat"));
             files.UnloadAll();
+
+            var stream = new MemoryStream();
+            BELRIRA.Core.IO.Compression.Deflate.WriteCompressedDataPrefixed(new BELRIRA.Core.IO.BinaryFileWriter(stream), repeated, true);
+            stream.Position = 0;
+            Assert.Equal(repeated, BELRIRA.Core.IO.Compression.Deflate.ReadCompressedDataPrefixed(new BELRIRA.Core.IO.BinaryFileReader(stream), true));
         }
 
         [Fact]

@@ -4,7 +4,8 @@
  * prefixes. Both compression paths write into a SharedBuffer-backed memory stream and then copy
  * only the bytes written into an exact-size array. The prefixed write stores the uncompressed
  * length, then the compressed length, then the bytes. ReadCompressedDataPrefixed consumes them in
- * that same order and fills a buffer of the stated size through Decompress.
+ * that same order and fills a buffer of the stated size through Decompress, or, for chunked data,
+ * chunk by chunk.
  */
 using System.IO;
 using System.IO.Compression;
@@ -164,7 +165,8 @@ namespace BELRIRA.Core.IO.Compression
         /// Reads and decompresses the next data in an IO reader.
         /// </summary>
         /// <returns>The decompressed data.</returns>
-        internal static byte[] ReadCompressedDataPrefixed(IReader reader)
+        /// <param name="chunk">True for data written with chunked sizing.</param>
+        internal static byte[] ReadCompressedDataPrefixed(IReader reader, bool chunk = false)
         {
             // Reads the two prefixes in the order WriteCompressedData writes them when both are
             // enabled.
@@ -172,7 +174,19 @@ namespace BELRIRA.Core.IO.Compression
             var compressedSize = reader.Read7BitInt();
 
             var uncompressedBuffer = new byte[uncompressedSize];
-            Decompress(reader.ReadBytes(compressedSize), uncompressedSize, uncompressedBuffer);
+            if (!chunk)
+            {
+                Decompress(reader.ReadBytes(compressedSize), uncompressedSize, uncompressedBuffer);
+                return uncompressedBuffer;
+            }
+
+            // Chunked data is a series of chunks, each prefixed the same way, filled in in order.
+            for (var position = 0; position < uncompressedSize;)
+            {
+                var chunkData = ReadCompressedDataPrefixed(reader);
+                System.Array.Copy(chunkData, 0, uncompressedBuffer, position, chunkData.Length);
+                position += chunkData.Length;
+            }
             return uncompressedBuffer;
         }
 
