@@ -214,6 +214,7 @@ namespace CommunityClient.Tests
 			playing.Until(() => Held() == cap && playing.Inventory.Length == 0);
 			playing.Do(() => EventSink.InvokeItemDrop(playing.Player.Serial, (byte)EItemSlot.Head));
 			playing.Until(() => Held() == null && playing.Player.GetItem((int)EItemSlot.Head) == cap);
+			Assert.NotNull(playing.OnGameThread(() => new UiEquipment(playing.Player))); // in the frame's own colours
 
 			GenericItem bank = playing.OnGameThread(() => playing.Player.GetItem((int)EItemSlot.Bank));
 			playing.Do(() => EventSink.InvokeItemPickup(cap.Serial));

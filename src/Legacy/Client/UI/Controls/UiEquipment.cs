@@ -22,8 +22,8 @@ internal class UiEquipment : Frame {
         Color? colorFill = default)
         : base(172, 218) {
         this.Layer = UILayer.OverDefault;
-        this.HueEdge = colorFill.Value;
-        this.HueFill = colorFill.Value;
+        this.HueEdge = colorFill ?? this.HueEdge;
+        this.HueFill = colorFill ?? this.HueFill;
         this.BevelAmount = 129;
         this._Player = player;
         this._OnClose = onClose;
