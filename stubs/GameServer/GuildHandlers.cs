@@ -535,8 +535,8 @@ namespace BELRIRA.Stubs
 		}
 
 		/// <summary>
-		/// The answer to the character's pending invitation: joins that guild if it accepts and the
-		/// guild is still there.
+		/// The answer to the character's pending invitation, with the guild's ID: joins that guild if
+		/// it accepts, the ID is that guild's and the guild is still there.
 		/// </summary>
 		private void InvitationResponse(Session session, PacketReader reader)
 		{
@@ -547,8 +547,9 @@ namespace BELRIRA.Stubs
 
 			Character character = session.Character;
 			bool accept = reader.ReadBool();
+			int guildID = reader.ReadInt();
 			Console.WriteLine($"{session}: {character.Name} {(accept ? "accepts" : "declines")} the guild invitation.");
-			if (_Invited.Remove(character, out Guild guild) && accept && _Guilds.Contains(guild) && Of(character) == null)
+			if (_Invited.Remove(character, out Guild guild) && accept && guild.ID == guildID && _Guilds.Contains(guild) && Of(character) == null)
 			{
 				Join(guild, character);
 			}

@@ -138,7 +138,7 @@ namespace CommunityClient.Tests
 			Assert.Equal("Ann invites Bob to Lanterns.", _StandIn.Guilds.Invite("Ann", "Bob"));
 			SmsgGuildInvitation invitation = new SmsgGuildInvitation(NetworkTests.Receive(bob, OpCodes.SMSG_GUILD_INVITE));
 			Assert.Equal(("Ann", "Lanterns"), (invitation.InvitingPlayerName, invitation.GuildName));
-			NetworkTests.Send(bob, new CmsgGuildInvitationResponse(true));
+			NetworkTests.Send(bob, new CmsgGuildInvitationResponse(true, invitation.GuildID));
 			Read(bob, bobGuild);
 			Read(ann, annGuild);
 			// The roster redraws on a member's update: the newcomer's online status follows its addition.

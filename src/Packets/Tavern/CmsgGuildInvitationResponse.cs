@@ -4,9 +4,10 @@ namespace BELRIRA.Packets.Tavern
 {
     internal class CmsgGuildInvitationResponse : SendPacket
     {
-        internal CmsgGuildInvitationResponse(bool approve) : base(149)
+        internal CmsgGuildInvitationResponse(bool approve, int guildID) : base(149)
         {
             _Stream.Write(approve);
+            _Stream.Write(guildID);
         }
     }
 }

@@ -186,11 +186,11 @@ namespace BELRIRA.Legacy.Systems.Guilds
 
         private void GuildInvitation_BtnYes_OnClick(AMsgbox caller)
         {
-            CoreBusServices.Get<ClientPacketHandlers>(true).Send(new CmsgGuildInvitationResponse(true));
+            CoreBusServices.Get<ClientPacketHandlers>(true).Send(new CmsgGuildInvitationResponse(true, _InivitationGuildID));
         }
         private void GuildInvitation_BtnNo_OnClick(AMsgbox caller)
         {
-            CoreBusServices.Get<ClientPacketHandlers>(true).Send(new CmsgGuildInvitationResponse(false));
+            CoreBusServices.Get<ClientPacketHandlers>(true).Send(new CmsgGuildInvitationResponse(false, _InivitationGuildID));
         }
 
         /// <summary>Clears all guild data, used when no guild data is available</summary>
@@ -322,7 +322,7 @@ namespace BELRIRA.Legacy.Systems.Guilds
             if (!HasGuild)
                 return null;
             GuildRank grem = Ranks.Where(d => d.ID == rank).FirstOrDefault();
-            if (grem == null)
+            if (grem == null && Ranks.Count > 0)
             {//Try the default position, the most important check, should stop massive problems
                 int minRank = Ranks.Min(d => d.ID);
                 grem = Ranks.Where(d => d.ID == minRank).FirstOrDefault();
