@@ -376,6 +376,10 @@ namespace BELRIRA.Assets
                     keys.Add(tex.Key);
                 }
             }
+            foreach (long key in keys)
+            {
+                _Textures.Remove(key);
+            }
         }
     }
 
