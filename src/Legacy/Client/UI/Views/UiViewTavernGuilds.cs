@@ -816,7 +816,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
 
         internal void GuildCensusScreen_ShowPending()
         {
-            var bounds = StartNewScreen("Guild Census", "<Cancel", CreateGuildScreen_BtnBack_OnClick);
+            var bounds = StartNewScreen("Guild Census", "<Cancel", GuildCensusScreen_BtnBack_OnClick);
 
             this.CreateLabel(Html.Build(Html.SpanDefault000, "Requesting the Guild census from the server..."), 4, bounds.Y, 200, 16);
         }
@@ -826,7 +826,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
             var guild = CoreBusServices.Get<ClientState>()?.GuildCache;
             var hasGuild = guild is not null && guild.HasGuild;
             var hasCensusData = guild is not null && guild.HasCensusData && guild.Census.Count > 0;
-            var bounds = StartNewScreen("Guild Census", AutoLocalizeNumbers.Localize(170), GuildCensusScreen_BtnBack_OnClick, guild.CensusHasInactive ? "Active Only" : "Show Inactive", GuildCensusScreen_BtnToggleInactive_OnClick);
+            var bounds = StartNewScreen("Guild Census", AutoLocalizeNumbers.Localize(170), GuildCensusScreen_BtnBack_OnClick, guild is not null && guild.CensusHasInactive ? "Active Only" : "Show Inactive", GuildCensusScreen_BtnToggleInactive_OnClick);
 
             var table = this.ChildAdd(bounds.X, bounds.Y, new UiLegacyTable<UiTableRowGuildCensus>(bounds.Width, bounds.Height - 16, 4));
             table.SetColumnWidths(20, 50, 15, 15);
