@@ -106,11 +106,11 @@ namespace BELRIRA.Core.UI.Controls
 				}
 		}
 
-		void OpenChildWindow(TopMenuElement e)
+		internal void OpenChildWindow(TopMenuElement e, Point? position = null)
 		{
 			_ClickedMenuElement = e;
 			var window = new WindowMenuOpen(this, e);
-			UserInterface.ChildAdd(e.Area.X, e.Area.Bottom - 1, window);
+			UserInterface.ChildAdd(position?.X ?? e.Area.X, position?.Y ?? e.Area.Bottom - 1, window);
 			_OpenMenuElements.Add(window);
 		}
 
@@ -390,6 +390,9 @@ namespace BELRIRA.Core.UI.Controls
 					if (child.OnClick != null)
 						child.OnClick();
 					MouseOut(x, y);
+					// An entry with entries of its own opens them beside it.
+					if (child.HasChildren)
+						_Menu.OpenChildWindow(child, new Point(ScreenX + Width, ScreenY + child.Area.Y));
 				}
 		}
 
