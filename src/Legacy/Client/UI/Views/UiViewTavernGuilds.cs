@@ -340,7 +340,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
                 return;
             }
 
-            if (!guild.MyRank.Permissions.HasFlag(EGuildPermission.Promote))
+            if (!HasPermission(EGuildPermission.Promote))
             {
                 return;
             }
@@ -371,7 +371,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
                 return;
             }
 
-            if (!guild.MyRank.Permissions.HasFlag(EGuildPermission.Promote))
+            if (!HasPermission(EGuildPermission.Promote))
             {
                 return;
             }
@@ -409,7 +409,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
                 return;
             }
 
-            if (!guild.MyRank.Permissions.HasFlag(EGuildPermission.Kick))
+            if (!HasPermission(EGuildPermission.Kick))
             {
                 return;
             }
@@ -868,7 +868,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
             var guild = CoreBusServices.Get<ClientState>()?.GuildCache;
 
             GuildCensusScreen_ShowPending();
-            _TavernGuilds.RequestCensus(!guild.CensusHasInactive);
+            _TavernGuilds.RequestCensus(!(guild is not null && guild.CensusHasInactive));
         }
 
         private void GuildCensusScreen_OnChangeSelection(UiLegacyTable<UiTableRowGuildCensus> table, int index)
@@ -893,7 +893,7 @@ namespace BELRIRA.Legacy.Client.UI.Views
         private void GuildCensusScreen_BtnBack_OnClick(AControl c)
         {
             var guild = CoreBusServices.Get<ClientState>()?.GuildCache;
-            var hasGuild = guild is not null && guild.Members.Count > 0;
+            var hasGuild = guild is not null && guild.HasGuild;
 
             if (hasGuild && guild.GuildState == EGuildState.Active)
             {
