@@ -5,7 +5,8 @@ extern alias server;
  * lines (speech to the room, a whisper to the character named), the updates its list goes by (away
  * in the tavern, gone to the street), a guild created, an invitation
  * accepted (the roster redrawn for the newcomer), a guild line and a leave through LegacyClientGuildCache, a board post whose author the
- * reader has not met shown by UiViewTavernBoards, the chat room restored after the boards (each line
+ * reader has not met shown by UiViewTavernBoards, the guild screens (the census's Cancel back to the
+ * guild, the roster's buttons doing nothing once the guild is gone), the chat room restored after the boards (each line
  * that came while away shown once), and the Hall of Records' lists filled by the console's achievement
  * and speed run as UiViewTavernRecords shows them.
  */
@@ -21,6 +22,7 @@ using BELRIRA.Core.UI;
 using BELRIRA.Legacy.Assets.Constants;
 using BELRIRA.Legacy.Client;
 using BELRIRA.Legacy.Client.Modes;
+using BELRIRA.Legacy.Client.UI.Controls;
 using BELRIRA.Legacy.Client.UI.Views;
 using BELRIRA.Legacy.Entities.Yserbius;
 using BELRIRA.Legacy.Systems.Guilds;
@@ -238,6 +240,32 @@ namespace CommunityClient.Tests
 
 			Assert.Null(failure);
 			Assert.Equal((thread, 1, "Ann"), (view.ThreadID, view.Items.Children.OfType<BELRIRA.Legacy.Client.UI.Social.TavernBoard.UiTavernBoardPost>().Count(), author));
+		}
+
+		[Fact]
+		public void Guild_TheCensusCancelGoesBackToTheGuildAndTheRosterButtonsOfAGuildLostWhileOpenDoNothing()
+		{
+			using ItemsTests.Playing playing = new ItemsTests.Playing();
+			GameKernel kernel = CoreBusServices.Get<GameKernel>();
+			LegacyClientGuildCache guild = playing.State.GuildCache;
+			UiViewTavernGuilds View() => CoreBusServices.Get<UserInterface>().GetControlOrChildMatchingThisType<UiViewTavernGuilds>();
+			UiButton[] Buttons(params string[] captions) => View().Children.OfType<UiButton>().Where(b => captions.Any(b.Caption.Contains)).ToArray();
+			void Click(UiButton button) => button.InvokeMouseClick(new Microsoft.Xna.Framework.Point(button.ScreenX + 1, button.ScreenY + 1), MouseButton.Left);
+			playing.Send(new CmsgChangeLocation(EGameMode.InTavern));
+			playing.Until(() => kernel.CurrentMode is ModeTavern);
+			playing.Send(CmsgTavernGuildMessage.CreateNewGuild("Lanterns", "LNT", "We light the way."));
+			playing.Until(() => guild.HasGuild && guild.Members.Count == 1);
+			playing.Do(() => ((ModeTavern)kernel.CurrentMode).RequestSubmodeGuilds());
+			playing.Until(() => View()?.IsInitialized == true);
+
+			playing.Do(() => View().GuildCensusScreen_ShowPending());
+			playing.Do(() => Click(Buttons("Cancel").Single()));
+			Assert.Single(playing.OnGameThread(() => Buttons("All Guilds")));
+
+			playing.Do(() => View().GuildInfoScreen_ShowRoster());
+			playing.Send(CmsgTavernGuildMessage.Leave()); // as a kick from another member would
+			playing.Until(() => !guild.HasGuild);
+			Assert.Equal(3, playing.OnGameThread(() => Buttons("Kick", "mote").Select(button => { Click(button); return button; }).Count()));
 		}
 
 		[Fact]
