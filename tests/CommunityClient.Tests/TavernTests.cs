@@ -265,7 +265,12 @@ namespace CommunityClient.Tests
 			playing.Do(() => View().GuildInfoScreen_ShowRoster());
 			playing.Send(CmsgTavernGuildMessage.Leave()); // as a kick from another member would
 			playing.Until(() => !guild.HasGuild);
-			Assert.Equal(3, playing.OnGameThread(() => Buttons("Kick", "mote").Select(button => { Click(button); return button; }).Count()));
+			Assert.Equal(3, playing.OnGameThread(() =>
+			{
+				UiButton[] buttons = Buttons("Kick", "mote");
+				Array.ForEach(buttons, Click);
+				return buttons.Length;
+			}));
 		}
 
 		[Fact]

@@ -147,13 +147,7 @@ namespace BELRIRA.Core.FileSystem
 
 			using (var chunks = new BinaryFileReader(new MemoryStream(stored)))
 			{
-				int position = 0;
-				while (chunks.Position < chunks.Length)
-				{
-					var chunk = Deflate.ReadCompressedDataPrefixed(chunks);
-					Array.Copy(chunk, 0, data, position, chunk.Length);
-					position += chunk.Length;
-				}
+				Deflate.ReadChunks(chunks, data);
 			}
 			return data;
 		}

@@ -180,14 +180,21 @@ namespace BELRIRA.Core.IO.Compression
                 return uncompressedBuffer;
             }
 
-            // Chunked data is a series of chunks, each prefixed the same way, filled in in order.
-            for (var position = 0; position < uncompressedSize;)
+            ReadChunks(reader, uncompressedBuffer);
+            return uncompressedBuffer;
+        }
+
+        /// <summary>
+        /// Fills a buffer from chunked data: a series of chunks, each prefixed the same way, in order.
+        /// </summary>
+        internal static void ReadChunks(IReader reader, byte[] uncompressedBuffer)
+        {
+            for (var position = 0; position < uncompressedBuffer.Length;)
             {
                 var chunkData = ReadCompressedDataPrefixed(reader);
                 System.Array.Copy(chunkData, 0, uncompressedBuffer, position, chunkData.Length);
                 position += chunkData.Length;
             }
-            return uncompressedBuffer;
         }
 
         /// <summary>
